@@ -1,0 +1,26 @@
+using EldaTia.App.Core.Models;
+using Newtonsoft.Json;
+using SQLite;
+using System.Diagnostics;
+
+namespace EldaTia.App.Core.DataModels
+{
+    [Table("TipologiaAppuntamenti")]
+    [DebuggerStepThrough]
+    public class TipologiaAppuntamenti : BaseSyncEntity
+    {
+        public override string ServerKeyName => "APP_TIPO";
+
+        [JsonProperty("Azienda")]
+        public string Azienda { get; set; }
+
+        [JsonProperty("Descrizione")]
+        public string Descrizione { get; set; }
+
+        [JsonProperty("Lingua")]
+        public string Lingua { get; set; }
+
+        public Appuntamento Clone()
+            => JsonConvert.DeserializeObject<Appuntamento>(JsonConvert.SerializeObject(this));
+    }
+}

@@ -1,0 +1,169 @@
+using MvvmCross.ViewModels;
+using MvvmCross.Navigation;
+using System.Threading.Tasks;
+using MvvmCross;
+using System;
+using MvvmCross.Commands;
+using EldaTia.App.Core.Localization;
+
+namespace EldaTia.App.Core.ViewModels
+{
+    /// <summary>
+    /// ViewModel base class which implements the base logic to control
+    /// navigation between views.
+    /// </summary>
+    public class VQViewModelBase : MvxViewModel
+    {
+        public Action OnLoadingStart;
+        public Action OnLoadingEnd;
+        public Action OnLoadingAsyncStart;
+        public Action OnLoadingAsyncEnd;
+
+        public Action<string, string, string, string,Action,Action> OnDefaultMessage;
+        public Action<string, string, string, string,string,Action, Action, Action> OnDefaultMessageThreeAction;
+        public Action<string, string, object, TimeSpan?, Action,Action> OnAlertMessage;
+        public Action OnUIUpdate;
+        public Action OnSyncEnd;
+
+        public IMvxAsyncCommand CloseCommand
+        {
+            get
+            {
+                return new MvxAsyncCommand(
+                    async () => { await CloseAsync(); });
+            }
+        }
+
+        private bool _isLoading = false;
+        public bool IsLoading
+        {
+            get { return _isLoading; }
+            set { SetProperty(ref _isLoading, value); }
+        }
+
+
+        public VQViewModelBase()
+        {
+        }
+
+        public void CloseViewModel()
+        {
+            Close(this);
+        }
+
+        public void Close(IMvxViewModel model)
+        {
+            Mvx.IoCProvider.Resolve<IMvxNavigationService>().Close(model);
+        }
+
+        protected async Task<bool> CloseAsync()
+        {
+            return await Mvx.IoCProvider.Resolve<IMvxNavigationService>().Close(this);
+        }
+
+        public bool ShowViewModel<T>() where T : MvxViewModel
+        {
+            return Mvx.IoCProvider.Resolve<IMvxNavigationService>().Navigate<T>().Result;
+        }
+
+        protected override void InitFromBundle(IMvxBundle parameters)
+        {
+            base.InitFromBundle(parameters);
+        }
+
+        protected override void ReloadFromBundle(IMvxBundle state)
+        {
+            base.ReloadFromBundle(state);
+        }
+
+        protected override void SaveStateToBundle(IMvxBundle bundle)
+        {
+            base.SaveStateToBundle(bundle);
+        }
+
+        public virtual void Activate() { }
+
+        public virtual void Refresh() { }
+
+        public virtual void Dispose() { }
+
+        public virtual void Reactivate() { }
+
+        /// <summary>
+        /// Attach loading indicator to task list and handles loading indicator lifecycle
+        /// </summary>
+        /// <returns>The Task to be awaited</returns>
+        /// <param name="tasks">Asynchronous Task List</param>
+        protected virtual async Task AttachLoading(params Task[] tasks)
+        {
+            try
+            {
+                IsLoading = true;
+                OnLoadingStart?.Invoke();
+                await Task.WhenAll(tasks);
+            }
+            finally
+            {
+                IsLoading = false;
+                OnLoadingEnd?.Invoke();
+            }
+        }
+
+        protected virtual async Task AttachLoading(Func<Task> a)
+        {
+            try
+            {
+                IsLoading = true;
+                OnLoadingStart?.Invoke();
+                await a();
+            }
+            catch (Exception ex)
+            {
+                HandleException(ex);
+            }
+            finally
+            {
+                IsLoading = false;
+                OnLoadingEnd?.Invoke();
+            }
+        }
+
+        protected virtual async Task<T> AttachLoading<T>(Func<Task<T>> a)
+        {
+            try
+            {
+                IsLoading = true;
+                OnLoadingStart?.Invoke();
+                return await a();
+            }
+            finally
+            {
+                IsLoading = false;
+                OnLoadingEnd?.Invoke();
+            }
+        }
+
+        protected string GetFriendlyMessage(Exception ex)
+        {
+            return "";
+        }
+
+        protected virtual void HandleException(Exception ex)
+        {
+            if (ex is OperationCanceledException)
+            {
+                return;
+            }
+
+            var message = GetFriendlyMessage(ex);
+        }
+
+        public override void ViewDestroy(bool viewFinishing = true)
+        {
+            Cleanup();
+            base.ViewDestroy(viewFinishing);
+        }
+
+        protected virtual void Cleanup() { }
+    }
+}

@@ -1,0 +1,6 @@
+namespace EldaTia.App.Core.ViewModels
+{
+    public class ViewModelLocator
+    {
+    }
+}

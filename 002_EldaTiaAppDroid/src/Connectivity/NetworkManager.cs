@@ -1,0 +1,65 @@
+using System;
+using System.Threading;
+using System.Threading.Tasks;
+using EldaTia.App.Core.Network;
+using Java.Net;
+
+namespace EldaTia.App.Droid.Src.Connectivity
+{
+    public class NetworkManager : NetworkManagerAbstract
+    {
+        public NetworkManager()
+        {
+            // The default target is a public DNS server on port 53, reached with TCP.
+            DefaultRemoteReachable = "8.8.8.8";
+            DefaultRemoteReachablePort = 53;
+        }
+
+        /// <summary>
+        /// Returns true only if a TCP connection to host:port succeeds within the time limit; any
+        /// exception yields false.
+        /// </summary>
+        protected async override Task<bool> SendRemoteConnectionAsync(string host, int port, int msTimeout)
+        {
+            var resultPing = await Task.Run(async () =>
+            {
+                try
+                {
+                    var tcs = new TaskCompletionSource<InetSocketAddress>();
+                    // The address is built on a separate thread so that a slow name lookup can be
+                    // raced against msTimeout.
+                    new Thread(new ThreadStart(() =>
+                    {
+                        var inetSokcketAddress = new InetSocketAddress(host, port);
+                        if (!tcs.Task.IsCompleted) { tcs.TrySetResult(inetSokcketAddress); }
+                    })).Start();
+
+                    // Whichever finishes first completes tcs; a null result means the address was
+                    // not ready in time.
+                    var worker = Task.Run(async () =>
+                    {
+                        await Task.Delay(msTimeout);
+                        if (!tcs.Task.IsCompleted) { tcs.TrySetResult(null); }
+                    });
+
+                    InetSocketAddress jsa = await tcs.Task;
+                    if (jsa == null)
+                        return false;
+
+                    using (var sock = new Java.Net.Socket())
+                    {
+                        // The connect has its own msTimeout, so the whole check can take up to
+                        // about twice msTimeout.
+                        await sock.ConnectAsync(jsa, msTimeout);
+                        return true;
+                    }
+                }
+                catch (Exception)
+                {
+                    return false;
+                }
+            });
+            return resultPing;
+        }
+    }
+}

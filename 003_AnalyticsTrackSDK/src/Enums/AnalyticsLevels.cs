@@ -9,5 +9,6 @@ public enum AnalyticsLevels
     DEBUG,
     WARNING,
     ERROR,
-    FATAL
+    FATAL,
+    Error, Errore, Fatal, Critical, CRITICAL, critical, EXCEPTION, verbose, urgente
 }

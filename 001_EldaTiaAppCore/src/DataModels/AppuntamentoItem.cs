@@ -15,7 +15,7 @@ namespace EldaTia.App.Core.DataModels
         /// </summary>
         public void ItemClone(ref AppuntamentoItem dest, Appuntamento source)
         {
-            source.MapProp(dest);
+            Mapper.MapProp(source, dest);
         }
     }
 }

@@ -310,7 +310,9 @@ namespace EldaTia.App.Core.DataModels
         public enum ColorStates
         {
             TRANSPARENT = 0,
-            BLUE = 1
+            BLUE = 1,
+            Normal = TRANSPARENT,
+            NotSynced = BLUE
         }
 
         public string DESCR_TIPO

@@ -6,7 +6,7 @@ namespace EldaTia.App.Core.Helpers;
 
 public class QuavoNorRestSerializer : IRestSerializer
 {
-    private QuavoNorSerializer _serializer;
+    private QuavoNorSerializer _serializer = new QuavoNorSerializer();
 
     /// <summary>
     /// Lists the JSON media types offered to RestSharp for response handling.

@@ -31,7 +31,7 @@ namespace EldaTia.App.Core.Interfaces
         /// Returns the number of pending local changes; flags choose which table groups are
         /// counted.
         /// </summary>
-        Task<int> IsThereSomeToSync(bool checkOtherTables, bool checkV2Tables);
+        Task<int> IsThereSomeToSync(bool checkOtherTables = true, bool checkV2Tables = true);
         Task<int> IsThereSomeToSyncForFastPush();
         /// <summary>
         /// Stops a running pending-changes check.

@@ -1,7 +1,7 @@
 using System;
 using Newtonsoft.Json;
 using SQLite;
-using EldaTia.App.Core.Repositories.DBRepository;
+using static EldaTia.App.Core.Repositories.DBRepository;
 
 namespace EldaTia.App.Core.Models
 {

@@ -11,9 +11,10 @@ namespace EldaTia.App.Core.Models
 {
     /// <summary>
     /// Values are character codes: Esito stores one character whose code is one of these numbers,
-    /// for example 65 is 'A' and 66 is 'B'.
+    /// for example 65 is 'A' and 66 is 'B'. Superseded by IndividuazioniEsito in EIndividuazioni.cs,
+    /// which the code uses; kept under this name.
     /// </summary>
-    public enum IndividuazioniEsito
+    public enum IndividuazioniEsitoLegacy
     {
         Appuntamento = 65, // A
         Valida = 66, //B
@@ -24,9 +25,10 @@ namespace EldaTia.App.Core.Models
         DoppiaAssegnazione = 78,
     }
     /// <summary>
-    /// Also character-coded, but State is always computed from Esito and never stored.
+    /// Also character-coded, but State is always computed from Esito and never stored. Superseded
+    /// by IndividuazioniStato in EIndividuazioni.cs, which the code uses; kept under this name.
     /// </summary>
-    public enum IndividuazioniStato
+    public enum IndividuazioniStatoLegacy
     {
         DaAssegnare = 65,
         DaContattare = 66,

@@ -1,5 +1,4 @@
 using EldaTia.App.Core.DBEngine;
-using EldaTia.App.Core.EventBus.AppEvents;
 using EldaTia.App.Core.Models;
 using EldaTia.App.Core.Utilities;
 using SQLite;

@@ -60,6 +60,11 @@ namespace EldaTia.App.Core.Services
             return await WebApiHelper.GetCustomerPurchasedItems(Guid.Parse(parentID), take, skip);
         }
 
+        public Task<int> Count()
+        {
+            throw new NotImplementedException();
+        }
+
         public async Task<int> Count(string parentID)
         {
             // Same parsing rule as the item fetch: parentID must be a GUID string.

@@ -9,13 +9,10 @@ using EldaTia.App.Core.Config;
 using EldaTia.App.Core.Interfaces;
 using MvvmCross.ViewModels;
 using EldaTia.App.Core.DataModels;
-using EldaTia.App.Core.HttpDTO;
 using EldaTia.App.Core.Repositories;
-using EldaTia.App.Core.DataProviders;
 using Newtonsoft.Json.Linq;
 using EldaTia.App.Core.Models;
 using EldaTia.App.Core.ViewModels;
-using EldaTia.App.Core.Utils;
 
 namespace EldaTia.App.Core.Utilities
 {

@@ -6,7 +6,6 @@ using EldaTia.App.Core.DataModels;
 using Newtonsoft.Json;
 using System.Linq;
 
-using EldaTia.App.Core.DataProviders;
 using EldaTia.App.Core.Repositories;
 using EldaTia.App.Core.DBEngine;
 

@@ -4,7 +4,7 @@ using System;
 using System.Net;
 using System.Threading;
 using System.Linq;
-using EldaTia.App.Core.Localization.LocalizationCultureService;
+using EldaTia.App.Core.Localization;
 
 #endregion
 

@@ -7,7 +7,7 @@ using EldaTia.App.Core.Interfaces;
 using EldaTia.App.Core.Models;
 using EldaTia.App.Core.Repositories;
 using AnalyticsTrack.SDK;
-using EldaTia.App.Core.Repositories.DBRepository;
+using static EldaTia.App.Core.Repositories.DBRepository;
 using AnalyticsTrack.SDK.Enums;
 
 #endregion

@@ -4,8 +4,6 @@ using RestSharp.Authenticators.OAuth2;
 using System.Globalization;
 using EldaTia.App.Core.Interfaces;
 using EldaTia.App.Core.Helpers;
-using static EldaTia.App.Core.Exceptions.Codes;
-using EldaTia.App.Core.Exceptions;
 using MvvmCross;
 using EldaTia.App.Core.Models;
 using EldaTia.App.Core.Types;

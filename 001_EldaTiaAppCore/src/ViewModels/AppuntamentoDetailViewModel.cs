@@ -84,7 +84,7 @@ namespace EldaTia.App.Core.ViewModels
 		public async void HandleRemoveAppuntamento()
 		{
 			// Soft local delete first; the server call runs only if exactly one row was marked.
-			bool OK = db.AppuntamentoRepo.Delete(AppuntamentoItem.Id, physically: false) == 1;
+			bool OK = db.AppuntamentoRepo.Delete(AppuntamentoItem.Id, remove: false) == 1;
 
 			if (OK)
 			{

@@ -4,7 +4,6 @@ using EldaTia.App.Core.DBEngine;
 using EldaTia.App.Core.Helpers;
 using EldaTia.App.Core.Interfaces;
 using EldaTia.App.Core.Repositories;
-using EldaTia.App.Core.Resx;
 using EldaTia.App.Core.Utilities;
 using MvvmCross.Plugin.Messenger;
 using System.Diagnostics;

@@ -6,7 +6,7 @@ using global::System.Threading.Tasks;
 
 namespace EldaTia.App.Core.ViewModels
 {
-    public class DeleteAccountViewModel : Utilities.JustViewModelBase
+    public class DeleteAccountViewModel : JustViewModelBase
     {
         
         public Action OnRestartApp;

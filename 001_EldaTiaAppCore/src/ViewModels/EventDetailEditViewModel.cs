@@ -4,7 +4,7 @@ using EldaTia.App.Core.Helpers;
 using EldaTia.App.Core.Interfaces;
 using EldaTia.App.Core.Localization;
 using EldaTia.App.Core.Models;
-using EldaTia.App.Core.Repositories.DBRepository;
+using static EldaTia.App.Core.Repositories.DBRepository;
 using global::System;
 using global::System.Collections.Generic;
 using global::System.Linq;
@@ -12,7 +12,7 @@ using global::System.Threading.Tasks;
 
 namespace EldaTia.App.Core.ViewModels
 {
-    public class EventDetailEditViewModel : Utilities.JustLocationViewModelBase<EventDetailEditViewModel.Params>
+    public class EventDetailEditViewModel : JustLocationViewModelBase<EventDetailEditViewModel.Params>
     {
         #region Properties
         private IModelsUtilities ModelsUtilities { get; set; }

@@ -10,12 +10,10 @@ using EldaTia.App.Core.Models;
 using EldaTia.App.Core.Localization;
 using EldaTia.App.Core.Config;
 using EldaTia.App.Core.Utilities;
-using EldaTia.App.Core.DataModels.ResponseDataModels;
 using static EldaTia.App.Core.Config.StaticConf;
 using static EldaTia.App.Core.Config.LanguageKeys;
 using MvvmCross.Plugin.Messenger;
 using EldaTia.App.Core.Interfaces;
-using EldaTia.App.Core.DataModels.AlertStatesDataModels;
 using Microsoft.Maui.Devices;
 
 namespace EldaTia.App.Core.ViewModels

@@ -1,5 +1,5 @@
 using EldaTia.App.Core.Config;
-using EldaTia.App.Core.Config.LanguageKeys;
+using static EldaTia.App.Core.Config.LanguageKeys;
 using EldaTia.App.Core.DataModels;
 using EldaTia.App.Core.Helpers;
 using EldaTia.App.Core.Interfaces;

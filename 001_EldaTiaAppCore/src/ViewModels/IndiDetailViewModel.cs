@@ -7,16 +7,15 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using MvvmCross.Base;
 using MvvmCross.ViewModels;
-using EldaTia.App.Core.Config.LanguageKeys;
+using static EldaTia.App.Core.Config.LanguageKeys;
 using EldaTia.App.Core.Interfaces;
 using AnalyticsTrack.SDK.Enums;
 using EldaTia.App.Core.Messages;
 using EldaTia.App.Core.DataModels;
-using EldaTia.App.Core.Config.StaticConf;
+using static EldaTia.App.Core.Config.StaticConf;
 using EldaTia.App.Core.Utilities;
 using EldaTia.App.Core.Localization;
 using EldaTia.App.Core.Repositories;
-using EldaTia.App.Core.Config.Enums;
 using Newtonsoft.Json;
 
 namespace EldaTia.App.Core.ViewModels
@@ -370,9 +369,9 @@ namespace EldaTia.App.Core.ViewModels
         /// </summary>
         private void OnCloseEsito(object sender, IMvxNavigateEventArgs e)
         {
-            // Only a real close that was not cancelled counts. Closed is also checked so that
+            // Only a real close that was not cancelled counts. Close is checked so that
             // other navigation modes reaching this handler are ignored.
-            if(e.Mode == NavigationMode.Closed && !e.Cancel)
+            if(e.Mode == NavigationMode.Close && !e.Cancel)
             {
                 var viewmodel = e.ViewModel as IndiEsitoNoteViewModel;
                 // isEvaluated is set by the outcome screen only when the user confirmed. Closing
@@ -394,7 +393,7 @@ namespace EldaTia.App.Core.ViewModels
         /// </summary>
         private void OnCloseAssegnezioneAG(object sender, IMvxNavigateEventArgs e)
         {
-            if (e.Mode == NavigationMode.Closed && !e.Cancel)
+            if (e.Mode == NavigationMode.Close && !e.Cancel)
             {
                 var viewmodel = e.ViewModel as IndiAssegnaViewModel;
                 if (viewmodel != null && viewmodel.Parameters.isAssigned)

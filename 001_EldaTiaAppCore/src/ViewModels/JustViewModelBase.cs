@@ -901,7 +901,7 @@ namespace EldaTia.App.Core.ViewModels
         }
 
 
-        protected async Task IsThereSomeToSync(bool checkOtherTables, bool checkV2Tables)
+        protected async Task IsThereSomeToSync(bool checkOtherTables = true, bool checkV2Tables = true)
         {
             if (_avoidCheckSync == false)
             {

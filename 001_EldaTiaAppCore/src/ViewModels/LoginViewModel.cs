@@ -2,12 +2,10 @@ using System;
 using EldaTia.App.Core.DBEngine;
 using EldaTia.App.Core.Utilities;
 using EldaTia.App.Core.Localization;
-using EldaTia.App.Core.CustomControls;
 using MvvmCross.Commands;
 using AnalyticsTrack.SDK.Enums;
 using Microsoft.Maui.Devices;
 using EldaTia.App.Core.Interfaces;
-using EldaTia.App.Core.ViewModels.Params;
 using EldaTia.App.Core.Config;
 
 namespace EldaTia.App.Core.ViewModels

@@ -169,7 +169,7 @@ namespace EldaTia.App.Core.ViewModels
                     // The welcome dialog's OK action starts the first full sync; the flag is
                     // cleared straight away, so it is offered only once even if the user cancels.
                     OnDefaultMessage?.Invoke(msg_Benvenuta, msg_Benvenuta + " " + SyncPropertiesJust.Name + " " + msg_FirstInstallation, msg_OkButton,
-                     msg_AnnullaButton, () => SyncData(isWeekUncomplete: false, isAppUpdated: true, isFirstSync: true), null);
+                     msg_AnnullaButton, () => SyncData(true, true, true, true), null);
 
                     StaticConf.syncForFirstLogin = false;
                 }

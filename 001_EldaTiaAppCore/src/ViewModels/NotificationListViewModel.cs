@@ -69,7 +69,7 @@ namespace EldaTia.App.Core.ViewModels
         {
             new Task(async () =>
             {
-                if (await AppManager.Instance.WebApiHelper.SetUserNotificationState(notificationId))
+                if (await AppManager.Instance.WebApiHelper.SetUserNotificationState(notificationId, true))
                 {
                     // FindIndex returns -1 if the list was reloaded without this id, and the
                     // indexer then throws inside the background task.

@@ -251,7 +251,7 @@ namespace EldaTia.App.Core.ViewModels
 
         public void HandleAddAppuntamento(Guid clienteId, Party party)
         {
-            var myParams = new CreateEditAppuntamentoViewModel.Params(clienteId, party);
+            var myParams = new CreateEditAppuntamentoViewModel.Params(clienteId, party, Guid.Empty, StaticConf.EntityEditPageMode.NEW);
             ShowViewModel<CreateEditAppuntamentoViewModel, CreateEditAppuntamentoViewModel.Params>(myParams);
         }
 

@@ -178,13 +178,13 @@ public class RecruitmentDocumentsViewModel : JustViewModelBase<RecruitmentDocume
         AppManager.Instance.FileHelper.Delete(this.GetSavedImagePath(reclutamentiDocumento.PATH_IMAGE));
       if (DBRepository.DBReclutamentoRepo.DeleteItem(this.Parameters._reclutamento) > 0)
       {
-        Action<string, string, string, string, Action, Action> onDefaultMessage = OnDefaultMessage;
+        DefaultMessageHandler onDefaultMessage = OnDefaultMessage;
         if (onDefaultMessage != null)
           onDefaultMessage(AppResources.RecruitmentDocumentsViewModel_Successo, AppResources.RecruitmentDocumentsViewModel_DeleteRecruitmentPhotoSuccess, AppResources.GenericMultiFile_Ok, null, new Action(this.GoBack), null);
       }
       else
       {
-        Action<string, string, object, TimeSpan?, Action, Action> onAlertMessage = OnAlertMessage;
+        AlertMessageHandler onAlertMessage = OnAlertMessage;
         if (onAlertMessage != null)
           onAlertMessage(AppResources.GenericMultiFile_Error, AppResources.RecruitmentDocumentsViewModel_DeleteRecruitmentPhotoError, LanguageKeys.MessageType.Error, null, null, null);
       }

@@ -8,7 +8,7 @@ using EldaTia.App.Core.DataModels;
 using EldaTia.App.Core.Interfaces;
 using EldaTia.App.Core.Localization;
 using EldaTia.App.Core.Models;
-using EldaTia.App.Core.Repositories.DBRepository;
+using static EldaTia.App.Core.Repositories.DBRepository;
 using MvvmCross;
 #endregion
 

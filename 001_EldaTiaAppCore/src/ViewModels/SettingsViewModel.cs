@@ -133,7 +133,7 @@ namespace EldaTia.App.Core.ViewModels
             OnLoadingStart?.Invoke();
             await Task.Run(() =>
             {
-                List<Evento> events = DBRepository.DBEventoRepo.GetItems();
+                List<Evento> events = DBRepository.DBEventoRepo.GetItems().ToList();
                 foreach (var item in events)
                 {
                     // Stores the negation of CheckItemSynced as the sync flag for every event.

@@ -1,4 +1,4 @@
-using EldaTia.App.Core.Config.LanguageKeys;
+using static EldaTia.App.Core.Config.LanguageKeys;
 using EldaTia.App.Core.DataModels;
 using MvvmCross;
 

@@ -1,24 +1,14 @@
 using System.Diagnostics.CodeAnalysis;
 using MvvmCross;
 using EldaTia.App.Core.Repositories;
-using VQ.Common.Repositories;
 using EldaTia.App.Core.Enums;
-using VQ.Common;
 using MvvmCross.Commands;
-using VQ.Common.ApiHelpers;
-using EldaTia.App.Core.DataModels.Results;
 using EldaTia.App.Core.SignalR;
 using static EldaTia.App.Core.Config.StaticConf;
 using EldaTia.App.Core.Interfaces;
 using EldaTia.App.Core.Config;
 using EldaTia.App.Core.DataModels;
-using EldaTia.App.Core.Config.LanguageKeys;
-using EldaTia.App.Core.DataModels.WebApiModel;
-using AnalyticsTrack.SDK.Analytics.Base;
-using SelectablePagerProject.ViewModels;
-using EldaTia.App.Core.Interfaces.WebApiModel;
-using VQ.Common.Extensions;
-using EldaTia.App.Core.DataModels.WebViewModels;
+using static EldaTia.App.Core.Config.LanguageKeys;
 
 namespace EldaTia.App.Core.ViewModels
 {

@@ -3,7 +3,6 @@ using MvvmCross.Navigation;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using EldaTia.App.Core.Interfaces;
-using EldaTia.App.Core.Interfaces.WebApiModel;
 using EldaTia.App.Core.Models;
 using EldaTia.App.Core.Services;
 using MvvmCross;

@@ -4,7 +4,6 @@ using EldaTia.App.Core.Utilities;
 using Newtonsoft.Json;
 using EldaTia.App.Core.Config;
 using EldaTia.App.Core.DataModels;
-using EldaTia.App.Core.DataProviders;
 using EldaTia.App.Core.Localization;
 using MvvmCross.Commands;
 using EldaTia.App.Core.DBEngine;

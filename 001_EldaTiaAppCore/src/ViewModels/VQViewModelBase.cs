@@ -8,6 +8,11 @@ using EldaTia.App.Core.Localization;
 
 namespace EldaTia.App.Core.ViewModels
 {
+    // Handlers of the message callbacks below; callers may leave the trailing arguments out.
+    public delegate void DefaultMessageHandler(string title, string message, string confirmLabel, string cancelLabel = null, Action resultAction = null, Action cancelAction = null);
+    public delegate void DefaultMessageThreeActionHandler(string title, string message, string firstLabel, string secondLabel = null, string thirdLabel = null, Action firstAction = null, Action secondAction = null, Action thirdAction = null);
+    public delegate void AlertMessageHandler(string title, string message, object messageType, TimeSpan? duration = null, Action onTapped = null, Action onDismiss = null);
+
     /// <summary>
     /// ViewModel base class which implements the base logic to control
     /// navigation between views.
@@ -19,9 +24,9 @@ namespace EldaTia.App.Core.ViewModels
         public Action OnLoadingAsyncStart;
         public Action OnLoadingAsyncEnd;
 
-        public Action<string, string, string, string,Action,Action> OnDefaultMessage;
-        public Action<string, string, string, string,string,Action, Action, Action> OnDefaultMessageThreeAction;
-        public Action<string, string, object, TimeSpan?, Action,Action> OnAlertMessage;
+        public DefaultMessageHandler OnDefaultMessage;
+        public DefaultMessageThreeActionHandler OnDefaultMessageThreeAction;
+        public AlertMessageHandler OnAlertMessage;
         public Action OnUIUpdate;
         public Action OnSyncEnd;
 

@@ -266,8 +266,8 @@ namespace Android.App
         internal void Press(DialogButtonType which)
         {
             if (!Buttons.TryGetValue(which, out var info)) throw new InvalidOperationException("The dialog has no " + which + " button");
-            Dismiss();
             info.Handler?.Invoke(this, new DialogClickEventArgs(which));
+            Dismiss();
         }
 
         internal void PickItem(int index)

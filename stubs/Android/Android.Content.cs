@@ -240,6 +240,36 @@ namespace Android.Content
     public partial class ContentResolver : Java.Lang.Object
     {
         public System.IO.Stream OpenInputStream(Android.Net.Uri uri) => Device.OpenContent(uri);
+
+        /// <summary>
+        /// Rows of the device's content table at the uri (Device.ContentTables; "…/ID" picks the row whose _id is ID),
+        /// filtered by a "column = ?" selection, with the projection's columns (all when null).
+        /// </summary>
+        public Android.Database.ICursor Query(Android.Net.Uri uri, string[] projection, string selection, string[] selectionArgs, string sortOrder)
+        {
+            var key = uri?.ToString() ?? "";
+            string idFilter = null;
+            if (!Device.ContentTables.TryGetValue(key, out var table))
+            {
+                int slash = key.LastIndexOf('/');
+                if (slash > 0 && Device.ContentTables.TryGetValue(key.Substring(0, slash), out table)) idFilter = key.Substring(slash + 1);
+            }
+            var columns = projection ?? table?.Columns ?? Array.Empty<string>();
+            var cursor = new Android.Database.MatrixCursor(columns);
+            if (table == null) return cursor;
+            IEnumerable<object[]> rows = table.Rows;
+            if (idFilter != null) rows = rows.Where(r => Equals(Cell(table, r, "_id")?.ToString(), idFilter));
+            var m = selection == null ? null : System.Text.RegularExpressions.Regex.Match(selection, @"^\s*(\w+)\s*=\s*\?\s*$");
+            if (m != null && m.Success && selectionArgs?.Length > 0) rows = rows.Where(r => Equals(Cell(table, r, m.Groups[1].Value)?.ToString(), selectionArgs[0]));
+            foreach (var r in rows) cursor.AddRow(columns.Select(c => Cell(table, r, c)).ToArray());
+            return cursor;
+        }
+
+        static object Cell(Device.ContentTable t, object[] row, string column)
+        {
+            int i = Array.IndexOf(t.Columns, column);
+            return i >= 0 && i < row.Length ? row[i] : null;
+        }
     }
 
     public partial class BroadcastReceiver : Java.Lang.Object

@@ -13,7 +13,7 @@ namespace Android.OS
     internal sealed class Binder : Java.Lang.Object, IBinder { }
 
     /// <summary>Key/value bag handed between activities.</summary>
-    public partial class Bundle : Java.Lang.Object
+    public partial class Bundle : Java.Lang.Object, IParcelable
     {
         readonly Dictionary<string, object> map = new();
         public Bundle() { }
@@ -141,15 +141,6 @@ namespace Android.OS
         }
     }
 
-    public static partial class Environment
-    {
-        public const string DirectoryDownloads = "Download";
-        public const string DirectoryPictures = "Pictures";
-        public const string DirectoryDocuments = "Documents";
-        public const string DirectoryDcim = "DCIM";
-        public static string ExternalStorageState => "mounted";
-        public const string MediaMounted = "mounted";
-    }
 }
 
 namespace Java.Lang

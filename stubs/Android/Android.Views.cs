@@ -142,6 +142,7 @@ namespace Android.Views
         public float Rotation { get; set; }
         public float Elevation { get; set; }
         public string ContentDescription { get; set; }
+        public TextAlignment TextAlignment { get; set; }
         public bool VerticalScrollBarEnabled { get; set; } = true;
         public bool HorizontalScrollBarEnabled { get; set; } = true;
         public Drawable Background { get; set; }
@@ -174,6 +175,8 @@ namespace Android.Views
         public ViewTreeObserver ViewTreeObserver => viewTreeObserver ??= new ViewTreeObserver();
         public Android.Content.Res.Resources Resources => Context?.Resources ?? new Android.Content.Res.Resources(null);
         public bool HasOnClickListeners => clickListener != null || click != null;
+        /// <summary>What the screen print shows for this view (views that show something special override it).</summary>
+        internal virtual string ScreenText => null;
 
         EventHandler click;
         public event EventHandler Click { add { click += value; Clickable = true; } remove { click -= value; } }

@@ -354,6 +354,19 @@ namespace Android.Widget
         }
     }
 
+    public partial class GridLayout : ViewGroup
+    {
+        public GridLayout(Context context) : base(context) { }
+        public GridLayout(Context context, IAttributeSet attrs) : base(context, attrs) { }
+        public int ColumnCount { get; set; }
+        public int RowCount { get; set; }
+        public new partial class LayoutParams : MarginLayoutParams
+        {
+            public LayoutParams() : base(WrapContent, WrapContent) { }
+            public LayoutParams(ViewGroup.LayoutParams source) : base(source) { }
+        }
+    }
+
     public partial class ScrollView : FrameLayout
     {
         public ScrollView(Context context) : base(context) { }

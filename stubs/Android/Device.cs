@@ -237,7 +237,7 @@ namespace Android.App
 
         static object Create(Type t)
         {
-            var c = t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
+            var c = t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, System.Type.EmptyTypes, null);
             if (c != null) return c.Invoke(null);
             c = t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new[] { typeof(IntPtr), typeof(Android.Runtime.JniHandleOwnership) }, null);
             if (c != null) return c.Invoke(new object[] { IntPtr.Zero, Android.Runtime.JniHandleOwnership.DoNotTransfer });
@@ -519,6 +519,16 @@ namespace Android.App
             n.ContentIntent?.Send();
             WaitIdle();
         }
+
+        /// <summary>A content provider's table (e.g. the phone's contacts) that ContentResolver.Query reads.</summary>
+        public sealed class ContentTable
+        {
+            public ContentTable(params string[] columns) { Columns = columns; }
+            public string[] Columns { get; }
+            public List<object[]> Rows { get; } = new();
+        }
+        /// <summary>Content tables by uri ("content://com.android.contacts/contacts" …); empty unless the host fills them.</summary>
+        public static ConcurrentDictionary<string, ContentTable> ContentTables { get; } = new();
 
         internal static Stream OpenContent(Android.Net.Uri uri)
         {

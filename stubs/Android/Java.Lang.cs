@@ -21,6 +21,10 @@ namespace Java.Lang
         public static implicit operator Object(bool value) => new Boolean(value);
         public static implicit operator Object(double value) => new Double(value);
         public static explicit operator string(Object value) => value?.ToString();
+        public static explicit operator int(Object value) => value is Integer i ? i.IntValue : value is Long l ? checked((int)l.LongValue) : throw new InvalidCastException();
+        public static explicit operator long(Object value) => value is Long l ? l.LongValue : value is Integer i ? i.IntValue : throw new InvalidCastException();
+        public static explicit operator bool(Object value) => value is Boolean b ? b.BooleanValue : throw new InvalidCastException();
+        public static explicit operator double(Object value) => value is Double d ? d.DoubleValue : throw new InvalidCastException();
     }
 
     public interface ICharSequence : IEnumerable<char>
@@ -86,6 +90,8 @@ namespace Java.Lang
         public Type Type { get; }
         public string Name => Type.FullName;
         public string SimpleName => Type.Name;
+        /// <summary>Java-style name: the namespace in lower case, then the class name (Android.Hardware.Camera → android.hardware.Camera).</summary>
+        public string CanonicalName => (Type.Namespace == null ? "" : Type.Namespace.ToLowerInvariant() + ".") + Type.Name;
         public Java.Lang.Reflect.Field[] GetDeclaredFields()
         {
             var fields = Type.GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly);
@@ -141,6 +147,7 @@ namespace Java.Lang.Reflect
         readonly System.Reflection.FieldInfo info;
         public Field(System.Reflection.FieldInfo info) { this.info = info; }
         public string Name => info.Name;
+        public Class Type => new Class(info.FieldType);
         public bool Accessible { get; set; }
         public Java.Lang.Object Get(Java.Lang.Object obj) => Wrap(info.GetValue(info.IsStatic ? null : obj));
         public int GetInt(Java.Lang.Object obj) => Convert.ToInt32(info.GetValue(info.IsStatic ? null : obj));

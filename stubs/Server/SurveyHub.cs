@@ -17,7 +17,7 @@ public class SurveyClientInfo
     public string UserName { get; set; }
 }
 
-/// <summary>What LoadQuestion carries; Id ("surveyId/prog") is the questionId of SendResponse and ReceiveResponse.</summary>
+/// <summary>What LoadQuestion carries; Id ("surveyId/prog") is the questionId of SendResponse.</summary>
 public record SurveyQuestionDto(string Id, string SurveyId, int Prog, string Title, string Url);
 
 public class SurveyHub : Hub
@@ -105,12 +105,19 @@ public class SurveyHub : Hub
             ok = Record(s, a, questionId, answer);
         if (!ok)
             throw new HubException("La domanda non è in corso");
-        await NotifyAdmins(Clients, a, questionId, answer);
+        await NotifyAdmins(Clients, s, a, questionId, answer);
     }
 
-    /// <summary>Tells the company's survey admins that an answer arrived: ReceiveResponse(questionId, answer) as CONTRACT.md says.</summary>
-    public static Task NotifyAdmins(IHubClients<IClientProxy> clients, Agent a, string questionId, string answer) =>
-        clients.Group(AdminsGroup(a.CodAzi)).SendAsync("ReceiveResponse", questionId, answer);
+    /// <summary>Tells the company's survey admins that an answer arrived: ReceiveResponse(surveyId, prog, codAzi, codInc, destinations),
+    /// the shape SurveyAdminQuestionActivity reads; destinations counts the company's connected participants.</summary>
+    public static Task NotifyAdmins(IHubClients<IClientProxy> clients, Store s, Agent a, string questionId, string answer)
+    {
+        var parts = questionId.Split('/');
+        int destinations;
+        lock (s.Gate)
+            destinations = s.SurveyConnections.Values.Count(c => c.Participant && c.Agent.CodAzi == a.CodAzi);
+        return clients.Group(AdminsGroup(a.CodAzi)).SendAsync("ReceiveResponse", Guid.Parse(parts[0]), int.Parse(parts[1]), a.CodAzi, a.CodInc, destinations);
+    }
 
     public override Task OnDisconnectedAsync(Exception exception)
     {

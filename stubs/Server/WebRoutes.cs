@@ -79,7 +79,7 @@ public static class WebRoutes
             }
             if (!ok)
                 return Page("Risposta non registrata", "<p>La domanda non è più in corso.</p>");
-            await SurveyHub.NotifyAdmins(hub.Clients, a, id, answer);
+            await SurveyHub.NotifyAdmins(hub.Clients, s, a, id, answer);
             return Page("Grazie", "<p>La tua risposta è stata registrata.</p>");
         });
 

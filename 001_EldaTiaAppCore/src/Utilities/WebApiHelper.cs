@@ -338,21 +338,11 @@ namespace EldaTia.App.Core.Utilities
         /// </summary>
         public async Task<Tuple<string, bool, bool, bool>> GetVersioneAppSupportata(bool progressBarEnabled = false)
         {
-            if (progressBarEnabled)
-            {
-                OnUploadProgressStart?.Invoke(AppResources.WebApiHelper_CheckVersionApp, null);
-            }
-
             var risultato = await Chiama(nameof(GetVersioneAppSupportata), new { progressBarEnabled },
                 m => new Tuple<string, bool, bool, bool>(m, true, false, false), true).ConfigureAwait(false);
             if (risultato != null && string.IsNullOrEmpty(risultato.Item1))
             {
                 AppManager.Instance.JustUserPreferences.IsAppSupported = risultato.Item2;
-            }
-
-            if (progressBarEnabled)
-            {
-                OnUploadProgressEnd?.Invoke();
             }
             return risultato;
         }

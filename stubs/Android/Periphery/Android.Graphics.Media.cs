@@ -46,6 +46,13 @@ namespace Android.Graphics
             return null;
         }
 
+        public static Bitmap DecodeFile(string pathName)
+        {
+            if (!File.Exists(pathName)) return null;
+            var bytes = File.ReadAllBytes(pathName);
+            return DecodeByteArray(bytes, 0, bytes.Length);
+        }
+
         /// <summary>The bitmap of a drawable of res/; a drawable that is no bitmap (the placeholders) gives a blank 1x1 bitmap.</summary>
         public static Bitmap DecodeResource(Android.Content.Res.Resources res, int id)
             => res.GetDrawable(id) is Android.Graphics.Drawables.BitmapDrawable d && d.Bitmap != null ? d.Bitmap : new Bitmap(1, 1);

@@ -1,4 +1,4 @@
-// Stands in for Android (Android.Net.Uri, Android.Database cursors, Android.Provider's ContactsContract and MediaStore).
+// Stands in for Android (Android.Net.Uri, Android.Database cursors, Android.Provider's ContactsContract and MediaStore; Android.Net.Wifi and Android.Database.Sqlite, which 002 only imports).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -137,4 +137,16 @@ namespace Android.Provider
             }
         }
     }
+}
+
+namespace Android.Net.Wifi
+{
+    /// <summary>Only imported by 002; one plain type so the import resolves.</summary>
+    public partial class WifiManager : Java.Lang.Object { }
+}
+
+namespace Android.Database.Sqlite
+{
+    /// <summary>Only imported by 002; one plain type so the import resolves.</summary>
+    public partial class SQLiteDatabase : Java.Lang.Object { }
 }

@@ -34,11 +34,18 @@ namespace Android.Webkit
         public virtual void OnPageFinished(WebView view, string url) { }
     }
 
-    /// <summary>Told of a page's progress.</summary>
+    /// <summary>Told of a page's progress and of its requests to show a view full screen (a video).</summary>
     public class WebChromeClient : Java.Lang.Object
     {
         public WebChromeClient() { }
         public virtual void OnProgressChanged(WebView view, int newProgress) { }
+        public virtual void OnShowCustomView(Android.Views.View view, ICustomViewCallback callback) { }
+        public virtual void OnHideCustomView() { }
+
+        public interface ICustomViewCallback
+        {
+            void OnCustomViewHidden();
+        }
     }
 
     public class DownloadEventArgs : EventArgs

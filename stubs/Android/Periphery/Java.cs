@@ -1,4 +1,4 @@
-// Stands in for Java (Java.IO, Java.Net, Java.Interop): streams over the file system; sockets that reach only this machine.
+// Stands in for Java (Java.IO, Java.Net, Java.Interop; Java.Util.Concurrent, which 002 only imports): streams over the file system; sockets that reach only this machine.
 using System;
 using System.IO;
 using System.Net;
@@ -113,4 +113,10 @@ namespace Java.Interop
         public ExportAttribute(string name) { Name = name; }
         public string Name { get; }
     }
+}
+
+namespace Java.Util.Concurrent
+{
+    /// <summary>Only imported by 002; one plain type so the import resolves.</summary>
+    public partial class TimeUnit : Java.Lang.Object { }
 }

@@ -13,6 +13,21 @@ namespace Android.App
 {
     public static partial class Device
     {
+        /// <summary>What the host asked for cannot be done (no such view, item, button…).</summary>
+        public sealed class DeviceException : InvalidOperationException
+        {
+            public DeviceException(string message) : base(message) { }
+        }
+
+        /// <summary>Runs a host action on the UI thread: the host's mistakes are thrown back, the app's own exceptions are recorded in Errors as a crash would be.</summary>
+        static T HostRun<T>(Func<T> action)
+        {
+            try { return Run(action); }
+            catch (DeviceException) { throw; }
+            catch (Exception ex) { ReportError(ex); return default; }
+        }
+        static void HostRun(Action action) => HostRun<object>(() => { action(); return null; });
+
         /// <summary>Roots of what is on screen, top first: the open dialogs' views, then the current activity's window.</summary>
         static IEnumerable<View> ScreenRoots()
         {
@@ -47,6 +62,13 @@ namespace Android.App
 
         static View FindViewNow(string idOrText)
         {
+            // "outer/inner": the inner view inside the outer one (ids repeat inside cards and rows)
+            int slash = idOrText.IndexOf('/');
+            if (slash > 0 && !idOrText.StartsWith("@"))
+            {
+                var outer = FindViewNow(idOrText.Substring(0, slash));
+                return outer == null ? null : FindIn(outer, idOrText.Substring(slash + 1));
+            }
             var name = idOrText.StartsWith("@") ? ResourceTable.Split(idOrText).name : idOrText;
             int id = Res.IdOf("id", name);
             foreach (var root in ScreenRoots())
@@ -59,18 +81,30 @@ namespace Android.App
             return null;
         }
 
+        static View FindIn(View root, string idOrText)
+        {
+            int slash = idOrText.IndexOf('/');
+            if (slash > 0) { var o = FindIn(root, idOrText.Substring(0, slash)); return o == null ? null : FindIn(o, idOrText.Substring(slash + 1)); }
+            int id = Res.IdOf("id", idOrText);
+            var shown = ShownViews(root).ToList();
+            return shown.FirstOrDefault(v => id != 0 && v.Id == id)
+                ?? shown.FirstOrDefault(v => v is TextView t && (Same(t.Text, idOrText) || Same(t.Hint, idOrText)));
+        }
+
         static bool Same(string a, string b) => a != null && string.Equals(a.Trim(), b.Trim(), StringComparison.OrdinalIgnoreCase);
 
-        static View Need(string idOrText) => FindViewNow(idOrText) ?? throw new InvalidOperationException($"No view \"{idOrText}\" on screen ({CurrentActivity?.GetType().Name ?? "no activity"})");
+        static View Need(string idOrText) => FindViewNow(idOrText) ?? throw new DeviceException($"No view \"{idOrText}\" on screen ({CurrentActivity?.GetType().Name ?? "no activity"})");
 
         /// <summary>Taps a view (by id name or text): the click handlers run, then the device settles. False if nothing handled the tap.</summary>
         public static bool Tap(string idOrText)
         {
-            bool handled = Run(() =>
+            bool handled = HostRun(() =>
             {
                 var v = Need(idOrText);
                 if (!v.Enabled) { Note("tap on disabled " + Label(v)); return false; }
                 if (v.Focusable) SetFocus(v);
+                // a finger on a view that handles no tap lands on the first view inside it that does
+                if (!v.HasOnClickListeners && v is not CompoundButton && v is ViewGroup) v = ShownViews(v).FirstOrDefault(x => x.HasOnClickListeners && x.Enabled) ?? v;
                 Note("tap " + Label(v));
                 if (v is AndroidX.AppCompat.View.Menu.ActionMenuItemView mi && mi.ItemData != null && v.Parent is View p && p.Parent is AndroidX.AppCompat.Widget.Toolbar tb)
                     return tb.PerformMenuItemClick(mi.ItemData);
@@ -83,7 +117,7 @@ namespace Android.App
         /// <summary>Long-presses a view.</summary>
         public static bool LongTap(string idOrText)
         {
-            bool handled = Run(() => Need(idOrText).PerformLongClick());
+            bool handled = HostRun(() => Need(idOrText).PerformLongClick());
             WaitIdle();
             return handled;
         }
@@ -94,7 +128,7 @@ namespace Android.App
         /// </summary>
         public static void Type(string idOrText, string text)
         {
-            Run(() =>
+            HostRun(() =>
             {
                 var v = Need(idOrText);
                 switch (v)
@@ -107,14 +141,14 @@ namespace Android.App
                     case SeekBar sb: sb.Drag(int.Parse(text, CultureInfo.InvariantCulture)); break;
                     case AbsSpinner sp: sp.SetSelection(RowIndex(sp, text)); break;
                     case RadioGroup rg:
-                        var rb = ShownViews(rg).OfType<RadioButton>().FirstOrDefault(r => r.Id == Res.IdOf("id", text) || Same(r.Text, text)) ?? throw new InvalidOperationException("No radio button " + text);
+                        var rb = ShownViews(rg).OfType<RadioButton>().FirstOrDefault(r => r.Id == Res.IdOf("id", text) || Same(r.Text, text)) ?? throw new DeviceException("No radio button " + text);
                         rb.PerformClick();
                         break;
                     case TextView tv:
                         if (tv.Focusable || tv is EditText) { SetFocus(tv); KeyboardShown = true; }
                         tv.Text = text;
                         break;
-                    default: throw new InvalidOperationException(Label(v) + " does not take text");
+                    default: throw new DeviceException(Label(v) + " does not take text");
                 }
                 Note($"type {Label(v)} ← \"{text}\"");
             });
@@ -124,7 +158,7 @@ namespace Android.App
         /// <summary>Presses the keyboard's action key (Done/Next/Search) on a field.</summary>
         public static void PressImeAction(string idOrText, Android.Views.InputMethods.ImeAction action = Android.Views.InputMethods.ImeAction.Done)
         {
-            Run(() => { if (Need(idOrText) is TextView tv) tv.RaiseEditorAction(action); });
+            HostRun(() => { if (Need(idOrText) is TextView tv) tv.RaiseEditorAction(action); });
             WaitIdle();
         }
 
@@ -134,7 +168,7 @@ namespace Android.App
         /// </summary>
         public static bool TapItem(string listIdOrText, string row)
         {
-            bool handled = Run(() =>
+            bool handled = HostRun(() =>
             {
                 var v = Need(listIdOrText);
                 switch (v)
@@ -147,7 +181,7 @@ namespace Android.App
                         return av.PerformItemClick(rowView, pos, av.RawAdapter.GetItemId(pos));
                     case AutoCompleteTextView ac: ac.PerformItemClick(int.TryParse(row, out var p) ? p : Enumerable.Range(0, ac.Adapter.Count).First(i => Same(ac.Adapter.GetItem(i)?.ToString(), row))); return true;
                     case AndroidX.RecyclerView.Widget.RecyclerView rv:
-                        var ad = rv.GetAdapter() ?? throw new InvalidOperationException("The list has no adapter");
+                        var ad = rv.GetAdapter() ?? throw new DeviceException("The list has no adapter");
                         int rp = int.TryParse(row, out var n) ? n : Enumerable.Range(0, ad.ItemCount).First(i => RowText(ad.Row(rv, i).ItemView).Contains(row, StringComparison.OrdinalIgnoreCase));
                         var holder = ad.Row(rv, rp);
                         Note($"tap item {rp} of {Label(rv)}");
@@ -155,7 +189,7 @@ namespace Android.App
                     case Google.Android.Material.Tabs.TabLayout tl:
                         (int.TryParse(row, out var ti) ? tl.GetTabAt(ti) : tl.Tabs.First(t => Same(t.Text, row))).Select();
                         return true;
-                    default: throw new InvalidOperationException(Label(v) + " is not a list");
+                    default: throw new DeviceException(Label(v) + " is not a list");
                 }
             });
             WaitIdle();
@@ -165,9 +199,9 @@ namespace Android.App
         /// <summary>Long-presses a row of a list.</summary>
         public static bool LongTapItem(string listIdOrText, string row)
         {
-            bool handled = Run(() =>
+            bool handled = HostRun(() =>
             {
-                var av = Need(listIdOrText) as AdapterView ?? throw new InvalidOperationException(listIdOrText + " is not a list");
+                var av = Need(listIdOrText) as AdapterView ?? throw new DeviceException(listIdOrText + " is not a list");
                 int pos = RowIndex(av, row);
                 return av.PerformItemLongClick(av.RawAdapter.GetView(pos, null, av), pos, av.RawAdapter.GetItemId(pos));
             });
@@ -180,7 +214,7 @@ namespace Android.App
             if (int.TryParse(row, out var i)) return i;
             for (int p = 0; p < av.Count; p++)
                 if (Same(av.RawAdapter.GetItem(p)?.ToString(), row) || RowText(av.RawAdapter.GetView(p, null, av)).Contains(row, StringComparison.OrdinalIgnoreCase)) return p;
-            throw new InvalidOperationException($"No row \"{row}\" in {Label(av)}");
+            throw new DeviceException($"No row \"{row}\" in {Label(av)}");
         }
 
         /// <summary>
@@ -189,13 +223,13 @@ namespace Android.App
         /// </summary>
         public static bool PickMenu(string idOrTitle)
         {
-            bool handled = Run(() =>
+            bool handled = HostRun(() =>
             {
                 var roots = ScreenRoots().ToList();
                 var all = roots.SelectMany(r => r.Descendants()).ToList();
                 if (Same(idOrTitle, "navigation"))
                 {
-                    var tb = all.OfType<AndroidX.AppCompat.Widget.Toolbar>().FirstOrDefault(t => t.IsShown) ?? throw new InvalidOperationException("No toolbar on screen");
+                    var tb = all.OfType<AndroidX.AppCompat.Widget.Toolbar>().FirstOrDefault(t => t.IsShown) ?? throw new DeviceException("No toolbar on screen");
                     Note("tap toolbar navigation");
                     return tb.PerformNavigationClick();
                 }
@@ -207,7 +241,7 @@ namespace Android.App
                     if (((MenuBuilder)nv.Menu).AllItems().FirstOrDefault(Match) is IMenuItem item) { Note("drawer " + item.TitleFormatted); return nv.PerformItemSelected(item); }
                 var a = CurrentActivity;
                 if (a?.OptionsMenu is MenuBuilder om && om.AllItems().FirstOrDefault(Match) is IMenuItem oi) { Note("options " + oi.TitleFormatted); return a.OnOptionsItemSelected(oi); }
-                throw new InvalidOperationException($"No menu item \"{idOrTitle}\" on screen");
+                throw new DeviceException($"No menu item \"{idOrTitle}\" on screen");
             });
             WaitIdle();
             return handled;
@@ -219,13 +253,13 @@ namespace Android.App
         /// </summary>
         public static void AnswerDialog(string answer)
         {
-            Run(() =>
+            HostRun(() =>
             {
-                var d = TopDialog ?? throw new InvalidOperationException("No dialog is open");
+                var d = TopDialog ?? throw new DeviceException("No dialog is open");
                 Note("answer dialog: " + answer);
                 if (d is TimePickerDialog tp && TimeSpan.TryParse(answer, CultureInfo.InvariantCulture, out var ts) && answer.Contains(':')) { tp.UpdateTime(ts.Hours, ts.Minutes); tp.Press(DialogButtonType.Positive); return; }
                 if (d is DatePickerDialog dp && DateTime.TryParse(answer, CultureInfo.InvariantCulture, DateTimeStyles.None, out var dt) && answer.Contains('-')) { dp.DatePicker.UpdateDate(dt.Year, dt.Month - 1, dt.Day); dp.Press(DialogButtonType.Positive); return; }
-                if (d is not AlertDialog ad) { if (Same(answer, "cancel") || Same(answer, "back")) d.Cancel(); else throw new InvalidOperationException("This dialog has no buttons; tap its views instead"); return; }
+                if (d is not AlertDialog ad) { if (Same(answer, "cancel") || Same(answer, "back")) d.Cancel(); else throw new DeviceException("This dialog has no buttons; tap its views instead"); return; }
                 foreach (var kv in ad.Buttons)
                     if (Same(kv.Value.Text, answer) || Same(kv.Key.ToString(), answer)) { ad.Press(kv.Key); return; }
                 if (ad.Items != null)
@@ -233,7 +267,7 @@ namespace Android.App
                     int i = answer.StartsWith("#") && int.TryParse(answer.Substring(1), out var n) ? n : Array.FindIndex(ad.Items, s => Same(s, answer));
                     if (i >= 0) { ad.PickItem(i); return; }
                 }
-                throw new InvalidOperationException($"The dialog has no button or item \"{answer}\" (buttons: {string.Join(", ", ad.ButtonTexts)})");
+                throw new DeviceException($"The dialog has no button or item \"{answer}\" (buttons: {string.Join(", ", ad.ButtonTexts)})");
             });
             WaitIdle();
         }
@@ -241,7 +275,7 @@ namespace Android.App
         /// <summary>The back key: closes the top dialog (if cancelable), else the open drawer, else the activity handles it (OnBackPressed).</summary>
         public static void Back()
         {
-            Run(() =>
+            HostRun(() =>
             {
                 var d = TopDialog;
                 if (d != null) { if (d.Cancelable) { Note("back: dialog cancelled"); d.Cancel(); } else Note("back: dialog is not cancelable"); return; }
@@ -356,14 +390,15 @@ namespace Android.App
                 AbsSpinner sp => "selected " + Quote(sp.SelectedItem?.ToString()),
                 AdapterView av => $"{av.Count} rows",
                 AndroidX.RecyclerView.Widget.RecyclerView rv => $"{rv.GetAdapter()?.ItemCount ?? 0} rows",
-                AndroidX.AppCompat.Widget.Toolbar tb => (tb.Title != null ? Quote(tb.Title) + " " : "") + "menu: " + string.Join(", ", ((MenuBuilder)tb.Menu).AllItems().Where(i => i.IsVisible).Select(ItemLabel)),
+                AndroidX.AppCompat.Widget.Toolbar tb => ((tb.Title != null ? Quote(tb.Title) + " " : "") + (tb.Menu.HasVisibleItems ? "menu: " + string.Join(", ", ((MenuBuilder)tb.Menu).AllItems().Where(i => i.IsVisible).Select(ItemLabel)) : "")).Trim() is { Length: > 0 } t ? t : null,
                 Google.Android.Material.Tabs.TabLayout tl => "tabs: " + string.Join(", ", tl.Tabs.Select(t => (t.IsSelected ? "*" : "") + t.Text)),
                 Google.Android.Material.TextField.TextInputLayout til => til.Error != null ? "error " + Quote(til.Error) : null,
                 _ => v.ScreenText,
             };
             var n = v.Id > 0 ? Res.NameOf(v.Id) : null;
             bool tappable = v.HasOnClickListeners;
-            if (extra == null && !tappable) return null;
+            bool custom = n != null && v.GetType().Assembly != typeof(View).Assembly;
+            if (extra == null && !tappable && !custom) return null;
             var label = v.GetType().Name + (n != null ? " #" + n.Substring(n.IndexOf('/') + 1) : "");
             if (extra != null) label += " " + extra;
             if (tappable) label += " (tappable)";

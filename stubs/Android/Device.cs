@@ -170,6 +170,50 @@ namespace Android.App
             return false;
         }
 
+        /// <summary>Polls a condition on the UI thread until it holds (true) or the time is up (false); the device is let settle first.</summary>
+        public static bool WaitFor(Func<bool> condition, int timeoutMs = 20000)
+        {
+            var sw = Stopwatch.StartNew();
+            while (sw.ElapsedMilliseconds < timeoutMs)
+            {
+                WaitIdle(50, Math.Max(1, timeoutMs - (int)sw.ElapsedMilliseconds));
+                if (Run(condition)) return true;
+                Thread.Sleep(20);
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// Puts the device back as new (for a fresh run in the same process): every activity destroyed, no application,
+        /// dialogs, messages, errors, notifications, alarms, intents, focus and in-memory preferences cleared. Resources stay registered.
+        /// </summary>
+        public static void Reset()
+        {
+            WaitIdle(50, 5000);
+            Run(() =>
+            {
+                List<Record> all; lock (stack) all = stack.ToList();
+                foreach (var r in all) r.Activity.IsFinishing = true;
+                foreach (var r in Enumerable.Reverse(all)) { try { Destroy(r); } catch (Exception ex) { ReportError(ex); } }
+                lock (stack) stack.Clear();
+                lock (openDialogs) openDialogs.Clear();
+                Application = null;
+                FocusedView = null;
+                KeyboardShown = false;
+            });
+            WaitIdle(50, 5000);
+            while (Messages.TryDequeue(out _)) { }
+            while (unread.TryDequeue(out _)) { }
+            while (Errors.TryDequeue(out _)) { }
+            while (ExternalIntents.TryDequeue(out _)) { }
+            while (LogLines.TryDequeue(out _)) { }
+            lock (Notifications) Notifications.Clear();
+            lock (Alarms) Alarms.Clear();
+            permissionState.Clear();
+            preferences.Clear();
+            ContentTables.Clear();
+        }
+
         // ------------------------------------------------------------------ application and activities
 
         sealed class Record
@@ -222,7 +266,28 @@ namespace Android.App
             return CurrentActivity;
         }
 
-        static Type FindAppType(Func<Type, bool> pred)
+        static Type FindAppType(Func<Type, bool> pred) => FindIn(pred) ?? (LoadAppAssemblies() ? FindIn(pred) : null);
+
+        /// <summary>Loads the assemblies beside the host that are built against this stand-in (the app may not be loaded yet).</summary>
+        static bool LoadAppAssemblies()
+        {
+            bool any = false;
+            var loaded = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetName().Name).ToHashSet();
+            foreach (var dll in Directory.GetFiles(AppContext.BaseDirectory, "*.dll"))
+            {
+                try
+                {
+                    var name = AssemblyName.GetAssemblyName(dll);
+                    if (loaded.Contains(name.Name)) continue;
+                    var asm = Assembly.Load(name);
+                    if (asm.GetReferencedAssemblies().Any(r => r.Name == typeof(Device).Assembly.GetName().Name)) any = true;
+                }
+                catch (Exception) { }
+            }
+            return any;
+        }
+
+        static Type FindIn(Func<Type, bool> pred)
         {
             foreach (var asm in AppDomain.CurrentDomain.GetAssemblies())
             {
@@ -248,12 +313,36 @@ namespace Android.App
         {
             if (intent?.ComponentType == null || !typeof(Activity).IsAssignableFrom(intent.ComponentType))
             {
+                if (from is Activity requester && requestCode >= 0) lock (stack) pendingExternal = (requester, requestCode);
                 ExternalIntents.Enqueue(intent);
                 AddMessage("intent", intent?.ToString());
                 return;
             }
             var caller = from as Activity;
             Post(() => LaunchNow(from, intent, caller, requestCode));
+        }
+
+        static (Activity Requester, int RequestCode)? pendingExternal;
+
+        /// <summary>
+        /// Answers the last intent for another app that asked for a result (a contact or image picker…): the requesting
+        /// activity gets OnActivityResult(requestCode, result, data), as when the user comes back from that app.
+        /// </summary>
+        public static void AnswerExternal(Result result, Intent data = null)
+        {
+            (Activity Requester, int RequestCode)? p;
+            lock (stack) { p = pendingExternal; pendingExternal = null; }
+            if (p == null) throw new InvalidOperationException("No intent for another app is waiting for a result");
+            var (a, code) = p.Value;
+            Post(() =>
+            {
+                if (a.IsDestroyed) return;
+                bool resumed = a.IsResumed;
+                if (resumed) a.PerformPause();
+                a.PerformActivityResult(code, result, data);
+                if (resumed) a.PerformResume();
+            });
+            WaitIdle();
         }
 
         /// <summary>Intents for other apps (browser, dialer, share, pickers) the app sent; nothing on the device handles them.</summary>

@@ -230,6 +230,8 @@ namespace Android.App
         /// <summary>The text of a string resource in the given language (values-xx/ first).</summary>
         public string GetString(int id, string lang)
         {
+            if ((id & unchecked((int)0xFF000000)) == 0x01000000)
+                return typeof(Android.Resource.String).GetFields().FirstOrDefault(f => (int)f.GetValue(null) == id)?.Name switch { "Ok" => "OK", "Cancel" => "Annulla", "Yes" => "Sì", "No" => "No", var n => n ?? throw new Android.Content.Res.Resources.NotFoundException("String resource ID #0x" + id.ToString("x")) };
             var e = ValueOf(id, lang, out var type) ?? throw new Android.Content.Res.Resources.NotFoundException("String resource " + NameOf(id) + " is not in res/values");
             return Resolve(Text(e), lang);
         }

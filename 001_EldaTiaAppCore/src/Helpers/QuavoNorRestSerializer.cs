@@ -25,7 +25,7 @@ public class QuavoNorRestSerializer : IRestSerializer
     /// </summary>
     public SupportsContentType SupportsContentType { get; set; } = contentType => contentType.Value.ToLower() == "application/json";
 
-    public DataFormat DataFormat => DataFormat.None;
+    public DataFormat DataFormat => DataFormat.Json;
 
     public ContentType ContentType => ContentType.Json;
 

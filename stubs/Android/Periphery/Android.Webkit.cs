@@ -6,7 +6,7 @@ namespace Android.Webkit
 {
     public enum CacheModes { Default = -1, NoCache = 2 }
 
-    public enum MixedContentHandling { AlwaysAllow = 0, NeverAllow = 1, CompatibilityMode = 2 }
+    public enum MixedContentHandling { AlwaysAllow = 0, NeverAllow = 1 }
 
     /// <summary>The settings of one web view, kept as set.</summary>
     public class WebSettings : Java.Lang.Object

@@ -1,0 +1,85 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Android.App;
+using Android.Views;
+using Android.Widget;
+using EldaTia.App.Core.Models;
+using EldaTia.App.Droid.Adapter;
+
+namespace EldaTia.App.Droid.Activities
+{
+    /// <summary>
+    /// The files of a document folder: title, subtitle, last change and size. While a search is
+    /// typed only the matching files are listed; OnRefreshList asks the screen to redraw after the
+    /// shown list changed.
+    /// </summary>
+    public class MieiDocumentiDetailAdapter : BaseCellAdapter<MieiDocumenti>
+    {
+        private IList<MieiDocumenti> allItems;
+
+        public event Action OnRefreshList;
+
+        public MieiDocumentiDetailAdapter(Activity context, List<MieiDocumenti> items)
+            : base(context, items)
+        {
+            allItems = items;
+        }
+
+        /// <summary>
+        /// Keeps the files whose title or subtitle contain the text, which is expected in lower
+        /// case; empty or null text lists them all.
+        /// </summary>
+        public void Search(string text)
+        {
+            if (string.IsNullOrEmpty(text))
+            {
+                items = allItems;
+            }
+            else
+            {
+                items = allItems.Where(x => (x.Titolo != null && x.Titolo.ToLower().Contains(text))
+                    || (x.SottoTitolo != null && x.SottoTitolo.ToLower().Contains(text))).ToList();
+            }
+            OnRefreshList?.Invoke();
+        }
+
+        /// <summary>
+        /// Drops the search and lists every file again.
+        /// </summary>
+        public void RefreshList()
+        {
+            items = allItems;
+            OnRefreshList?.Invoke();
+        }
+
+        public override View GetView(int position, View convertView, ViewGroup parent)
+        {
+            var view = convertView;
+            if (view == null)
+            {
+                view = context.LayoutInflater.Inflate(Resource.Layout.item_miei_documenti_detail, null);
+            }
+
+            var titleText = view.FindViewById<TextView>(Resource.Id.mieiDocumentiFileTitleText);
+            var subtitleText = view.FindViewById<TextView>(Resource.Id.mieiDocumentiFileSubtitleText);
+            var infoText = view.FindViewById<TextView>(Resource.Id.mieiDocumentiFileInfoText);
+
+            var item = items[position];
+            titleText.Text = item.Titolo;
+            subtitleText.Text = item.SottoTitolo;
+
+            // Dimensione is in bytes: 1536 shows as "1,5 KB" (in the device's number format).
+            var info = item.UltimaModifica?.ToString("dd/MM/yyyy") ?? "";
+            if (item.Dimensione != null)
+            {
+                var size = item.Dimensione.Value;
+                var sizeText = size >= 1024 * 1024 ? $"{size / (1024 * 1024):0.#} MB" : size >= 1024 ? $"{size / 1024:0.#} KB" : $"{size:0} B";
+                info = string.IsNullOrEmpty(info) ? sizeText : $"{info} - {sizeText}";
+            }
+            infoText.Text = info;
+
+            return view;
+        }
+    }
+}

@@ -243,6 +243,9 @@ namespace AndroidX.AppCompat.View.Menu
     {
         internal readonly List<MenuItemImpl> items = new();
         public MenuBuilder(Context context) { Context = context; }
+        /// <summary>Raised when items are added, removed or changed (the toolbar's item views follow).</summary>
+        internal event Action Changed;
+        internal void OnChanged() => Changed?.Invoke();
         public Context Context { get; }
         public IMenuItem Item { get; internal set; }
         public IReadOnlyList<IMenuItem> Items => items;
@@ -254,6 +257,7 @@ namespace AndroidX.AppCompat.View.Menu
             var item = new MenuItemImpl(this, groupId, itemId, order, title);
             int at = items.FindIndex(i => i.Order > order);
             if (at < 0) items.Add(item); else items.Insert(at, item);
+            OnChanged();
             return item;
         }
         public ISubMenu AddSubMenu(string title) => AddSubMenu(0, 0, 0, title);
@@ -265,7 +269,7 @@ namespace AndroidX.AppCompat.View.Menu
             return sub;
         }
         public ISubMenu SetHeaderTitle(string title) => this;
-        public void Clear() => items.Clear();
+        public void Clear() { items.Clear(); OnChanged(); }
         public IMenuItem FindItem(int id)
         {
             foreach (var i in items)
@@ -277,8 +281,8 @@ namespace AndroidX.AppCompat.View.Menu
         }
         public IMenuItem GetItem(int index) => items[index];
         public bool HasVisibleItems => items.Any(i => i.IsVisible);
-        public void RemoveItem(int id) => items.RemoveAll(i => i.ItemId == id);
-        public void RemoveGroup(int groupId) => items.RemoveAll(i => i.GroupId == groupId);
+        public void RemoveItem(int id) { items.RemoveAll(i => i.ItemId == id); OnChanged(); }
+        public void RemoveGroup(int groupId) { items.RemoveAll(i => i.GroupId == groupId); OnChanged(); }
         public void SetGroupVisible(int group, bool visible) { foreach (var i in items.Where(i => i.GroupId == group)) i.SetVisible(visible); }
         public void SetGroupCheckable(int group, bool checkable, bool exclusive) { foreach (var i in items.Where(i => i.GroupId == group)) { i.SetCheckable(checkable); i.Exclusive = exclusive; } }
         public int Size() => items.Count;
@@ -306,7 +310,7 @@ namespace AndroidX.AppCompat.View.Menu
         public global::Android.Views.View ActionView { get; private set; }
         public Drawable Icon { get; private set; }
         public ShowAsAction ShowAsAction { get; private set; }
-        public IMenuItem SetVisible(bool visible) { IsVisible = visible; return this; }
+        public IMenuItem SetVisible(bool visible) { IsVisible = visible; menu.OnChanged(); return this; }
         public IMenuItem SetChecked(bool @checked)
         {
             if (@checked && Exclusive) foreach (var i in menu.items.Where(i => i.GroupId == GroupId)) i.IsChecked = false;
@@ -314,12 +318,12 @@ namespace AndroidX.AppCompat.View.Menu
         }
         public IMenuItem SetCheckable(bool checkable) { IsCheckable = checkable; return this; }
         public IMenuItem SetEnabled(bool enabled) { IsEnabled = enabled; return this; }
-        public IMenuItem SetTitle(string title) { TitleFormatted = title; return this; }
-        public IMenuItem SetTitle(int title) { TitleFormatted = menu.Context.GetString(title); return this; }
+        public IMenuItem SetTitle(string title) { TitleFormatted = title; menu.OnChanged(); return this; }
+        public IMenuItem SetTitle(int title) => SetTitle(menu.Context.GetString(title));
         public IMenuItem SetIcon(int iconRes) { Icon = iconRes == 0 ? null : menu.Context.GetDrawable(iconRes); return this; }
         public IMenuItem SetIcon(Drawable icon) { Icon = icon; return this; }
-        public IMenuItem SetActionView(int resId) { ActionView = LayoutInflater.From(menu.Context).Inflate(resId, null); return this; }
-        public IMenuItem SetActionView(global::Android.Views.View view) { ActionView = view; return this; }
+        public IMenuItem SetActionView(int resId) => SetActionView(LayoutInflater.From(menu.Context).Inflate(resId, null));
+        public IMenuItem SetActionView(global::Android.Views.View view) { ActionView = view; menu.OnChanged(); return this; }
         public void SetShowAsAction(ShowAsAction actionEnum) => ShowAsAction = actionEnum;
         public IMenuItem SetShowAsActionFlags(ShowAsAction actionEnum) { ShowAsAction = actionEnum; return this; }
         public override string ToString() => TitleFormatted;
@@ -409,22 +413,28 @@ namespace AndroidX.AppCompat.Widget
         }
     }
 
-    /// <summary>The row of menu item buttons inside a Toolbar (one ActionMenuItemView per visible item).</summary>
+    /// <summary>The row of menu item buttons inside a Toolbar: one view per visible item (its action view, or an ActionMenuItemView), kept in step with the menu.</summary>
     public partial class ActionMenuView : LinearLayout
     {
         readonly AndroidX.AppCompat.View.Menu.MenuBuilder menu;
+        readonly Dictionary<IMenuItem, global::Android.Views.View> itemViews = new();
         public ActionMenuView(Context context) : base(context) { }
         public ActionMenuView(Context context, IAttributeSet attrs) : base(context, attrs) { }
-        internal ActionMenuView(Context context, AndroidX.AppCompat.View.Menu.MenuBuilder menu) : base(context) { this.menu = menu; }
+        internal ActionMenuView(Context context, AndroidX.AppCompat.View.Menu.MenuBuilder menu) : base(context)
+        {
+            this.menu = menu;
+            menu.Changed += Refresh;
+        }
         public IMenu Menu => menu;
-        /// <summary>The item buttons are made when asked for (the menu can change at any time).</summary>
         internal void Refresh()
         {
             if (menu == null) return;
             RemoveAllViews();
             foreach (var item in menu.Items.Where(i => i.IsVisible))
             {
-                global::Android.Views.View v = item.ActionView ?? new AndroidX.AppCompat.View.Menu.ActionMenuItemView(Context) { Text = item.TitleFormatted, Id = item.ItemId, ItemData = item };
+                if (!itemViews.TryGetValue(item, out var v) || (item.ActionView != null && v != item.ActionView))
+                    itemViews[item] = v = item.ActionView ?? new AndroidX.AppCompat.View.Menu.ActionMenuItemView(Context) { Id = item.ItemId, ItemData = item };
+                if (v is AndroidX.AppCompat.View.Menu.ActionMenuItemView iv && iv.Text != item.TitleFormatted) iv.Text = item.TitleFormatted;
                 if (v.Parent is ViewGroup p) p.RemoveView(v);
                 AddView(v);
             }

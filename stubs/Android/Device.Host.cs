@@ -43,7 +43,6 @@ namespace Android.App
         static IEnumerable<View> ShownViews(View root)
         {
             if (root == null || root.Visibility != ViewStates.Visible) yield break;
-            if (root is AndroidX.AppCompat.Widget.ActionMenuView amv) amv.Refresh();
             yield return root;
             if (root is AndroidX.DrawerLayout.Widget.DrawerLayout dl && !dl.IsOpen)
             {

@@ -10,7 +10,6 @@ using AndroidX.Core.Content;
 using AndroidX.Core.View;
 using AndroidX.ViewPager.Widget;
 using EldaTia.App.Core.Helpers;
-using EldaTia.App.Core.Objects;
 using EldaTia.App.Droid.Adapter;
 using EldaTia.App.Droid.Src.Utilities;
 using EldaTia.App.Droid.Src.Views;

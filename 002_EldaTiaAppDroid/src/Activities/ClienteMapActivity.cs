@@ -7,8 +7,6 @@ using AndroidX.Fragment.App;
 using Microsoft.Maui.Devices.Sensors;
 using EldaTia.App.Core.Interfaces;
 using EldaTia.App.Core.ViewModels;
-using EldaTia.App.Droid.Src.Objects;
-using EldaTia.App.Droid.Src.Services;
 using System;
 using System.Threading.Tasks;
 

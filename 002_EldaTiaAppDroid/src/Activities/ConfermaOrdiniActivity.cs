@@ -10,7 +10,6 @@ using AndroidX.Core.Content;
 using AndroidX.Core.Graphics;
 using EldaTia.App.Core.ViewModels;
 using EldaTia.App.Droid.Src.Utilities;
-using EldaTia.App.Droid.Webkit;
 using System;
 using static EldaTia.App.Core.ViewModels.ConfermaOrdiniViewModel;
 

@@ -7,7 +7,7 @@ using Android.OS;
 using Android.Views;
 using Android.Widget;
 using EldaTia.App.Core;
-using EldaTia.App.Core.Config.LanguageKeys;
+using EldaTia.App.Core.Config;
 using EldaTia.App.Core.DataModels;
 using EldaTia.App.Core.Interfaces;
 using EldaTia.App.Core.Utilities;

@@ -4,7 +4,6 @@ using Android.Widget;
 using AndroidX.AppCompat.Widget;
 using EldaTia.App.Core.Config;
 using EldaTia.App.Core.Models;
-using EldaTia.App.Core.Resources;
 using EldaTia.App.Core.ViewModels;
 using EldaTia.App.Droid.Src.Fragments;
 using MvvmCross.Binding.BindingContext;

@@ -3,7 +3,6 @@ using Android.Content.PM;
 using Android.OS;
 using Android.Views;
 using Android.Widget;
-using EldaTia.App.Core.Common.Services;
 using EldaTia.App.Core.Models;
 using EldaTia.App.Core.Utilities;
 using EldaTia.App.Core.ViewModels;

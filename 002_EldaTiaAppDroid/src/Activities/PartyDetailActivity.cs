@@ -16,8 +16,6 @@ using EldaTia.App.Core;
 using EldaTia.App.Core.ViewModels;
 using EldaTia.App.Core.Helpers;
 using System.Linq;
-using EldaTia.App.Droid.Src.Extension;
-using Serilog;
 using System.Diagnostics;
 using AndroidX.Core.Content;
 using AndroidX.Core.Graphics;

@@ -21,8 +21,6 @@ using EldaTia.App.Droid.Src.Activities.Camera;
 using AndroidX.AppCompat.Widget;
 using EldaTia.App.Droid.Adapter;
 using EldaTia.App.Droid.Src.Config;
-using EldaTia.App.Core.Extensions;
-using EldaTia.App.Droid.Src.Activities.Camera.Vision;
 using static EldaTia.App.Core.Config.LanguageKeys;
 
 namespace EldaTia.App.Droid.Activities

@@ -12,11 +12,9 @@ using System.Threading.Tasks;
 using EldaTia.App.Core.Config;
 using System.Timers;
 using EldaTia.App.Core.Models;
-using EldaTia.App.Core.Utilities.Handler;
 using Microsoft.Maui.Devices;
 using AnalyticsTrack.SDK.Enums;
 using Android.Util;
-using EldaTia.App.Core.Models.Params;
 using Microsoft.Maui.Devices.Sensors;
 
 namespace EldaTia.App.Droid.Activities

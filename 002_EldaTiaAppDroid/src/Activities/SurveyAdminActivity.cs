@@ -11,8 +11,6 @@ using EldaTia.App.Core.Config;
 using MvvmCross.Commands;
 using Android.Webkit;
 using EldaTia.App.Droid.Src.Utilities;
-using EldaTia.App.Core.Client.Models.Responses;
-using static EldaTia.App.Droid.Activities.AccountActivity.PositionCustomAdapter;
 
 namespace EldaTia.App.Droid.Activities
 {

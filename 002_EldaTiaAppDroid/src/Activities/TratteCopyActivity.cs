@@ -6,7 +6,6 @@ using Android.Widget;
 using System.Linq;
 using Android.Graphics;
 using static Java.Util.Jar.Attributes;
-using EldaTia.App.Core.Client.Models.Responses;
 using System;
 
 namespace EldaTia.App.Droid.Activities

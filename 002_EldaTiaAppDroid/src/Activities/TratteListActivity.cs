@@ -13,8 +13,6 @@ using Android.Widget;
 using EldaTia.App.Core.DataModels;
 using EldaTia.App.Core.Enums;
 using EldaTia.App.Core.ViewModels;
-using EldaTia.App.Droid.Helpers;
-using EldaTia.App.Droid.Src.Utility;
 using EldaTia.App.Droid.Views.Popup;
 using AndroidX.AppCompat.Widget;
 using AndroidX.RecyclerView.Widget;

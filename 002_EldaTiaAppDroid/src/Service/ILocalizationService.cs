@@ -1,7 +1,5 @@
 using Android.Content;
 using Android.Content.Res;
-using EldaTia.App.Core.Extensions;
-using EldaTia.App.Core.Models.View;
 using Color = Android.Graphics.Color;
 
 namespace EldaTia.App.Droid.Src.Service

@@ -28,8 +28,10 @@ namespace Android.Content
 
         Android.Content.Res.Resources resources;
         Android.Content.Res.Resources.Theme theme;
+        /// <summary>Resources of a context made for another configuration (CreateConfigurationContext).</summary>
+        internal Android.Content.Res.Resources ConfigurationResources;
 
-        public virtual Android.Content.Res.Resources Resources => resources ??= new Android.Content.Res.Resources(null);
+        public virtual Android.Content.Res.Resources Resources => ConfigurationResources ?? (resources ??= new Android.Content.Res.Resources(null));
         public virtual Android.Content.Res.Resources.Theme Theme => theme ??= new Android.Content.Res.Resources.Theme(Resources);
         public virtual void SetTheme(int resid) => Theme.ApplyStyle(resid, true);
         public virtual Android.Content.Res.AssetManager Assets => Device.Assets;
@@ -60,9 +62,7 @@ namespace Android.Content
 
         public virtual Context CreateConfigurationContext(Android.Content.Res.Configuration overrideConfiguration)
         {
-            var c = new ContextWrapper(this);
-            c.resources = new Android.Content.Res.Resources(overrideConfiguration);
-            return c;
+            return new ContextWrapper(this) { ConfigurationResources = new Android.Content.Res.Resources(overrideConfiguration) };
         }
 
         public virtual string FilesDirPath => Device.FilesFolder;
@@ -77,7 +77,7 @@ namespace Android.Content
         public Context BaseContext => baseContext;
         protected virtual void AttachBaseContext(Context @base) => baseContext = @base;
         internal void AttachBase(Context @base) => AttachBaseContext(@base);
-        public override Android.Content.Res.Resources Resources => baseContext != null && baseContext != this ? baseContext.Resources : base.Resources;
+        public override Android.Content.Res.Resources Resources => ConfigurationResources ?? (baseContext != null && baseContext != this ? baseContext.Resources : base.Resources);
     }
 
     [Flags]

@@ -223,6 +223,15 @@ namespace Android.App
             public int RequestCode = -1;
             public bool NoHistory;
             public bool Started, Stopped;
+            /// <summary>Results of activities it started, delivered when it next comes to the front (before OnResume).</summary>
+            public readonly List<(int RequestCode, Result Result, Intent Data)> PendingResults = new();
+        }
+
+        static void DeliverResults(Record r)
+        {
+            var list = r.PendingResults.ToList();
+            r.PendingResults.Clear();
+            foreach (var (code, result, data) in list) r.Activity.PerformActivityResult(code, result, data);
         }
 
         static readonly List<Record> stack = new();
@@ -393,11 +402,12 @@ namespace Android.App
                 return;
             }
 
-            if (top != null && top.Activity.IsResumed)
+            Record resumed; lock (stack) resumed = stack.LastOrDefault(r => r.Activity.IsResumed);
+            if (resumed != null)
             {
-                top.Activity.PerformUserLeaveHint();
-                top.Activity.PerformPause();
-                Lifecycle(top.Activity, c => c.OnActivityPaused(top.Activity));
+                if (!resumed.Activity.IsFinishing) resumed.Activity.PerformUserLeaveHint();
+                resumed.Activity.PerformPause();
+                Lifecycle(resumed.Activity, c => c.OnActivityPaused(resumed.Activity));
             }
 
             var a = (Activity)Create(type);
@@ -418,10 +428,11 @@ namespace Android.App
                 CreateOptionsMenu(a);
                 DispatchGlobalLayout(a);
             }
-            if (top != null)
+            var previous = resumed ?? top;
+            if (previous != null && !previous.Activity.IsFinishing)
             {
-                if (top.NoHistory && !top.Activity.IsFinishing) { top.Activity.IsFinishing = true; Destroy(top); }
-                else if (!top.Activity.IsFinishing) Stop(top);
+                if (previous.NoHistory) { previous.Activity.IsFinishing = true; Destroy(previous); }
+                else Stop(previous);
             }
         }
 
@@ -430,6 +441,7 @@ namespace Android.App
             var a = r.Activity;
             if (r.Stopped) { a.PerformRestart(); a.PerformStart(); r.Stopped = false; }
             a.PerformNewIntent(intent);
+            DeliverResults(r);
             a.PerformResume();
             CreateOptionsMenu(a);
         }
@@ -437,8 +449,7 @@ namespace Android.App
         static void Stop(Record r)
         {
             if (!r.Started || r.Stopped) return;
-            var b = new Bundle();
-            r.Activity.PerformSaveInstanceState(b);
+            if (!r.Activity.IsFinishing) r.Activity.PerformSaveInstanceState(new Bundle());
             r.Activity.PerformStop();
             r.Stopped = true;
             Lifecycle(r.Activity, c => c.OnActivityStopped(r.Activity));
@@ -484,7 +495,8 @@ namespace Android.App
             {
                 var b = below.Activity;
                 if (below.Stopped) { b.PerformRestart(); b.PerformStart(); below.Stopped = false; Lifecycle(b, c => c.OnActivityStarted(b)); }
-                if (rec.Caller == b && rec.RequestCode >= 0) b.PerformActivityResult(rec.RequestCode, (Result)a.ResultCode, a.ResultData);
+                if (rec.Caller == b && rec.RequestCode >= 0) below.PendingResults.Add((rec.RequestCode, (Result)a.ResultCode, a.ResultData));
+                DeliverResults(below);
                 if (!b.IsFinishing)
                 {
                     b.PerformResume();
@@ -495,7 +507,8 @@ namespace Android.App
             }
             else if (rec.Caller != null && rec.RequestCode >= 0 && !rec.Caller.IsDestroyed)
             {
-                rec.Caller.PerformActivityResult(rec.RequestCode, (Result)a.ResultCode, a.ResultData);
+                Record callerRec; lock (stack) callerRec = stack.FirstOrDefault(r => r.Activity == rec.Caller);
+                callerRec?.PendingResults.Add((rec.RequestCode, (Result)a.ResultCode, a.ResultData));
             }
             Destroy(rec);
             if (Top() == null) Note("no activity left: the app is closed");

@@ -55,7 +55,7 @@ public class Store
 {
     public readonly object Gate = new();
 
-    public const string Company = "AZ01";
+    public const string Company = "JUST1";
     public string MinAppVersion = "1.0";
     /// <summary>Tokens issued before this moment are asked to refresh (GetVersioneAppSupportata Item4).</summary>
     public DateTime RefreshTokensIssuedBefore = DateTime.MinValue;

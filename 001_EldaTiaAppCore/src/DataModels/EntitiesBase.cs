@@ -50,6 +50,6 @@ namespace EldaTia.App.Core.DataModels
     /// <summary>
     /// Ok is 0, so a default value means synced; NotDefined is -1.
     /// </summary>
-    public enum RowStateEnum { Ok = 0, NotDefined = -1, ServerError = 1, IgnoreSync = 2 };
+    public enum RowStateEnum { Ok = 0, NotDefined = -1, ServerError = 1, IgnoreSync = 2, Created = 3 };
     public enum RowServerAction { Insert = 1, Update = 2, Delete = 3 }
 }

@@ -13,6 +13,7 @@ namespace EldaTia.App.Core.DataModels
         public string COD_AZI { get; set; }
         public string SIGLA { get; set; }
         public string COD_VSP { get; set; }
+        public string COD_ART { get; set; }
         public string DES_ART { get; set; }
         public string DESCR_VSP { get; set; }
         public bool OPEN_VSP { get; set; }

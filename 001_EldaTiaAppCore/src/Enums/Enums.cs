@@ -5,7 +5,7 @@ namespace EldaTia.App.Core.Enums
 	/// </summary>
 	public enum FeaturesTypes { Party, Clienti, Appuntamenti, SpecialSales, Events,Recruitments, Statistics,Individuazioni, MieiDocumenti, Survey,Settings, Help, Meeting, InfoProducts,Orders, DigitalCard,ConfirmOrders }
 
-	public enum OrderState { A, B, C, D }
+	public enum OrderState { A, B, C, D, REJECTED, EXIT_REJECTED }
 
 	public enum PriceList { A1, B1, A2, OM }
 

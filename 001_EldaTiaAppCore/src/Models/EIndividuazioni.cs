@@ -23,6 +23,7 @@ namespace EldaTia.App.Core.Models
         DaAssegnare = 0, // in realtà non lo tiriamo fuori nell'app, è gestito direttamente dal CRM
         DaContattare = 1,
         Conclusa = 2,
-        InAttesa = 3
+        InAttesa = 3,
+        Rifiutata = 4
     }
 }

@@ -25,6 +25,7 @@ namespace EldaTia.App.Core.Models
         [Description("Libero")]
         Libero = 'L',        //Libero
         [Description("Assemblea")]
-        Assemblea = 'A'      //Assemblea
+        Assemblea = 'A',     //Assemblea
+        ASS, LIB             // the names the meeting screen stores in Meeting.Type
     }
 }

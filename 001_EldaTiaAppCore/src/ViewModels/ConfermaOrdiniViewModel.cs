@@ -6,7 +6,7 @@ namespace EldaTia.App.Core.ViewModels
 {
     public class ConfermaOrdiniViewModel : WebViewBaseViewModel
     {
-        public enum ConfermaOrdiniFilterState { NO_CONF, CONF, ALL };
+        public enum ConfermaOrdiniFilterState { NO_CONF, CONF, ALL, ACTIVE, COMPLETED };
         public ConfermaOrdiniFilterState Filter { get; set; } = ConfermaOrdiniFilterState.ALL;
 
         /// <summary>

@@ -8,6 +8,7 @@ namespace EldaTia.App.Core.ViewModels
     {
 		NomeCognome = 1,
 		Fatturato = 2,
-		UltimaModifica = 3
+		UltimaModifica = 3,
+		Altitudemin = 4, Ultimocontatto = 5, Ragionesociale = 6
     }
 }

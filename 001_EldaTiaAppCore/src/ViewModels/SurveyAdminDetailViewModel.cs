@@ -217,7 +217,8 @@ namespace EldaTia.App.Core.ViewModels
         {
             Created,
             Started,
-            Ended
+            Ended,
+            Selected
         }
 
     }

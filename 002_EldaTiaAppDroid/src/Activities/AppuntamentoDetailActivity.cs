@@ -39,7 +39,7 @@ namespace EldaTia.App.Droid.Activities
         {
             // The theme must be set before base.OnCreate so the base screen and its toolbar
             // inflate with it.
-            SetTheme(parentTheme);
+            SetTheme(Resource.Style.CreateEditViewTheme);
             base.OnCreate(savedInstanceState);
 
             titleToolbar.Text = GetString(Resource.String.event_detail_page_title);

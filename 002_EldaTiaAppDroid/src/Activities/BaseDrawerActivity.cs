@@ -235,7 +235,7 @@ namespace EldaTia.App.Droid.Activities
                         // the validity span keeps it.
                         if (elapsedTimeStamp > loginValidityTimeSpan)
                         {
-                            ViewModel.TryLogout(andRedirectToViewHome: false, andShowAlert: false);
+                            ViewModel.TryLogout();
                         }
                         else
                         {
@@ -267,12 +267,12 @@ namespace EldaTia.App.Droid.Activities
                     }
                     else
                     {
-                        ViewModel.Logout(andShowAlert: true);
+                        ViewModel.Logout();
                     }
                 }
                 else
                 {
-                    ViewModel.Logout(andShowAlert: true);
+                    ViewModel.Logout();
                 }
             }
         }
@@ -544,7 +544,7 @@ namespace EldaTia.App.Droid.Activities
                     {
                         ShowDroidDefaultNotification(GetString(Resource.String.logout_title), GetString(Resource.String.request_to_logout_confirm), GetString(Resource.String.ok_title), GetString(Resource.String.no_title), () => 
                         { 
-                            ViewModel.TryLogout(andRedirectToViewHome: false, andShowAlert: false); 
+                            ViewModel.TryLogout(); 
                         });
                     });
                     break;
@@ -665,7 +665,7 @@ namespace EldaTia.App.Droid.Activities
                 {
                     if (needToLogout)
                     {
-                        ViewModel.Logout(andShowAlert: true);
+                        ViewModel.Logout();
                     }
                     // The market scheme opens this app's store listing by package name. If no
                     // store app handles it, HandleOpenUrlRequest shows the generic error.

@@ -146,7 +146,7 @@ namespace EldaTia.App.Droid.Activities
 
             // The adapter gets the "usa" highlight only when a click is meant to use the customer;
             // any other click event gets an empty highlight.
-            if(ViewModel.Parameters.ClickEvent == ChooseClienteViewModel.ClickEventEnum.UsaCliente)
+            if(ViewModel.Parameters.ClickEvent == ChooseClienteViewModel.ClickEventEnum.PublishMessage)
             {
                 advancedHighlight = "usa";
             }
@@ -172,7 +172,7 @@ namespace EldaTia.App.Droid.Activities
             // return to the picker.
             buttonNewCliente.Click += (a, c) =>
             {
-                this.ViewModel.GoToCreateNewClientPage();
+                this.ViewModel.GoToCreateNewClientPage(null);
                 Finish();
             };
             buttonContactsSearch.Focusable = false;
@@ -224,10 +224,10 @@ namespace EldaTia.App.Droid.Activities
                     switch (e.Item.ItemId)
                     {
                         case Resource.Id.menu_order_name:
-                            this.ViewModel.HandleOrderChanged(ChooseClienteViewModel.ListOrder.Alphabetical);
+                            this.ViewModel.HandleOrderChanged(ChooseClienteViewModel.ListOrder.Alfa);
                             break;
                         case Resource.Id.menu_order_date:
-                            this.ViewModel.HandleOrderChanged(ChooseClienteViewModel.ListOrder.ByDate);
+                            this.ViewModel.HandleOrderChanged(ChooseClienteViewModel.ListOrder.MostRecent);
                             break;
                         case Resource.Id.menu_add_client:
                             this.ViewModel.GoSearchClientiAdvanced();
@@ -486,7 +486,7 @@ namespace EldaTia.App.Droid.Activities
             switch (position)
             {
                 case 0:
-                    ViewModel.GoToCreateNewClientPage();
+                    ViewModel.GoToCreateNewClientPage(null);
                     break;
                 case 1:
                     ViewModel.GoToSearchPhoneContactsPage();

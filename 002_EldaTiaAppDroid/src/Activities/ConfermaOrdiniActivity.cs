@@ -51,7 +51,7 @@ namespace EldaTia.App.Droid.Activities
 
         private void GoToIncOrder(string codAzi, string codInc, string codWeek)
         {
-            ViewModel.GoToOrderInc(false, codAzi, codInc, codWeek, isCalledFromConfermaOrdini: true);
+            ViewModel.GoToOrderInc(false, codAzi, codInc, codWeek, fromConfirm: true);
         }
 
         /// <summary>

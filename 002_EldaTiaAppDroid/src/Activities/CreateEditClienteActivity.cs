@@ -105,7 +105,7 @@ namespace EldaTia.App.Droid.Activities
 
             // Only edit mode seeds DateBirth from the stored customer. In create mode it stays
             // null until the user picks a date, so populateCliente writes null for DataNascita.
-            if (ViewModel.Parameters.EditMode == EntityEditPageMode.Edit)
+            if (ViewModel.Parameters.EditMode == EntityEditPageMode.EDIT)
             {
                 DateBirth = ViewModel.ClienteItem.DataNascita;
             }
@@ -218,12 +218,12 @@ namespace EldaTia.App.Droid.Activities
 
             // Fields are filled when editing, or when creating from a customer passed in as a
             // parameter.
-            if (ViewModel.Parameters.EditMode == EntityEditPageMode.Edit || ViewModel.Parameters.Cliente != null)
+            if (ViewModel.Parameters.EditMode == EntityEditPageMode.EDIT || ViewModel.Parameters.Cliente != null)
             {
                 populateFields();
             }
 
-            titleToolbar.Text = ViewModel.Parameters.EditMode == EntityEditPageMode.Edit ? GetString(Resource.String.Settings_ClienteEditTitle) : GetString(Resource.String.Settings_ClienteCreateNew);
+            titleToolbar.Text = ViewModel.Parameters.EditMode == EntityEditPageMode.EDIT ? GetString(Resource.String.Settings_ClienteEditTitle) : GetString(Resource.String.Settings_ClienteCreateNew);
 
             ViewModel.OnReverseGeocodeSuccess += () =>
             {

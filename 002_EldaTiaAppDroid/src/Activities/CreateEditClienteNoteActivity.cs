@@ -86,7 +86,7 @@ namespace EldaTia.App.Droid.Activities
             }
             // In edit mode the date keeps the note's DateCreated, and no picker is attached, so
             // the date cannot be changed.
-            if (ViewModel.Parameters.editMode == EntityEditPageMode.Edit)
+            if (ViewModel.Parameters.editMode == EntityEditPageMode.EDIT)
             {
                 DateBirth = ViewModel.ClienteNote.DateCreated;
                 noteEditText.Text = ViewModel.ClienteNote.Note;

@@ -81,12 +81,12 @@ namespace EldaTia.App.Droid.Activities
             {
                 clientePhoneIcon.Click += (sender, e) =>
                 {
-                    Utilities.Utilities.startPhoneCall(this, ViewModel.PadronaDiCasa.Cellulare ?? ViewModel.PadronaDiCasa.Telefono);
+                    Utilities.startPhoneCall(this, ViewModel.PadronaDiCasa.Cellulare ?? ViewModel.PadronaDiCasa.Telefono);
                 };
 
                 clienteWhatsappIcon.Click += (sender, e) =>
                 {
-                    Utilities.Utilities.tryStartWhatsAppChat(this, ViewModel.PadronaDiCasa.Cellulare ?? ViewModel.PadronaDiCasa.Telefono);
+                    Utilities.tryStartWhatsAppChat(this, ViewModel.PadronaDiCasa.Cellulare ?? ViewModel.PadronaDiCasa.Telefono);
                 };
             }
             else

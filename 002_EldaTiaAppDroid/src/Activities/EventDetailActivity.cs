@@ -574,10 +574,10 @@ namespace EldaTia.App.Droid.Activities
             ShowDroidDefaultNotification(
                 title: GetText(Resource.String.dialog_attenzione_title)
                 , message: GetText(Resource.String.message_delete_event)
-                , cancelText: GetText(Resource.String.dialog_ok)
-                , cancelAction: null
-                , doText: GetText(Resource.String.dialog_delete)
-                , doAction: () =>
+                , cancelLabel: GetText(Resource.String.dialog_ok)
+                , cancelCallback: null
+                , confirmLabel: GetText(Resource.String.dialog_delete)
+                , confirmCallback: () =>
             {
                 //ELIMINO
                 ViewModel.DeleteEvent();

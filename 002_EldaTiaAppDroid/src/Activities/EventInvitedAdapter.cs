@@ -41,7 +41,7 @@ namespace EldaTia.App.Droid.Activities
             switch (item.COLOR_EVENT)
             {
                 case InvitiAdEventoModel.ColorStates.GREEN:
-                    titleText.SetTextColor(Color.DarkGreen);
+                    titleText.SetTextColor(Color.Rgb(46, 125, 50));
                     break;
                 case InvitiAdEventoModel.ColorStates.BLUE:
                     titleText.SetTextColor(Color.Blue);

@@ -101,7 +101,7 @@ namespace EldaTia.App.Droid.Activities
         private void AddFabButton(Bundle bundle)
         {
             // A Valido item gets a single button, so it appears at position 0.
-            if (indi_selezionata.State == IndividuazioniStato.Valido)
+            if (indi_selezionata.State == IndividuazioniStato.DaAssegnare)
             {
                 addActionButton(Resource.Drawable.ic_add_white, GetString(Resource.String.IndiFabEditReport));
             }
@@ -297,7 +297,7 @@ namespace EldaTia.App.Droid.Activities
         /// </summary>
         private void SetVisibilityByState()
         {
-            if (indi_selezionata.State != IndividuazioniStato.Valido)
+            if (indi_selezionata.State != IndividuazioniStato.DaAssegnare)
             {
                 showView(icon_container_layout);
 
@@ -313,7 +313,7 @@ namespace EldaTia.App.Droid.Activities
                 {
                     // Occupato and Chiusa need AssignedDateAG set. The cast throws
                     // InvalidOperationException when it is null.
-                    case IndividuazioniStato.Occupato:
+                    case IndividuazioniStato.DaContattare:
                         showView(indi_det_assignAG_text);
 
                         // Occupato shows the assignment through SetDaysAssigned and hides any
@@ -323,7 +323,7 @@ namespace EldaTia.App.Droid.Activities
                         hideView(indi_det_esito_text);
                         break;
 
-                    case IndividuazioniStato.Chiusa:
+                    case IndividuazioniStato.Conclusa:
                         showView(indi_det_assignAG_text);
 
                         assigned_date = new IndividuazioniUtils().SetDaysAssigned((DateTime)assigned_date_AG);
@@ -421,13 +421,13 @@ namespace EldaTia.App.Droid.Activities
             bool buildGestisci = false;
 
             //in attesa di assegnazione
-            if (indi_selezionata.State == IndividuazioniStato.Valido)
+            if (indi_selezionata.State == IndividuazioniStato.DaAssegnare)
             {
                 buildGestisci = true;
             }
 
             //assegnato
-            if (indi_selezionata.State == IndividuazioniStato.Occupato)
+            if (indi_selezionata.State == IndividuazioniStato.DaContattare)
             {
                 buildGestisci = false;
             }

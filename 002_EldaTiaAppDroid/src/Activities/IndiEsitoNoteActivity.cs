@@ -67,7 +67,7 @@ namespace EldaTia.App.Droid.Activities
 
         private void DefineDateAttesa()
         {
-            if(ViewModel.Parameters.IndiEsito == IndividuazioniEsito.ATTESA)
+            if(ViewModel.Parameters.IndiEsito == IndividuazioniEsito.InAttesa)
             {
                 showView(indiTxtInDateLay);
                 edit_text_date_attesa.Click += (object a, EventArgs c) =>

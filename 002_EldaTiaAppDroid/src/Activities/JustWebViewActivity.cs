@@ -103,7 +103,7 @@ namespace EldaTia.App.Droid.Activities
             catch
             {
                 HideUILoadingIndicator();
-                ShowAlertMessageNotification(GetString(Resource.String.maintainance_title), GetString(Resource.String.maintainance_message));
+                ShowAlertMessageNotification(GetString(Resource.String.maintainance_title), GetString(Resource.String.maintainance_message), LanguageKeys.MessageType.Error);
             }
         }
 
@@ -152,7 +152,7 @@ namespace EldaTia.App.Droid.Activities
 
             }catch
             {
-                ShowAlertMessageNotification(GetString(Resource.String.maintainance_title), GetString(Resource.String.maintainance_message));
+                ShowAlertMessageNotification(GetString(Resource.String.maintainance_title), GetString(Resource.String.maintainance_message), LanguageKeys.MessageType.Error);
             }
             finally
             {

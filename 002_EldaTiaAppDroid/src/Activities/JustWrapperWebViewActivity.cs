@@ -84,7 +84,7 @@ namespace EldaTia.App.Droid.Activities
 
             javascriptInterface.OnShowMessage += (arg1, arg2) =>
             {
-                ViewModel.OnAlertMessage?.Invoke(GetString(EldaTia.App.Core.Resource.String.app_name), arg1, arg2, new TimeSpan(0, 0, 5), null, null);
+                ViewModel.OnAlertMessage?.Invoke(GetString(EldaTia.App.Droid.Resource.String.app_name), arg1, arg2, new TimeSpan(0, 0, 5), null, null);
             };
 
         }
@@ -138,8 +138,8 @@ namespace EldaTia.App.Droid.Activities
                     {
                         ViewModel.OnLoadingEnd?.Invoke();
                     }
-                    ViewModel.OnAlertMessage?.Invoke(GetString(EldaTia.App.Core.Resource.String.maintainance_title),
-                               GetString(EldaTia.App.Core.Resource.String.maintainance_message),
+                    ViewModel.OnAlertMessage?.Invoke(GetString(EldaTia.App.Droid.Resource.String.maintainance_title),
+                               GetString(EldaTia.App.Droid.Resource.String.maintainance_message),
                                LanguageKeys.MessageType.INFO,
                                new TimeSpan(0, 0, 5), null, null);
 

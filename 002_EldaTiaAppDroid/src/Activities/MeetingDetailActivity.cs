@@ -185,7 +185,7 @@ namespace EldaTia.App.Droid.Activities
 
             // Existing values are loaded when editing, or when a meeting was passed in even though
             // the screen is in create mode.
-            if (ViewModel.Parameters.EditMode == StaticConf.EntityEditPageMode.Edit || (ViewModel.Parameters.MeetingItem != null))
+            if (ViewModel.Parameters.EditMode == StaticConf.EntityEditPageMode.EDIT || (ViewModel.Parameters.MeetingItem != null))
             {
                 SetBinding();
             }
@@ -223,7 +223,7 @@ namespace EldaTia.App.Droid.Activities
         {
             switch (level)
             {
-                case IncaricateLevel.PresiedeAssembleaODirettivo:
+                case IncaricateLevel.INC:
                     showView(radioINC);
                     hideView(radioAG);
                     hideView(radioAZ);
@@ -232,7 +232,7 @@ namespace EldaTia.App.Droid.Activities
                     hideView(radioAZI);
                     break;
 
-                case IncaricateLevel.PresiedePlenum:
+                case IncaricateLevel.AG:
                     showView(radioINC);
                     showView(radioAG);
                     hideView(radioAZ);
@@ -241,7 +241,7 @@ namespace EldaTia.App.Droid.Activities
                     hideView(radioAZI);
                     break;
 
-                case IncaricateLevel.PresiedeFederazioneOAps:
+                case IncaricateLevel.AZ:
                     showView(radioINC);
                     showView(radioAG);
                     showView(radioAZ);
@@ -250,7 +250,7 @@ namespace EldaTia.App.Droid.Activities
                     hideView(radioAZI);
                     break;
 
-                case IncaricateLevel.PresiedeALSA:
+                case IncaricateLevel.SA:
                     showView(radioINC);
                     showView(radioAG);
                     showView(radioAZ);
@@ -259,7 +259,7 @@ namespace EldaTia.App.Droid.Activities
                     hideView(radioAZI);
                     break;
 
-                case IncaricateLevel.PresiedeALSC:
+                case IncaricateLevel.SC:
                     showView(radioINC);
                     showView(radioAG);
                     showView(radioAZ);
@@ -268,7 +268,7 @@ namespace EldaTia.App.Droid.Activities
                     hideView(radioAZI);
                     break;
 
-                case IncaricateLevel.PresiedeALSAZI:
+                case IncaricateLevel.AZI:
                     showView(radioINC);
                     showView(radioAG);
                     showView(radioAZ);
@@ -277,7 +277,7 @@ namespace EldaTia.App.Droid.Activities
                     showView(radioAZI);
                     break;
 
-                case IncaricateLevel.PresiedeZonaInformativa:
+                case IncaricateLevel.DIR:
                     showView(radioINC);
                     showView(radioAG);
                     showView(radioAZ);
@@ -325,7 +325,7 @@ namespace EldaTia.App.Droid.Activities
             toolbar.InflateMenu(Resource.Menu.topbar_edit_menu);
             // The title reads "modifica" only in Edit mode. A meeting passed in create mode still
             // gets the "crea nuovo" title.
-            titleToolbar.Text = ViewModel.Parameters.EditMode == StaticConf.EntityEditPageMode.Edit ? GetString(Resource.String.mtg_edt_modifica_meeting) : GetString(Resource.String.mtg_edt_crea_nuovo_meeting);
+            titleToolbar.Text = ViewModel.Parameters.EditMode == StaticConf.EntityEditPageMode.EDIT ? GetString(Resource.String.mtg_edt_modifica_meeting) : GetString(Resource.String.mtg_edt_crea_nuovo_meeting);
         }
 
         protected override void SelectActionButton(int position)

@@ -179,10 +179,10 @@ namespace EldaTia.App.Droid.Activities
         {
             SetButtonVisibility(btnAvvio, ViewModel.ExistQuestionStarted || state == SurveyAdminDetailViewModel.StateQuestion.Ended
                 || state == SurveyAdminDetailViewModel.StateQuestion.Selected);
-            SetButtonVisibility(btnFine, ViewModel.ExistQuestionStarted || state == SurveyAdminDetailViewModel.StateQuestion.NotStarted
+            SetButtonVisibility(btnFine, ViewModel.ExistQuestionStarted || state == SurveyAdminDetailViewModel.StateQuestion.Created
                 || state == SurveyAdminDetailViewModel.StateQuestion.Selected);
             // The answer counter is hidden only before the question starts.
-            SetButtonVisibility(lblRisposte, state == SurveyAdminDetailViewModel.StateQuestion.NotStarted);
+            SetButtonVisibility(lblRisposte, state == SurveyAdminDetailViewModel.StateQuestion.Created);
 
             // Previous is hidden on the first question and Next on the last.
             SetButtonVisibility(btnPrec, ViewModel.isFirstQuestion);

@@ -10,9 +10,10 @@ namespace EldaTia.App.Droid.Src.Connectivity
     {
         public NetworkManager()
         {
-            // The default target is a public DNS server on port 53, reached with TCP.
-            DefaultRemoteReachable = "8.8.8.8";
-            DefaultRemoteReachablePort = 53;
+            // The default target is the server the ELDATIA_SERVER setting names, reached with TCP.
+            var server = new Uri(EldaTia.App.Core.Config.StaticConf.SyncServiceNames.ServerAPI);
+            DefaultRemoteReachable = server.Host;
+            DefaultRemoteReachablePort = server.Port;
         }
 
         /// <summary>

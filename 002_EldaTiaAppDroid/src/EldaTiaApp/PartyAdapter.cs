@@ -4,6 +4,7 @@ using Android.App;
 using Android.Views;
 using Android.Widget;
 using EldaTia.App.Core.DataModels;
+using EldaTia.App.Droid;
 
 namespace EldaTia.App.EldaTiaApp
 {

@@ -35,7 +35,7 @@ namespace EldaTia.App.Droid.Src.Images
         {
             Bitmap bitmapImage = null;
 
-            using (var webClient = new WebClient())
+            using (var webClient = new System.Net.WebClient())
             {
                 var bytes = webClient.DownloadData(url);
 

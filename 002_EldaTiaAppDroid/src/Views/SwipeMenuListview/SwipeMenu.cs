@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Android.Content;
 
 namespace EldaTia.App.Droid.Views.SwipeMenuListview
 {
@@ -13,13 +12,10 @@ namespace EldaTia.App.Droid.Views.SwipeMenuListview
         private int viewType;
         private List<SwipeMenuItem> menuItems = new List<SwipeMenuItem>();
 
-        public SwipeMenu(Context context, int viewType)
+        public SwipeMenu(int viewType)
         {
-            Context = context;
             this.viewType = viewType;
         }
-
-        public Context Context { get; }
 
         public IReadOnlyList<SwipeMenuItem> MenuItems => menuItems;
 

@@ -105,7 +105,7 @@ namespace EldaTia.App.Droid.Views.SwipeMenuListview
                 var oldRow = convertView as SwipeRow;
                 var content = adapter.GetView(position, oldRow != null && oldRow.Menu.GetViewType() == viewType ? oldRow.Content : null, parent);
 
-                var menu = new SwipeMenu(listView.Context, viewType);
+                var menu = new SwipeMenu(viewType);
                 listView.MenuCreator?.Create(menu);
 
                 return new SwipeRow(listView, content, menu, position);

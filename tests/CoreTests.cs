@@ -22,11 +22,13 @@ namespace EldaTia.Tests;
 /// </summary>
 public sealed class CoreDatabaseFixture
 {
-    public string AppFolder { get; }
+    private static readonly Lazy<string> prepared = new(Prepare);
 
-    public CoreDatabaseFixture()
+    public string AppFolder => prepared.Value;
+
+    private static string Prepare()
     {
-        AppFolder = Path.Combine(Path.GetTempPath(), "eldatia-core-" + Guid.NewGuid().ToString("N"));
+        var AppFolder = Path.Combine(Path.GetTempPath(), "eldatia-core-" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(AppFolder);
         // FileService roots the database in LocalApplicationData, which is $XDG_DATA_HOME here.
         Environment.SetEnvironmentVariable("XDG_DATA_HOME", AppFolder);
@@ -53,6 +55,7 @@ public sealed class CoreDatabaseFixture
         }
 
         ApplicationDataContext.Init(true);
+        return AppFolder;
     }
 }
 

@@ -63,7 +63,11 @@ public class CoreTests : IClassFixture<CoreDatabaseFixture>
 {
     private readonly CoreDatabaseFixture fixture;
 
-    public CoreTests(CoreDatabaseFixture fixture) => this.fixture = fixture;
+    public CoreTests(CoreDatabaseFixture fixture)
+    {
+        this.fixture = fixture;
+        _ = fixture.AppFolder;
+    }
 
     [Fact]
     public void Upgrade_AddsTableAndColumnMissingFromSnapshot()

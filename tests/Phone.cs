@@ -27,7 +27,7 @@ public static class Phone
             Device.Tap("btnLogin");
             // First log-in on this device: the welcome dialog starts the full download.
             Device.AnswerDialog("OK");
-            Device.WaitFor(() => Device.CurrentActivity is MainJust && !Screen().Contains("Caricamento in corso"));
+            Device.WaitFor(() => Device.CurrentActivity is MainJust && Device.FindView("txtProgressView") == null);
             started = true;
         }
         for (int i = 0; i < 10 && Device.CurrentActivity is not MainJust; i++)

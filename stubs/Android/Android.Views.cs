@@ -315,7 +315,10 @@ namespace Android.Views
         public partial class MarginLayoutParams : LayoutParams
         {
             public MarginLayoutParams(int width, int height) : base(width, height) { }
-            public MarginLayoutParams(LayoutParams source) : base(source) { }
+            public MarginLayoutParams(LayoutParams source) : base(source)
+            {
+                if (source is MarginLayoutParams m) { LeftMargin = m.LeftMargin; TopMargin = m.TopMargin; RightMargin = m.RightMargin; BottomMargin = m.BottomMargin; }
+            }
             public int LeftMargin { get; set; }
             public int TopMargin { get; set; }
             public int RightMargin { get; set; }
@@ -342,6 +345,8 @@ namespace Android.Views
         public virtual void AddView(View child, int index)
         {
             if (child.Parent != null) throw new Java.Lang.IllegalStateException("The specified child already has a parent. You must call removeView() on the child's parent first.");
+            var p = child.LayoutParameters;
+            child.LayoutParameters = p == null ? GenerateDefaultLayoutParams() : CheckLayoutParams(p) ? p : GenerateLayoutParams(p);
             if (index < 0 || index > children.Count) children.Add(child); else children.Insert(index, child);
             child.Parent = this;
             OnChildAdded(child);
@@ -353,6 +358,13 @@ namespace Android.Views
         public virtual void RemoveViewAt(int index) => RemoveView(children[index]);
         public virtual void RemoveAllViews() { foreach (var c in children.ToArray()) RemoveView(c); }
         protected virtual void OnChildAdded(View child) { }
+
+        /// <summary>A child added here gets this layout's kind of layout parameters (made from the ones it had).</summary>
+        protected virtual bool CheckLayoutParams(LayoutParams p) => p != null;
+        protected virtual LayoutParams GenerateLayoutParams(LayoutParams p) => p;
+        protected virtual LayoutParams GenerateDefaultLayoutParams() => new LayoutParams(LayoutParams.WrapContent, LayoutParams.WrapContent);
+        /// <summary>The layout parameters a view inflated for this parent gets.</summary>
+        internal LayoutParams LayoutParamsFor(LayoutParams p) => CheckLayoutParams(p) ? p : GenerateLayoutParams(p);
 
         public virtual void BringChildToFront(View child)
         {

@@ -295,6 +295,9 @@ namespace Android.Widget
 
     public partial class FrameLayout : ViewGroup
     {
+        protected override bool CheckLayoutParams(ViewGroup.LayoutParams p) => p is LayoutParams;
+        protected override ViewGroup.LayoutParams GenerateLayoutParams(ViewGroup.LayoutParams p) => new LayoutParams(p);
+        protected override ViewGroup.LayoutParams GenerateDefaultLayoutParams() => new LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.MatchParent);
         public FrameLayout(Context context) : base(context) { }
         public FrameLayout(Context context, IAttributeSet attrs) : base(context, attrs) { }
         public FrameLayout(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
@@ -312,6 +315,9 @@ namespace Android.Widget
 
     public partial class LinearLayout : ViewGroup
     {
+        protected override bool CheckLayoutParams(ViewGroup.LayoutParams p) => p is LayoutParams;
+        protected override ViewGroup.LayoutParams GenerateLayoutParams(ViewGroup.LayoutParams p) => new LayoutParams(p);
+        protected override ViewGroup.LayoutParams GenerateDefaultLayoutParams() => new LayoutParams(ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.WrapContent);
         public LinearLayout(Context context) : base(context) { }
         public LinearLayout(Context context, IAttributeSet attrs) : base(context, attrs) { if (attrs is XmlAttributeSet x && x["orientation"] == "vertical") Orientation = Orientation.Vertical; }
         public LinearLayout(Context context, IAttributeSet attrs, int defStyleAttr) : this(context, attrs) { }
@@ -334,6 +340,9 @@ namespace Android.Widget
 
     public partial class RelativeLayout : ViewGroup
     {
+        protected override bool CheckLayoutParams(ViewGroup.LayoutParams p) => p is LayoutParams;
+        protected override ViewGroup.LayoutParams GenerateLayoutParams(ViewGroup.LayoutParams p) => new LayoutParams(p);
+        protected override ViewGroup.LayoutParams GenerateDefaultLayoutParams() => new LayoutParams(ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.WrapContent);
         public RelativeLayout(Context context) : base(context) { }
         public RelativeLayout(Context context, IAttributeSet attrs) : base(context, attrs) { }
         public RelativeLayout(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
@@ -341,6 +350,8 @@ namespace Android.Widget
         protected RelativeLayout(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) : base(javaReference, transfer) { }
         public GravityFlags Gravity { get; set; }
         public void SetGravity(GravityFlags gravity) => Gravity = gravity;
+        // a child added without RelativeLayout parameters gets them, as generateLayoutParams does
+        protected override void OnChildAdded(View child) { if (child.LayoutParameters is not LayoutParams) child.LayoutParameters = child.LayoutParameters == null ? new LayoutParams(LayoutParams.WrapContent, LayoutParams.WrapContent) : new LayoutParams(child.LayoutParameters); }
 
         public new partial class LayoutParams : MarginLayoutParams
         {
@@ -356,6 +367,9 @@ namespace Android.Widget
 
     public partial class GridLayout : ViewGroup
     {
+        protected override bool CheckLayoutParams(ViewGroup.LayoutParams p) => p is LayoutParams;
+        protected override ViewGroup.LayoutParams GenerateLayoutParams(ViewGroup.LayoutParams p) => new LayoutParams(p);
+        protected override ViewGroup.LayoutParams GenerateDefaultLayoutParams() => new LayoutParams();
         public GridLayout(Context context) : base(context) { }
         public GridLayout(Context context, IAttributeSet attrs) : base(context, attrs) { }
         public int ColumnCount { get; set; }
@@ -872,12 +886,23 @@ namespace Android.Widget
         public int HeaderViewsCount => headers.Count;
         public int FooterViewsCount => footers.Count;
         public void AddHeaderView(View v) => AddHeaderView(v, null, true);
-        public void AddHeaderView(View v, Java.Lang.Object data, bool isSelectable) { headers.Add(new FixedViewInfo { View = v, Data = data, IsSelectable = isSelectable }); if (inner != null) Adapter = inner; }
+        public void AddHeaderView(View v, Java.Lang.Object data, bool isSelectable) { v.Parent ??= this; headers.Add(new FixedViewInfo { View = v, Data = data, IsSelectable = isSelectable }); if (inner != null) Adapter = inner; }
         public void AddFooterView(View v) => AddFooterView(v, null, true);
-        public void AddFooterView(View v, Java.Lang.Object data, bool isSelectable) { footers.Add(new FixedViewInfo { View = v, Data = data, IsSelectable = isSelectable }); if (inner != null) Adapter = inner; }
+        public void AddFooterView(View v, Java.Lang.Object data, bool isSelectable) { v.Parent ??= this; footers.Add(new FixedViewInfo { View = v, Data = data, IsSelectable = isSelectable }); if (inner != null) Adapter = inner; }
         public bool RemoveHeaderView(View v) => headers.RemoveAll(h => h.View == v) > 0;
         public bool RemoveFooterView(View v) => footers.RemoveAll(h => h.View == v) > 0;
         public void SetHeaderDividersEnabled(bool headerDividersEnabled) { }
+
+        /// <summary>Header and footer views are searched too (they may be scrolled off).</summary>
+        internal override View FindViewTraversal(int id)
+        {
+            var v = base.FindViewTraversal(id);
+            if (v != null) return v;
+            foreach (var f in headers.Concat(footers))
+                if (f.View?.FindViewTraversal(id) is View found) return found;
+            return null;
+        }
+        internal override IEnumerable<View> Descendants() => base.Descendants().Concat(headers.Concat(footers).Where(f => f.View != null).SelectMany(f => f.View.Descendants()));
         public void SetFooterDividersEnabled(bool footerDividersEnabled) { }
         public override void SetSelection(int position) => SelectedItemPosition = position;
     }

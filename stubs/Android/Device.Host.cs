@@ -104,6 +104,8 @@ namespace Android.App
                 if (v.Focusable) SetFocus(v);
                 // a finger on a view that handles no tap lands on the first view inside it that does
                 if (!v.HasOnClickListeners && v is not CompoundButton && v is ViewGroup) v = ShownViews(v).FirstOrDefault(x => x.HasOnClickListeners && x.Enabled) ?? v;
+                // …and one on a plain view that handles no tap reaches the nearest view around it that does
+                else if (!v.HasOnClickListeners && v is not CompoundButton) for (var up = v.Parent as View; up != null; up = up.Parent as View) if (up.HasOnClickListeners) { v = up; break; }
                 Note("tap " + Label(v));
                 if (v is AndroidX.AppCompat.View.Menu.ActionMenuItemView mi && mi.ItemData != null && v.Parent is View p && p.Parent is AndroidX.AppCompat.Widget.Toolbar tb)
                     return tb.PerformMenuItemClick(mi.ItemData);

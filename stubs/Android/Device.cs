@@ -65,7 +65,8 @@ namespace Android.App
 
         static readonly BlockingCollection<Action> queue = new();
         static Thread uiThread;
-        static int pending, delayed, asyncOps;
+        static int pending, asyncOps;
+        static long delayed;
         static long lastWork = Stopwatch.GetTimestamp();
         static readonly object startLock = new();
 
@@ -127,9 +128,11 @@ namespace Android.App
         public static void PostDelayed(Action action, long delayMillis)
         {
             if (delayMillis <= 0) { Post(action); return; }
-            Interlocked.Increment(ref delayed);
-            Task.Delay(TimeSpan.FromMilliseconds(delayMillis)).ContinueWith(_ => { Post(action); Interlocked.Decrement(ref delayed); });
+            long key = Interlocked.Increment(ref delayed);
+            dueAt[key] = Stopwatch.GetTimestamp() + delayMillis * Stopwatch.Frequency / 1000;
+            Task.Delay(TimeSpan.FromMilliseconds(delayMillis)).ContinueWith(_ => { Post(action); dueAt.TryRemove(key, out long _); });
         }
+        static readonly ConcurrentDictionary<long, long> dueAt = new();
 
         internal static void RunOnUiThread(Action action) { if (IsUiThread) action(); else Post(action); }
 
@@ -154,8 +157,8 @@ namespace Android.App
         }
 
         /// <summary>
-        /// Waits until the UI thread has nothing queued, no async handler is still running and it has been quiet for quietMs
-        /// (delayed posts are waited for too). False if that did not happen within timeoutMs.
+        /// Waits until the UI thread has nothing queued, no async handler is still running, no delayed post falls due within
+        /// the next 2 s, and it has been quiet for quietMs. False if that did not happen within timeoutMs.
         /// </summary>
         public static bool WaitIdle(int quietMs = 150, int timeoutMs = 20000)
         {
@@ -163,7 +166,8 @@ namespace Android.App
             while (sw.ElapsedMilliseconds < timeoutMs)
             {
                 var quiet = Stopwatch.GetElapsedTime(Interlocked.Read(ref lastWork)).TotalMilliseconds;
-                if (Volatile.Read(ref pending) == 0 && Volatile.Read(ref delayed) == 0 && Volatile.Read(ref asyncOps) <= 0 && quiet >= quietMs)
+                long soon = Stopwatch.GetTimestamp() + 2 * Stopwatch.Frequency;
+                if (Volatile.Read(ref pending) == 0 && !dueAt.Values.Any(d => d <= soon) && Volatile.Read(ref asyncOps) <= 0 && quiet >= quietMs)
                     return true;
                 Thread.Sleep(10);
             }
@@ -257,6 +261,13 @@ namespace Android.App
                 app.AttachBase(SystemContext);
                 Note("application " + applicationType.Name + " created");
                 app.OnCreate();
+                // Firebase makes the phone's messaging token on the app's first run and hands it to the app's messaging service.
+                var firebase = GetPreferences("com.google.firebase.messaging");
+                if (firebase.GetString("token", null) == null && FindAppType(t => typeof(Firebase.Messaging.FirebaseMessagingService).IsAssignableFrom(t) && t.Assembly != typeof(Device).Assembly) is Type fcm)
+                {
+                    firebase.Edit().PutString("token", Guid.NewGuid().ToString("N")).Commit();
+                    ((Firebase.Messaging.FirebaseMessagingService)Create(fcm)).OnNewToken(firebase.GetString("token", null));
+                }
             });
             WaitIdle();
             return Application;

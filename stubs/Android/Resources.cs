@@ -444,6 +444,7 @@ namespace Android.App
                 return root;
             }
             var view = CreateView(context, el);
+            if (root != null) view.LayoutParameters = root.LayoutParamsFor(view.LayoutParameters);
             if (view is ViewGroup vg) InflateChildren(context, el, vg);
             if (root != null && attachToRoot) { root.AddView(view); return root; }
             return view;

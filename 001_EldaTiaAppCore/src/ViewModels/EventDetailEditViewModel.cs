@@ -183,7 +183,7 @@ namespace EldaTia.App.Core.ViewModels
 
             if (ModelsUtilities.IsPossibleSave(EventItem))
             {
-                if (Parameters.EditMode == StaticConf.EntityEditPageMode.CREATE)
+                if (Parameters.EditMode == StaticConf.EntityEditPageMode.NEW)
                 {
                     EventItem.COD_AZI = AppManager.Instance.SyncPropertiesJust.CodAzienda;
                     EventItem.COD_AZ = AppManager.Instance.SyncPropertiesJust.CodIncaricata;

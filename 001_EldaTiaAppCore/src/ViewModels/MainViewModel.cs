@@ -254,8 +254,9 @@ namespace EldaTia.App.Core.ViewModels
 
 
                 // Blocks this background thread on the async sync check with .Result; this is
-                // acceptable here only because loadCardData always runs off the UI thread.
-                int itemsToSync = AppManager.Instance.SyncAllData.IsThereSomeToSync().Result;
+                // acceptable here only because loadCardData always runs off the UI thread. A check
+                // stopped by another page's Activate (StopCheckIsThereSomeToSync) counts as none.
+                int itemsToSync = AppManager.Instance.SyncAllData.IsThereSomeToSync().ContinueWith(t => t.IsCanceled ? 0 : t.Result).Result;
                 // The sync prompt also shows when a token refresh is pending, even with zero items
                 // queued.
                 CurrentCardData.ShowSync = itemsToSync > 0 || db.isRefreshTokenNeeded;

@@ -648,8 +648,8 @@ namespace EldaTia.App.Droid.Src.Config
 
         public bool? IsAppSupported
         {
-            // Never returns null: an unset key reads as false.
-            get { return Prefs.GetBoolean(keyIsAppSupported, false); }
+            // An unset key reads as null: the supported version has not been asked yet.
+            get { return Prefs.Contains(keyIsAppSupported) ? Prefs.GetBoolean(keyIsAppSupported, false) : (bool?)null; }
             set
             {
                 try

@@ -1,0 +1,25 @@
+using Android.App;
+using EldaTia.App.Core.Config;
+using EldaTia.App.Droid.Activities;
+using Xunit;
+
+namespace EldaTia.Tests;
+
+/// <summary>The app started as Android starts it (MainApplication → Setup → App → SplashActivity) and logged in from there.</summary>
+public class StartTests
+{
+    [Fact]
+    public void Organiser_logs_in_from_the_start_and_home_shows_her_cards()
+    {
+        Phone.Home();
+
+        Assert.IsType<MainJust>(Device.CurrentActivity);
+        Assert.DoesNotContain(Device.Activities, a => a is LoginActivity);
+        Assert.True(StaticConf.isLogged);
+        Assert.Contains(TestServer.Store.Sessions.Values, s => s.Agent.Username == "maria");
+        var home = Phone.Screen();
+        Assert.Contains("Vendite speciali", home);
+        Assert.Contains("Reclutamenti", home);
+        Assert.Empty(Device.Errors);
+    }
+}

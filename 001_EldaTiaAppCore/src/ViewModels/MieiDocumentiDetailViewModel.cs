@@ -47,6 +47,7 @@ namespace EldaTia.App.Core.ViewModels
             {
                 AddHistory(CurrentFolder);
                 Documenti.AddRange(await LoadFolder(CurrentFolder));
+                OnUIUpdate?.Invoke();
             }
             else
             {

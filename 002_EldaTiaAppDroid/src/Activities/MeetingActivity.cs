@@ -47,8 +47,7 @@ namespace EldaTia.App.Droid.Activities
         }
         
         /// <summary>
-        /// This method is never called from OnCreate, so this screen does not build the new-meeting
-        /// action button here.
+        /// Builds the new-meeting action button; InitializeUI calls it.
         /// </summary>
         private void AddFabButton(Bundle bundle)
         {
@@ -146,6 +145,7 @@ namespace EldaTia.App.Droid.Activities
             txtSearch = FindViewById<EditText>(Resource.Id.txt_Search);
             imgDelSearch = FindViewById<ImageView>(Resource.Id.img_del_search);
             layListEmpty = FindViewById<RelativeLayout>(Resource.Id.lay_list_empty);
+            AddFabButton(bundle);
         }
 
         /// <summary>

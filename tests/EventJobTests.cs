@@ -1,0 +1,345 @@
+using System.Reflection;
+using Android.App;
+using EldaTia.App.Core.Config;
+using EldaTia.App.Core.Models;
+using EldaTia.App.Core.Repositories;
+using EldaTia.App.Core.ViewModels;
+using EldaTia.App.Droid.Activities;
+using EldaTia.Server;
+using Microsoft.Maui.Devices.Sensors;
+using MvvmCross;
+using Xunit;
+using Xunit.Abstractions;
+
+namespace EldaTia.Tests;
+
+/// <summary>Events (organiser maria) and recruitments, driven on the stand-in phone.</summary>
+public class EventJobTests
+{
+    private readonly ITestOutputHelper output;
+    public EventJobTests(ITestOutputHelper output) { this.output = output; }
+
+    static Guid TipoRiunione => Guid.Parse("f1000000-0000-0000-0000-000000000001");
+
+    /// <summary>Home, then the toolbar sync icon until the server's events are in the local database.</summary>
+    static void HomeSynced()
+    {
+        Phone.Home();
+        if (DBRepository.DBEventoRepo.GetItem(Store.Company, Store.EventoOggi) == null)
+        {
+            Device.Tap("toolbar_syncIcon");
+            Assert.True(Device.WaitFor(() => DBRepository.DBEventoRepo.GetItem(Store.Company, Store.EventoOggi) != null));
+            Device.WaitIdle();
+        }
+    }
+
+    static void OpenEvents()
+    {
+        Device.Tap("eventi_card");
+        Assert.True(Device.WaitFor(() => Device.CurrentActivity is EventActivity));
+        Device.WaitIdle();
+    }
+
+    static void OpenEvent(string title)
+    {
+        OpenEvents();
+        Device.TapItem("list_view", title);
+        Assert.True(Device.WaitFor(() => Device.CurrentActivity is EventDetailActivity));
+        Device.WaitIdle();
+    }
+
+    /// <summary>Opens the floating speed-dial and taps one of its actions.</summary>
+    static void Fab(string action)
+    {
+        Device.Tap("fab_layout/card_view");
+        Device.Tap(action);
+    }
+
+    /// <summary>A new event, created through the view model the app's navigation builds for "Nuovo evento"
+    /// (EventDetailEditViewModel has no activity, so the tap finds no screen to open).</summary>
+    static (EventDetailEditViewModel vm, List<string> alerts) NewEventViewModel()
+    {
+        var vm = (EventDetailEditViewModel)Mvx.IoCProvider.IoCConstruct(typeof(EventDetailEditViewModel));
+        vm.Prepare();
+        vm.Prepare(new EventDetailEditViewModel.Params(null, Guid.Empty, StaticConf.EntityEditPageMode.NEW));
+        vm.Initialize().Wait();
+        var alerts = new List<string>();
+        vm.OnAlertMessage += (title, message, type, d, t, x) => alerts.Add(message);
+        Device.Run(() => { vm.Activate(); vm.Refresh(); });
+        return (vm, alerts);
+    }
+
+    static Evento CreateEvent(string title)
+    {
+        var (vm, alerts) = NewEventViewModel();
+        Assert.NotEmpty(vm.EventsTypesList);
+        vm.EventItem.TITOLO = title;
+        vm.EventItem.DATA = DateTime.Today.AddDays(3).AddHours(18);
+        vm.ReloadActiveHotelsList();
+        vm.EventItem.COD_TIPO = vm.EventsTypesList.First(t => t.ID == TipoRiunione).ID;
+        vm.EventItem.COD_HOTEL = vm.HotelsList.First(h => h.COD_HOTEL == "HTL02").COD_HOTEL;
+        Device.Run(vm.SaveChanges);
+        Assert.Contains("Nuovo evento creato", string.Join("|", alerts), StringComparison.OrdinalIgnoreCase);
+        return DBRepository.DBEventoRepo.GetItem(vm.EventItem.COD_AZI, vm.EventItem.COD_EVENTO.Value);
+    }
+
+    static void DismissDialogs()
+    {
+        while (Device.TopDialog != null && Phone.Screen().Contains("non sincronizzati"))
+            Device.AnswerDialog("OK");
+    }
+
+    /// <summary>Feeds a code to the open scanner the way the camera's barcode detector does.</summary>
+    static void Scan(string code)
+    {
+        var activity = (ScannerQRActivity)Device.CurrentActivity;
+        var detector = (Android.Gms.Vision.Detector)typeof(ScannerQRActivity).GetField("barcodeDetector", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(activity);
+        var items = new Android.Util.SparseArray();
+        items.Put(0, new Android.Gms.Vision.Barcodes.Barcode(code));
+        Device.Run(() => detector.Processor.ReceiveDetections(new Android.Gms.Vision.Detector.Detections(items)));
+        Device.WaitIdle();
+    }
+
+    static List<EventoPartecipanti> Partecipanti(Guid codEvento) =>
+        DBRepository.DBEventoPartecipantiRepo.GetItems().Where(p => p.COD_EVENTO == codEvento).ToList();
+
+    // 51
+    [Fact]
+    public void BrowseEvents_ListsTheOrganisersEventsAndFiltersToLastMonth()
+    {
+        HomeSynced();
+        OpenEvents();
+        var screen = Phone.Screen();
+        Assert.Contains("Riunione di oggi", screen);
+        Assert.Contains("Riunione del mese", screen);
+        Assert.Contains("Tutti gli eventi", screen);
+        Device.Tap("fab_filter");
+        Assert.Contains("Eventi in corso", Phone.Screen());
+    }
+
+    // 52, 53: create (view model the navigation builds), view, send to the server
+    [Fact]
+    public void CreateEvent_ThenSendIt_ReachesTheServer()
+    {
+        HomeSynced();
+        var title = "Evento " + Guid.NewGuid().ToString("N")[..6];
+        var ev = CreateEvent(title);
+        Assert.Equal("00100", ev.COD_AZ);
+        Assert.Null(ev.COD_EVENTO_SERVER);
+
+        OpenEvent(title);
+        DismissDialogs();
+        var screen = Phone.Screen();
+        Assert.Contains("Hotel Lago", screen);
+        Assert.Contains("Riunione di gruppo", screen);
+        Fab("Invia invito");
+        Assert.True(Device.WaitFor(() => DBRepository.DBEventoRepo.GetItem(ev.COD_AZI, ev.COD_EVENTO.Value).COD_EVENTO_SERVER != null));
+        lock (TestServer.Store.Gate)
+            Assert.Contains(TestServer.Store.Eventi, e => (string)e["TITOLO"] == title && e["COD_EVENTO_SERVER"] != null);
+    }
+
+    // 52: the default hotel requires notes
+    [Fact]
+    public void CreateEvent_AtTheDefaultHotelWithoutNotes_IsRefused()
+    {
+        HomeSynced();
+        var (vm, alerts) = NewEventViewModel();
+        vm.EventItem.TITOLO = "Evento " + Guid.NewGuid().ToString("N")[..6];
+        vm.EventItem.DATA = DateTime.Today.AddDays(3).AddHours(18);
+        vm.ReloadActiveHotelsList();
+        vm.EventItem.COD_TIPO = TipoRiunione;
+        vm.EventItem.COD_HOTEL = "HTL01"; // the default hotel (HomeData)
+        Device.Run(vm.SaveChanges);
+        Assert.Contains("Controlla i campi", string.Join("|", alerts));
+        Assert.DoesNotContain(DBRepository.DBEventoRepo.GetAllItemsList(), e => e.TITOLO == vm.EventItem.TITOLO);
+    }
+
+    // 53: delete an unsynced event without participants
+    [Fact]
+    public void DeleteEvent_UnsyncedWithoutParticipants_RemovesIt()
+    {
+        HomeSynced();
+        var title = "Evento " + Guid.NewGuid().ToString("N")[..6];
+        var ev = CreateEvent(title);
+        OpenEvent(title);
+        DismissDialogs();
+        Fab("Elimina evento");
+        Device.AnswerDialog("Elimina");
+        Assert.True(Device.WaitFor(() => DBRepository.DBEventoRepo.GetItem(ev.COD_AZI, ev.COD_EVENTO.Value) == null));
+    }
+
+    // 54
+    [Fact]
+    public void RefreshParticipants_ShowsTheServersCount()
+    {
+        HomeSynced();
+        lock (TestServer.Store.Gate)
+        {
+            TestServer.Store.Partecipanti.RemoveAll(p => (string)p["COD_INC"] == "00250");
+            TestServer.Store.Partecipanti.Add(Newtonsoft.Json.Linq.JObject.FromObject(new { COD_AZI = Store.Company, COD_EVENTO = Store.EventoFuturo, COD_INC = "00250", CREATO_IL = DateTime.Now, SINCRONIZZATO_IL = DateTime.Now, BARCODE_LETTO = "00250 GIALLI SARA", ULTIMA_LATITUDINE = 45.0, ULTIMA_LONGITUDINE = 9.0, REGISTRATION_TYPE = "QRE" }));
+        }
+        OpenEvent("Riunione del mese");
+        DismissDialogs();
+        Device.Tap("event_detail_partecipants_count_container");
+        Assert.True(Device.WaitFor(() => Partecipanti(Store.EventoFuturo).Any(p => p.COD_INC == "00250")));
+        Device.WaitIdle();
+        int onServer;
+        lock (TestServer.Store.Gate)
+            onServer = TestServer.Store.Partecipanti.Count(p => (string)p["COD_EVENTO"] == Store.EventoFuturo.ToString());
+        Assert.Equal(onServer.ToString(), ((Android.Widget.TextView)Device.FindView("n_number_label")).Text);
+    }
+
+    // 56: a code of another company is refused
+    [Fact]
+    public void SelfRegisterByQr_OtherCompanyCode_IsRefused()
+    {
+        HomeSynced();
+        var cod = Guid.NewGuid();
+        OpenEvents();
+        Fab("Scansiona");
+        Assert.True(Device.WaitFor(() => Device.CurrentActivity is ScannerQRActivity));
+        Device.WaitIdle();
+        Scan("ALTRA;" + cod);
+        Device.WaitIdle(500);
+        Assert.Contains("Codice non valido", Phone.Screen());
+        Assert.Empty(Partecipanti(cod));
+    }
+
+    /// <summary>Home, past the "data not synced for a while" notice a recruitment screen may leave open.</summary>
+    static void HomeClear()
+    {
+        DismissDialogs();
+        Phone.Home();
+    }
+
+    static void NewRecruitment(string name, string surname, string phone)
+    {
+        HomeClear();
+        Device.Tap("reclutamenti_card/Nuovo reclutamento");
+        Assert.True(Device.WaitFor(() => Device.CurrentActivity is RecruitmentDataActivity));
+        Device.WaitIdle();
+        Device.Type("nomeDaTastiera", name);
+        Device.Type("cognomeDaTastiera", surname);
+        Device.Type("telefonoDaTastiera", phone);
+        Device.Tap("fabButtonSimple");
+        Device.WaitIdle();
+    }
+
+    static string Letters() => new string(Guid.NewGuid().ToString("N").Where(char.IsLetter).Take(6).ToArray()).PadRight(6, 'a');
+
+    // 64
+    [Fact]
+    public void StartRecruitment_SavesTheRecruitAndOpensTheDocumentGrid()
+    {
+        var surname = "Test" + Letters();
+        NewRecruitment("Anna", surname, "3401234567");
+        Assert.True(Device.WaitFor(() => Device.CurrentActivity is RecruitamentGridDocumentsActivity));
+        Device.WaitIdle();
+        DismissDialogs();
+        var rec = Assert.Single(DBRepository.DBReclutamentoRepo.GetItems(), r => r.COGNOME == surname.ToUpper());
+        Assert.Equal("ANNA", rec.NOME);
+        Assert.Equal("3401234567", rec.CELLULARE);
+        Assert.Equal("00100", rec.COD_AG_LANCIO);
+    }
+
+    // 64: the name check
+    [Fact]
+    public void StartRecruitment_NameWithDigits_IsRefused()
+    {
+        var surname = "Test" + Letters();
+        NewRecruitment("Anna1", surname, "3401234567");
+        Assert.Contains("Il nome non è valido", Phone.Screen());
+        Assert.True(Device.CurrentActivity is RecruitmentDataActivity);
+        Assert.DoesNotContain(DBRepository.DBReclutamentoRepo.GetItems(), r => r.COGNOME == surname.ToUpper());
+    }
+
+    // 63
+    [Fact]
+    public void FollowRecruitments_ShowsTheServerStateOfTheSeededRecruit()
+    {
+        HomeClear();
+        // The seeded recruit as this phone keeps it once sent (the app downloads no recruits of its own).
+        DBRepository.DBReclutamentoRepo.SaveItem(new Reclutamento { COD_AZI = Store.Company, GUID_RECLUTAMENTO = Store.Recluta, NOME = "MARTA", COGNOME = "LONGO", CELLULARE = "3405550100", COD_AG_LANCIO = "00100", CREATO_IL = DateTime.Today.AddDays(-6), COD_INC_RECL = "", RECLUTAMENTO_STATO = "A" });
+        Device.Tap("reclutamenti_card");
+        Assert.True(Device.WaitFor(() => Device.CurrentActivity is RecruitamentsActivity));
+        Assert.True(Device.WaitFor(() => Phone.Screen().Contains($"MARTA LONGO | {DateTime.Today.AddDays(-6):dd/MM/yyyy} | Documenti da ricaricare")));
+        Assert.Equal("R", DBRepository.DBReclutamentoRepo.GetItems().Single(r => r.GUID_RECLUTAMENTO == Store.Recluta).RECLUTAMENTO_STATO);
+        HomeClear();
+    }
+
+    // 60
+    [Fact]
+    public void ParticipantList_ShowsTheEventsParticipants()
+    {
+        DismissDialogs();
+        HomeSynced();
+        OpenEvent("Riunione di oggi");
+        DismissDialogs();
+        Fab("Lista partecipanti");
+        Assert.True(Device.WaitFor(() => Device.CurrentActivity is PartecipantsActivity));
+        Device.WaitIdle();
+        Assert.Contains("(00200)", Phone.Screen());
+    }
+
+    // 58
+    [Fact]
+    public void InviteAgents_SendsTheInvitations()
+    {
+        DismissDialogs();
+        HomeSynced();
+        lock (TestServer.Store.Gate)
+            TestServer.Store.Inviti.RemoveAll(i => i.CodEvento == Store.EventoFuturo && i.CodInc == "00150");
+        OpenEvent("Riunione del mese");
+        DismissDialogs();
+        Fab("Filtra invitati");
+        Assert.True(Device.WaitFor(() => Device.CurrentActivity is ChoiceInvitedActivity));
+        Device.WaitIdle();
+        Assert.Contains("ROSSI  MARIA | Sì:1  No:0  Forse:0  In attesa:1", Phone.Screen());
+        Device.PickMenu("invitaMenuItem");
+        Device.TapItem("listView", "BIANCHI");
+        Device.Tap("sendButton");
+        Device.WaitIdle();
+        Assert.Contains("Registrazione completata", Phone.Screen());
+        lock (TestServer.Store.Gate)
+            Assert.Contains(TestServer.Store.Inviti, i => i.CodEvento == Store.EventoFuturo && i.CodInc == "00150");
+    }
+
+    // 57
+    [Fact]
+    public void RegisterNearbyEventByGps_SavesAndSendsTheParticipation()
+    {
+        DismissDialogs();
+        HomeSynced();
+        var before = Geolocation.CurrentLocation;
+        Geolocation.CurrentLocation = new Location(45.4855, 9.2040);
+        try
+        {
+            OpenEvents();
+            Assert.True(Device.WaitFor(() => Phone.Screen().Contains("Eventi nelle vicinanze")));
+            var since = DateTime.Now;
+            Device.TapItem("list", "Hotel Centrale - ROSSI  MARIA");
+            Assert.True(Device.WaitFor(() => Partecipanti(Store.EventoOggi).Any(p => p.COD_INC == "00100" && p.CREATO_IL >= since && p.ULTIMA_LATITUDINE == 45.4855 && p.SINCRONIZZATO_IL != null)));
+            Assert.Contains("Registrazione inviata al server", Phone.Screen());
+            Device.AnswerDialog("OK");
+            lock (TestServer.Store.Gate)
+                Assert.Contains(TestServer.Store.Partecipanti, p => (string)p["COD_EVENTO"] == Store.EventoOggi.ToString() && (string)p["COD_INC"] == "00100" && (string)p["REGISTRATION_TYPE"] == "GEO");
+        }
+        finally { Geolocation.CurrentLocation = before; }
+    }
+
+    // 66
+    [Fact]
+    public void DeleteRecruitment_RemovesItLocally()
+    {
+        var surname = "Test" + Letters();
+        NewRecruitment("Anna", surname, "3401234568");
+        Assert.True(Device.WaitFor(() => Device.CurrentActivity is RecruitamentGridDocumentsActivity));
+        Device.WaitIdle();
+        DismissDialogs();
+        Fab("Elimina reclutamento");
+        Device.AnswerDialog("OK");
+        Assert.True(Device.WaitFor(() => !DBRepository.DBReclutamentoRepo.GetItems().Any(r => r.COGNOME == surname.ToUpper())));
+        Assert.Contains("Reclutamento eliminato", Phone.Screen());
+        Device.AnswerDialog("OK");
+    }
+}

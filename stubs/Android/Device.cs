@@ -273,6 +273,16 @@ namespace Android.App
             return Application;
         }
 
+        /// <summary>A push arrives: Firebase creates the app's messaging service and hands it the data message on a worker thread.</summary>
+        public static void ReceiveMessage(IDictionary<string, string> data)
+        {
+            var fcm = FindAppType(t => typeof(Firebase.Messaging.FirebaseMessagingService).IsAssignableFrom(t) && t.Assembly != typeof(Device).Assembly)
+                ?? throw new InvalidOperationException("No FirebaseMessagingService subclass is loaded");
+            var service = Run(() => { var s = (Firebase.Messaging.FirebaseMessagingService)Create(fcm); s.AttachBase(Application); s.OnCreate(); return s; });
+            System.Threading.Tasks.Task.Run(() => service.OnMessageReceived(new Firebase.Messaging.RemoteMessage(data))).Wait();
+            WaitIdle();
+        }
+
         /// <summary>Starts an activity as the launcher does (the MainLauncher activity when no type is given) and waits until the device is idle.</summary>
         public static Activity Launch(Type activityType = null, Intent intent = null)
         {

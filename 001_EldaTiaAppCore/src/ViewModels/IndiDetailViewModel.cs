@@ -601,7 +601,7 @@ namespace EldaTia.App.Core.ViewModels
         /// Builds a note with a new Id and the current time, stores it, then appends it to the
         /// in-memory list so the view shows it without reloading.
         /// </summary>
-        private void ExecuteSaveNota(string noteText)
+        private async void ExecuteSaveNota(string noteText)
         {
             var noteInd = new IndividuazioniNotes()
             {
@@ -610,7 +610,7 @@ namespace EldaTia.App.Core.ViewModels
                 IndividuazioneID = IndividuazioniItem.ID,
                 Note = noteText
             };
-            var all =  DataStoreNotes.AddItemAsync(noteInd).Result;
+            var all = await DataStoreNotes.AddItemAsync(noteInd);
             IndividuazioniItem.Notes.Add(noteInd);
         }
 

@@ -1,0 +1,284 @@
+using EldaTia.App.Core.Enums;
+using Android.App;
+using EldaTia.App.Core.DBEngine;
+using EldaTia.App.Droid.Activities;
+using Newtonsoft.Json.Linq;
+using Xunit;
+using Xunit.Abstractions;
+
+namespace EldaTia.Tests;
+
+/// <summary>Jobs 67–80: leads, my documents, surveys, meetings and settings, driven on the stand-in phone.</summary>
+public class LeadJobTests
+{
+    readonly ITestOutputHelper output;
+    public LeadJobTests(ITestOutputHelper output) => this.output = output;
+
+    /// <summary>A lead of its own for a test that changes it (assigned to maria, to be contacted), newest of the list.</summary>
+    static JObject NewLead(string lastName)
+    {
+        var lead = new JObject
+        {
+            ["ID"] = Guid.NewGuid().ToString(), ["COD_AZI"] = EldaTia.Server.Store.Company, ["FirstName"] = "Lia", ["LastName"] = lastName, ["CreatedDate"] = DateTime.Now,
+            ["Address"] = "Via Verdi 1", ["CAP"] = "20900", ["Province"] = "MB", ["Country"] = "Monza", ["Sex"] = "F",
+            ["Cellular"] = "34" + Random.Shared.Next(10000000, 99999999), ["Phone"] = "", ["Email"] = lastName.ToLower() + "@example.com",
+            ["Latitude"] = 45.58f, ["Longitude"] = 9.27f,
+            ["Options"] = new JObject { ["Party"] = true, ["Products"] = false, ["Consulente"] = false, ["ContactedBy"] = false, ["ConsulenteName"] = "", ["Other"] = false, ["IsCustomer"] = false },
+            ["InfoContact"] = "", ["GlobalNote"] = "", ["BirthDate"] = null, ["Esito"] = "A", ["EsitoCreatedDate"] = DateTime.Now,
+            ["ContactedDate"] = null, ["RecontactDate"] = null, ["AssignedCodeAG"] = "00100", ["AssignedNameAG"] = "ROSSI  MARIA",
+            ["OriginDescription"] = "Sito web", ["AssignedDateAG"] = DateTime.Now,
+        };
+        lock (TestServer.Store) TestServer.Store.Individuazioni.Add(lead);
+        return lead;
+    }
+
+    static JObject OnServer(JObject lead) { lock (TestServer.Store) return TestServer.Store.Individuazioni.First(i => (string)i["ID"] == (string)lead["ID"]); }
+    static List<JObject> NotesOnServer(JObject lead) { lock (TestServer.Store) return TestServer.Store.NoteIndividuazioni.Where(n => (string)n["IndividuazioneID"] == (string)lead["ID"]).ToList(); }
+    static void Drop(JObject lead) { lock (TestServer.Store) TestServer.Store.Individuazioni.RemoveAll(i => (string)i["ID"] == (string)lead["ID"]); }
+
+    void OpenLead(string name)
+    {
+        Phone.Home();
+        Device.Tap("individuazioni_card");
+        if (!Device.WaitFor(() => Phone.Screen().Contains(name), 5000)) Show();
+        Device.TapItem("listView", name);
+        Device.WaitFor(() => Device.CurrentActivity is IndiDetailActivity && !Phone.Screen().Contains("Caricamento in corso"), 5000);
+    }
+
+    /// <summary>Opens the floating speed-dial and taps one of its actions.</summary>
+    static void Fab(string action)
+    {
+        Device.Tap("fab_layout/card_view");
+        Device.Tap(action);
+    }
+
+    void Show() { output.WriteLine(Phone.Screen()); while (Device.Errors.TryDequeue(out var e)) output.WriteLine("!! " + e); }
+
+    // 67 + 68: the paged list from the server, search, and a lead's detail with its notes and agent distances.
+    [Fact]
+    public void Browse_leads_and_view_one()
+    {
+        Phone.Home();
+        Device.Tap("individuazioni_card");
+        Device.WaitFor(() => Phone.Screen().Contains("Carla Moretti"));
+        var list = Phone.Screen();
+        Assert.Contains("Silvia Riva", list);
+        Assert.Contains("Da contattare", list);
+
+        Device.Type("inputSearch", "riva");
+        var found = Phone.Screen();
+        Assert.Contains("Silvia Riva", found);
+        Assert.DoesNotContain("Carla Moretti", found);
+        Device.Tap("imgViewDelete");
+
+        Device.TapItem("listView", "Carla Moretti");
+        var detail = (IndiDetailActivity)Device.CurrentActivity;
+        Device.WaitFor(() => Phone.Screen().Contains("Richiamare giovedì"));
+        Show();
+        var screen = Phone.Screen();
+        Assert.Contains("Via Manzoni 4", screen);
+        Assert.Contains("Richiamare giovedì", screen);
+        Assert.True(Device.WaitFor(() => detail.ViewModel.IndividuazioniItem.Distances.Count > 0));
+        Assert.Contains(detail.ViewModel.IndividuazioniItem.Distances, d => d.CodeAG == "00100");
+    }
+
+    // 69 (+ the note the contact leaves, 73): calling the lead stamps the contact date on the server.
+    [Fact]
+    public void Calling_a_lead_records_the_contact_date()
+    {
+        var name = "Contatto" + Guid.NewGuid().ToString("N")[..6];
+        var lead = NewLead(name);
+        try
+        {
+            OpenLead(name);
+            int intents = Device.ExternalIntents.Count;
+            Device.Tap("material_phone");
+            Show();
+            Assert.True(Device.WaitFor(() => OnServer(lead)["ContactedDate"] is JToken d && d.Type != JTokenType.Null));
+            Assert.Equal(DateTime.Today, OnServer(lead)["ContactedDate"].Value<DateTime>().Date);
+            Assert.True(Device.WaitFor(() => NotesOnServer(lead).Count == 1));
+            Assert.True(Device.ExternalIntents.Count > intents);
+        }
+        finally { Drop(lead); }
+    }
+
+    // 70 "nothing done": the note is required (refusal), then the lead is closed with its note on the server.
+    [Fact]
+    public void Nothing_done_needs_a_note_then_closes_the_lead()
+    {
+        var name = "Nulla" + Guid.NewGuid().ToString("N")[..6];
+        var lead = NewLead(name);
+        try
+        {
+            OpenLead(name);
+            Fab("Nulla di fatto");
+            Assert.IsType<IndiEsitoNoteActivity>(Device.CurrentActivity);
+            Device.PickMenu("action_save");
+            Show();
+            Assert.IsType<IndiEsitoNoteActivity>(Device.CurrentActivity);
+            Assert.Equal("A", (string)OnServer(lead)["Esito"]);
+
+            Device.Type("indiTxtInNota", "Non interessata " + name);
+            Device.PickMenu("action_save");
+            Assert.True(Device.WaitFor(() => (string)OnServer(lead)["Esito"] == "N"));
+            var note = Assert.Single(NotesOnServer(lead));
+            Assert.Equal("NULLADF", (string)note["Type"]);
+            Assert.Equal("Non interessata " + name, (string)note["Note"]);
+        }
+        finally { Drop(lead); }
+    }
+
+    // 70 "on hold": the recontact date is required (refusal), then the lead is put on hold until that date.
+    [Fact]
+    public void On_hold_needs_a_recontact_date()
+    {
+        var name = "Attesa" + Guid.NewGuid().ToString("N")[..6];
+        var lead = NewLead(name);
+        try
+        {
+            OpenLead(name);
+            Fab("Contatta più avanti");
+            Device.Type("indiTxtInNota", "Richiamare dopo le ferie");
+            Device.PickMenu("action_save");
+            Show();
+                        Assert.IsType<IndiEsitoNoteActivity>(Device.CurrentActivity);
+
+            var when = DateTime.Today.AddDays(7);
+            Device.Tap("indiTxtDateAttesa");
+            Device.AnswerDialog(when.ToString("yyyy-MM-dd"));
+            Device.PickMenu("action_save");
+            Assert.True(Device.WaitFor(() => (string)OnServer(lead)["Esito"] == "S"));
+            Assert.Equal(when, OnServer(lead)["RecontactDate"].Value<DateTime>().Date);
+            Assert.Equal("ATTESA", (string)Assert.Single(NotesOnServer(lead))["Type"]);
+        }
+        finally { Drop(lead); }
+    }
+
+    // 71: converting a lead makes a customer on the phone, closes the lead on the server and opens the appointment editor.
+    [Fact]
+    public void Convert_lead_to_customer_and_appointment()
+    {
+        var name = "Cliente" + Guid.NewGuid().ToString("N")[..6];
+        var lead = NewLead(name);
+        try
+        {
+            OpenLead(name);
+            Fab("Fissa app.to conoscitivo");
+            Show();
+            Device.AnswerDialog("positive");
+            Assert.True(Device.WaitFor(() => (string)OnServer(lead)["Esito"] == "F"));
+            Assert.True(Device.WaitFor(() => Device.CurrentActivity is CreateEditAppuntamentoActivity));
+            Show();
+            var cliente = ApplicationDataContext.CtxV2Extender.ClienteRepo.Search(name);
+            Assert.Contains(cliente, c => c.Cognome == name && c.Nome == "Lia" && c.Cellulare == (string)lead["Cellular"]);
+        }
+        finally { Drop(lead); }
+    }
+
+    // 74: a tap on the lead's map opens the full map, which hands the address to the maps app.
+    [Fact]
+    public void Lead_on_map()
+    {
+        OpenLead("Carla Moretti");
+        var detail = (IndiDetailActivity)Device.CurrentActivity;
+        var map = Device.Run(() => (Android.Gms.Maps.SupportMapFragment)detail.SupportFragmentManager.FindFragmentById(EldaTia.App.Droid.Resource.Id.map));
+        Assert.NotNull(map);
+        Device.Run(() => map.Map.PerformMapClick(new Android.Gms.Maps.Model.LatLng(45.58, 9.27)));
+        Device.WaitIdle();
+        Assert.IsType<IndiDetailMapActivity>(Device.CurrentActivity);
+        Show();
+        Device.Tap("btn_open_map");
+        Assert.Contains(Device.ExternalIntents, i => i.Data?.ToString()?.StartsWith("geo:0,0?q=45.58") == true && i.Data.ToString().Contains("Carla Moretti"));
+    }
+
+    // 75: a folder, then a file in it: the file is opened and the access is logged on the server.
+    [Fact]
+    public void Browse_and_open_my_documents()
+    {
+        Phone.Home();
+        Device.Tap("mieidocumenti_card");
+        Device.WaitFor(() => Phone.Screen().Contains("Listini"));
+        Device.TapItem("grid", "Listini");
+        Show();
+        Device.WaitFor(() => Phone.Screen().Contains("Listino 2025.txt"));
+        int logs; lock (TestServer.Store) logs = TestServer.Store.LogDocumenti.Count;
+        Device.TapItem("listMieiDoc", "Listino 2025.txt");
+        Show();
+        Assert.True(Device.WaitFor(() => { lock (TestServer.Store) return TestServer.Store.LogDocumenti.Skip(logs).Any(l => (string)l["idFile"] == "d0c00000-0000-0000-0000-000000000002"); }));
+    }
+
+    // 78: tapping an openable meeting opens its join address.
+    [Fact]
+    public void Join_a_meeting()
+    {
+        Phone.Home();
+        Device.Tap("meeting_card");
+        Device.WaitFor(() => Phone.Screen().Contains("Assemblea di zona"));
+        Device.TapItem("list_mtg", "Assemblea di zona");
+        Show();
+        Assert.True(Device.WaitFor(() => Microsoft.Maui.ApplicationModel.Browser.OpenedAddresses.Contains("https://meet.invalid/j/assemblea")
+                                        || Device.ExternalIntents.Any(i => i.Data?.ToString() == "https://meet.invalid/j/assemblea")));
+    }
+
+    // 80: the settings screen lists its entries; the change-password entry leads to the password screen.
+    [Fact]
+    public void Settings_lists_entries_and_leads_to_change_password()
+    {
+        Phone.Home();
+        Device.Tap("individuazioni_card");
+        Device.PickMenu("nav_settings");
+        Assert.IsType<SettingsActivity>(Device.CurrentActivity);
+        var screen = Phone.Screen();
+        output.WriteLine(screen);
+        Assert.Contains("MARIA", screen, StringComparison.OrdinalIgnoreCase);
+        var list = (Android.Widget.ListView)Device.FindView("list");
+        var settings = ((SettingsActivity)Device.CurrentActivity).ViewModel.Settings;
+        Assert.Equal(settings.Count + 1, Device.Run(() => list.Count));   // the header, then one row an entry
+        int change = settings.FindIndex(s => s.Action == SettingsAction.ChangePsw);
+        Device.TapItem("list", (change + 1).ToString());
+        Assert.Equal("ChangePasswordActivity", Device.CurrentActivity.GetType().Name);
+    }
+    // 79: "Nuovo meeting" from the meetings' speed-dial; saving with no title nor date is refused, then title, date, time and type reach the server.
+    [Fact]
+    public void Create_a_meeting()
+    {
+        var title = "Riunione " + Guid.NewGuid().ToString("N")[..6];
+        Phone.Home();
+        Device.Tap("meeting_card");
+        Fab("Nuovo meeting");
+        Assert.IsType<MeetingDetailActivity>(Device.CurrentActivity);
+
+        Device.PickMenu("save");
+        Assert.Contains("snackbar: Controlla i campi prima di salvare", Phone.Screen());
+        Assert.IsType<MeetingDetailActivity>(Device.CurrentActivity);
+
+        var when = DateTime.Today.AddDays(3);
+        Device.Type("txtMeetingTitle", title);
+        Device.Tap("txtStartDate"); Device.AnswerDialog(when.ToString("yyyy-MM-dd"));
+        Device.Tap("txtStartHour"); Device.AnswerDialog("18:30");
+        Device.Type("radioMeetingType", "radioTypeAss");
+        Device.PickMenu("save");
+        Show();
+        JObject Saved() { lock (TestServer.Store) return TestServer.Store.Meetings.FirstOrDefault(m => (string)m["Title"] == title); }
+        Assert.True(Device.WaitFor(() => Saved() != null));
+        Assert.Equal(when.AddHours(18).AddMinutes(30), Saved()["Date"].Value<DateTime>());
+        Assert.Equal("ASS", (string)Saved()["Type"]);
+    }
+    // 16 + 76: a "survey" push shows a notification; tapping it opens the survey screen (the survey card and menu are hidden by design).
+    [Fact]
+    public void Survey_push_notification_opens_the_survey()
+    {
+        Phone.Home();
+        var payload = new JObject
+        {
+            ["android"] = new JObject { ["title"] = "Sondaggio in corso", ["body"] = "Rispondi al sondaggio" },
+            ["action"] = new JObject { ["action_type"] = "2", ["action"] = "just/survey" },
+        };
+        lock (Device.Notifications) Device.Notifications.Clear();
+        Device.ReceiveMessage(new Dictionary<string, string> { ["message"] = payload.ToString() });
+        Assert.True(Device.WaitFor(() => { lock (Device.Notifications) return Device.Notifications.ContainsKey(0); }));
+        Device.TapNotification(0);
+        Show();
+        Assert.True(Device.WaitFor(() => Device.CurrentActivity is SurveyActivity));
+    }
+}

@@ -30,8 +30,12 @@ public static class Phone
             Device.WaitFor(() => Device.CurrentActivity is MainJust && Device.FindView("txtProgressView") == null);
             started = true;
         }
-        for (int i = 0; i < 10 && Device.CurrentActivity is not MainJust; i++)
-            Device.Back();
+        // A dialog left open (home's "Ci sono dati non sincronizzati" does not close on Back) is answered; a screen that Back
+        // does not leave (a web page takes Back for itself) is closed.
+        for (int i = 0; i < 5 && Device.OpenDialogs.Count > 0; i++) Device.AnswerDialog("positive");
+        for (int i = 0; i < 10 && Device.CurrentActivity is not MainJust; i++) Device.Back();
+        for (int i = 0; i < 10 && Device.CurrentActivity is not MainJust; i++) { Device.Run(() => Device.CurrentActivity.Finish()); Device.WaitIdle(); }
+        for (int i = 0; i < 5 && Device.OpenDialogs.Count > 0; i++) Device.AnswerDialog("positive");
     }
 
     /// <summary>The screen as the user sees it (activity, views with their texts, list rows, dialogs, messages).</summary>

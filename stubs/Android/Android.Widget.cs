@@ -409,7 +409,7 @@ namespace Android.Widget
     {
         int progress;
         public ProgressBar(Context context) : base(context) { }
-        public ProgressBar(Context context, IAttributeSet attrs) : base(context, attrs) { }
+        public ProgressBar(Context context, IAttributeSet attrs) : base(context, attrs) { if (attrs is XmlAttributeSet x && int.TryParse(x["max"], out var max)) Max = max; }
         public ProgressBar(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
         public virtual int Progress { get => progress; set => progress = Math.Max(Min, Math.Min(Max, value)); }
         public int Max { get; set; } = 100;

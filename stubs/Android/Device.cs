@@ -162,6 +162,8 @@ namespace Android.App
         /// </summary>
         public static bool WaitIdle(int quietMs = 150, int timeoutMs = 20000)
         {
+            // On the UI thread (a WaitFor condition reading Screen) the running work itself is never idle: waiting would only block it.
+            if (IsUiThread) return false;
             var sw = Stopwatch.StartNew();
             while (sw.ElapsedMilliseconds < timeoutMs)
             {

@@ -480,6 +480,7 @@ namespace Android.App
                     }
                     continue;
                 }
+                if (name.EndsWith("TabItem") && parent is Google.Android.Material.Tabs.TabLayout tabs) { tabs.AddTab(tabs.NewTab().SetText(Device.ResolveText(context, Attrs(el)["text"]))); continue; } // a TabItem is no view: it adds a tab
                 var view = CreateView(context, el);
                 if (view is ViewGroup vg) InflateChildren(context, el, vg);
                 parent.AddView(view);

@@ -117,9 +117,11 @@ public static class SalesRoutes
                 if (a == null || a.CodAg != codAg)
                     return new { Success = false, Message = $"L'incaricata {(string)i["code"]} non appartiene al gruppo", BlockTratte = false };
                 var addr = (string)i["addressCode"];
+                if (string.IsNullOrWhiteSpace((string)i["addressNotes"])) // copied routes come without notes: keep those of the copied week
+                    i["addressNotes"] = c.S.Tratte.Where(t => t.CodAzi == c.Me.CodAzi && t.CodAg == codAg && t.Code == (string)i["code"] && t.AddressCode == addr && t.Week != week).OrderByDescending(t => t.Week).FirstOrDefault()?.AddressNotes;
                 if (!c.S.TratteCodici.Any(t => (string)t["Code"] == addr))
                     return new { Success = false, Message = $"Tratta sconosciuta per {a.Nome.Replace("  ", " ")}", BlockTratte = false };
-                if (addr == "ZZ" && string.IsNullOrWhiteSpace((string)i["addressNotes"]))
+                if (addr == "ZZ/ALTRO" && string.IsNullOrWhiteSpace((string)i["addressNotes"]))
                     return new { Success = false, Message = $"Indicare il luogo per {a.Nome.Replace("  ", " ")}", BlockTratte = false };
             }
             foreach (var i in incs)
@@ -221,6 +223,7 @@ public static class SalesRoutes
             double? lat = Num("Latitude", "Lat", "Latitudine"), lng = Num("Longitude", "Lng", "Longitudine"), distance = Num("DistanceFilter");
             int limit = (int)(Num("LimitResults") ?? 50);
             var months = Num("RecentFilterMonths");
+            if (distance < 0) distance = null; if (months < 0) months = null; if (limit < 0) limit = int.MaxValue; // -1 = no limit (AdvancedSearchViewModel)
             var tags = p.TryGetValue("TagList", out var tl) ? (tl is JArray a ? a.Select(t => t.ToString()) : tl.ToString().Split(',')).Select(t => t.Trim()).Where(t => t != "").ToList() : new List<string>();
             string prodotto = Text("ProdottoSelected"), famiglia = Text("FamigliaSelected");
             var codiciFamiglia = c.S.Prodotti.Where(x => (string)x["CodFamiglia"] == famiglia).Select(x => (string)x["CodArt"]).ToList();

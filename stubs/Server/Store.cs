@@ -262,9 +262,9 @@ public class Store
         Ordini.Add(J(new { ID = "o-00200-" + week, CodAzi = Company, CodInc = "00200", CodWeek = week, OrderState = "A", NumParty = 0, NumPartyWeek1 = 0, NumPartyWeek2 = 0, NumAppointments = 1, NumPresence = 0, Sales = 0m, Motivation = "", IsStateVisible = true, IsLoadingRow = false }));
         TratteCodici.Add(J(new { Code = "MI01", Desc = "Milano centro", Type = "R" }));
         TratteCodici.Add(J(new { Code = "MB01", Desc = "Monza e Brianza", Type = "R" }));
-        TratteCodici.Add(J(new { Code = "ZZ", Desc = "ALTRO", Type = "L" }));
+        TratteCodici.Add(J(new { Code = "ZZ/ALTRO", Desc = "ALTRO", Type = "L" }));
         Tratte.Add(new Tratta { CodAzi = Company, CodAg = "00100", Week = lastWeek, Code = "00200", Name = "VERDI  LUCIA", AddressCode = "MB01", AddressNotes = "", AddressType = "R", Status = "C", IsRegularAddress = true });
-        Tratte.Add(new Tratta { CodAzi = Company, CodAg = "00100", Week = lastWeek, Code = "00300", Name = "NERI  PAOLA", AddressCode = "ZZ", AddressNotes = "Fiera di Rho", AddressType = "L", Status = "C", IsRegularAddress = false });
+        Tratte.Add(new Tratta { CodAzi = Company, CodAg = "00100", Week = lastWeek, Code = "00300", Name = "NERI  PAOLA", AddressCode = "ZZ/ALTRO", AddressNotes = "Fiera di Rho", AddressType = "L", Status = "C", IsRegularAddress = false });
 
         // Notifications
         Notifiche.Add(J(new { notification_id = Guid.Parse("0a000000-0000-0000-0000-000000000001"), notification_icon = "info", notification_date = today.AddDays(-1).AddHours(9), notification_group = "GENERALE", notification_priority = "N", already_read = false, title = "Nuovo catalogo", short_text = "È disponibile il nuovo catalogo", body = "Il catalogo di stagione è disponibile nei Miei documenti.", notification_image_preview = "", notification_image = "", notification_type = "INFO", actions = new[] { new { action_id = Guid.Parse("0b000000-0000-0000-0000-000000000001"), main_action = true, action = "x/eventi/", action_name = "Apri", action_type = "2" } }, COD_INC = "00200", DELETED = false }));

@@ -579,12 +579,14 @@ namespace EldaTia.App.Core.Utilities
 
         public Task<List<Order>> GetOrdersItemsAsync(string codInc, int? take, int? skip)
         {
-            return Chiama<List<Order>>(nameof(GetOrdersItemsAsync), new { codInc, take, skip }, (List<Order>)null);
+            // Completes before returning, like the count: OrdersViewModel updates the list right after the fetch command.
+            return Task.FromResult(Chiama<List<Order>>(nameof(GetOrdersItemsAsync), new { codInc, take, skip }, (List<Order>)null).GetAwaiter().GetResult());
         }
 
         public Task<int> GetOrdersCountAsync(string codInc)
         {
-            return Chiama(nameof(GetOrdersCountAsync), new { codInc }, 0);
+            // Completes before returning: OrdersViewModel.InizializeOrders reads the count right after the count command.
+            return Task.FromResult(Chiama(nameof(GetOrdersCountAsync), new { codInc }, 0).GetAwaiter().GetResult());
         }
 
         public Task<Dictionary<bool, string>> EliminaOrdine(string codAzi, string codInc, string codWeek, bool onlyOrder)

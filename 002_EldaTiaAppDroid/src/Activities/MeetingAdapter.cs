@@ -12,51 +12,20 @@ using EldaTia.App.Droid.Adapter;
 namespace EldaTia.App.Droid.Activities
 {
     /// <summary>
-    /// Meetings: title, day and hour, type, supervisor and state. While a search is typed only
-    /// the matching meetings are listed; OnRefreshList asks the screen to redraw after the shown
-    /// list changed.
+    /// Meetings: title, day and hour, type, supervisor and state.
     /// </summary>
-    public class MeetingAdapter : BaseCellAdapter<Meeting>
+    public class MeetingAdapter : SearchableCellAdapter<Meeting>
     {
-        /// <summary>
-        /// The view model's list, kept by reference so meetings it adds show on the next redraw.
-        /// </summary>
-        private IList<Meeting> allItems;
-
-        public event Action OnRefreshList;
-
         public MeetingAdapter(Activity context, List<Meeting> items)
             : base(context, items)
         {
-            allItems = items;
         }
 
         /// <summary>
-        /// Keeps the meetings whose title, type, supervisor or date contain the text, which is
-        /// expected in lower case; empty or null text lists them all.
+        /// Keeps the meetings whose title, type, supervisor or date contain the text.
         /// </summary>
-        public void Search(string text)
-        {
-            if (string.IsNullOrEmpty(text))
-            {
-                items = allItems;
-            }
-            else
-            {
-                items = allItems.Where(x => new[] { x.Title, x.Type, x.Supervisor, x.Date.ToString("dd/MM/yyyy") }
-                    .Any(field => field != null && field.ToLower().Contains(text))).ToList();
-            }
-            OnRefreshList?.Invoke();
-        }
-
-        /// <summary>
-        /// Drops the search and lists every meeting again.
-        /// </summary>
-        public void RefreshList()
-        {
-            items = allItems;
-            OnRefreshList?.Invoke();
-        }
+        protected override bool Matches(Meeting x, string text) =>
+            new[] { x.Title, x.Type, x.Supervisor, x.Date.ToString("dd/MM/yyyy") }.Any(field => field != null && field.ToLower().Contains(text));
 
         public override View GetView(int position, View convertView, ViewGroup parent)
         {

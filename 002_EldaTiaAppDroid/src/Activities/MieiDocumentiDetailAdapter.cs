@@ -10,48 +10,20 @@ using EldaTia.App.Droid.Adapter;
 namespace EldaTia.App.Droid.Activities
 {
     /// <summary>
-    /// The files of a document folder: title, subtitle, last change and size. While a search is
-    /// typed only the matching files are listed; OnRefreshList asks the screen to redraw after the
-    /// shown list changed.
+    /// The files of a document folder: title, subtitle, last change and size.
     /// </summary>
-    public class MieiDocumentiDetailAdapter : BaseCellAdapter<MieiDocumenti>
+    public class MieiDocumentiDetailAdapter : SearchableCellAdapter<MieiDocumenti>
     {
-        private IList<MieiDocumenti> allItems;
-
-        public event Action OnRefreshList;
-
         public MieiDocumentiDetailAdapter(Activity context, List<MieiDocumenti> items)
             : base(context, items)
         {
-            allItems = items;
         }
 
         /// <summary>
-        /// Keeps the files whose title or subtitle contain the text, which is expected in lower
-        /// case; empty or null text lists them all.
+        /// Keeps the files whose title or subtitle contain the text.
         /// </summary>
-        public void Search(string text)
-        {
-            if (string.IsNullOrEmpty(text))
-            {
-                items = allItems;
-            }
-            else
-            {
-                items = allItems.Where(x => (x.Titolo != null && x.Titolo.ToLower().Contains(text))
-                    || (x.SottoTitolo != null && x.SottoTitolo.ToLower().Contains(text))).ToList();
-            }
-            OnRefreshList?.Invoke();
-        }
-
-        /// <summary>
-        /// Drops the search and lists every file again.
-        /// </summary>
-        public void RefreshList()
-        {
-            items = allItems;
-            OnRefreshList?.Invoke();
-        }
+        protected override bool Matches(MieiDocumenti x, string text) =>
+            (x.Titolo != null && x.Titolo.ToLower().Contains(text)) || (x.SottoTitolo != null && x.SottoTitolo.ToLower().Contains(text));
 
         public override View GetView(int position, View convertView, ViewGroup parent)
         {

@@ -10,50 +10,19 @@ using EldaTia.App.Droid.Adapter;
 namespace EldaTia.App.Droid.Activities
 {
     /// <summary>
-    /// Surveys the user administers: title, validity and number of recipients. While a search is
-    /// typed only the matching surveys are listed; OnRefreshList asks the screen to redraw after
-    /// the shown list changed.
+    /// Surveys the user administers: title, validity and number of recipients.
     /// </summary>
-    public class SurveyAdminAdapter : BaseCellAdapter<Survey>
+    public class SurveyAdminAdapter : SearchableCellAdapter<Survey>
     {
-        /// <summary>
-        /// The view model's list, kept by reference so surveys it loads show on the next redraw.
-        /// </summary>
-        private IList<Survey> allItems;
-
-        public event Action OnRefreshList;
-
         public SurveyAdminAdapter(Activity context, List<Survey> items)
             : base(context, items)
         {
-            allItems = items;
         }
 
         /// <summary>
-        /// Keeps the surveys whose title contains the text, which is expected in lower case; empty
-        /// or null text lists them all.
+        /// Keeps the surveys whose title contains the text.
         /// </summary>
-        public void Search(string text)
-        {
-            if (string.IsNullOrEmpty(text))
-            {
-                items = allItems;
-            }
-            else
-            {
-                items = allItems.Where(x => x.Title != null && x.Title.ToLower().Contains(text)).ToList();
-            }
-            OnRefreshList?.Invoke();
-        }
-
-        /// <summary>
-        /// Drops the search and lists every survey again.
-        /// </summary>
-        public void RefreshList()
-        {
-            items = allItems;
-            OnRefreshList?.Invoke();
-        }
+        protected override bool Matches(Survey x, string text) => x.Title != null && x.Title.ToLower().Contains(text);
 
         public override View GetView(int position, View convertView, ViewGroup parent)
         {

@@ -1,9 +1,5 @@
 using Android.App;
 using Android.Content;
-using Android.OS;
-using AndroidX.Core.App;
-using EldaTia.App.Droid.Activities;
-using EldaTia.App.Droid.Src.Messaging;
 
 namespace EldaTia.App.Droid.Src.Notifications
 {
@@ -18,31 +14,7 @@ namespace EldaTia.App.Droid.Src.Notifications
         {
             var reminder = IndividuazioniReminderModel.FromIntent(intent);
 
-            var notificationManager = (NotificationManager)context.GetSystemService(Context.NotificationService);
-            // Channels exist only from API 26; creating an existing channel again changes nothing.
-            if ((int)Build.VERSION.SdkInt >= 26)
-            {
-                notificationManager.CreateNotificationChannel(new NotificationChannel(JustFcmListenerService.CHANNEL, "canale notifica", NotificationImportance.High));
-            }
-
-            var openIntent = new Intent(context, typeof(MainJust));
-            openIntent.AddFlags(ActivityFlags.SingleTop);
-            // The lead id keys both the pending intent and the notification, so a second
-            // reminder for the same lead replaces the first one.
-            var requestCode = (reminder.IndividuazioneId ?? "").GetHashCode();
-            var flags = (int)Build.VERSION.SdkInt >= 31 ? PendingIntentFlags.UpdateCurrent | PendingIntentFlags.Immutable : PendingIntentFlags.UpdateCurrent;
-            var pendingIntent = PendingIntent.GetActivity(context, requestCode, openIntent, flags);
-
-            var notification = new NotificationCompat.Builder(context, JustFcmListenerService.CHANNEL)
-                .SetSmallIcon(Resource.Drawable.ic_stat_ic_justnotification)
-                .SetContentTitle(reminder.Title)
-                .SetContentText(reminder.Subtitle)
-                .SetAutoCancel(true)
-                .SetContentIntent(pendingIntent)
-                .SetPriority(NotificationCompat.PriorityHigh)
-                .Build();
-
-            notificationManager.Notify(requestCode, notification);
+            ReminderNotification.Show(context, reminder.IndividuazioneId, reminder.Title, reminder.Subtitle);
         }
     }
 }

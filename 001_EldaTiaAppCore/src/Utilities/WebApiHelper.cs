@@ -119,6 +119,16 @@ namespace EldaTia.App.Core.Utilities
             return Chiama(metodo, corpo, _ => fallimento, anonima);
         }
 
+        /// <summary>
+        /// Calls behind the fetchable lists (orders, customer purchases) complete before returning: the lists'
+        /// commands return at once and their callers read the count or the rows right after Execute
+        /// (e.g. OrdersViewModel.InizializeOrders). Those callers run off the UI thread.
+        /// </summary>
+        private static Task<T> Completa<T>(Task<T> chiamata)
+        {
+            return Task.FromResult(chiamata.GetAwaiter().GetResult());
+        }
+
         private T Leggi<T>(RestResponse risposta, Func<string, T> fallimento)
         {
             if (!risposta.IsSuccessStatusCode)
@@ -569,24 +579,22 @@ namespace EldaTia.App.Core.Utilities
 
         public Task<List<ClientItem>> GetCustomerPurchasedItems(Guid idCustomer, int? take, int? skip)
         {
-            return Chiama<List<ClientItem>>(nameof(GetCustomerPurchasedItems), new { idCustomer, take, skip }, (List<ClientItem>)null);
+            return Completa(Chiama<List<ClientItem>>(nameof(GetCustomerPurchasedItems), new { idCustomer, take, skip }, (List<ClientItem>)null));
         }
 
         public Task<int> GetCustomerPurchasedPartiesCountAsync(Guid idCustomer)
         {
-            return Chiama(nameof(GetCustomerPurchasedPartiesCountAsync), new { idCustomer }, 0);
+            return Completa(Chiama(nameof(GetCustomerPurchasedPartiesCountAsync), new { idCustomer }, 0));
         }
 
         public Task<List<Order>> GetOrdersItemsAsync(string codInc, int? take, int? skip)
         {
-            // Completes before returning, like the count: OrdersViewModel updates the list right after the fetch command.
-            return Task.FromResult(Chiama<List<Order>>(nameof(GetOrdersItemsAsync), new { codInc, take, skip }, (List<Order>)null).GetAwaiter().GetResult());
+            return Completa(Chiama<List<Order>>(nameof(GetOrdersItemsAsync), new { codInc, take, skip }, (List<Order>)null));
         }
 
         public Task<int> GetOrdersCountAsync(string codInc)
         {
-            // Completes before returning: OrdersViewModel.InizializeOrders reads the count right after the count command.
-            return Task.FromResult(Chiama(nameof(GetOrdersCountAsync), new { codInc }, 0).GetAwaiter().GetResult());
+            return Completa(Chiama(nameof(GetOrdersCountAsync), new { codInc }, 0));
         }
 
         public Task<Dictionary<bool, string>> EliminaOrdine(string codAzi, string codInc, string codWeek, bool onlyOrder)

@@ -15,12 +15,6 @@ namespace EldaTia.App.Droid.Activities
     /// </summary>
     public class OrdersAdapter : BaseAdapter<Order>
     {
-        /// <summary>
-        /// The list's commands return before the server answers and do not tell when they are done,
-        /// so the adapter watches the list for the answer, for at most this long.
-        /// </summary>
-        private const int LOAD_TIMEOUT_MS = 15000;
-
         private Activity context;
         private OrdersItemFetchableList orders;
         private bool fetching;
@@ -66,16 +60,12 @@ namespace EldaTia.App.Droid.Activities
             RefreshLoadedList(true);
             NotifyDataSetChanged();
 
-            Task.Run(async () =>
+            // The page is loaded off the UI thread; the fetch completes within Execute.
+            Task.Run(() =>
             {
                 try
                 {
-                    var loaded = orders.Items.Count;
                     orders.FetchItemsCommand.Execute(codInc);
-                    for (int waited = 0; orders.Items.Count == loaded && waited < LOAD_TIMEOUT_MS; waited += 100)
-                    {
-                        await Task.Delay(100);
-                    }
                 }
                 finally
                 {

@@ -17,12 +17,6 @@ namespace EldaTia.App.Droid.Adapter
     public class ClientItemsAdapter : BaseAdapter<ClientItemParty>
     {
         private const int ROW_PARTY = 0, ROW_ITEM = 1;
-        /// <summary>
-        /// The list's commands return before the server answers and do not tell when they are done,
-        /// so the adapter watches the list for the answer, for at most this long.
-        /// </summary>
-        private const int LOAD_TIMEOUT_MS = 15000;
-
         private Activity context;
         private ClientiItemPartyFetchableList fetchableList;
         private bool fetching;
@@ -50,13 +44,13 @@ namespace EldaTia.App.Droid.Adapter
         /// </summary>
         public void Initialize(string clienteId)
         {
-            Task.Run(async () =>
+            // Loaded off the UI thread; the count and the fetch complete within Execute.
+            Task.Run(() =>
             {
                 fetchableList.CountItemsCommand.Execute(clienteId);
-                await WaitFor(() => fetchableList.MaxLoadableItemsCount > 0);
                 if (fetchableList.MaxLoadableItemsCount > 0)
                 {
-                    await Fetch(clienteId);
+                    Fetch(clienteId);
                 }
             });
         }
@@ -70,16 +64,14 @@ namespace EldaTia.App.Droid.Adapter
             Task.Run(() => Fetch(clienteId));
         }
 
-        private async Task Fetch(string clienteId)
+        private void Fetch(string clienteId)
         {
             if (fetching)
                 return;
             fetching = true;
             try
             {
-                var loaded = fetchableList.Items.Count;
                 fetchableList.FetchItemsCommand.Execute(clienteId);
-                await WaitFor(() => fetchableList.Items.Count != loaded);
             }
             finally
             {
@@ -90,14 +82,6 @@ namespace EldaTia.App.Droid.Adapter
                 RefreshItems();
                 NotifyDataSetChanged();
             });
-        }
-
-        private static async Task WaitFor(Func<bool> done)
-        {
-            for (int waited = 0; !done() && waited < LOAD_TIMEOUT_MS; waited += 100)
-            {
-                await Task.Delay(100);
-            }
         }
 
         private void RefreshItems()

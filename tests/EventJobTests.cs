@@ -199,9 +199,10 @@ public class EventJobTests
         Fab("Scansiona");
         Assert.True(Device.WaitFor(() => Device.CurrentActivity is ScannerQRActivity));
         Device.WaitIdle();
+        int shown = Device.Messages.Count;
         Scan("ALTRA;" + cod);
-        Device.WaitIdle(500);
-        Assert.Contains("Codice non valido", Phone.Screen());
+        Assert.True(Device.WaitFor(() => Device.Messages.Skip(shown).Any(m => m.Text.Contains("Codice non valido"))),
+            "no refusal; company code \"" + EldaTia.App.Core.AppManager.Instance.SyncPropertiesJust.CodAzienda + "\"");
         Assert.Empty(Partecipanti(cod));
     }
 

@@ -226,10 +226,12 @@ namespace EldaTia.App.Core.ViewModels
         private void SetAdvancedSearchResult()
         {
             // Each result is looked up in the repository one by one, so this list holds as many
-            // customers as there are advanced search results.
+            // customers as there are advanced search results. The results are taken here: an
+            // earlier run of this task clears the flag, and the getter then empties the list.
+            var results = AdvancedSearchList.ToList();
             Task t = new Task(() =>
             {
-                ChangeClientList(AdvancedSearchList.Select(x => GetClienteFromAdvancedSearchCliente(x)).ToList());
+                ChangeClientList(results.Select(x => GetClienteFromAdvancedSearchCliente(x)).ToList());
                 applyOrder2List();
                 // Nearest and farthest are marked after ordering, so with the distance order they
                 // are the first and last items; fewer than two customers get no mark.

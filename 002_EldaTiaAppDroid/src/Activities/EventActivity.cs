@@ -24,7 +24,7 @@ namespace EldaTia.App.Droid.Activities
 		private EventInvitedAdapter adapterInvitedList;
 		private TextView filterText;
 		private LinearLayout contentFilter;
-		private bool _isInit, _needToShowAlert;
+		private bool _isInit, _needToShowAlert, _isResumed;
 		private string _title = string.Empty, _message = string.Empty, _buttonText = string.Empty;
 		private LanguageKeys.MessageType _messageType;
 		private static object locker = new object();
@@ -105,6 +105,7 @@ namespace EldaTia.App.Droid.Activities
 			base.OnResume();
 			ReloadTable();
 			_isInit = true;
+			_isResumed = true;
 			// Runs after the handler is attached so the filter button and label reflect the
 			// current filter even if it changed while paused.
 			setFilterFabAction();
@@ -120,6 +121,7 @@ namespace EldaTia.App.Droid.Activities
 		protected override void OnPause()
 		{
 			base.OnPause();
+			_isResumed = false;
 			ViewModel.OnAppNeedToSync -= ShowSyncButton;
 			ViewModel.OnApplyFilter -= setFilterFabAction;
 		}
@@ -277,11 +279,18 @@ namespace EldaTia.App.Droid.Activities
 
 		private void HandleSingleScanClosedAlert(string title, string message, LanguageKeys.MessageType messageType, string buttonText)
 		{
-			_title = title;
-			_message = message;
-			_messageType = messageType;
-			_buttonText = buttonText;
-			_needToShowAlert = true;
+			// The result arrives off the UI thread, often after this screen is back in front:
+			// then it is shown at once, otherwise OnResume shows it.
+			RunOnUiThread(() =>
+			{
+				_title = title;
+				_message = message;
+				_messageType = messageType;
+				_buttonText = buttonText;
+				_needToShowAlert = true;
+				if (_isResumed)
+					ShowAlert();
+			});
 		}
 
 		private void ShowAlert()

@@ -608,6 +608,15 @@ namespace Android.Views
         public SurfaceView(Context context) : base(context) { }
         public SurfaceView(Context context, IAttributeSet attrs) : base(context, attrs) { }
         public ISurfaceHolder Holder => holder;
+
+        bool created;
+        /// <summary>The surface is made when the view is shown on a window (its callbacks are told) and given up when the window goes.</summary>
+        internal void ShowSurface(bool shown)
+        {
+            if (created == shown) return;
+            created = shown;
+            foreach (var c in holder.Callbacks.ToList()) if (shown) c.SurfaceCreated(holder); else c.SurfaceDestroyed(holder);
+        }
     }
 }
 

@@ -82,6 +82,13 @@ namespace Android.App
 
         static View FindIn(View root, string idOrText)
         {
+            // inside a list the first part names a row (position or a text it shows)
+            if (root is AdapterView or AndroidX.RecyclerView.Widget.RecyclerView)
+            {
+                var parts = idOrText.Split('/', 2);
+                var row = RowView(root, parts[0]);
+                return parts.Length == 1 ? row : FindIn(row, parts[1]);
+            }
             int slash = idOrText.IndexOf('/');
             if (slash > 0) { var o = FindIn(root, idOrText.Substring(0, slash)); return o == null ? null : FindIn(o, idOrText.Substring(slash + 1)); }
             int id = Res.IdOf("id", idOrText);
@@ -94,25 +101,29 @@ namespace Android.App
 
         static View Need(string idOrText) => FindViewNow(idOrText) ?? throw new DeviceException($"No view \"{idOrText}\" on screen ({CurrentActivity?.GetType().Name ?? "no activity"})");
 
-        /// <summary>Taps a view (by id name or text): the click handlers run, then the device settles. False if nothing handled the tap.</summary>
+        /// <summary>
+        /// Taps a view (by id name or text; "list/row/view" for a view inside a list's row): the click handlers run, then the device settles.
+        /// False if nothing handled the tap.
+        /// </summary>
         public static bool Tap(string idOrText)
         {
-            bool handled = HostRun(() =>
-            {
-                var v = Need(idOrText);
-                if (!v.Enabled) { Note("tap on disabled " + Label(v)); return false; }
-                if (v.Focusable) SetFocus(v);
-                // a finger on a view that handles no tap lands on the first view inside it that does
-                if (!v.HasOnClickListeners && v is not CompoundButton && v is ViewGroup) v = ShownViews(v).FirstOrDefault(x => x.HasOnClickListeners && x.Enabled) ?? v;
-                // …and one on a plain view that handles no tap reaches the nearest view around it that does
-                else if (!v.HasOnClickListeners && v is not CompoundButton) for (var up = v.Parent as View; up != null; up = up.Parent as View) if (up.HasOnClickListeners) { v = up; break; }
-                Note("tap " + Label(v));
-                if (v is AndroidX.AppCompat.View.Menu.ActionMenuItemView mi && mi.ItemData != null && v.Parent is View p && p.Parent is AndroidX.AppCompat.Widget.Toolbar tb)
-                    return tb.PerformMenuItemClick(mi.ItemData);
-                return v.PerformClick();
-            });
+            bool handled = HostRun(() => Click(Need(idOrText)));
             WaitIdle();
             return handled;
+        }
+
+        static bool Click(View v)
+        {
+            if (!v.Enabled) { Note("tap on disabled " + Label(v)); return false; }
+            if (v.Focusable) SetFocus(v);
+            // a finger on a view that handles no tap lands on the first view inside it that does
+            if (!v.HasOnClickListeners && v is not CompoundButton && v is ViewGroup) v = ShownViews(v).FirstOrDefault(x => x.HasOnClickListeners && x.Enabled) ?? v;
+            // …and one on a plain view that handles no tap reaches the nearest view around it that does
+            else if (!v.HasOnClickListeners && v is not CompoundButton) for (var up = v.Parent as View; up != null; up = up.Parent as View) if (up.HasOnClickListeners) { v = up; break; }
+            Note("tap " + Label(v));
+            if (v is AndroidX.AppCompat.View.Menu.ActionMenuItemView mi && mi.ItemData != null && v.Parent is View p && p.Parent is AndroidX.AppCompat.Widget.Toolbar tb)
+                return tb.PerformMenuItemClick(mi.ItemData);
+            return v.PerformClick();
         }
 
         /// <summary>Long-presses a view.</summary>
@@ -210,6 +221,32 @@ namespace Android.App
             return handled;
         }
 
+        /// <summary>Swipes a row of a list to the left (finger down, moved, lifted on the row) and taps the item of the menu it opened, by its text.</summary>
+        public static bool Swipe(string listIdOrText, string row, string menuItem)
+        {
+            bool handled = HostRun(() =>
+            {
+                var rowView = RowView(Need(listIdOrText), row);
+                Note($"swipe row {row} of {listIdOrText}");
+                foreach (var (action, x) in new[] { (MotionEventActions.Down, 0.8f), (MotionEventActions.Move, 0.2f), (MotionEventActions.Up, 0.2f) })
+                    rowView.DispatchTouch(new MotionEvent(action, ScreenWidth * x, 0));
+                return Click(FindIn(rowView, menuItem) ?? throw new DeviceException($"No \"{menuItem}\" in the row's swipe menu"));
+            });
+            WaitIdle();
+            return handled;
+        }
+
+        /// <summary>A row of a list as its adapter makes it, by position or by a text it shows.</summary>
+        static View RowView(View list, string row)
+        {
+            if (list is AdapterView av) return av.RawAdapter.GetView(RowIndex(av, row), null, av);
+            var rv = (AndroidX.RecyclerView.Widget.RecyclerView)list;
+            var ad = rv.GetAdapter() ?? throw new DeviceException("The list has no adapter");
+            int i = int.TryParse(row, out var n) ? n : Enumerable.Range(0, ad.ItemCount).FirstOrDefault(p => RowText(ad.Row(rv, p).ItemView).Contains(row, StringComparison.OrdinalIgnoreCase), -1);
+            if (i < 0 || i >= ad.ItemCount) throw new DeviceException($"No row \"{row}\" in {Label(rv)}");
+            return ad.Row(rv, i).ItemView;
+        }
+
         static int RowIndex(AdapterView av, string row)
         {
             if (int.TryParse(row, out var i)) return i;
@@ -287,6 +324,88 @@ namespace Android.App
                 if (!a.OnKeyDown(Keycode.Back, new KeyEvent(KeyEventActions.Down, Keycode.Back))) a.OnBackPressed();
             });
             WaitIdle();
+        }
+
+        // ------------------------------------------------------------------ the user's other acts: camera, phone, pushes, pickers, web pages
+
+        /// <summary>Holds a code (a QR code's text) in front of the running camera: its detector hands it to its processor, off the UI thread as camera frames come.</summary>
+        public static void Scan(string code)
+        {
+            var detector = Android.Gms.Vision.CameraSource.Running?.Detector ?? throw new DeviceException("No camera is scanning");
+            var items = new Android.Util.SparseArray();
+            items.Put(0, new Android.Gms.Vision.Barcodes.Barcode(code));
+            Note("scan " + code);
+            OffUiThread(() => detector.Processor?.ReceiveDetections(new Android.Gms.Vision.Detector.Detections(items)));
+        }
+
+        /// <summary>Runs a call the way a worker thread of the phone makes it (camera frames, the page's bridge); the app's exceptions are recorded in Errors.</summary>
+        static object OffUiThread(Func<object> call)
+        {
+            object result = null;
+            System.Threading.Tasks.Task.Run(() => { try { result = call(); } catch (Exception ex) { ReportError(ex); } }).Wait();
+            WaitIdle();
+            return result;
+        }
+        static void OffUiThread(Action call) => OffUiThread(() => { call(); return null; });
+
+        /// <summary>Taps a posted notification by its title.</summary>
+        public static void TapNotification(string title)
+        {
+            int id; lock (Notifications) id = Notifications.FirstOrDefault(n => Same(n.Value.Title, title), new(-1, null)).Key;
+            if (id < 0) throw new DeviceException($"No notification \"{title}\"");
+            TapNotification(id);
+        }
+
+        /// <summary>Puts a contact with a phone number in the phone's address book (the contacts provider's tables).</summary>
+        public static void AddContact(string name, string phone)
+        {
+            var contacts = ContentTables.GetOrAdd("content://com.android.contacts/contacts", _ => new ContentTable("_id", "display_name", "has_phone_number"));
+            var phones = ContentTables.GetOrAdd("content://com.android.contacts/data/phones", _ => new ContentTable("contact_id", "data1"));
+            lock (contacts)
+            {
+                var id = (contacts.Rows.Count + 1).ToString(CultureInfo.InvariantCulture);
+                contacts.Rows.Add(new object[] { id, name, "1" });
+                phones.Rows.Add(new object[] { id, phone });
+            }
+        }
+
+        /// <summary>Answers the open picker: a contact of the address book by name, or else a file (a gallery image) by its path.</summary>
+        public static void Pick(string contactOrFile)
+        {
+            object[] contact = null;
+            if (ContentTables.TryGetValue("content://com.android.contacts/contacts", out var contacts)) lock (contacts) contact = contacts.Rows.FirstOrDefault(r => Same(r[1]?.ToString(), contactOrFile));
+            var uri = contact != null ? "content://com.android.contacts/contacts/" + contact[0]
+                : System.IO.File.Exists(contactOrFile) ? "file://" + System.IO.Path.GetFullPath(contactOrFile)
+                : throw new DeviceException($"No contact or file \"{contactOrFile}\"");
+            Note("pick " + uri);
+            AnswerExternal(Result.Ok, new Intent().SetData(Android.Net.Uri.Parse(uri)));
+        }
+
+        /// <summary>
+        /// The web page on screen calls a method of its bridge (by its exported name, e.g. "closeWebView"), as the page's script does,
+        /// on the bridge's thread; arguments are converted from text (invariant culture). Returns what the method returns.
+        /// </summary>
+        public static string Page(string method, params string[] args)
+        {
+            var (bridge, m) = Run(() => ScreenRoots().SelectMany(ShownViews).OfType<Android.Webkit.WebView>().SelectMany(w => w.JavascriptInterfaces.Values)
+                .Select(b => (b, m: BridgeMethod(b, method))).FirstOrDefault(x => x.m != null));
+            if (m == null) throw new DeviceException($"No web page on screen offers \"{method}\"");
+            var ps = m.GetParameters();
+            if (ps.Length != args.Length) throw new DeviceException($"{method} takes {ps.Length} arguments");
+            var values = ps.Select((p, i) => Convert.ChangeType(args[i], p.ParameterType, CultureInfo.InvariantCulture)).ToArray();
+            Note($"page calls {method}({string.Join(", ", args)})");
+            return OffUiThread(() => m.Invoke(bridge, values))?.ToString();
+        }
+
+        static System.Reflection.MethodInfo BridgeMethod(object bridge, string name) => bridge.GetType().GetMethods().FirstOrDefault(m =>
+            m.GetCustomAttributes(typeof(Android.Webkit.JavascriptInterfaceAttribute), true).Length > 0
+            && (Same((m.GetCustomAttributes(typeof(Java.Interop.ExportAttribute), true).FirstOrDefault() as Java.Interop.ExportAttribute)?.Name, name) || Same(m.Name, name)));
+
+        /// <summary>A web view's line: its address and the data its bridge hands the page (getAppData).</summary>
+        static string WebLine(Android.Webkit.WebView w)
+        {
+            var data = w.JavascriptInterfaces.Values.Select(b => BridgeMethod(b, "getAppData") is { } m && m.GetParameters().Length == 0 ? m.Invoke(b, null) as string : null).FirstOrDefault(d => !string.IsNullOrEmpty(d));
+            return "url " + Quote(w.Url) + (data != null ? " appData " + Quote(data) : "");
         }
 
         // ------------------------------------------------------------------ printing the screen
@@ -394,6 +513,7 @@ namespace Android.App
                 AndroidX.AppCompat.Widget.Toolbar tb => ((tb.Title != null ? Quote(tb.Title) + " " : "") + (tb.Menu.HasVisibleItems ? "menu: " + string.Join(", ", ((MenuBuilder)tb.Menu).AllItems().Where(i => i.IsVisible).Select(ItemLabel)) : "")).Trim() is { Length: > 0 } t ? t : null,
                 Google.Android.Material.Tabs.TabLayout tl => "tabs: " + string.Join(", ", tl.Tabs.Select(t => (t.IsSelected ? "*" : "") + t.Text)),
                 Google.Android.Material.TextField.TextInputLayout til => til.Error != null ? "error " + Quote(til.Error) : null,
+                Android.Webkit.WebView w => WebLine(w),
                 _ => v.ScreenText,
             };
             var n = v.Id > 0 ? Res.NameOf(v.Id) : null;

@@ -474,6 +474,7 @@ namespace Android.App
             if (!r.Started || r.Stopped) return;
             if (!r.Activity.IsFinishing) r.Activity.PerformSaveInstanceState(new Bundle());
             r.Activity.PerformStop();
+            foreach (var sv in r.Activity.DecorView.Descendants().OfType<SurfaceView>().ToList()) sv.ShowSurface(false);
             r.Stopped = true;
             Lifecycle(r.Activity, c => c.OnActivityStopped(r.Activity));
         }
@@ -565,6 +566,7 @@ namespace Android.App
             {
                 if (v.Width == 0 && v.Height == 0) v.Layout(0, 0, ScreenWidth, 0);
                 v.ViewTreeObserver.DispatchGlobalLayout();
+                if (v is SurfaceView sv) sv.ShowSurface(v.IsShown);
             }
         }
 

@@ -128,7 +128,7 @@ namespace Google.Android.Material.Snackbar
         {
             var ctx = anchor?.Context ?? Device.CurrentActivity;
             View = new SnackbarLayout(ctx) { LayoutParameters = new FrameLayout.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent, GravityFlags.Bottom) };
-            message = new TextView(ctx) { Id = Device.IdFromReference("@+id/material_snackbar_message_text"), Text = text };
+            message = new TextView(ctx) { Id = Device.IdFromReference("@+id/snackbar_text"), Text = text };
             ((ViewGroup)View).AddView(message);
             Duration = duration;
         }

@@ -264,7 +264,7 @@ namespace EldaTia.App.Droid.Activities
                     view.SetBackgroundResource(Resource.Drawable.bg_error_message);
                     break;
             }
-            TextView snackbarTextView = (TextView)view.FindViewById(Resource.Id.material_snackbar_message_text);
+            TextView snackbarTextView = (TextView)view.FindViewById(Resource.Id.snackbar_text);
             snackbarTextView.SetMaxLines(5);
             snackbarTextView.SetTextColor(new Android.Graphics.Color(ContextCompat.GetColor(this, Resource.Color.pure_white)));
             if (duration != null)

@@ -88,12 +88,45 @@ namespace EldaTia.App.Droid.Src.Fragments
         }
 
         /// <summary>
-        /// A picture needs a capture session on the back camera. This phone offers none to the app,
-        /// so the shot is reported as a camera error and the activity offers its fallback.
+        /// Takes a picture with the back camera; a camera that cannot be opened is reported as a
+        /// camera error and the activity offers its fallback.
         /// </summary>
         private void TakePicture()
         {
-            OnCameraError?.Invoke();
+            try
+            {
+                var camera = Android.Hardware.Camera.Open();
+                camera.TakePicture(null, null, new PictureTaken(this));
+            }
+            catch (Exception)
+            {
+                OnCameraError?.Invoke();
+            }
+        }
+
+        /// <summary>
+        /// The picture goes to a temporary file whose Uri is handed back to the documents screen
+        /// as RESULT_OK; that screen deletes the file once the photo is saved.
+        /// </summary>
+        private class PictureTaken : Java.Lang.Object, Android.Hardware.Camera.IPictureCallback
+        {
+            private CameraNewApiFragment fragment;
+
+            public PictureTaken(CameraNewApiFragment fragment)
+            {
+                this.fragment = fragment;
+            }
+
+            public void OnPictureTaken(byte[] data, Android.Hardware.Camera camera)
+            {
+                camera.Release();
+                var path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "documento_" + Guid.NewGuid().ToString("N") + ".jpg");
+                System.IO.File.WriteAllBytes(path, data);
+                var result = new Intent();
+                result.SetData(Android.Net.Uri.Parse("file://" + path));
+                fragment.Activity.SetResult(Result.Ok, result);
+                fragment.Activity.Finish();
+            }
         }
 
         /// <summary>

@@ -1,12 +1,27 @@
-// Stands in for Android (Android.Hardware camera, Camera2 and its Params): a back camera that only holds its settings.
+// Stands in for Android (Android.Hardware camera, Camera2 and its Params): a back camera that holds its settings and takes blank pictures.
 using System.Collections.Generic;
 
 namespace Android.Hardware
 {
-    /// <summary>The old camera API: parameters are kept, nothing is captured.</summary>
+    /// <summary>The old camera API: parameters are kept; a picture is a blank frame of the back camera.</summary>
     public class Camera : Java.Lang.Object
     {
         Parameters parameters = new Parameters();
+
+        public static Camera Open() => new Camera();
+
+        /// <summary>Takes a picture: the stand-in sensor sees a blank 640×480 frame, handed encoded to the jpeg callback on the UI thread.</summary>
+        public void TakePicture(IShutterCallback shutter, IPictureCallback raw, IPictureCallback jpeg)
+        {
+            var picture = new System.IO.MemoryStream();
+            Android.Graphics.Bitmap.CreateBitmap(640, 480, Android.Graphics.Bitmap.Config.Argb8888).Compress(Android.Graphics.Bitmap.CompressFormat.Jpeg, 90, picture);
+            Android.App.Device.Post(() => { shutter?.OnShutter(); jpeg?.OnPictureTaken(picture.ToArray(), this); });
+        }
+
+        public void Release() { }
+
+        public interface IShutterCallback { void OnShutter(); }
+        public interface IPictureCallback { void OnPictureTaken(byte[] data, Camera camera); }
 
         /// <summary>A copy of the current settings, as Android hands out.</summary>
         public Parameters GetParameters() => new Parameters { FlashMode = parameters.FlashMode };

@@ -1,6 +1,8 @@
-// Stands in for Google Play Services (Android.Gms.Maps + Model, Android.Gms.Tasks, Android.Gms.Vision + Barcodes): maps, camera and detector hold their state; tasks are complete when handed out.
+// Stands in for Google Play Services (Android.Gms.Maps + Model, Android.Gms.Tasks, Android.Gms.Vision + Barcodes): maps, camera and detector hold their state (a map shows as a view that takes taps); tasks are complete when handed out.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
 using Android.Gms.Maps.Model;
 
 namespace Android.Gms.Maps
@@ -18,6 +20,20 @@ namespace Android.Gms.Maps
         public static SupportMapFragment NewInstance() => new SupportMapFragment();
 
         public void GetMapAsync(IOnMapReadyCallback callback) => callback.OnMapReady(Map);
+
+        public override Android.Views.View OnCreateView(Android.Views.LayoutInflater inflater, Android.Views.ViewGroup container, Android.OS.Bundle savedInstanceState) => new MapView(Activity, Map);
+    }
+
+    /// <summary>The map on screen: a tap raises the map's click at the camera's target; the screen print lists its markers.</summary>
+    sealed class MapView : Android.Widget.FrameLayout
+    {
+        readonly GoogleMap map;
+        public MapView(Android.Content.Context context, GoogleMap map) : base(context)
+        {
+            this.map = map;
+            Click += (s, e) => map.PerformMapClick(map.CameraPosition.Target);
+        }
+        internal override string ScreenText => "markers: " + string.Join(", ", map.Markers.Select(m => $"\"{m.Title}\" " + string.Format(CultureInfo.InvariantCulture, "{0:0.######},{1:0.######}", m.Position.Latitude, m.Position.Longitude)));
     }
 
     /// <summary>A map that remembers its markers, camera and settings; nothing is drawn.</summary>
@@ -208,9 +224,12 @@ namespace Android.Gms.Vision
         public bool AutoFocusEnabled { get; }
         public bool IsRunning { get; private set; }
 
-        /// <summary>Starts the preview on the surface; no frames come from the stand-in camera.</summary>
-        public CameraSource Start(Android.Views.ISurfaceHolder surfaceHolder) { IsRunning = true; return this; }
-        public void Stop() => IsRunning = false;
+        /// <summary>The camera whose preview runs now: what is held in front of it reaches its detector (Device.Scan).</summary>
+        internal static CameraSource Running { get; private set; }
+
+        /// <summary>Starts the preview on the surface; frames come only when the host holds a code in front of it.</summary>
+        public CameraSource Start(Android.Views.ISurfaceHolder surfaceHolder) { IsRunning = true; Running = this; return this; }
+        public void Stop() { IsRunning = false; if (Running == this) Running = null; }
 
         public class Builder : Java.Lang.Object
         {

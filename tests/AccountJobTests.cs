@@ -354,7 +354,7 @@ public class AccountJobTests
         Assert.True((bool)notifica["already_read"]);
 
         // The row's bin icon deletes it.
-        Device.Run(() => NotificationRow(title).FindViewById(Resource.Id.notificationDeleteButton).PerformClick());
+        Device.Tap($"notification_recyclerview_element_list/{title}/notificationDeleteButton");
         Device.WaitFor(() => NotificationRow(title) == null);
         Assert.True((bool)notifica["DELETED"]);
         Assert.DoesNotContain(title, Screen());
@@ -378,7 +378,7 @@ public class AccountJobTests
         var pageActivity = Device.CurrentActivity;
         Device.Back();
         Assert.Contains("window.AppBack()", web.ScriptsRun);
-        Device.Run(() => ((EldaTia.App.Droid.Src.Utilities.JavaScriptInterface)web.JavascriptInterfaces["AppHandler"]).CloseWebView());
+        Device.Page("closeWebView");
         Device.WaitFor(() => Device.CurrentActivity != pageActivity);
         Assert.NotSame(pageActivity, Device.CurrentActivity);
     }

@@ -134,16 +134,11 @@ public class CustomerJobTests
         var surname = "Edit" + Unique();
         var mobile = Mobile();
         var cliente = SavedCustomer(surname, mobile);
-        var contacts = new Device.ContentTable("_id", "display_name", "has_phone_number");
-        contacts.Rows.Add(new object[] { "77", "Ada " + surname, "1" });
-        var phones = new Device.ContentTable("contact_id", "data1");
-        phones.Rows.Add(new object[] { "77", mobile });
-        Device.ContentTables["content://com.android.contacts/contacts"] = contacts;
-        Device.ContentTables["content://com.android.contacts/data/phones"] = phones;
+        Device.AddContact("Ada " + surname, mobile);
         OpenCustomerChooser();
 
         Device.Tap("buttonContactsSearch");
-        Device.AnswerExternal(Result.Ok, new Android.Content.Intent().SetData(Android.Net.Uri.Parse("content://com.android.contacts/contacts/77")));
+        Device.Pick("Ada " + surname);
         Assert.IsType<CreateEditClienteActivity>(Device.CurrentActivity);
         Assert.Contains(surname, Phone.Screen());
 

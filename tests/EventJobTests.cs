@@ -89,16 +89,8 @@ public class EventJobTests
             Device.AnswerDialog("OK");
     }
 
-    /// <summary>Feeds a code to the open scanner the way the camera's barcode detector does.</summary>
-    static void Scan(string code)
-    {
-        var activity = (ScannerQRActivity)Device.CurrentActivity;
-        var detector = (Android.Gms.Vision.Detector)typeof(ScannerQRActivity).GetField("barcodeDetector", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(activity);
-        var items = new Android.Util.SparseArray();
-        items.Put(0, new Android.Gms.Vision.Barcodes.Barcode(code));
-        Device.Run(() => detector.Processor.ReceiveDetections(new Android.Gms.Vision.Detector.Detections(items)));
-        Device.WaitIdle();
-    }
+    /// <summary>Holds a code in front of the open scanner's camera.</summary>
+    static void Scan(string code) => Device.Scan(code);
 
     static List<EventoPartecipanti> Partecipanti(Guid codEvento) =>
         DBRepository.DBEventoPartecipantiRepo.GetItems().Where(p => p.COD_EVENTO == codEvento).ToList();
@@ -252,6 +244,23 @@ public class EventJobTests
         Assert.Contains("Il nome non è valido", Phone.Screen());
         Assert.True(Device.CurrentActivity is RecruitmentDataActivity);
         Assert.DoesNotContain(DBRepository.DBReclutamentoRepo.GetItems(), r => r.COGNOME == surname.ToUpper());
+    }
+
+    // 65: a document photographed with the phone's camera is kept for the recruit
+    [Fact]
+    public void PhotographDocument_KeepsThePhotoForTheRecruit()
+    {
+        var surname = "Test" + Letters();
+        NewRecruitment("Anna", surname, "3401234569");
+        Assert.True(Device.WaitFor(() => Device.CurrentActivity is RecruitamentGridDocumentsActivity));
+        Device.WaitIdle();
+        DismissDialogs();
+        Device.TapItem("documentsGridView", "Carta d'identità");
+        Device.Tap("Scatta");
+        Assert.True(Device.WaitFor(() => Device.CurrentActivity is RecruitamentGridDocumentsActivity));
+        var rec = DBRepository.DBReclutamentoRepo.GetItems().Single(r => r.COGNOME == surname.ToUpper());
+        var doc = DBRepository.DBReclutamentiDocumentoRepo.GetItem(rec.COD_AZI, rec.GUID_RECLUTAMENTO, "CI");
+        Assert.True(File.Exists(Path.Combine(EldaTia.App.Core.AppManager.Instance.FileHelper.GetRecruitmentsPath(), doc.PATH_IMAGE)));
     }
 
     // 63

@@ -180,11 +180,7 @@ public class LeadJobTests
     public void Lead_on_map()
     {
         OpenLead("Carla Moretti");
-        var detail = (IndiDetailActivity)Device.CurrentActivity;
-        var map = Device.Run(() => (Android.Gms.Maps.SupportMapFragment)detail.SupportFragmentManager.FindFragmentById(EldaTia.App.Droid.Resource.Id.map));
-        Assert.NotNull(map);
-        Device.Run(() => map.Map.PerformMapClick(new Android.Gms.Maps.Model.LatLng(45.58, 9.27)));
-        Device.WaitIdle();
+        Device.Tap("map");
         Assert.IsType<IndiDetailMapActivity>(Device.CurrentActivity);
         Show();
         Device.Tap("btn_open_map");
@@ -277,7 +273,7 @@ public class LeadJobTests
         lock (Device.Notifications) Device.Notifications.Clear();
         Device.ReceiveMessage(new Dictionary<string, string> { ["message"] = payload.ToString() });
         Assert.True(Device.WaitFor(() => { lock (Device.Notifications) return Device.Notifications.ContainsKey(0); }));
-        Device.TapNotification(0);
+        Device.TapNotification("Sondaggio in corso");
         Show();
         Assert.True(Device.WaitFor(() => Device.CurrentActivity is SurveyActivity));
     }

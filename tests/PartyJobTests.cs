@@ -222,6 +222,23 @@ public class PartyJobTests
         Assert.Empty(Device.Errors);
     }
 
+    // Job 43: a guest swiped open and removed, after the confirmation, leaves the party.
+    [Fact]
+    public void RemoveParticipant_BySwipe()
+    {
+        var host = SavedCustomer("Rem" + Unique());
+        var guest = SavedCustomer("Guest" + Unique());
+        var party = SavedParty(host, "CURRENT");
+        Db.PartyPartecipanteRepo.Insert(new PartyPartecipante { PartyId = party.Id, ClienteId = guest.Id });
+        OpenPartyDetail(party, host.Cognome);
+
+        Device.Swipe("partecipantsList", guest.Cognome, "Elimina ordine");
+        Device.AnswerDialog("positive");
+        Assert.DoesNotContain(Db.PartyRepo.GetPartyPartecipantiWithRawQuery(party.Id), p => p.ClienteId == guest.Id);
+        Assert.True(Device.WaitFor(() => !Phone.Screen().Contains(guest.Cognome)));
+        Assert.Empty(Device.Errors);
+    }
+
     // Job 44: the proposal page for a participant gets her data; the total it reports is kept on her; deleting the proposal clears it here and on the server.
     [Fact]
     public void OrderProposal_TotalKeptThenDeleted()
@@ -234,11 +251,10 @@ public class PartyJobTests
         Assert.IsType<PropostaOrdineActivity>(Device.CurrentActivity);
         var (view, page) = WebPage("vistaWeb");
         Assert.Equal(TestServer.BaseUrl + "web//#/order-proposal", view.Url);
-        Assert.Contains($"\"partyId\": \"{party.Id}\"", page.GetAppData());
-        Assert.Contains($"\"idPartecipante\": \"{host.Id}\"", page.GetAppData());
-        page.TotalOrderRetrieved("42.50");
-        page.CloseWebView();
-        Device.WaitIdle();
+        Assert.Contains($"\"partyId\": \"{party.Id}\"", Device.Page("getAppData"));
+        Assert.Contains($"\"idPartecipante\": \"{host.Id}\"", Device.Page("getAppData"));
+        Device.Page("totalOrderRetrieved", "42.50");
+        Device.Page("closeWebView");
 
         var row = Assert.Single(Db.PartyRepo.GetPartyPartecipantiWithRawQuery(party.Id));
         Assert.Equal(42.5f, row.TotalOrder);
@@ -267,9 +283,8 @@ public class PartyJobTests
         Assert.IsType<ConfermaOrdiniActivity>(Device.CurrentActivity);
         var (view, page) = WebPage("webViewPuro");
         Assert.Equal(TestServer.BaseUrl + "web//#/confirm-orders", view.Url);
-        Assert.Contains("\"codInc\": \"00100\"", page.GetAppData());
-        page.CloseWebView();
-        Device.WaitIdle();
+        Assert.Contains("\"codInc\": \"00100\"", Device.Page("getAppData"));
+        Device.Page("closeWebView");
         Assert.IsType<MainJust>(Device.CurrentActivity);
         Assert.Empty(Device.Errors);
     }
@@ -355,12 +370,7 @@ public class PartyJobTests
         Assert.IsType<TratteListActivity>(Device.CurrentActivity);
         Assert.True(Device.WaitFor(() => Phone.Screen().Contains("VERDI LUCIA")), Phone.Screen());
         Device.TapItem("listTratte", "VERDI LUCIA");
-        Device.Run(() =>
-        {
-            var routes = (Android.Widget.ListView)Device.FindView("listSelectTratte");
-            routes.Adapter.GetView(0, null, routes).FindViewById(EldaTia.App.Droid.Resource.Id.trattaButton).PerformClick(); // "Milano centro"
-        });
-        Device.WaitIdle();
+        Device.Tap("listSelectTratte/0/trattaButton"); // "Milano centro"
         Assert.True(Device.WaitFor(() => Phone.Screen().Contains("Indirizzo: Milano centro")), Phone.Screen());
         Device.Tap("confirmTratte");
         if (Device.TopDialog != null) Device.AnswerDialog("positive");

@@ -55,8 +55,7 @@ public class EventJobTests
         Device.Tap(action);
     }
 
-    /// <summary>A new event, created through the view model the app's navigation builds for "Nuovo evento"
-    /// (EventDetailEditViewModel has no activity, so the tap finds no screen to open).</summary>
+    /// <summary>A new event, created through the view model the app's navigation builds for "Nuovo evento".</summary>
     static (EventDetailEditViewModel vm, List<string> alerts) NewEventViewModel()
     {
         var vm = (EventDetailEditViewModel)Mvx.IoCProvider.IoCConstruct(typeof(EventDetailEditViewModel));
@@ -204,6 +203,105 @@ public class EventJobTests
         Assert.True(Device.WaitFor(() => Device.Messages.Skip(shown).Any(m => m.Text.Contains("Codice non valido"))),
             "no refusal; company code \"" + EldaTia.App.Core.AppManager.Instance.SyncPropertiesJust.CodAzienda + "\"");
         Assert.Empty(Partecipanti(cod));
+    }
+
+    static bool OnServer(Func<Newtonsoft.Json.Linq.JObject, bool> partecipante)
+    {
+        lock (TestServer.Store.Gate)
+            return TestServer.Store.Partecipanti.Any(partecipante);
+    }
+
+    // 52: the event screen, from the events list to the server
+    [Fact]
+    public void CreateEventOnItsScreen_AppearsInTheListAndReachesTheServer()
+    {
+        HomeSynced();
+        var title = "Evento " + Guid.NewGuid().ToString("N")[..6];
+        OpenEvents();
+        Fab("Nuovo evento");
+        Assert.True(Device.WaitFor(() => Device.CurrentActivity is EventDetailEditActivity));
+        Device.WaitIdle();
+        Device.Type("et_event_title", title);
+        Device.Tap("et_event_date");
+        Device.AnswerDialog(DateTime.Today.AddDays(4).ToString("yyyy-MM-dd"));
+        Device.Tap("et_event_hour");
+        Device.AnswerDialog("18:30");
+        Device.Type("sp_event_type", "Riunione di gruppo");
+        Device.Type("sp_event_hotel", "Hotel Lago");
+        Device.PickMenu("action_save");
+        Assert.True(Device.WaitFor(() => Device.CurrentActivity is EventActivity));
+        Assert.Contains(title, Phone.Screen());
+        Device.TapItem("list_view", title);
+        Assert.True(Device.WaitFor(() => Device.CurrentActivity is EventDetailActivity));
+        Device.WaitIdle();
+        DismissDialogs();
+        Fab("Invia invito");
+        Assert.True(Device.WaitFor(() =>
+        {
+            lock (TestServer.Store.Gate)
+                return TestServer.Store.Eventi.Any(e => (string)e["TITOLO"] == title && (string)e["COD_HOTEL"] == "HTL02" && Api.D(e["DATA"]) == DateTime.Today.AddDays(4).AddHours(18.5));
+        }));
+    }
+
+    // 55: the organiser scans a badge at her event (already sent); it reaches the server with the counters refresh
+    [Fact]
+    public void ScanBadgeAtMyEvent_ReachesTheServerWithTheCountersRefresh()
+    {
+        HomeSynced();
+        var ev = CreateEvent("Evento " + Guid.NewGuid().ToString("N")[..6]);
+        OpenEvent(ev.TITOLO);
+        DismissDialogs();
+        Fab("Invia invito");
+        Assert.True(Device.WaitFor(() => DBRepository.DBEventoRepo.GetItem(ev.COD_AZI, ev.COD_EVENTO.Value).COD_EVENTO_SERVER != null));
+        Device.WaitIdle();
+        Fab("Scansiona");
+        Assert.True(Device.WaitFor(() => Device.CurrentActivity is ScannerQRActivity));
+        Device.WaitIdle();
+        Scan("00250 GIALLI SARA");
+        Assert.True(Device.WaitFor(() => Partecipanti(ev.COD_EVENTO.Value).Any(p => p.COD_INC == "00250")));
+        Device.Back();
+        Assert.True(Device.WaitFor(() => Device.CurrentActivity is EventDetailActivity));
+        Device.Tap("event_detail_partecipants_count_container");
+        Assert.True(Device.WaitFor(() => OnServer(p => (string)p["COD_EVENTO"] == ev.COD_EVENTO.ToString() && (string)p["COD_INC"] == "00250")));
+    }
+
+    // 56: a good code registers the user, and the participation reaches the server as "QRE"
+    [Fact]
+    public void SelfRegisterByQr_GoodCode_ReachesTheServerAsQre()
+    {
+        HomeSynced();
+        foreach (var p in DBRepository.DBEventoPartecipantiRepo.GetItems(Store.Company, Store.EventoFuturo, "00100").ToList())
+            DBRepository.DBEventoPartecipantiRepo.DeleteItem(p);
+        lock (TestServer.Store.Gate)
+            TestServer.Store.Partecipanti.RemoveAll(p => (string)p["COD_EVENTO"] == Store.EventoFuturo.ToString() && (string)p["COD_INC"] == "00100");
+        OpenEvents();
+        Fab("Scansiona");
+        Assert.True(Device.WaitFor(() => Device.CurrentActivity is ScannerQRActivity));
+        Device.WaitIdle();
+        Scan(Store.Company + ";" + Store.EventoFuturo);
+        Assert.True(Device.WaitFor(() => OnServer(p => (string)p["COD_EVENTO"] == Store.EventoFuturo.ToString() && (string)p["COD_INC"] == "00100" && (string)p["REGISTRATION_TYPE"] == "QRE")));
+    }
+
+    // 57 / events list: the nearby-events call refused (a stale token) leaves the list open, with no nearby events
+    [Fact]
+    public void EventsList_NearbyEventsRefused_StaysOpen()
+    {
+        DismissDialogs();
+        HomeSynced();
+        var before = Geolocation.CurrentLocation;
+        var asked = new ManualResetEventSlim();
+        Api.Add("GetEventiVicinanze", c => { asked.Set(); return Api.Denied(); });
+        Geolocation.CurrentLocation = new Location(45.4855, 9.2040);
+        try
+        {
+            OpenEvents();
+            Assert.True(asked.Wait(20000));
+            Device.WaitIdle();
+            var screen = Phone.Screen();
+            Assert.Contains("Riunione di oggi", screen);
+            Assert.DoesNotContain("Eventi nelle vicinanze", screen);
+        }
+        finally { EventRoutes.Register(); Geolocation.CurrentLocation = before; }
     }
 
     /// <summary>Home, past the "data not synced for a while" notice a recruitment screen may leave open.</summary>

@@ -10,8 +10,8 @@ namespace EldaTia.App.Core.Config
         /// <summary>
         /// Kind of a message shown to the user. Error is 0 and Success is 1, because callers cast
         /// an outcome (0 = failed, 1 = succeeded) to this type. The spellings used by the
-        /// activities (ERROR, INFO, WARNING, warning, Information, Ko) share the value of the
-        /// matching kind.
+        /// activities (ERROR, WARNING, warning, Information, Ko) share the value of the matching
+        /// kind; INFO, the activities' report of a good result (a scan that registered), is Success.
         /// </summary>
         public enum MessageType
         {
@@ -24,7 +24,7 @@ namespace EldaTia.App.Core.Config
             App = 6,
 
             ERROR = Error,
-            INFO = Info,
+            INFO = Success,
             WARNING = Warning,
             warning = Warning,
             Information = Info,

@@ -409,7 +409,7 @@ namespace EldaTia.App.Core.Utilities
 
         public Task<string> PostCheckEvent(Evento ev)
         {
-            return Chiama<string>(nameof(PostCheckEvent), new { ev }, (string)null);
+            return Chiama(nameof(PostCheckEvent), new { ev }, m => JsonConvert.SerializeObject(new RootObject { ErrorMessage = m }));
         }
 
         public Task<RestResponse> PostSaveAutoBeep(EventoPartecipanti e)
@@ -439,7 +439,7 @@ namespace EldaTia.App.Core.Utilities
 
         public Task<List<RecoverAgenteModel>> GetMonitorConvocazioni(Guid? COD_EVENTO)
         {
-            return Chiama<List<RecoverAgenteModel>>(nameof(GetMonitorConvocazioni), new { COD_EVENTO }, (List<RecoverAgenteModel>)null);
+            return Chiama<List<RecoverAgenteModel>>(nameof(GetMonitorConvocazioni), new { COD_EVENTO }, new List<RecoverAgenteModel>());
         }
 
         public Task<List<RecoverAgenteModel>> PostRecuperaAG()
@@ -449,7 +449,7 @@ namespace EldaTia.App.Core.Utilities
 
         public Task<List<EventoVicinanzeModel>> GetEventiVicinanze(decimal lat, decimal lng)
         {
-            return Chiama<List<EventoVicinanzeModel>>(nameof(GetEventiVicinanze), new { lat, lng }, (List<EventoVicinanzeModel>)null);
+            return Chiama<List<EventoVicinanzeModel>>(nameof(GetEventiVicinanze), new { lat, lng }, new List<EventoVicinanzeModel>());
         }
 
         public Task<List<HotelsAutorizzatiModel>> GetHotels()
@@ -528,7 +528,7 @@ namespace EldaTia.App.Core.Utilities
 
         public Task<List<ReclutamentoStato>> RecuperaListStatoReclutamento(ReclutamentiStatiSync listGuidReclutamenti)
         {
-            return Chiama<List<ReclutamentoStato>>(nameof(RecuperaListStatoReclutamento), new { listGuidReclutamenti }, (List<ReclutamentoStato>)null);
+            return Chiama<List<ReclutamentoStato>>(nameof(RecuperaListStatoReclutamento), new { listGuidReclutamenti }, new List<ReclutamentoStato>());
         }
 
         public Task<List<DocumentoScartato>> RecuperaTipoDocumentiNonValidi(Guid guidReclutamento)
@@ -556,7 +556,7 @@ namespace EldaTia.App.Core.Utilities
 
         public Task<List<ReclutamentoDocumentoConStatoReclutamentoModel>> RecuperaDocumentiReclutamento(Guid guidReclutamento)
         {
-            return Chiama<List<ReclutamentoDocumentoConStatoReclutamentoModel>>(nameof(RecuperaDocumentiReclutamento), new { guidReclutamento }, (List<ReclutamentoDocumentoConStatoReclutamentoModel>)null);
+            return Chiama<List<ReclutamentoDocumentoConStatoReclutamentoModel>>(nameof(RecuperaDocumentiReclutamento), new { guidReclutamento }, new List<ReclutamentoDocumentoConStatoReclutamentoModel>());
         }
         #endregion
 
@@ -579,7 +579,7 @@ namespace EldaTia.App.Core.Utilities
 
         public Task<List<ClientItem>> GetCustomerPurchasedItems(Guid idCustomer, int? take, int? skip)
         {
-            return Completa(Chiama<List<ClientItem>>(nameof(GetCustomerPurchasedItems), new { idCustomer, take, skip }, (List<ClientItem>)null));
+            return Completa(Chiama<List<ClientItem>>(nameof(GetCustomerPurchasedItems), new { idCustomer, take, skip }, new List<ClientItem>()));
         }
 
         public Task<int> GetCustomerPurchasedPartiesCountAsync(Guid idCustomer)
@@ -589,7 +589,7 @@ namespace EldaTia.App.Core.Utilities
 
         public Task<List<Order>> GetOrdersItemsAsync(string codInc, int? take, int? skip)
         {
-            return Completa(Chiama<List<Order>>(nameof(GetOrdersItemsAsync), new { codInc, take, skip }, (List<Order>)null));
+            return Completa(Chiama<List<Order>>(nameof(GetOrdersItemsAsync), new { codInc, take, skip }, new List<Order>()));
         }
 
         public Task<int> GetOrdersCountAsync(string codInc)
@@ -643,7 +643,7 @@ namespace EldaTia.App.Core.Utilities
 
         public Task<List<UserNotificationModel>> GetUserNotifications()
         {
-            return Chiama<List<UserNotificationModel>>(nameof(GetUserNotifications), null, (List<UserNotificationModel>)null);
+            return Chiama<List<UserNotificationModel>>(nameof(GetUserNotifications), null, new List<UserNotificationModel>());
         }
 
         public Task<bool> SetUserNotificationState(Guid notificationId, bool alreadyRead)
@@ -671,17 +671,17 @@ namespace EldaTia.App.Core.Utilities
 
         public Task<List<Individuazioni>> GetIndividuazioni(string indiID, int? take, int? skip)
         {
-            return Chiama<List<Individuazioni>>(nameof(GetIndividuazioni), new { indiID, take, skip }, (List<Individuazioni>)null);
+            return Chiama<List<Individuazioni>>(nameof(GetIndividuazioni), new { indiID, take, skip }, new List<Individuazioni>());
         }
 
         public Task<List<IndividuazioniAssign>> GetIndividuazioniAG(string individuazioneID)
         {
-            return Chiama<List<IndividuazioniAssign>>(nameof(GetIndividuazioniAG), new { individuazioneID }, (List<IndividuazioniAssign>)null);
+            return Chiama<List<IndividuazioniAssign>>(nameof(GetIndividuazioniAG), new { individuazioneID }, new List<IndividuazioniAssign>());
         }
 
         public Task<List<IndividuazioniNotes>> GetIndividuazioniNotes(string individuazioneID)
         {
-            return Chiama<List<IndividuazioniNotes>>(nameof(GetIndividuazioniNotes), new { individuazioneID }, (List<IndividuazioniNotes>)null);
+            return Chiama<List<IndividuazioniNotes>>(nameof(GetIndividuazioniNotes), new { individuazioneID }, new List<IndividuazioniNotes>());
         }
 
         public Task<bool> PostIndividuazioniNota(IndividuazioniNotes nota)
@@ -719,7 +719,7 @@ namespace EldaTia.App.Core.Utilities
 
         public Task<List<MieiDocumenti>> GetFilesDirectoriesMieiDocumenti(string cartellaID)
         {
-            return Chiama<List<MieiDocumenti>>(nameof(GetFilesDirectoriesMieiDocumenti), new { cartellaID }, (List<MieiDocumenti>)null);
+            return Chiama<List<MieiDocumenti>>(nameof(GetFilesDirectoriesMieiDocumenti), new { cartellaID }, new List<MieiDocumenti>());
         }
 
         public Task<bool> PostDocumentiLog(Guid? idFile, string pathFile, string tipoOperazione, string testoRicerca)
@@ -732,7 +732,7 @@ namespace EldaTia.App.Core.Utilities
 
         public Task<List<Survey>> GetSurveys(bool isAdmin)
         {
-            return Chiama<List<Survey>>(nameof(GetSurveys), new { isAdmin }, (List<Survey>)null);
+            return Chiama<List<Survey>>(nameof(GetSurveys), new { isAdmin }, new List<Survey>());
         }
 
         public Task<bool> PutSurvey(string surveyID, Survey survey)
@@ -750,7 +750,7 @@ namespace EldaTia.App.Core.Utilities
 
         public Task<List<Meeting>> GetMeeting(string id)
         {
-            return Chiama<List<Meeting>>(nameof(GetMeeting), new { id }, (List<Meeting>)null);
+            return Chiama<List<Meeting>>(nameof(GetMeeting), new { id }, new List<Meeting>());
         }
 
         public Task<bool> PostMeeting(Meeting meeting)

@@ -345,6 +345,11 @@ namespace EldaTia.App.Droid.Activities
                 addActionButton(Resource.Drawable.ic_person_add_white_24, GetText(Resource.String.visualizza_lista_partecipanti));
 
                 addActionButton(Resource.Drawable.ic_filter_list_white_24, GetText(Resource.String.filter_invited_list_label));
+
+                if (ViewModel.IsBeepButtonEnabled)
+                {
+                    addActionButton(Resource.Drawable.ic_scan, GetText(Resource.String.event_scan));
+                }
             }
             else
             {
@@ -370,8 +375,8 @@ namespace EldaTia.App.Droid.Activities
         /// The position is the index of the button in the order DrawFabButton added it, so each
         /// switch must follow that order. The delete button is added only when IsDeleteEnabled is
         /// true, so every later index moves down by one without it. For example, "invia invito" is
-        /// 2 with delete and 1 without. The beep flag does not change the button order, so the two
-        /// branches for each delete state match.
+        /// 2 with delete and 1 without. The beep flag adds the scan button last, so the two
+        /// branches for each delete state match up to it.
         /// </summary>
         protected override void SelectActionButton(int position)
         {
@@ -397,6 +402,9 @@ namespace EldaTia.App.Droid.Activities
                         case 4://invitati
                             ViewModel.GoToChoiceInvitedPage();
                             break;
+                        case 5://scansiona
+                            HandleGoToScanner(this, EventArgs.Empty);
+                            break;
                     }
                 }
                 else if (ViewModel.IsBeepButtonEnabled == true && ViewModel.IsDeleteEnabled == false)
@@ -417,6 +425,9 @@ namespace EldaTia.App.Droid.Activities
                             ViewModel.GoToChoiceInvitedPage();
                             break;
                         
+                        case 4://scansiona
+                            HandleGoToScanner(this, EventArgs.Empty);
+                            break;
                     }
                 }
                 else if (ViewModel.IsBeepButtonEnabled != true && ViewModel.IsDeleteEnabled == true)

@@ -27,7 +27,7 @@ namespace Android.App
     {
         // ------------------------------------------------------------------ settings
 
-        /// <summary>Language of the resources (values-xx/ first, then values/).</summary>
+        /// <summary>Language of the resources (values-xx/ first, then values/) and of the culture the phone's threads run in.</summary>
         public static string Language { get; set; } = "it";
         public static string PackageName { get; set; } = "com.eldatia.app";
         public static string VersionName { get; set; } = "1.0";
@@ -91,6 +91,8 @@ namespace Android.App
         static void Loop()
         {
             SynchronizationContext.SetSynchronizationContext(new UiContext());
+            // The phone's culture follows its language; work the app starts from here (tasks, awaits) carries it along.
+            System.Globalization.CultureInfo.CurrentCulture = System.Globalization.CultureInfo.CurrentUICulture = System.Globalization.CultureInfo.CreateSpecificCulture(Language);
             foreach (var a in queue.GetConsumingEnumerable())
             {
                 try { a(); }

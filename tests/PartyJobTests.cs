@@ -189,7 +189,7 @@ public class PartyJobTests
         OpenPartyDetail(party, host.Cognome);
         var screen = Phone.Screen();
         Assert.Contains($"Ada {host.Cognome} | Padrona di casa", screen);
-        Assert.Contains("Totale 25.5", screen);
+        Assert.Contains("Totale 25,5", screen);
 
         PickFab("Elimina party");
         Device.AnswerDialog("positive");
@@ -242,7 +242,7 @@ public class PartyJobTests
 
         var row = Assert.Single(Db.PartyRepo.GetPartyPartecipantiWithRawQuery(party.Id));
         Assert.Equal(42.5f, row.TotalOrder);
-        Assert.True(Device.WaitFor(() => Phone.Screen().Contains("Totale 42.5")));
+        Assert.True(Device.WaitFor(() => Phone.Screen().Contains("Totale 42,5")));
 
         Device.TapItem("partecipantsList", host.Cognome);
         WebPage("vistaWeb");
@@ -450,7 +450,7 @@ public class PartyJobTests
         Assert.IsType<OrdersActivity>(Device.CurrentActivity);
         Assert.True(Device.WaitFor(() => Phone.Screen().Contains("Settimana " + week)), Phone.Screen());
         var screen = Phone.Screen();
-        Assert.Contains("215.5", screen);
+        Assert.Contains("215,5", screen);
         Assert.Empty(Device.Errors);
     }
 

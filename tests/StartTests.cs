@@ -22,4 +22,17 @@ public class StartTests
         Assert.Contains("Reclutamenti", home);
         Assert.Empty(Device.Errors);
     }
+
+    [Fact]
+    public void Home_reads_todays_date_in_Italian_and_a_screen_opens_without_the_loading_text()
+    {
+        Phone.Home();
+        Assert.Contains("Oggi " + DateTime.Now.ToString("dd MMMM yyyy", new System.Globalization.CultureInfo("it-IT")), Phone.Screen());
+
+        Device.Tap("toolbar_leftBtn");
+        Device.PickMenu("nav_settings");
+        Assert.IsType<SettingsActivity>(Device.CurrentActivity);
+        Assert.DoesNotContain("Caricamento in corso", Phone.Screen());
+        Phone.Home();
+    }
 }

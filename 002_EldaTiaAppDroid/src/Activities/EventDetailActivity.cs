@@ -463,9 +463,8 @@ namespace EldaTia.App.Droid.Activities
             }
             else
             {
-                // For the incaricata or capogruppo role, position 0 is present, 1 is not present
-                // with a message, and 2 is not present out of proximity, in the order
-                // DrawFabButton added them.
+                // For the incaricata or capogruppo role, position 0 answers no, 1 yes and 2 maybe
+                // (SendInvitationResponse), in the order DrawFabButton added them.
                 ViewModel.HandleResponseButtonClicked(position);
 
             }

@@ -232,7 +232,7 @@ public class PartyJobTests
         Db.PartyPartecipanteRepo.Insert(new PartyPartecipante { PartyId = party.Id, ClienteId = guest.Id });
         OpenPartyDetail(party, host.Cognome);
 
-        Device.Swipe("partecipantsList", guest.Cognome, "Elimina ordine");
+        Device.Swipe("partecipantsList", guest.Cognome, "Elimina partecipante");
         Device.AnswerDialog("positive");
         Assert.DoesNotContain(Db.PartyRepo.GetPartyPartecipantiWithRawQuery(party.Id), p => p.ClienteId == guest.Id);
         Assert.True(Device.WaitFor(() => !Phone.Screen().Contains(guest.Cognome)));

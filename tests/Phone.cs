@@ -27,7 +27,7 @@ public static class Phone
             Device.Tap("btnLogin");
             // First log-in on this device: the welcome dialog starts the full download.
             Device.AnswerDialog("OK");
-            Device.WaitFor(() => Device.CurrentActivity is MainJust && Device.FindView("txtProgressView") == null);
+            Device.WaitFor(() => Device.CurrentActivity is MainJust && Device.Messages.Any(m => m.Text.StartsWith("Sincronizzazione completata")), 60000);
             started = true;
         }
         // A dialog left open (home's "Ci sono dati non sincronizzati" does not close on Back) is answered; a screen that Back

@@ -281,4 +281,93 @@ public class LeadJobTests
         Show();
         Assert.True(Device.WaitFor(() => Device.CurrentActivity is SurveyActivity));
     }
+    // 72 (+ 67: the list reloads): a lead not yet assigned goes to the group leader picked on the distances screen.
+    [Fact]
+    public void Assign_a_lead_to_a_group_leader()
+    {
+        var name = "Assegna" + Guid.NewGuid().ToString("N")[..6];
+        var lead = NewLead(name);
+        lock (TestServer.Store) { lead["Esito"] = null; lead["AssignedCodeAG"] = null; lead["AssignedNameAG"] = null; }
+        try
+        {
+            OpenLead(name);
+            var detail = (IndiDetailActivity)Device.CurrentActivity;
+            Assert.True(Device.WaitFor(() => detail.ViewModel.IndividuazioniItem.Distances.Count > 0));
+            Fab("Modifica esito");
+            Assert.IsType<IndiDetailDistanceActivity>(Device.CurrentActivity);
+            Device.TapItem("list_ag", "BIANCHI ANNA");
+            Device.PickMenu("action_save");
+            Show();
+            Device.AnswerDialog("positive");
+            Assert.True(Device.WaitFor(() => (string)OnServer(lead)["AssignedCodeAG"] == "00150"));
+            Assert.True(Device.WaitFor(() => Device.CurrentActivity is IndividuazioniActivity && Phone.Screen().Contains("Carla Moretti") && !Phone.Screen().Contains(name)));
+        }
+        finally { Drop(lead); }
+    }
+
+    // 70 (+ 67): after an outcome the list is loaded again from the server, so a lead that arrived meanwhile shows.
+    [Fact]
+    public void Leads_list_reloads_after_an_outcome()
+    {
+        var name = "Esito" + Guid.NewGuid().ToString("N")[..6];
+        var lead = NewLead(name);
+        JObject later = null;
+        try
+        {
+            OpenLead(name);
+            later = NewLead("Nuova" + name);
+            Fab("Nulla di fatto");
+            Device.Type("indiTxtInNota", "Non interessata");
+            Device.PickMenu("action_save");
+            Assert.True(Device.WaitFor(() => Device.CurrentActivity is IndividuazioniActivity && Phone.Screen().Contains("Nuova" + name)), Phone.Screen());
+        }
+        finally { Drop(lead); if (later != null) Drop(later); }
+    }
+
+    // 73: a reminder set on a lead's note is saved with the note on the server.
+    [Fact]
+    public void Reminder_on_a_lead_note()
+    {
+        var name = "Promemoria" + Guid.NewGuid().ToString("N")[..6];
+        var lead = NewLead(name);
+        var note = new JObject { ["ID"] = Guid.NewGuid().ToString(), ["CreatedDate"] = DateTime.Now, ["Note"] = "Sentire " + name, ["DataRemember"] = null, ["HoursRemember"] = null, ["IndividuazioneID"] = lead["ID"], ["Type"] = null };
+        lock (TestServer.Store) TestServer.Store.NoteIndividuazioni.Add(note);
+        try
+        {
+            OpenLead(name);
+            Device.WaitFor(() => Phone.Screen().Contains("Sentire " + name));
+            Device.TapItem("list_notes", "Sentire " + name);
+            Assert.IsType<CreateEditIndiNoteActivity>(Device.CurrentActivity);
+            var when = DateTime.Today.AddDays(2);
+            Device.Tap("btn_memo");
+            Device.Tap("et_indi_note_start"); Device.AnswerDialog(when.ToString("yyyy-MM-dd"));
+            Device.Tap("et_indi_note_start_time"); Device.AnswerDialog("09:15");
+            Device.PickMenu("action_save");
+            Show();
+            Assert.True(Device.WaitFor(() => NotesOnServer(lead).Single()["DataRemember"] is JToken d && d.Type != JTokenType.Null));
+            var saved = NotesOnServer(lead).Single();
+            Assert.Equal(when, saved["DataRemember"].Value<DateTime>().Date);
+            Assert.Equal("09:15:00", (string)saved["HoursRemember"]);
+            Assert.True(Device.WaitFor(() => Device.CurrentActivity is IndiDetailActivity));
+        }
+        finally { Drop(lead); }
+    }
+
+    // 79: a long press on a meeting opens it for editing; the new title reaches the server.
+    [Fact]
+    public void Edit_a_meeting()
+    {
+        var title = "Riunione " + Guid.NewGuid().ToString("N")[..6];
+        var meeting = new JObject { ["ID"] = Guid.NewGuid().ToString(), ["COD_AZI"] = EldaTia.Server.Store.Company, ["Title"] = title, ["Date"] = DateTime.Today.AddDays(4).AddHours(17), ["Type"] = "A", ["Status"] = "N", ["JoinURL"] = "", ["StartURL"] = "", ["Supervisor"] = "ROSSI  MARIA", ["Deleted"] = null };
+        lock (TestServer.Store) TestServer.Store.Meetings.Add(meeting);
+        Phone.Home();
+        Device.Tap("meeting_card");
+        Device.WaitFor(() => Phone.Screen().Contains(title));
+        Device.LongTapItem("list_mtg", title);
+        Assert.IsType<MeetingDetailActivity>(Device.CurrentActivity);
+        Device.Type("txtMeetingTitle", title + " bis");
+        Device.PickMenu("save");
+        Show();
+        Assert.True(Device.WaitFor(() => { lock (TestServer.Store) return TestServer.Store.Meetings.Any(m => (string)m["ID"] == (string)meeting["ID"] && (string)m["Title"] == title + " bis"); }));
+    }
 }

@@ -233,7 +233,7 @@ public class PartyJobTests
         Device.TapItem("partecipantsList", host.Cognome);
         Assert.IsType<PropostaOrdineActivity>(Device.CurrentActivity);
         var (view, page) = WebPage("vistaWeb");
-        Assert.Equal(TestServer.BaseUrl + "web//#/order-proposal", view.Url);
+        Assert.Equal(TestServer.BaseUrl + "web/#/order-proposal", view.Url);
         Assert.Contains($"\"partyId\": \"{party.Id}\"", page.GetAppData());
         Assert.Contains($"\"idPartecipante\": \"{host.Id}\"", page.GetAppData());
         page.TotalOrderRetrieved("42.50");
@@ -266,7 +266,7 @@ public class PartyJobTests
         Device.Tap("orderConfirm_card");
         Assert.IsType<ConfermaOrdiniActivity>(Device.CurrentActivity);
         var (view, page) = WebPage("webViewPuro");
-        Assert.Equal(TestServer.BaseUrl + "web//#/confirm-orders", view.Url);
+        Assert.Equal(TestServer.BaseUrl + "web/#/confirm-orders", view.Url);
         Assert.Contains("\"codInc\": \"00100\"", page.GetAppData());
         page.CloseWebView();
         Device.WaitIdle();
@@ -420,7 +420,7 @@ public class PartyJobTests
 
         Assert.IsType<ChiusuraSettimanaActivity>(Device.CurrentActivity);
         var (view, page) = WebPage("chiusuraWebview");
-        Assert.Equal(TestServer.BaseUrl + "web//#/week-closing", view.Url);
+        Assert.Equal(TestServer.BaseUrl + "web/#/week-closing", view.Url);
         var data = JObject.Parse(page.GetAppData());
         Assert.Equal(party.Id, Assert.Single((JArray)data["partiesToClose"]).ToObject<Guid>());
         Assert.Equal(("JUST1", "00100"), ((string)data["codAzi"], (string)data["codInc"]));

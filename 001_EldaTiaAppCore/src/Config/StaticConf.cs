@@ -11,7 +11,7 @@ namespace EldaTia.App.Core.Config
         public static bool isLogged = false;
         public static bool isLoginSkipped = false;
         public static bool isFirstOpenApp = true;
-        public static bool isDateLastSyncMessageShowed = false;
+        public static bool isDateLastSyncMessageShowed = true;
         public static bool isPasswordExpiredMessageShowed = false;
         public static bool syncForFirstLogin = false;
         public static bool hasCheckCloudApiURL = false;
@@ -49,7 +49,7 @@ namespace EldaTia.App.Core.Config
             public static readonly string ServerAPI = ServerBase + "api/";
             public static readonly string ServerAppAPI = ServerBase + "app/";
             public static readonly string ServerAPIReclutamenti = ServerBase + "reclutamenti/";
-            public static readonly string ServerWebView = ServerBase + "web/";
+            public static readonly string ServerWebView = ServerBase + "web";
             public static readonly string ServerSignalR = ServerBase + "hubs/survey";
             public static readonly string ServerAnalyticsAPIRoute = ServerBase;
             public static readonly string ServerHelpPage = ServerBase + "web/help";

@@ -122,7 +122,9 @@ namespace EldaTia.App.Core.Utilities
         /// <summary>
         /// Calls behind the fetchable lists (orders, customer purchases) complete before returning: the lists'
         /// commands return at once and their callers read the count or the rows right after Execute
-        /// (e.g. OrdersViewModel.InizializeOrders). Those callers run off the UI thread.
+        /// (e.g. OrdersViewModel.InizializeOrders). Those callers run off the UI thread. The lead-note writes
+        /// complete too: CreateIndiNoteViewModel.SaveChanges waits on the store's .Result on the UI thread, and the
+        /// store's own await would then need that thread.
         /// </summary>
         private static Task<T> Completa<T>(Task<T> chiamata)
         {
@@ -686,12 +688,12 @@ namespace EldaTia.App.Core.Utilities
 
         public Task<bool> PostIndividuazioniNota(IndividuazioniNotes nota)
         {
-            return Chiama(nameof(PostIndividuazioniNota), new { nota }, false);
+            return Completa(Chiama(nameof(PostIndividuazioniNota), new { nota }, false));
         }
 
         public Task<bool> PutIndividuazioniNota(string notaID, IndividuazioniNotes nota)
         {
-            return Chiama(nameof(PutIndividuazioniNota), new { notaID, nota }, false);
+            return Completa(Chiama(nameof(PutIndividuazioniNota), new { notaID, nota }, false));
         }
 
         public Task<bool> DeleteIndividuazioniNota(string notaID)

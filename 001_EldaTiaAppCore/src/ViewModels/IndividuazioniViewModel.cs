@@ -122,8 +122,8 @@ namespace EldaTia.App.Core.ViewModels
         }
 
         /// <summary>
-        /// One-shot handler, like the ones in IndiDetailViewModel: it unsubscribes on the first
-        /// close event it sees. When the detail screen reports a changed lead (isRefresh), the list
+        /// One-shot handler: it unsubscribes when the detail screen itself closes (screens the
+        /// detail opens close first). When the detail screen reports a changed lead (isRefresh), the list
         /// is loaded again from the first page, since the lead's state and place may have changed.
         /// </summary>
         private void OnCloseDettaglio(object sender, IMvxNavigateEventArgs e)
@@ -137,7 +137,8 @@ namespace EldaTia.App.Core.ViewModels
                     FetchIndividuazioni.Execute();
                 }
             }
-            NavigationService.DidClose -= OnCloseDettaglio;
+            if (e.ViewModel is IndiDetailViewModel)
+                NavigationService.DidClose -= OnCloseDettaglio;
         }
         #endregion
     }

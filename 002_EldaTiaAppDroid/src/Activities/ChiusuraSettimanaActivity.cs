@@ -111,6 +111,11 @@ namespace EldaTia.App.Droid.Activities
             {
                 ViewModel.GoBackHome();
             };
+
+            javascriptInterface.OnDeleteOrder += () =>
+            {
+                ViewModel.ConfirmRemoveOrder();
+            };
         }
 
         // When app resumes, if there was no connection when started, it will load the homepage from ViewModel

@@ -32,6 +32,12 @@ namespace EldaTia.App.Droid.Activities
             base.OnCreate(bundle);
             LayoutInflater.Inflate(Resource.Layout.activity_create_edit_indi_note, frameLayout);
             titleToolbar.Text = GetString(Resource.String.titleView_indi_note);
+            toolbar.InflateMenu(Resource.Menu.save_menu);
+            toolbar.MenuItemClick += (sender, e) =>
+            {
+                if (e.Item.ItemId == Resource.Id.action_save)
+                    ViewModel.SaveChanges();
+            };
             SetBinding();
             SetEventMemo();
             // The view model raises this with a null time to cancel a reminder and with a value to

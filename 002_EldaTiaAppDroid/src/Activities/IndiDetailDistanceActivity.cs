@@ -32,6 +32,12 @@ namespace EldaTia.App.Droid.Activities
             LayoutInflater.Inflate(Resource.Layout.IndiDetailDistance, frameLayout);
 
             toolbar.SetBackgroundColor(new Color(ContextCompat.GetColor(this, Resource.Color.white)));
+            toolbar.InflateMenu(Resource.Menu.save_menu);
+            toolbar.MenuItemClick += (sender, e) =>
+            {
+                if (e.Item.ItemId == Resource.Id.action_save)
+                    ViewModel.Assegna.Execute();
+            };
 
             DefineUI();
         }

@@ -87,6 +87,7 @@ namespace EldaTia.App.Droid.Activities
             // OpenMeeting twice for one tap.
             listMeetings.ItemClick -= OnListItemClick;
             listMeetings.ItemClick += OnListItemClick;
+            listMeetings.ItemLongClick += (sender, e) => ViewModel.EditMeetingDetail.Execute((listMeetings.Adapter as MeetingAdapter)[e.Position]);
 
             (listMeetings.Adapter as MeetingAdapter).OnRefreshList += RefreshList;
             ViewModel.OnUIUpdate += ViewModel_OnUIUpdate;

@@ -112,7 +112,7 @@ namespace EldaTia.App.Droid.Activities
 					else
 					{
 						ViewModel.OnLoadingEnd?.Invoke();
-						ViewModel.OnAlertMessage?.Invoke(GetString(Resource.String.myprofile_giftcard_statistic_no_internet), GetString(Resource.String.myprofile_giftcard_statistic), LanguageKeys.MessageType.Ko, new TimeSpan(0, 0, 5));
+						ViewModel.OnAlertMessage?.Invoke(GetString(Resource.String.myprofile_giftcard_statistic), GetString(Resource.String.myprofile_giftcard_statistic_no_internet), LanguageKeys.MessageType.Ko, new TimeSpan(0, 0, 5));
 						// Without internet, a failure message is shown and the screen closes after
 						// 5 seconds, matching the message's display time.
 						var TCheckMessage = new System.Timers.Timer();

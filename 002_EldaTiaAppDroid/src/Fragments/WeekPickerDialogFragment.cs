@@ -54,13 +54,13 @@ namespace EldaTia.App.Droid.Src.Fragments
             {
                 // weekPicker.Value is a zero-based index into weeks, since MinValue is 0.
                 var weekString = weeks[weekPicker.Value];
-                // Single-digit weeks are zero-padded, so week 7 of 2024 yields "2024/07".
+                // Single-digit weeks are zero-padded, so week 7 of 2024 yields "2024-07".
                 if (int.TryParse(weekString, out int weekInt) && weekInt < 10)
                 {
                     weekString = "0" + weekInt.ToString();
                 }
                 // The "all weeks" entry is returned on its own without a year.
-                var date = weekString == GetString(Resource.String.weeks_all) ? weekString : years[yearPicker.Value].ToString() + "/" + weekString;
+                var date = weekString == GetString(Resource.String.weeks_all) ? weekString : years[yearPicker.Value].ToString() + "-" + weekString;
                 OnWeekPicked?.Invoke(date);
             });
 

@@ -35,6 +35,7 @@ namespace EldaTia.App.Droid.Src.Utilities
         public event Action<string, string, string> OnOpenOrderInc;
         public event Action<string, string> OnSharePdf;
         public event Action<bool> OnShowShareButton;
+        public event Action OnDeleteOrder;
 
         /// <summary>
         /// JSON the page reads at start-up; it must be set before the page is loaded.
@@ -166,6 +167,13 @@ namespace EldaTia.App.Droid.Src.Utilities
         public void ShowShareButton(bool show)
         {
             OnShowShareButton?.Invoke(show);
+        }
+
+        [JavascriptInterface]
+        [Export("deleteOrder")]
+        public void DeleteOrder()
+        {
+            OnDeleteOrder?.Invoke();
         }
     }
 }

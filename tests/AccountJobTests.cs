@@ -446,4 +446,61 @@ public class AccountJobTests
         Assert.EndsWith("#/statistics", web.Url);
         LeavePage(web);
     }
+    // ---------------------------------------------------------------- 7 / 11 expired password at log-in (+ stale-data warning)
+
+    [Fact]
+    public void ExpiredPassword_ChangedAtLogIn_CompletesTheLoginWithoutStaleDataWarning()
+    {
+        Phone.Home();
+        LogOut();
+        Maria.PasswordExpired = true;
+        try
+        {
+            ApplicationDataContext.CtxV2Extender.ClienteRepo.Insert(new EldaTia.App.Core.DataModels.Cliente { Nome = "Ada", Cognome = "Scaduta" + Unique(), Sesso = "F", TipoCliente = "P" });
+            Device.Type("etxtUsername", "maria");
+            Device.Type("etxtPassword", "maria1");
+            Device.Tap("btnLogin");
+            Device.WaitFor(() => Device.TopDialog != null);
+            Assert.Contains("La password è scaduta", Screen());
+            Device.AnswerDialog("Aggiorna");
+            Assert.IsType<ChangePasswordActivity>(Device.CurrentActivity);
+            Device.Type("user_changepassword_passwordEditText", "maria.2026!");
+            Device.Type("user_changepassword_passwordConfirmEditText", "maria.2026!");
+            Device.Tap("user_confermaRegistrazioneButton");
+            Device.WaitFor(() => Device.TopDialog != null);
+            Assert.Contains("Password aggiornata", Screen());
+            Device.AnswerDialog("positive");
+
+            Assert.True(Device.WaitFor(() => Device.CurrentActivity is MainJust), Screen());
+            Assert.Equal("maria.2026!", Maria.Password);
+            Assert.True(StaticConf.isLogged);
+            Device.WaitIdle(500);
+            Assert.DoesNotContain("non sincronizzati", Screen());
+        }
+        finally
+        {
+            Maria.PasswordExpired = false;
+            Maria.Password = "maria1";
+            AppManager.Instance.JustUserPreferences.Password = "maria1";
+            AppManager.Instance.SyncPropertiesJust.HTTPPassword = "maria1";
+            LogBackIn();
+        }
+    }
+    [Fact]
+    public void Statistics_Offline_SaysTheyNeedAConnection()
+    {
+        Phone.Home();
+        Microsoft.Maui.Networking.Connectivity.NetworkAccess = Microsoft.Maui.Networking.NetworkAccess.None;
+        try
+        {
+            Device.Tap("toolbar_leftBtn");
+            Device.PickMenu("nav_statistiche");
+            Assert.True(Device.WaitFor(() => Phone.Screen().Contains("snackbar: Le statistiche richiedono una connessione a internet")), Screen());
+        }
+        finally
+        {
+            Microsoft.Maui.Networking.Connectivity.NetworkAccess = Microsoft.Maui.Networking.NetworkAccess.Internet;
+        }
+        Assert.True(Device.WaitFor(() => Device.CurrentActivity is not StatisticsActivity));
+    }
 }

@@ -480,4 +480,46 @@ public class PartyJobTests
         Assert.Equal(DateTime.Today, party.DataOraInizio?.Date);
         Assert.Empty(Device.Errors);
     }
+    // Job 46: an order opened from my orders: the week-closing page asks to delete it; once confirmed the server drops
+    // the order and the page closes. Its address is the web view's base with the page's route.
+    [Fact]
+    public void DeleteOrder_FromWeekClosingPage()
+    {
+        var week = "2002-" + Random.Shared.Next(10, 53);
+        var order = JObject.FromObject(new { ID = "o-00100-" + week, CodAzi = Store.Company, CodInc = "00100", CodWeek = week, OrderState = "B", NumParty = 1, NumPartyWeek1 = 1, NumPartyWeek2 = 0, NumAppointments = 0, NumPresence = 4, Sales = 80m, Motivation = "", IsStateVisible = true, IsLoadingRow = false });
+        lock (TestServer.Store.Gate)
+            TestServer.Store.Ordini.Add(order);
+        Home();
+        ClearErrors();
+
+        Device.Tap("order_card");
+        Assert.True(Device.WaitFor(() => Phone.Screen().Contains("Settimana " + week)), Phone.Screen());
+        Device.TapItem("orders_list", "Settimana " + week);
+        Assert.IsType<ChiusuraSettimanaActivity>(Device.CurrentActivity);
+        var (view, page) = WebPage("chiusuraWebview");
+        Assert.Equal(TestServer.BaseUrl + "web/#/week-closing", view.Url);
+
+        page.DeleteOrder();
+        Assert.True(Device.WaitFor(() => Device.TopDialog != null));
+        Device.AnswerDialog("positive");
+        Assert.True(Device.WaitFor(() => (string)order["OrderState"] == "A" && (decimal)order["Sales"] == 0m), Phone.Screen());
+        Assert.True(Device.WaitFor(() => Device.CurrentActivity is not ChiusuraSettimanaActivity));
+    }
+
+    // Job 41: a week picked for a party is stored as the "yyyy-ww" code every week list uses.
+    [Fact]
+    public void EditParty_WeekPickedStoredAsWeekCode()
+    {
+        var host = SavedCustomer("Week" + Unique());
+        var party = SavedParty(host, "CURRENT");
+        OpenPartyDetail(party, host.Cognome);
+
+        Device.PickMenu("editPartyBtn");
+        Device.Tap("et_party_week");
+        Device.Type("material_week_picker_week", "7");
+        Device.AnswerDialog("positive");
+        Device.PickMenu("action_save");
+
+        Assert.True(Device.WaitFor(() => Db.PartyRepo.Get(party.Id).Settimana == DateTime.Today.Year + "-07"), Db.PartyRepo.Get(party.Id).Settimana);
+    }
 }

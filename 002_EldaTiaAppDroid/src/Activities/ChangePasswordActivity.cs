@@ -40,6 +40,8 @@ namespace EldaTia.App.Droid.Activities
 
             confermaRegistrazioneButton = FindViewById<Button>(Resource.Id.user_confermaRegistrazioneButton);
 
+            // Opened by an intent (the login's expired password) the view model has no parameters yet.
+            ViewModel.Parameters ??= new ChangePasswordViewModel.Param(null, null, false);
             // When navigation is active, the view model already has these parameters, so the
             // intent extras are ignored.
             if (!ViewModel.Parameters.IsNavigationActive)
@@ -56,6 +58,7 @@ namespace EldaTia.App.Droid.Activities
             };
 
             SetToolbarTitle(GetString(Resource.String.user_area_change_password_title));
+            ViewModel.OnChangeSuccess += HandleChangeSuccess;
         }
 
         void HandleChangeSuccess()

@@ -232,9 +232,16 @@ namespace EldaTia.App.Droid.Activities
             ShowAlertMessageNotification(GetString(Resource.String.notification_error_title), message, EldaTia.App.Core.Config.LanguageKeys.MessageType.Error);
         }
 
+        /// <summary>
+        /// Opened for a result with the credentials as extras, so a successful change completes this
+        /// login through OnActivityResult.
+        /// </summary>
         private void HandleLoginNeedChangePassword()
         {
-            ViewModel.GoToChangePasswordPage(_usernamEditText.Text, _passwordEditText.Text);
+            Intent i = new Intent(this, typeof(ChangePasswordActivity));
+            i.PutExtra(ChangePasswordActivity.PARAM_USERNAME, _usernamEditText.Text);
+            i.PutExtra(ChangePasswordActivity.PARAM_PASSWORD, _passwordEditText.Text);
+            StartActivityForResult(i, REQUEST_CODE_CHANGE_PASSWORD);
         }
 
         #endregion

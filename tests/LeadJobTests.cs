@@ -28,13 +28,13 @@ public class LeadJobTests
             ["ContactedDate"] = null, ["RecontactDate"] = null, ["AssignedCodeAG"] = "00100", ["AssignedNameAG"] = "ROSSI  MARIA",
             ["OriginDescription"] = "Sito web", ["AssignedDateAG"] = DateTime.Now,
         };
-        lock (TestServer.Store) TestServer.Store.Individuazioni.Add(lead);
+        lock (TestServer.Store.Gate) TestServer.Store.Individuazioni.Add(lead);
         return lead;
     }
 
-    static JObject OnServer(JObject lead) { lock (TestServer.Store) return TestServer.Store.Individuazioni.First(i => (string)i["ID"] == (string)lead["ID"]); }
-    static List<JObject> NotesOnServer(JObject lead) { lock (TestServer.Store) return TestServer.Store.NoteIndividuazioni.Where(n => (string)n["IndividuazioneID"] == (string)lead["ID"]).ToList(); }
-    static void Drop(JObject lead) { lock (TestServer.Store) TestServer.Store.Individuazioni.RemoveAll(i => (string)i["ID"] == (string)lead["ID"]); }
+    static JObject OnServer(JObject lead) { lock (TestServer.Store.Gate) return TestServer.Store.Individuazioni.First(i => (string)i["ID"] == (string)lead["ID"]); }
+    static List<JObject> NotesOnServer(JObject lead) { lock (TestServer.Store.Gate) return TestServer.Store.NoteIndividuazioni.Where(n => (string)n["IndividuazioneID"] == (string)lead["ID"]).ToList(); }
+    static void Drop(JObject lead) { lock (TestServer.Store.Gate) TestServer.Store.Individuazioni.RemoveAll(i => (string)i["ID"] == (string)lead["ID"]); }
 
     void OpenLead(string name)
     {
@@ -197,10 +197,10 @@ public class LeadJobTests
         Device.TapItem("grid", "Listini");
         Show();
         Device.WaitFor(() => Phone.Screen().Contains("Listino 2025.txt"));
-        int logs; lock (TestServer.Store) logs = TestServer.Store.LogDocumenti.Count;
+        int logs; lock (TestServer.Store.Gate) logs = TestServer.Store.LogDocumenti.Count;
         Device.TapItem("listMieiDoc", "Listino 2025.txt");
         Show();
-        Assert.True(Device.WaitFor(() => { lock (TestServer.Store) return TestServer.Store.LogDocumenti.Skip(logs).Any(l => (string)l["idFile"] == "d0c00000-0000-0000-0000-000000000002"); }));
+        Assert.True(Device.WaitFor(() => { lock (TestServer.Store.Gate) return TestServer.Store.LogDocumenti.Skip(logs).Any(l => (string)l["idFile"] == "d0c00000-0000-0000-0000-000000000002"); }));
     }
 
     // 78: tapping an openable meeting opens its join address.
@@ -255,7 +255,7 @@ public class LeadJobTests
         Device.Type("radioMeetingType", "radioTypeAss");
         Device.PickMenu("save");
         Show();
-        JObject Saved() { lock (TestServer.Store) return TestServer.Store.Meetings.FirstOrDefault(m => (string)m["Title"] == title); }
+        JObject Saved() { lock (TestServer.Store.Gate) return TestServer.Store.Meetings.FirstOrDefault(m => (string)m["Title"] == title); }
         Assert.True(Device.WaitFor(() => Saved() != null));
         Assert.Equal(when.AddHours(18).AddMinutes(30), Saved()["Date"].Value<DateTime>());
         Assert.Equal("ASS", (string)Saved()["Type"]);
@@ -283,13 +283,13 @@ public class LeadJobTests
     {
         var name = "Assegna" + Guid.NewGuid().ToString("N")[..6];
         var lead = NewLead(name);
-        lock (TestServer.Store) { lead["Esito"] = null; lead["AssignedCodeAG"] = null; lead["AssignedNameAG"] = null; }
+        lock (TestServer.Store.Gate) { lead["Esito"] = null; lead["AssignedCodeAG"] = null; lead["AssignedNameAG"] = null; }
         try
         {
             OpenLead(name);
             var detail = (IndiDetailActivity)Device.CurrentActivity;
             Assert.True(Device.WaitFor(() => detail.ViewModel.IndividuazioniItem.Distances.Count > 0));
-            Fab("Modifica esito");
+            Fab("Assegna a capogruppo");
             Assert.IsType<IndiDetailDistanceActivity>(Device.CurrentActivity);
             Device.TapItem("list_ag", "BIANCHI ANNA");
             Device.PickMenu("action_save");
@@ -327,7 +327,7 @@ public class LeadJobTests
         var name = "Promemoria" + Guid.NewGuid().ToString("N")[..6];
         var lead = NewLead(name);
         var note = new JObject { ["ID"] = Guid.NewGuid().ToString(), ["CreatedDate"] = DateTime.Now, ["Note"] = "Sentire " + name, ["DataRemember"] = null, ["HoursRemember"] = null, ["IndividuazioneID"] = lead["ID"], ["Type"] = null };
-        lock (TestServer.Store) TestServer.Store.NoteIndividuazioni.Add(note);
+        lock (TestServer.Store.Gate) TestServer.Store.NoteIndividuazioni.Add(note);
         try
         {
             OpenLead(name);
@@ -355,7 +355,7 @@ public class LeadJobTests
     {
         var title = "Riunione " + Guid.NewGuid().ToString("N")[..6];
         var meeting = new JObject { ["ID"] = Guid.NewGuid().ToString(), ["COD_AZI"] = EldaTia.Server.Store.Company, ["Title"] = title, ["Date"] = DateTime.Today.AddDays(4).AddHours(17), ["Type"] = "A", ["Status"] = "N", ["JoinURL"] = "", ["StartURL"] = "", ["Supervisor"] = "ROSSI  MARIA", ["Deleted"] = null };
-        lock (TestServer.Store) TestServer.Store.Meetings.Add(meeting);
+        lock (TestServer.Store.Gate) TestServer.Store.Meetings.Add(meeting);
         Phone.Home();
         Device.Tap("meeting_card");
         Device.WaitFor(() => Phone.Screen().Contains(title));
@@ -364,6 +364,6 @@ public class LeadJobTests
         Device.Type("txtMeetingTitle", title + " bis");
         Device.PickMenu("save");
         Show();
-        Assert.True(Device.WaitFor(() => { lock (TestServer.Store) return TestServer.Store.Meetings.Any(m => (string)m["ID"] == (string)meeting["ID"] && (string)m["Title"] == title + " bis"); }));
+        Assert.True(Device.WaitFor(() => { lock (TestServer.Store.Gate) return TestServer.Store.Meetings.Any(m => (string)m["ID"] == (string)meeting["ID"] && (string)m["Title"] == title + " bis"); }));
     }
 }

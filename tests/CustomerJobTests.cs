@@ -97,9 +97,7 @@ public class CustomerJobTests
         Assert.IsType<ClienteDetailActivity>(Device.CurrentActivity);
         CloseCrashedScreen();
 
-        // The save's own sync waits for a geocoding that never ends offline (see report): the next sync sends the row.
-        Home();
-        Device.Tap("toolbar_syncIcon");
+        // The save's own sync follows the geocoding (an address-less customer gets "no results").
         Assert.True(Device.WaitFor(() => ServerRow("CLIENTI", saved.Id) != null));
         Assert.Equal(mobile, (string)ServerRow("CLIENTI", saved.Id)["Cellulare"]);
         ClearErrors();
@@ -454,6 +452,42 @@ public class CustomerJobTests
         var screen = Phone.Screen();
         Assert.DoesNotContain("Elena Ferri", screen);
         Assert.DoesNotContain("Giulia Conti", screen);
+        Assert.Empty(Device.Errors);
+    }
+
+    // Jobs 23, 32: a new customer's address is geocoded (the map service answers from its town), her position reaches the
+    // server with her, and she has a pin on the map.
+    [Fact]
+    public void CreateCustomer_GeocodedToHerTown_PushedAndOnTheMap()
+    {
+        Home();
+        ClearErrors();
+        var surname = "Geo" + Unique();
+        Device.Tap("clienti_card/Nuovo cliente");
+        Device.Tap("privateRadioButton");
+        Device.Tap("womanRadioButton");
+        Device.Type("addressNameEditText", "Ada");
+        Device.Type("addressSurnameEditText", surname);
+        Device.Type("addressMobileEditText", Mobile());
+        Device.Type("addressEtaPresunta", "40");
+        Device.Type("addressAddressEditText", "Via Italia 5");
+        Device.Type("addressZipEditText", "20900");
+        Device.Type("addressCityEditText", "Monza");
+        Device.Type("addressProvinceEditText", "MB");
+        Device.PickMenu("action_save");
+        CloseCrashedScreen();
+
+        var id = Assert.Single(ApplicationDataContext.CtxV2Extender.ClienteRepo.Search(surname)).Id;
+        Assert.True(Device.WaitFor(() => (double?)ServerRow("CLIENTI", id)?["Lat"] is double lat && Math.Abs(lat - 45.5839) < 0.001));
+        var saved = ApplicationDataContext.CtxV2Extender.ClienteRepo.Get(id);
+        Assert.Equal(45.5839, saved.Lat.Value, 3);
+        Assert.Equal(9.2735, saved.Lng.Value, 3);
+
+        OpenCustomerChooser();
+        Device.PickMenu("menu_map");
+        var map = Device.Run(() => Device.CurrentActivity is AndroidX.Fragment.App.FragmentActivity a ? a.SupportFragmentManager.Fragments.OfType<SupportMapFragment>().FirstOrDefault()?.Map : null);
+        var pin = Assert.Single(map.Markers, m => m.Title.Contains(surname));
+        Assert.Equal(45.5839, pin.Position.Latitude, 3);
         Assert.Empty(Device.Errors);
     }
 }

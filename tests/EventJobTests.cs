@@ -148,7 +148,7 @@ public class EventJobTests
         vm.EventItem.DATA = DateTime.Today.AddDays(3).AddHours(18);
         vm.ReloadActiveHotelsList();
         vm.EventItem.COD_TIPO = TipoRiunione;
-        vm.EventItem.COD_HOTEL = "HTL01"; // the default hotel (HomeData)
+        vm.EventItem.COD_HOTEL = TestServer.Store.DefaultHotel; // the default hotel (HomeData)
         Device.Run(vm.SaveChanges);
         Assert.Contains("Controlla i campi", string.Join("|", alerts));
         Assert.DoesNotContain(DBRepository.DBEventoRepo.GetAllItemsList(), e => e.TITOLO == vm.EventItem.TITOLO);

@@ -480,4 +480,43 @@ public class PartyJobTests
         Assert.Equal(DateTime.Today, party.DataOraInizio?.Date);
         Assert.Empty(Device.Errors);
     }
+
+    // Job 40: picked in the nearby list, a host with a position but no address gets the address of the position (the map
+    // service's nearest town), and the speed party takes that town as its place.
+    [Fact]
+    public void SpeedParty_PlaceFromThePosition()
+    {
+        Home();
+        ClearErrors();
+        Cliente Nearby()
+        {
+            var c = new Cliente { Nome = "Ada", Cognome = "Pos" + Unique(), Sesso = "F", TipoCliente = "P", AnnoNascitaPresunto = 1980, Lat = 45.6960f, Lng = 9.6690f };
+            Db.ClienteRepo.Insert(c);
+            lock (TestServer.Store.Gate)
+            {
+                var row = (JObject)TestServer.Store.Sync["CLIENTI"][Store.ClienteFranca].Data.DeepClone();
+                row["Id"] = c.Id; row["Nome"] = c.Nome; row["Cognome"] = c.Cognome; row["Lat"] = c.Lat; row["Lng"] = c.Lng;
+                row["Indirizzo"] = row["Cap"] = row["Localita"] = row["Provincia"] = null;
+                TestServer.Store.PutSyncRow("CLIENTI", row);
+            }
+            return c;
+        }
+        var host = Nearby();
+        Nearby();
+        var before = Microsoft.Maui.Devices.Sensors.Geolocation.CurrentLocation;
+        Microsoft.Maui.Devices.Sensors.Geolocation.CurrentLocation = new Microsoft.Maui.Devices.Sensors.Location(45.6960, 9.6690);
+        try
+        {
+            Device.Tap("party_card/Party veloce");
+            Assert.True(Device.WaitFor(() => Device.CurrentActivity is ChooseClienteActivity && Phone.Screen().Contains(host.Cognome)), Phone.Screen());
+            Device.TapItem("listResults", host.Cognome);
+
+            Assert.True(Device.WaitFor(() => Db.PartyRepo.GetItemsBySettimana("CURRENT").Any(p => p.ClienteId == host.Id)), Phone.Screen());
+            Assert.Equal("Bergamo", Db.PartyRepo.GetItemsBySettimana("CURRENT").Single(p => p.ClienteId == host.Id).Luogo);
+            var saved = Db.ClienteRepo.Get(host.Id);
+            Assert.Equal(("Piazza Matteotti", "24121", "Bergamo", "BG"), (saved.Indirizzo, saved.Cap, saved.Citta, saved.Provincia));
+            Assert.Empty(Device.Errors);
+        }
+        finally { Microsoft.Maui.Devices.Sensors.Geolocation.CurrentLocation = before; }
+    }
 }

@@ -10,7 +10,8 @@ namespace EldaTia.Tests;
 
 /// <summary>
 /// The replacement server, started once for the test run on a free loopback port before any test
-/// touches the app: ELDATIA_SERVER points the app's addresses (StaticConf.SyncServiceNames) at it.
+/// touches the app: ELDATIA_SERVER points the app's addresses (StaticConf.SyncServiceNames) at it, ELDATIA_GEOCODING
+/// the map service's (Utilities/Geolocate).
 /// </summary>
 public static class TestServer
 {
@@ -25,5 +26,6 @@ public static class TestServer
         Host.StartAsync().GetAwaiter().GetResult();
         BaseUrl = Host.Urls.First().TrimEnd('/') + "/";
         Environment.SetEnvironmentVariable("ELDATIA_SERVER", BaseUrl);
+        Environment.SetEnvironmentVariable("ELDATIA_GEOCODING", BaseUrl);
     }
 }

@@ -216,7 +216,7 @@ public static class AccountRoutes
                     IsShowNewOrder = (bool?)(open && (current == null || (string)current["OrderState"] == "A")),
                     IsShowOnlyProgram = (bool?)!me.Has("APP_ORDERS")
                 },
-                DefaultHotel = new { CodHotel = (string)c.S.Hotels.FirstOrDefault(h => (string)h["COD_AZI"] == me.CodAzi && (bool)h["VISIBILE"])?["COD_HOTEL"] ?? "ZZZZZ" }
+                DefaultHotel = new { CodHotel = c.S.DefaultHotel }
             };
         });
     }

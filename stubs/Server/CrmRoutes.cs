@@ -186,7 +186,7 @@ public static class CrmRoutes
                 .Select(d => new
                 {
                     ID = (string)d["ID"], Titolo = (string)d["Titolo"], SottoTitolo = (string)d["SottoTitolo"], Path = (string)d["Path"],
-                    Directory = (bool)d["Directory"], ImgCopertina = (byte[])null, UrlCopertina = "",
+                    Directory = (bool)d["Directory"], ImgCopertina = (byte[])null, UrlCopertina = (string)null,
                     DataCreazione = Api.D(d["DataCreazione"]), UltimaModifica = Api.D(d["UltimaModifica"]),
                     Dimensione = (bool)d["Directory"] ? (double?)null : ((byte[])d["Bytes"]).Length,
                     NumeroFiles = (bool)d["Directory"] ? c.S.Documenti.Count(x => (string)x["PARENT"] == (string)d["ID"]) : (int?)null

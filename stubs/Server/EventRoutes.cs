@@ -24,7 +24,7 @@ public static class EventRoutes
                 return JsonConvert.SerializeObject(new { Success = false, ErrorMessage = "Tipo evento sconosciuto", EventiSimili = new object[0] });
             var day = Api.D(ev["DATA"])?.Date;
             var simili = c.S.Eventi.Where(e => (string)e["COD_AZI"] == c.Me.CodAzi && (string)e["COD_HOTEL"] == (string)ev["COD_HOTEL"]
-                                               && Api.D(e["DATA"])?.Date == day && Api.G(e["COD_EVENTO"]) != Api.G(ev["COD_EVENTO"]) && !(bool)e["ELIMINATO"]).ToList();
+                                               && Api.D(e["DATA"])?.Date == day && Api.G(e["COD_EVENTO"]) != Api.G(ev["COD_EVENTO"]) && (bool?)e["ELIMINATO"] != true).ToList();
             return JsonConvert.SerializeObject(new { Success = true, ErrorMessage = "", EventiSimili = simili });
         });
 
@@ -43,7 +43,7 @@ public static class EventRoutes
             ev["COD_AZI"] = c.Me.CodAzi;
             ev["COD_EVENTO_SERVER"] = server;
             ev["SINCRONIZZATO_IL"] = DateTime.Now;
-            ev["ELIMINATO"] = false;
+            ev["ELIMINATO"] = null;
             if (string.IsNullOrEmpty((string)ev["COD_AZ"]))
                 ev["COD_AZ"] = c.Me.CodInc;
             c.S.Eventi.Add(ev);
@@ -73,7 +73,7 @@ public static class EventRoutes
         Api.Add("InvitiAdEvento", c =>
             c.S.Inviti.Where(i => i.CodInc == c.Me.CodInc)
                 .Select(i => (Invito: i, Ev: FindEvento(c, i.CodEvento)))
-                .Where(x => x.Ev != null && !(bool)x.Ev["ELIMINATO"] && Api.D(x.Ev["DATA"]) >= DateTime.Today)
+                .Where(x => x.Ev != null && (bool?)x.Ev["ELIMINATO"] != true && Api.D(x.Ev["DATA"]) >= DateTime.Today)
                 .Select(x =>
                 {
                     var h = Hotel(c, x.Ev);
@@ -154,7 +154,7 @@ public static class EventRoutes
         Api.Add("GetEventiVicinanze", c =>
         {
             double lat = (double)(c.Dec("lat") ?? 0), lng = (double)(c.Dec("lng") ?? 0);
-            return c.S.Eventi.Where(e => (string)e["COD_AZI"] == c.Me.CodAzi && !(bool)e["ELIMINATO"] && Api.D(e["DATA"])?.Date == DateTime.Today)
+            return c.S.Eventi.Where(e => (string)e["COD_AZI"] == c.Me.CodAzi && (bool?)e["ELIMINATO"] != true && Api.D(e["DATA"])?.Date == DateTime.Today)
                 .Select(e => (Ev: e, H: Hotel(c, e)))
                 .Where(x => x.H != null)
                 .Select(x => (x.Ev, x.H, Km: Store.Km(lat, lng, (double)x.H["LATITUDINE"], (double)x.H["LONGITUDINE"])))
@@ -166,7 +166,7 @@ public static class EventRoutes
                     return new JObject
                     {
                         ["distanza"] = (float)x.Km, ["cod_evento"] = x.Ev["COD_EVENTO"], ["cod_hotel"] = x.Ev["COD_HOTEL"],
-                        ["data_inizio"] = start, ["data_fine"] = start.AddMinutes((int?)Tipo(c, x.Ev)?["DURATA_TIMER"] ?? 120),
+                        ["data_inizio"] = start, ["data_fine"] = start.AddHours((int?)Tipo(c, x.Ev)?["DURATA_TIMER"] ?? 2),
                         ["cod_az"] = x.Ev["COD_AZ"], ["nome"] = x.H["NOME"], ["ind"] = x.H["INDIRIZZO"], ["loc"] = x.H["LOCALITA"],
                         ["cap"] = x.H["CAP"], ["prov"] = x.H["PROVINCIA"], ["lat"] = x.H["LATITUDINE"], ["long"] = x.H["LONGITUDINE"],
                         ["nome_az"] = c.S.AgentByCode(c.Me.CodAzi, (string)x.Ev["COD_AZ"])?.Nome

@@ -210,7 +210,7 @@ public static class SalesRoutes
         Api.Add("GetProdottiTavoletta", c => c.S.Prodotti);
 
         // searchParams is a list of {Key, Value}: Latitude, Longitude, DistanceFilter (km), LimitResults, RecentFilterMonths,
-        // ProdottoSelected, FamigliaSelected, TagList (comma separated or array), Ordinamento.
+        // CodArt, CodFamiglia ("0" = none), TagList (comma separated or array), Ordinamento (an OrdinamentoEnum name, "0" = none).
         Api.Add("AdvancedSearchClienti", c =>
         {
             var p = new Dictionary<string, JToken>(StringComparer.OrdinalIgnoreCase);
@@ -218,14 +218,14 @@ public static class SalesRoutes
                 if ((string)kv["Key"] != null && kv["Value"] != null && kv["Value"].Type != JTokenType.Null)
                     p[(string)kv["Key"]] = kv["Value"];
             double? Num(params string[] keys) => keys.Where(p.ContainsKey).Select(k => double.TryParse(p[k].ToString(), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var d) ? d : (double?)null).FirstOrDefault(d => d != null);
-            string Text(string key) => p.TryGetValue(key, out var v) ? v.ToString() : null;
+            string Text(string key) => p.TryGetValue(key, out var v) && v.ToString() != "0" ? v.ToString() : null;
 
             double? lat = Num("Latitude", "Lat", "Latitudine"), lng = Num("Longitude", "Lng", "Longitudine"), distance = Num("DistanceFilter");
             int limit = (int)(Num("LimitResults") ?? 50);
             var months = Num("RecentFilterMonths");
             if (distance < 0) distance = null; if (months < 0) months = null; if (limit < 0) limit = int.MaxValue; // -1 = no limit (AdvancedSearchViewModel)
             var tags = p.TryGetValue("TagList", out var tl) ? (tl is JArray a ? a.Select(t => t.ToString()) : tl.ToString().Split(',')).Select(t => t.Trim()).Where(t => t != "").ToList() : new List<string>();
-            string prodotto = Text("ProdottoSelected"), famiglia = Text("FamigliaSelected");
+            string prodotto = Text("CodArt"), famiglia = Text("CodFamiglia");
             var codiciFamiglia = c.S.Prodotti.Where(x => (string)x["CodFamiglia"] == famiglia).Select(x => (string)x["CodArt"]).ToList();
 
             var acquisti = c.S.Acquisti.Where(x => (string)x["CodInc"] == c.Me.CodInc).ToList();
@@ -260,12 +260,12 @@ public static class SalesRoutes
                 && (tags.Count == 0 || clientTags.Any(t => Api.G(t["ClienteId"]) == x.Model.IdCliente && tags.Contains((string)t["Tag"], StringComparer.OrdinalIgnoreCase))))
                 .Select(x => x.Model);
 
-            result = (Text("Ordinamento") ?? (lat.HasValue ? "Distanza" : "Cognome")).ToUpperInvariant() switch
+            result = (Text("Ordinamento") ?? (lat.HasValue ? "Altitudemin" : "Ragionesociale")) switch
             {
-                "DISTANZA" => result.OrderBy(m => m.Distanza ?? double.MaxValue),
-                "FATTURATO" => result.OrderByDescending(m => decimal.Parse(m.Fatturato, System.Globalization.CultureInfo.InvariantCulture)),
-                "DATAULTIMOCONTATTO" => result.OrderByDescending(m => m.DataUltimoContatto),
-                "NOME" => result.OrderBy(m => m.Nome),
+                "Altitudemin" => result.OrderBy(m => m.Distanza ?? double.MaxValue),
+                "Fatturato" => result.OrderByDescending(m => decimal.Parse(m.Fatturato, System.Globalization.CultureInfo.InvariantCulture)),
+                "Ultimocontatto" => result.OrderByDescending(m => m.DataUltimoContatto),
+                "NomeCognome" => result.OrderBy(m => m.Nome).ThenBy(m => m.Cognome),
                 _ => result.OrderBy(m => m.Cognome).ThenBy(m => m.Nome)
             };
             return result.Take(limit).ToList();

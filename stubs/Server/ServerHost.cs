@@ -30,6 +30,7 @@ public static class ServerHost
         Api.MapMembers(app);
         SyncRoutes.Map(app);
         WebRoutes.Map(app);
+        GeocodeRoutes.Map(app);
         app.MapHub<SurveyHub>("/hubs/survey");
         return app;
     }

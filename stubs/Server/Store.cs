@@ -56,7 +56,8 @@ public class Store
     public readonly object Gate = new();
 
     public const string Company = "JUST1";
-    public string MinAppVersion = "1.0";
+    /// <summary>Oldest app version served: the environment variable ELDATIA_MIN_APP_VERSION, or 1.0.</summary>
+    public string MinAppVersion = Environment.GetEnvironmentVariable("ELDATIA_MIN_APP_VERSION") is { Length: > 0 } v ? v : "1.0";
     /// <summary>Tokens issued before this moment are asked to refresh (GetVersioneAppSupportata Item4).</summary>
     public DateTime RefreshTokensIssuedBefore = DateTime.MinValue;
     public int TokenLifetimeSeconds = 86400;
@@ -82,7 +83,9 @@ public class Store
     // Events
     public List<JObject> TipiEvento = new();
     public List<JObject> Hotels = new();
-    public List<JObject> Eventi = new();          // Evento JSON + COD_EVENTO_SERVER, ELIMINATO
+    /// <summary>Code of the company's default hotel ("no hotel, place in the notes"), none of the real hotels.</summary>
+    public string DefaultHotel = "ZZZZZ";
+    public List<JObject> Eventi = new();          // Evento JSON + COD_EVENTO_SERVER, ELIMINATO (null while live)
     public List<JObject> Partecipanti = new();    // EventoPartecipanti JSON
     public List<Invito> Inviti = new();
 
@@ -200,11 +203,13 @@ public class Store
         Weeks[week] = true;
         Weeks[lastWeek] = false;
 
-        // People: an organiser with every role, an associate, a group leader whose password expired, two without account.
+        // People: an organiser with every role, an associate, a group leader whose password expired, two without account,
+        // an associate whose password is about to expire.
         Agents.Add(new Agent { CodAzi = Company, CodInc = "00100", Nome = "ROSSI  MARIA", Livello = "40", Username = "maria", Password = "maria1", Cellulare = "3331000100", Localita = "Milano", DataNascita = new DateTime(1975, 3, 12), Ruoli = AllRoles.ToList(), Lat = 45.4642, Lng = 9.1900 });
         Agents.Add(new Agent { CodAzi = Company, CodInc = "00200", Nome = "VERDI  LUCIA", Livello = "70", CodAg = "00100", Username = "lucia", Password = "lucia1", Cellulare = "3331000200", Localita = "Monza", DataNascita = new DateTime(1988, 7, 4), Ruoli = new() { "APP_EVENTI", "APP_CRM", "APP_VENDITESPECIALI", "APP_MIEI_DOCUMENTI", "APP_SURVEY", "APP_ORDERS", "APP_STATISTICHE", "APP_MEETING" }, Lat = 45.5845, Lng = 9.2744 });
         Agents.Add(new Agent { CodAzi = Company, CodInc = "00150", Nome = "BIANCHI  ANNA", Livello = "60", Username = "anna", Password = "anna1", PasswordExpired = true, Cellulare = "3331000150", Localita = "Como", DataNascita = new DateTime(1980, 1, 20), Ruoli = new() { "APP_EVENTI", "APP_CRM" }, Lat = 45.8081, Lng = 9.0852 });
         Agents.Add(new Agent { CodAzi = Company, CodInc = "00300", Nome = "NERI  PAOLA", Livello = "70", CodAg = "00100", Cellulare = "3331000300", Localita = "Sesto San Giovanni", DataNascita = new DateTime(1992, 5, 10), Ruoli = new() { "APP_EVENTI", "APP_CRM", "APP_MIEI_DOCUMENTI" }, Lat = 45.5333, Lng = 9.2333 });
+        Agents.Add(new Agent { CodAzi = Company, CodInc = "00400", Nome = "MARINI  CARLA", Livello = "70", Username = "carla", Password = "carla1", PasswordInScadenza = true, Cellulare = "3331000400", Localita = "Bergamo", DataNascita = new DateTime(1985, 9, 23), Ruoli = new() { "APP_EVENTI", "APP_CRM" }, Lat = 45.6953, Lng = 9.6701 });
         Agents.Add(new Agent { CodAzi = Company, CodInc = "00250", Nome = "GIALLI  SARA", Livello = "70", CodAg = "00150", Cellulare = "3331000250", Localita = "Lecco", DataNascita = new DateTime(1990, 11, 2), Ruoli = new() { "APP_EVENTI", "APP_CRM" }, Lat = 45.8566, Lng = 9.3977 });
 
         // Sync lookups
@@ -227,12 +232,12 @@ public class Store
 
         // Events: types, hotels, today's event with a participant, one upcoming event with invitations
         var tipoRiunione = Guid.Parse("f1000000-0000-0000-0000-000000000001");
-        TipiEvento.Add(J(new { ID = tipoRiunione, DESCRIZIONE = "Riunione di gruppo", DURATA_TIMER = 120, TIPOLOGIA = "R", VISIBILE = true, ATTIVO = "S", COD_AZI = Company }));
-        TipiEvento.Add(J(new { ID = Guid.Parse("f1000000-0000-0000-0000-000000000002"), DESCRIZIONE = "Formazione", DURATA_TIMER = 240, TIPOLOGIA = "F", VISIBILE = true, ATTIVO = "S", COD_AZI = Company }));
+        TipiEvento.Add(J(new { ID = tipoRiunione, DESCRIZIONE = "Riunione di gruppo", DURATA_TIMER = 2, TIPOLOGIA = "R", VISIBILE = true, ATTIVO = "S", COD_AZI = Company }));
+        TipiEvento.Add(J(new { ID = Guid.Parse("f1000000-0000-0000-0000-000000000002"), DESCRIZIONE = "Formazione", DURATA_TIMER = 4, TIPOLOGIA = "F", VISIBILE = true, ATTIVO = "S", COD_AZI = Company }));
         Hotels.Add(J(new { DATA_ATTIVAZIONE = new DateTime(2020, 1, 1), DATA_DISATTIVAZIONE = (DateTime?)null, COD_AZI = Company, COD_HOTEL = "HTL01", CATENA = "", NOME = "Hotel Centrale", INDIRIZZO = "Piazza Duca d'Aosta 1", CAP = "20124", TELEFONO = "02555000", FAX = "", LOCALITA = "Milano", EMAIL = "info@hotelcentrale.example", PROVINCIA = "MI", CONTATTO_1 = "Reception", CONTATTO_2 = "", CONTATTO_3 = "", NOTE = "Sala riunioni al primo piano", LATITUDINE = 45.4855, LONGITUDINE = 9.2040, VISIBILE = true }));
         Hotels.Add(J(new { DATA_ATTIVAZIONE = new DateTime(2021, 6, 1), DATA_DISATTIVAZIONE = (DateTime?)null, COD_AZI = Company, COD_HOTEL = "HTL02", CATENA = "", NOME = "Hotel Lago", INDIRIZZO = "Lungolario Trento 10", CAP = "22100", TELEFONO = "031555000", FAX = "", LOCALITA = "Como", EMAIL = "info@hotellago.example", PROVINCIA = "CO", CONTATTO_1 = "Sig. Bassi", CONTATTO_2 = "", CONTATTO_3 = "", NOTE = "", LATITUDINE = 45.8150, LONGITUDINE = 9.0790, VISIBILE = true }));
-        Eventi.Add(J(new { COD_AZI = Company, COD_EVENTO = EventoOggi, COD_EVENTO_SERVER = Guid.Parse("e2000000-0000-0000-0000-000000000001"), COD_TIPO = tipoRiunione, DATA = today.AddHours(9), COD_HOTEL = "HTL01", COD_AZ = "00100", CREATO_IL = today.AddDays(-10), SINCRONIZZATO_IL = today.AddDays(-10), TITOLO = "Riunione di oggi", NOTE = "Presentazione nuovi prodotti", AUTO_QRCODE = (byte[])null, ULTIMA_LATITUDINE = 45.4855m, ULTIMA_LONGITUDINE = 9.2040m, ELIMINATO = false }));
-        Eventi.Add(J(new { COD_AZI = Company, COD_EVENTO = EventoFuturo, COD_EVENTO_SERVER = Guid.Parse("e2000000-0000-0000-0000-000000000002"), COD_TIPO = tipoRiunione, DATA = today.AddDays(7).AddHours(10), COD_HOTEL = "HTL01", COD_AZ = "00100", CREATO_IL = today.AddDays(-1), SINCRONIZZATO_IL = today.AddDays(-1), TITOLO = "Riunione del mese", NOTE = "", AUTO_QRCODE = (byte[])null, ULTIMA_LATITUDINE = 45.4855m, ULTIMA_LONGITUDINE = 9.2040m, ELIMINATO = false }));
+        Eventi.Add(J(new { COD_AZI = Company, COD_EVENTO = EventoOggi, COD_EVENTO_SERVER = Guid.Parse("e2000000-0000-0000-0000-000000000001"), COD_TIPO = tipoRiunione, DATA = today.AddHours(9), COD_HOTEL = "HTL01", COD_AZ = "00100", CREATO_IL = today.AddDays(-10), SINCRONIZZATO_IL = today.AddDays(-10), TITOLO = "Riunione di oggi", NOTE = "Presentazione nuovi prodotti", AUTO_QRCODE = (byte[])null, ULTIMA_LATITUDINE = 45.4855m, ULTIMA_LONGITUDINE = 9.2040m, ELIMINATO = (bool?)null }));
+        Eventi.Add(J(new { COD_AZI = Company, COD_EVENTO = EventoFuturo, COD_EVENTO_SERVER = Guid.Parse("e2000000-0000-0000-0000-000000000002"), COD_TIPO = tipoRiunione, DATA = today.AddDays(7).AddHours(10), COD_HOTEL = "HTL01", COD_AZ = "00100", CREATO_IL = today.AddDays(-1), SINCRONIZZATO_IL = today.AddDays(-1), TITOLO = "Riunione del mese", NOTE = "", AUTO_QRCODE = (byte[])null, ULTIMA_LATITUDINE = 45.4855m, ULTIMA_LONGITUDINE = 9.2040m, ELIMINATO = (bool?)null }));
         Partecipanti.Add(J(new { COD_AZI = Company, COD_EVENTO = EventoOggi, COD_INC = "00200", CREATO_IL = today.AddHours(9), SINCRONIZZATO_IL = today.AddHours(9).AddMinutes(5), BARCODE_LETTO = "00200 VERDI LUCIA", ULTIMA_LATITUDINE = 45.4855, ULTIMA_LONGITUDINE = 9.2040, REGISTRATION_TYPE = "QRE" }));
         Inviti.Add(new Invito { CodEvento = EventoFuturo, CodAg = "00100", CodInc = "00200" });
         Inviti.Add(new Invito { CodEvento = EventoFuturo, CodAg = "00100", CodInc = "00300", Stato = 1 });
@@ -267,7 +272,7 @@ public class Store
         Tratte.Add(new Tratta { CodAzi = Company, CodAg = "00100", Week = lastWeek, Code = "00300", Name = "NERI  PAOLA", AddressCode = "ZZ/ALTRO", AddressNotes = "Fiera di Rho", AddressType = "L", Status = "C", IsRegularAddress = false });
 
         // Notifications
-        Notifiche.Add(J(new { notification_id = Guid.Parse("0a000000-0000-0000-0000-000000000001"), notification_icon = "info", notification_date = today.AddDays(-1).AddHours(9), notification_group = "GENERALE", notification_priority = "N", already_read = false, title = "Nuovo catalogo", short_text = "È disponibile il nuovo catalogo", body = "Il catalogo di stagione è disponibile nei Miei documenti.", notification_image_preview = "", notification_image = "", notification_type = "INFO", actions = new[] { new { action_id = Guid.Parse("0b000000-0000-0000-0000-000000000001"), main_action = true, action = "x/eventi/", action_name = "Apri", action_type = "2" } }, COD_INC = "00200", DELETED = false }));
+        Notifiche.Add(J(new { notification_id = Guid.Parse("0a000000-0000-0000-0000-000000000001"), notification_icon = "info", notification_date = today.AddDays(-1).AddHours(9), notification_group = "GENERALE", notification_priority = "N", already_read = false, title = "Nuovo catalogo", short_text = "È disponibile il nuovo catalogo", body = "Il catalogo di stagione è disponibile nei Miei documenti.", notification_image_preview = "", notification_image = "", notification_type = "INFO", actions = new[] { new { action_id = Guid.Parse("0b000000-0000-0000-0000-000000000001"), main_action = true, action = "x/eventi", action_name = "Apri", action_type = "2" } }, COD_INC = "00200", DELETED = false }));
         Notifiche.Add(J(new { notification_id = Guid.Parse("0a000000-0000-0000-0000-000000000002"), notification_icon = "event", notification_date = today.AddHours(8), notification_group = "EVENTI", notification_priority = "H", already_read = false, title = "Invito a evento", short_text = "Sei invitata alla riunione del mese", body = "Rispondi all'invito dalla sezione Eventi.", notification_image_preview = "", notification_image = "", notification_type = "EVENT", actions = new object[0], COD_INC = "00200", DELETED = false }));
         Notifiche.Add(J(new { notification_id = Guid.Parse("0a000000-0000-0000-0000-000000000003"), notification_icon = "info", notification_date = today.AddHours(8), notification_group = "GENERALE", notification_priority = "N", already_read = true, title = "Benvenuta", short_text = "Benvenuta in EldaTia", body = "Buon lavoro!", notification_image_preview = "", notification_image = "", notification_type = "INFO", actions = new object[0], COD_INC = "00100", DELETED = false }));
 
@@ -276,15 +281,17 @@ public class Store
         Individuazioni.Add(J(new { ID = "1d000000-0000-0000-0000-000000000002", COD_AZI = Company, FirstName = "Silvia", LastName = "Riva", CreatedDate = today.AddDays(-1), Address = "Via Dante 12", CAP = "20121", Province = "MI", Country = "Milano", Sex = "F", Cellular = "3495550002", Phone = "", Email = "", Latitude = 45.4668f, Longitude = 9.1870f, Options = new { Party = false, Products = true, Consulente = false, ContactedBy = false, ConsulenteName = "", Other = false, IsCustomer = true }, InfoContact = "", GlobalNote = "", BirthDate = (DateTime?)null, Esito = (string)null, EsitoCreatedDate = (DateTime?)null, ContactedDate = (DateTime?)null, RecontactDate = (DateTime?)null, AssignedCodeAG = (string)null, AssignedNameAG = (string)null, OriginDescription = "Evento", AssignedDateAG = (DateTime?)null }));
         NoteIndividuazioni.Add(J(new { ID = "1e000000-0000-0000-0000-000000000001", CreatedDate = today.AddDays(-2).AddHours(11), Note = "Richiamare giovedì", DataRemember = today.AddDays(1), HoursRemember = "18:30:00", IndividuazioneID = "1d000000-0000-0000-0000-000000000001", Type = (string)null }));
 
-        // My documents: one folder with one file, one file in the root
+        // My documents: the root holds folders only (the app opens each root item as a folder), each with one file
         var folder = "d0c00000-0000-0000-0000-000000000001";
+        var guide = "d0c00000-0000-0000-0000-000000000004";
         Documenti.Add(J(new { ID = folder, PARENT = (string)null, Titolo = "Listini", SottoTitolo = "Listini prezzi in vigore", Path = "/Listini", Directory = true, DataCreazione = today.AddDays(-30), UltimaModifica = today.AddDays(-3), ContentType = "", Bytes = (byte[])null }));
         Documenti.Add(J(new { ID = "d0c00000-0000-0000-0000-000000000002", PARENT = folder, Titolo = "Listino 2025.txt", SottoTitolo = "Listino generale", Path = "/Listini/Listino 2025.txt", Directory = false, DataCreazione = today.AddDays(-3), UltimaModifica = today.AddDays(-3), ContentType = "text/plain", Bytes = System.Text.Encoding.UTF8.GetBytes("CR100 Crema viso idratante 24,90\nCR200 Crema mani alla calendula 12,50\nSH300 Shampoo delicato 9,90\n") }));
-        Documenti.Add(J(new { ID = "d0c00000-0000-0000-0000-000000000003", PARENT = (string)null, Titolo = "Benvenuta.txt", SottoTitolo = "Guida rapida", Path = "/Benvenuta.txt", Directory = false, DataCreazione = today.AddDays(-60), UltimaModifica = today.AddDays(-60), ContentType = "text/plain", Bytes = System.Text.Encoding.UTF8.GetBytes("Benvenuta in EldaTia.\n") }));
+        Documenti.Add(J(new { ID = guide, PARENT = (string)null, Titolo = "Guide", SottoTitolo = "Guide all'uso dell'app", Path = "/Guide", Directory = true, DataCreazione = today.AddDays(-60), UltimaModifica = today.AddDays(-60), ContentType = "", Bytes = (byte[])null }));
+        Documenti.Add(J(new { ID = "d0c00000-0000-0000-0000-000000000003", PARENT = guide, Titolo = "Benvenuta.txt", SottoTitolo = "Guida rapida", Path = "/Guide/Benvenuta.txt", Directory = false, DataCreazione = today.AddDays(-60), UltimaModifica = today.AddDays(-60), ContentType = "text/plain", Bytes = System.Text.Encoding.UTF8.GetBytes("Benvenuta in EldaTia.\n") }));
 
         // Survey and meeting
         Surveys.Add(J(new { ID = SurveyId.ToString(), COD_AZI = Company, Title = "Gradimento riunione", FromDate = today.AddDays(-7), ToDate = today.AddDays(30), Questions = new[] { new { Prog = 1, Title = "Ti è piaciuta la presentazione?", Url = "", Deleted = (DateTime?)null, DateStarted = (DateTime?)null, DateEnded = (DateTime?)null, NrAnswers = 0 }, new { Prog = 2, Title = "Quale prodotto proveresti?", Url = "", Deleted = (DateTime?)null, DateStarted = (DateTime?)null, DateEnded = (DateTime?)null, NrAnswers = 0 } }, Linkers = new[] { new { EventTypeID = (Guid?)tipoRiunione, EventID = (Guid?)null, Deleted = (DateTime?)null } }, Deleted = (DateTime?)null, NrDestinations = 0 }));
-        Meetings.Add(J(new { ID = "3e000000-0000-0000-0000-000000000001", COD_AZI = Company, Title = "Assemblea di zona", Date = today.AddDays(1).AddHours(18), Type = "A", Status = "N", JoinURL = "https://meet.invalid/j/assemblea", StartURL = "https://meet.invalid/s/assemblea", Supervisor = "ROSSI  MARIA", Deleted = (DateTime?)null }));
+        Meetings.Add(J(new { ID = "3e000000-0000-0000-0000-000000000001", COD_AZI = Company, Title = "Assemblea di zona", Date = today.AddDays(1).AddHours(18), Type = "ASS", Status = "N", JoinURL = "https://meet.invalid/j/assemblea", StartURL = "https://meet.invalid/s/assemblea", Supervisor = "ROSSI  MARIA", Deleted = (DateTime?)null }));
     }
 
     /// <summary>A 1x1 PNG, used for document templates, profile pictures and product images.</summary>

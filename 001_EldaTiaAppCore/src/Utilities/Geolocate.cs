@@ -125,9 +125,19 @@ namespace EldaTia.App.Core.Utilities
             return $"{entry.Indirizzo} {entry.Cap} {entry.Citta} {entry.Provincia}";
         }
 
+        /// <summary>
+        /// Base address of the map service: the environment variable ELDATIA_GEOCODING, or the
+        /// service's own address when it is not set.
+        /// </summary>
+        private static string MapBase(string service)
+        {
+            var server = Environment.GetEnvironmentVariable("ELDATIA_GEOCODING");
+            return string.IsNullOrEmpty(server) ? service : server.TrimEnd('/') + "/";
+        }
+
         private GoogleGeoCodeResponse checkMapResult(string address)
         {
-            var url = $"https://maps.google.com/maps/api/geocode/json?language=IT&region=&bounds=&components=&key={apiKey}&address={address}&sensor=false";
+            var url = $"{MapBase("https://maps.google.com/")}maps/api/geocode/json?language=IT&region=&bounds=&components=&key={apiKey}&address={address}&sensor=false";
             var webClient = new WebClient();
             string result = webClient.DownloadString(url);
             GoogleGeoCodeResponse response = Newtonsoft.Json.JsonConvert.DeserializeObject<GoogleGeoCodeResponse>(result);
@@ -136,7 +146,7 @@ namespace EldaTia.App.Core.Utilities
 
         private GoogleGeoCodeResponse checkReverseMapResult(Location position)
         {
-            var url = $"https://maps.googleapis.com/maps/api/geocode/json?latlng={position.Latitude.ToString().Replace(",", ".")},{position.Longitude.ToString().Replace(",", ".")}&key={apiKey}";
+            var url = $"{MapBase("https://maps.googleapis.com/")}maps/api/geocode/json?latlng={position.Latitude.ToString().Replace(",", ".")},{position.Longitude.ToString().Replace(",", ".")}&key={apiKey}";
             var webClient = new WebClient();
             string result = webClient.DownloadString(url);
             GoogleGeoCodeResponse response = Newtonsoft.Json.JsonConvert.DeserializeObject<GoogleGeoCodeResponse>(result);

@@ -490,4 +490,34 @@ public class CustomerJobTests
         Assert.Equal(45.5839, pin.Position.Latitude, 3);
         Assert.Empty(Device.Errors);
     }
+
+    // Job 33: the product picked in the advanced search (sent as CodArt) brings back only the customers who bought it.
+    [Fact]
+    public void AdvancedSearch_ProductFilter_OnlyItsBuyers()
+    {
+        var acquisto = Newtonsoft.Json.Linq.JObject.FromObject(new { ClienteId = Store.ClienteFranca, CodInc = "00100", PartyID = Guid.NewGuid(), PdcName = "Franca Galli", PartyDate = DateTime.Today.AddDays(-3), ItemCode = "CR100", ItemName = "Crema viso idratante", Qty = 1, PriceList = "A1" });
+        lock (TestServer.Store.Gate)
+            TestServer.Store.Acquisti.Add(acquisto);
+        try
+        {
+            Home();
+            ClearErrors();
+            Device.Tap("clienti_card");
+            WaitPreloadedList();
+            Device.PickMenu("menu_add_client");
+            Assert.True(Device.WaitFor(() => ((Android.Widget.TextView)Device.FindView("prodottiTextView")).Hint.StartsWith("Click")));
+            Device.Tap("prodottiTextView");
+            Device.TapItem("listView", "CR100 - Crema viso idratante");
+            Device.Tap("resultCountButton");
+
+            Assert.True(Device.WaitFor(() => Device.CurrentActivity is ChooseClienteActivity && Phone.Screen().Contains("Franca Galli")), Phone.Screen());
+            Assert.Contains("listResults 1 rows", Phone.Screen().Replace("ListView #", ""));
+            Assert.Empty(Device.Errors);
+        }
+        finally
+        {
+            lock (TestServer.Store.Gate)
+                TestServer.Store.Acquisti.Remove(acquisto);
+        }
+    }
 }

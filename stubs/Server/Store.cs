@@ -230,7 +230,8 @@ public class Store
         PutSyncRow("CLIENTI_TAG", SyncSeed("00200", Guid.Parse("a5000000-0000-0000-0000-000000000001"), new { ClienteId = ClienteGiulia, Tag = "VIP" }));
         PutSyncRow("CLIENTE_RELAZIONE", SyncSeed("00200", Guid.Parse("a6000000-0000-0000-0000-000000000001"), new { ClienteId = ClienteElena, ClientePadreId = ClienteGiulia, TipoRelazioneId = Guid.Parse("d1000000-0000-0000-0000-000000000002") }));
 
-        // Events: types, hotels, today's event with a participant, one upcoming event with invitations
+        // Events: types (DURATA_TIMER in hours: the event detail turns it into minutes), hotels, today's event with a
+        // participant, one upcoming event with invitations
         var tipoRiunione = Guid.Parse("f1000000-0000-0000-0000-000000000001");
         TipiEvento.Add(J(new { ID = tipoRiunione, DESCRIZIONE = "Riunione di gruppo", DURATA_TIMER = 2, TIPOLOGIA = "R", VISIBILE = true, ATTIVO = "S", COD_AZI = Company }));
         TipiEvento.Add(J(new { ID = Guid.Parse("f1000000-0000-0000-0000-000000000002"), DESCRIZIONE = "Formazione", DURATA_TIMER = 4, TIPOLOGIA = "F", VISIBILE = true, ATTIVO = "S", COD_AZI = Company }));

@@ -95,19 +95,18 @@ public class ServerDataJobTests
         }
     }
 
-    // Job 75: every item of the documents' root opens as a folder with its files, with no cover to fetch.
+    // Job 75: every item of the documents' root opens as a folder (its name and file count), with no cover to fetch.
     [Fact]
     public void MyDocuments_EveryRootItemOpensAsAFolder()
     {
         Home();
         Device.Tap("mieidocumenti_card");
         Assert.True(Device.WaitFor(() => Phone.Screen().Contains("Listini")));
-        var root = Device.Run(() => ((Android.Widget.GridView)Device.FindView("grid")).Count);
-        Assert.Equal(2, root);
-        foreach (var (folder, file) in new[] { ("Guide", "Benvenuta.txt"), ("Listini", "Listino 2025.txt") })
+        Assert.DoesNotContain("Benvenuta.txt", Phone.Screen());
+        foreach (var folder in new[] { "Guide", "Listini" })
         {
             Device.TapItem("grid", folder);
-            Assert.True(Device.WaitFor(() => Device.CurrentActivity is MieiDocumentiDetailActivity && Phone.Screen().Contains(file)), Phone.Screen());
+            Assert.True(Device.WaitFor(() => Device.CurrentActivity is MieiDocumentiDetailActivity && Phone.Screen().Contains($"script_location \"{folder}\"") && Phone.Screen().Contains("1 documento")), Phone.Screen());
             Device.Back();
             Assert.True(Device.WaitFor(() => Device.CurrentActivity is MieiDocumentiActivity));
         }

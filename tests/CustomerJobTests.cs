@@ -97,9 +97,7 @@ public class CustomerJobTests
         Assert.IsType<ClienteDetailActivity>(Device.CurrentActivity);
         CloseCrashedScreen();
 
-        // The save's own sync waits for a geocoding that never ends offline (see report): the next sync sends the row.
-        Home();
-        Device.Tap("toolbar_syncIcon");
+        // The save's own sync follows the geocoding (an address-less customer gets "no results").
         Assert.True(Device.WaitFor(() => ServerRow("CLIENTI", saved.Id) != null));
         Assert.Equal(mobile, (string)ServerRow("CLIENTI", saved.Id)["Cellulare"]);
         ClearErrors();
@@ -450,5 +448,71 @@ public class CustomerJobTests
         Assert.DoesNotContain("Elena Ferri", screen);
         Assert.DoesNotContain("Giulia Conti", screen);
         Assert.Empty(Device.Errors);
+    }
+
+    // Jobs 23, 32: a new customer's address is geocoded (the map service answers from its town), her position reaches the
+    // server with her, and she has a pin on the map.
+    [Fact]
+    public void CreateCustomer_GeocodedToHerTown_PushedAndOnTheMap()
+    {
+        Home();
+        ClearErrors();
+        var surname = "Geo" + Unique();
+        Device.Tap("clienti_card/Nuovo cliente");
+        Device.Tap("privateRadioButton");
+        Device.Tap("womanRadioButton");
+        Device.Type("addressNameEditText", "Ada");
+        Device.Type("addressSurnameEditText", surname);
+        Device.Type("addressMobileEditText", Mobile());
+        Device.Type("addressEtaPresunta", "40");
+        Device.Type("addressAddressEditText", "Via Italia 5");
+        Device.Type("addressZipEditText", "20900");
+        Device.Type("addressCityEditText", "Monza");
+        Device.Type("addressProvinceEditText", "MB");
+        Device.PickMenu("action_save");
+        CloseCrashedScreen();
+
+        var id = Assert.Single(ApplicationDataContext.CtxV2Extender.ClienteRepo.Search(surname)).Id;
+        Assert.True(Device.WaitFor(() => (double?)ServerRow("CLIENTI", id)?["Lat"] is double lat && Math.Abs(lat - 45.5839) < 0.001));
+        var saved = ApplicationDataContext.CtxV2Extender.ClienteRepo.Get(id);
+        Assert.Equal(45.5839, saved.Lat.Value, 3);
+        Assert.Equal(9.2735, saved.Lng.Value, 3);
+
+        OpenCustomerChooser();
+        Device.PickMenu("menu_map");
+        var map = Device.Run(() => Device.CurrentActivity is AndroidX.Fragment.App.FragmentActivity a ? a.SupportFragmentManager.Fragments.OfType<SupportMapFragment>().FirstOrDefault()?.Map : null);
+        var pin = Assert.Single(map.Markers, m => m.Title.Contains(surname));
+        Assert.Equal(45.5839, pin.Position.Latitude, 3);
+        Assert.Empty(Device.Errors);
+    }
+
+    // Job 33: the product picked in the advanced search (sent as CodArt) brings back only the customers who bought it.
+    [Fact]
+    public void AdvancedSearch_ProductFilter_OnlyItsBuyers()
+    {
+        var acquisto = Newtonsoft.Json.Linq.JObject.FromObject(new { ClienteId = Store.ClienteFranca, CodInc = "00100", PartyID = Guid.NewGuid(), PdcName = "Franca Galli", PartyDate = DateTime.Today.AddDays(-3), ItemCode = "CR100", ItemName = "Crema viso idratante", Qty = 1, PriceList = "A1" });
+        lock (TestServer.Store.Gate)
+            TestServer.Store.Acquisti.Add(acquisto);
+        try
+        {
+            Home();
+            ClearErrors();
+            Device.Tap("clienti_card");
+            WaitPreloadedList();
+            Device.PickMenu("menu_add_client");
+            Assert.True(Device.WaitFor(() => ((Android.Widget.TextView)Device.FindView("prodottiTextView")).Hint.StartsWith("Click")));
+            Device.Tap("prodottiTextView");
+            Device.TapItem("listView", "CR100 - Crema viso idratante");
+            Device.Tap("resultCountButton");
+
+            Assert.True(Device.WaitFor(() => Device.CurrentActivity is ChooseClienteActivity && Phone.Screen().Contains("Franca Galli")), Phone.Screen());
+            Assert.Contains("listResults 1 rows", Phone.Screen().Replace("ListView #", ""));
+            Assert.Empty(Device.Errors);
+        }
+        finally
+        {
+            lock (TestServer.Store.Gate)
+                TestServer.Store.Acquisti.Remove(acquisto);
+        }
     }
 }

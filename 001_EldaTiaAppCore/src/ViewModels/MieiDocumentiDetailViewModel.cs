@@ -46,8 +46,14 @@ namespace EldaTia.App.Core.ViewModels
             if(CurrentFolder != null)
             {
                 AddHistory(CurrentFolder);
-                Documenti.AddRange(await LoadFolder(CurrentFolder));
-                OnUIUpdate?.Invoke();
+                var documenti = await LoadFolder(CurrentFolder);
+                // Filled on the main thread, as NavigateToDirectory does, so the screen's first
+                // layout never runs between the fill and this update.
+                InvokeOnMainThread(() =>
+                {
+                    Documenti.AddRange(documenti);
+                    OnUIUpdate?.Invoke();
+                });
             }
             else
             {

@@ -105,8 +105,15 @@ public class PartyJobTests
         var current = Db.PartyRepo.GetItemsBySettimana("CURRENT").ToList();
         Assert.Contains($"#numberPartyText \"{current.Count}\"", screen);
 
-        for (int i = 0; i < 10 && !Phone.Screen().Contains(old.Cognome); i++)
+        // each tap moves one week back; the next tap waits until the label shows the week reached
+        string Week() => Device.Run(() => ((Android.Widget.TextView)Device.FindView("currentWeekText")).Text);
+        for (int i = 0; i < 10 && Week() != "Settimana " + lastWeek; i++)
+        {
+            var shown = Week();
             Device.Tap("previous_week_button");
+            Assert.True(Device.WaitFor(() => Week() != shown), shown);
+        }
+        Assert.True(Device.WaitFor(() => Phone.Screen().Contains(old.Cognome)), Phone.Screen());
         screen = Phone.Screen();
         Assert.Contains("Settimana " + lastWeek, screen);
         Assert.DoesNotContain(now.Cognome, screen);

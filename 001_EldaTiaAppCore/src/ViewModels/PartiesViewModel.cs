@@ -141,10 +141,10 @@ namespace EldaTia.App.Core.ViewModels
             // parties of the newer week.
             if (currentSettimanaIndex > 0)
             {
-                // Raised with the week being left, before the index changes.
-                OnWeekChanged?.Invoke(SettimaneAttive[currentSettimanaIndex]);
                 currentSettimanaIndex--;
                 CurrentSettimana = SettimaneAttive[currentSettimanaIndex];
+                // Raised once the index has changed: the screen's label reads CurrentSettimana.
+                OnWeekChanged?.Invoke(CurrentSettimana);
 
                 await loadParties();
             }
@@ -163,10 +163,10 @@ namespace EldaTia.App.Core.ViewModels
             // reachable.
             if (currentSettimanaIndex < SettimaneAttive.Count - 1)
             {
-                // Raised with the week being left, before the index changes.
-                OnWeekChanged?.Invoke(SettimaneAttive[currentSettimanaIndex]);
                 currentSettimanaIndex++;
                 CurrentSettimana = SettimaneAttive[currentSettimanaIndex];
+                // Raised once the index has changed: the screen's label reads CurrentSettimana.
+                OnWeekChanged?.Invoke(CurrentSettimana);
 
                 await loadParties();
             }

@@ -28,10 +28,10 @@ public class AccountJobTests
         return s;
     }
 
-    private static Agent Maria => TestServer.Store.AgentByUser("maria");
+    internal static Agent Maria => TestServer.Store.AgentByUser("maria");
 
     /// <summary>Logs out through the drawer and its confirmation: the login screen opens.</summary>
-    private static void LogOut()
+    internal static void LogOut()
     {
         Device.Tap("toolbar_leftBtn");
         Device.PickMenu("nav_logout");
@@ -40,7 +40,7 @@ public class AccountJobTests
     }
 
     /// <summary>Back to the login screen, then logs in as maria again, so the session is left as found.</summary>
-    private static void LogBackIn()
+    internal static void LogBackIn()
     {
         for (int i = 0; i < 10 && Device.CurrentActivity is not LoginActivity && Device.CurrentActivity is not MainJust; i++)
         {

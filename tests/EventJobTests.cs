@@ -450,4 +450,34 @@ public class EventJobTests
         Assert.Contains("Reclutamento eliminato", Phone.Screen());
         Device.AnswerDialog("OK");
     }
+
+    // 59: as an associate (maria made one on the server for the test), "Rispondi Sì" records Sì (1) on the server
+    [Fact]
+    public void AnswerInvitationAsAssociate_RispondiSi_RecordsYes()
+    {
+        DismissDialogs();
+        Phone.Home();
+        var livello = AccountJobTests.Maria.Livello;
+        var invito = new Invito { CodEvento = Store.EventoFuturo, CodAg = "00150", CodInc = "00100" };
+        AccountJobTests.LogOut();
+        lock (TestServer.Store.Gate) { AccountJobTests.Maria.Livello = "70"; TestServer.Store.Inviti.Add(invito); }
+        try
+        {
+            AccountJobTests.LogBackIn();
+            OpenEvents();
+            Assert.True(Device.WaitFor(() => Phone.Screen().Contains("Riunione del mese")), Phone.Screen());
+            Device.TapItem("list_view", "Riunione del mese");
+            Assert.True(Device.WaitFor(() => Device.CurrentActivity is EventDetailActivity));
+            Fab("Rispondi Sì");
+            Assert.True(Device.WaitFor(() => Phone.Screen().Contains("hai risposto: Sì.")), Phone.Screen());
+            lock (TestServer.Store.Gate)
+                Assert.Equal(1, invito.Stato);
+        }
+        finally
+        {
+            if (Device.CurrentActivity is not LoginActivity) { Phone.Home(); AccountJobTests.LogOut(); }
+            lock (TestServer.Store.Gate) { AccountJobTests.Maria.Livello = livello; TestServer.Store.Inviti.Remove(invito); }
+            AccountJobTests.LogBackIn();
+        }
+    }
 }

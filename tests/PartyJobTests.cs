@@ -424,6 +424,8 @@ public class PartyJobTests
         Home();
         ClearErrors();
 
+        // the order card's actions show once the home data has arrived
+        Assert.True(Device.WaitFor(() => Device.FindView("order_card/Nuovo ordine") != null), Phone.Screen());
         Device.Tap("order_card/Nuovo ordine");
         Assert.IsType<PartiesActivity>(Device.CurrentActivity);
         Assert.True(Device.WaitFor(() => Phone.Screen().Contains(host.Cognome), 60000), Phone.Screen());

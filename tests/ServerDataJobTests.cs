@@ -129,14 +129,6 @@ public class ServerDataJobTests
         Assert.All(types, t => Assert.Contains(t, new[] { "ASS", "LIB" }));
     }
 
-    static void LogOut()
-    {
-        Device.Tap("toolbar_leftBtn");
-        Device.PickMenu("nav_logout");
-        Device.AnswerDialog("OK");
-        Assert.True(Device.WaitFor(() => Device.CurrentActivity is LoginActivity));
-    }
-
     static void LogIn()
     {
         Device.Type("etxtUsername", "maria");
@@ -152,7 +144,7 @@ public class ServerDataJobTests
         Home();
         var maria = TestServer.Store.AgentByUser("maria");
         var minimum = TestServer.Store.MinAppVersion;
-        LogOut();
+        AccountJobTests.LogOut();
         try
         {
             TestServer.Store.MinAppVersion = "99.0";
@@ -176,13 +168,7 @@ public class ServerDataJobTests
             AppManager.Instance.JustUserPreferences.PasswordInScadenza = false;
             AppManager.Instance.SyncPropertiesJust.PasswordInScadenza = false;
             StaticConf.isPasswordExpiredMessageShowed = false;
-            for (int i = 0; i < 5 && Device.TopDialog != null; i++) Device.AnswerDialog("positive");
-            if (Device.CurrentActivity is LoginActivity)
-            {
-                LogIn();
-                Device.WaitFor(() => Device.CurrentActivity is MainJust);
-            }
-            Phone.Home();
+            AccountJobTests.LogBackIn();
         }
         Assert.True(StaticConf.isLogged);
     }

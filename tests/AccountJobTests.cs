@@ -369,6 +369,16 @@ public class AccountJobTests
         return web;
     }
 
+    /// <summary>Home, then the drawer's item; the page that its screen loads.</summary>
+    private static WebView PageFromDrawer<TActivity>(string menuItem)
+    {
+        Phone.Home();
+        Device.Tap("toolbar_leftBtn");
+        Device.PickMenu(menuItem);
+        Device.WaitFor(() => Device.CurrentActivity is TActivity);
+        return Page();
+    }
+
     /// <summary>
     /// Back hands the key to the page (window.AppBack()); the page then asks the app to close it through
     /// AppHandler.CloseWebView(), which the test does in the page's place.
@@ -386,11 +396,7 @@ public class AccountJobTests
     [Fact]
     public void Help_FromDrawer_LoadsTheHelpPage()
     {
-        Phone.Home();
-        Device.Tap("toolbar_leftBtn");
-        Device.PickMenu("nav_tutorial");
-        Device.WaitFor(() => Device.CurrentActivity is TutorialActivity);
-        var web = Page();
+        var web = PageFromDrawer<TutorialActivity>("nav_tutorial");
         Assert.StartsWith(TestServer.BaseUrl + "web/help", web.Url);
         LeavePage(web);
     }
@@ -412,11 +418,7 @@ public class AccountJobTests
     [Fact]
     public void ProductInfo_FromDrawer_LoadsTheProductInfoPage()
     {
-        Phone.Home();
-        Device.Tap("toolbar_leftBtn");
-        Device.PickMenu("nav_info_products");
-        Device.WaitFor(() => Device.CurrentActivity is InfoProductsActivity);
-        var web = Page();
+        var web = PageFromDrawer<InfoProductsActivity>("nav_info_products");
         Assert.Equal(TestServer.BaseUrl + "web/infoproducts", web.Url);
         LeavePage(web);
     }
@@ -424,11 +426,7 @@ public class AccountJobTests
     [Fact]
     public void DigitalBadge_FromDrawer_LoadsTheBadgePage()
     {
-        Phone.Home();
-        Device.Tap("toolbar_leftBtn");
-        Device.PickMenu("nav_digital_badge");
-        Device.WaitFor(() => Device.CurrentActivity is DigitalCardActivity);
-        var web = Page();
+        var web = PageFromDrawer<DigitalCardActivity>("nav_digital_badge");
         Assert.StartsWith(TestServer.BaseUrl + "web/", web.Url);
         Assert.EndsWith("#/digital-card", web.Url);
         LeavePage(web);
@@ -437,11 +435,7 @@ public class AccountJobTests
     [Fact]
     public void Statistics_FromDrawer_LoadsTheStatisticsPage()
     {
-        Phone.Home();
-        Device.Tap("toolbar_leftBtn");
-        Device.PickMenu("nav_statistiche");
-        Device.WaitFor(() => Device.CurrentActivity is StatisticsActivity);
-        var web = Page();
+        var web = PageFromDrawer<StatisticsActivity>("nav_statistiche");
         Assert.StartsWith(TestServer.BaseUrl + "web/", web.Url);
         Assert.EndsWith("#/statistics", web.Url);
         LeavePage(web);

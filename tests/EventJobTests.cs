@@ -213,6 +213,11 @@ public class EventJobTests
         Fab("Nuovo evento");
         Assert.True(Device.WaitFor(() => Device.CurrentActivity is EventDetailEditActivity));
         Device.WaitIdle();
+        Device.Type("et_event_title", "AB");
+        Device.PickMenu("action_save");
+        Assert.True(Device.WaitFor(() => Phone.Screen().Contains("Il titolo è troppo corto")), Phone.Screen());
+        DismissDialogs();
+        Assert.IsType<EventDetailEditActivity>(Device.CurrentActivity);
         Device.Type("et_event_title", title);
         Device.Tap("et_event_date");
         Device.AnswerDialog(DateTime.Today.AddDays(4).ToString("yyyy-MM-dd"));

@@ -197,6 +197,7 @@ public class LeadJobTests
         Device.TapItem("grid", "Listini");
         Show();
         Device.WaitFor(() => Phone.Screen().Contains("Listino 2025.txt"));
+        Assert.True(Device.WaitFor(() => !Phone.Screen().Contains("Caricamento in corso"), 5000), Phone.Screen());
         int logs; lock (TestServer.Store.Gate) logs = TestServer.Store.LogDocumenti.Count;
         Device.TapItem("listMieiDoc", "Listino 2025.txt");
         Show();
@@ -260,22 +261,45 @@ public class LeadJobTests
         Assert.Equal(when.AddHours(18).AddMinutes(30), Saved()["Date"].Value<DateTime>());
         Assert.Equal("ASS", (string)Saved()["Type"]);
     }
-    // 16 + 76: a "survey" push shows a notification; tapping it opens the survey screen (the survey card and menu are hidden by design).
-    [Fact]
-    public void Survey_push_notification_opens_the_survey()
+    /// <summary>A push whose action is an app address (action type 2) arrives; its notification is tapped.</summary>
+    void PushAndTap(string title, string action)
     {
         Phone.Home();
         var payload = new JObject
         {
-            ["android"] = new JObject { ["title"] = "Sondaggio in corso", ["body"] = "Rispondi al sondaggio" },
-            ["action"] = new JObject { ["action_type"] = "2", ["action"] = "just/survey" },
+            ["android"] = new JObject { ["title"] = title, ["body"] = "Apri " + title },
+            ["action"] = new JObject { ["action_type"] = "2", ["action"] = action },
         };
         lock (Device.Notifications) Device.Notifications.Clear();
         Device.ReceiveMessage(new Dictionary<string, string> { ["message"] = payload.ToString() });
         Assert.True(Device.WaitFor(() => { lock (Device.Notifications) return Device.Notifications.ContainsKey(0); }));
-        Device.TapNotification("Sondaggio in corso");
+        Device.TapNotification(title);
         Show();
+    }
+
+    // 16 + 76: a "survey" push shows a notification; tapping it opens the survey screen (the survey card and menu are hidden by design).
+    [Fact]
+    public void Survey_push_notification_opens_the_survey()
+    {
+        PushAndTap("Sondaggio in corso", "just/survey");
         Assert.True(Device.WaitFor(() => Device.CurrentActivity is SurveyActivity));
+    }
+
+    // 16 + 68: a push for a lead opens that lead's detail (not the newest lead); an unknown lead leaves the app usable.
+    [Fact]
+    public void Lead_push_notification_opens_the_lead()
+    {
+        var newest = NewLead("Recente" + Guid.NewGuid().ToString("N")[..6]);
+        try
+        {
+            PushAndTap("Individuazione Moretti", "x/individuazioni/1d000000-0000-0000-0000-000000000001");
+            Assert.True(Device.WaitFor(() => Device.CurrentActivity is IndiDetailActivity d && d.ViewModel.IndividuazioniItem.ID == "1d000000-0000-0000-0000-000000000001", 10000), Phone.Screen());
+
+            PushAndTap("Individuazione sparita", "x/individuazioni/" + Guid.NewGuid());
+            Device.Tap("individuazioni_card");
+            Assert.True(Device.WaitFor(() => Device.CurrentActivity is IndividuazioniActivity && Phone.Screen().Contains("Carla Moretti")));
+        }
+        finally { Drop(newest); }
     }
     // 72 (+ 67: the list reloads): a lead not yet assigned goes to the group leader picked on the distances screen.
     [Fact]
@@ -297,6 +321,8 @@ public class LeadJobTests
             Device.AnswerDialog("positive");
             Assert.True(Device.WaitFor(() => (string)OnServer(lead)["AssignedCodeAG"] == "00150"));
             Assert.True(Device.WaitFor(() => Device.CurrentActivity is IndividuazioniActivity && Phone.Screen().Contains("Carla Moretti") && !Phone.Screen().Contains(name)));
+            // The total is asked again with the rows: nothing more to load.
+            Assert.True(Device.WaitFor(() => !Phone.Screen().Contains("Carica altre individuazioni")), Phone.Screen());
         }
         finally { Drop(lead); }
     }
@@ -320,24 +346,30 @@ public class LeadJobTests
         finally { Drop(lead); if (later != null) Drop(later); }
     }
 
-    // 73: a reminder set on a lead's note is saved with the note on the server.
-    [Fact]
-    public void Reminder_on_a_lead_note()
+    /// <summary>A new lead with one note without reminder; the note is opened in the editor and a reminder picked.</summary>
+    JObject NoteWithReminderPicked(string name, DateTime when)
     {
-        var name = "Promemoria" + Guid.NewGuid().ToString("N")[..6];
         var lead = NewLead(name);
         var note = new JObject { ["ID"] = Guid.NewGuid().ToString(), ["CreatedDate"] = DateTime.Now, ["Note"] = "Sentire " + name, ["DataRemember"] = null, ["HoursRemember"] = null, ["IndividuazioneID"] = lead["ID"], ["Type"] = null };
         lock (TestServer.Store.Gate) TestServer.Store.NoteIndividuazioni.Add(note);
+        OpenLead(name);
+        Device.WaitFor(() => Phone.Screen().Contains("Sentire " + name));
+        Device.TapItem("list_notes", "Sentire " + name);
+        Assert.IsType<CreateEditIndiNoteActivity>(Device.CurrentActivity);
+        Device.Tap("btn_memo");
+        Device.Tap("et_indi_note_start"); Device.AnswerDialog(when.ToString("yyyy-MM-dd"));
+        Device.Tap("et_indi_note_start_time"); Device.AnswerDialog("09:15");
+        return lead;
+    }
+
+    // 73: a reminder set on a lead's note is saved with the note on the server; one taken off again ("Promemoria") is not.
+    [Fact]
+    public void Reminder_on_a_lead_note()
+    {
+        var when = DateTime.Today.AddDays(2);
+        var lead = NoteWithReminderPicked("Promemoria" + Guid.NewGuid().ToString("N")[..6], when);
         try
         {
-            OpenLead(name);
-            Device.WaitFor(() => Phone.Screen().Contains("Sentire " + name));
-            Device.TapItem("list_notes", "Sentire " + name);
-            Assert.IsType<CreateEditIndiNoteActivity>(Device.CurrentActivity);
-            var when = DateTime.Today.AddDays(2);
-            Device.Tap("btn_memo");
-            Device.Tap("et_indi_note_start"); Device.AnswerDialog(when.ToString("yyyy-MM-dd"));
-            Device.Tap("et_indi_note_start_time"); Device.AnswerDialog("09:15");
             Device.PickMenu("action_save");
             Show();
             Assert.True(Device.WaitFor(() => NotesOnServer(lead).Single()["DataRemember"] is JToken d && d.Type != JTokenType.Null));
@@ -345,6 +377,19 @@ public class LeadJobTests
             Assert.Equal(when, saved["DataRemember"].Value<DateTime>().Date);
             Assert.Equal("09:15:00", (string)saved["HoursRemember"]);
             Assert.True(Device.WaitFor(() => Device.CurrentActivity is IndiDetailActivity));
+        }
+        finally { Drop(lead); }
+
+        lead = NoteWithReminderPicked("SenzaPromemoria" + Guid.NewGuid().ToString("N")[..6], when);
+        try
+        {
+            Device.Tap("btn_memo");
+            Device.PickMenu("action_save");
+            Show();
+            Assert.True(Device.WaitFor(() => Device.CurrentActivity is IndiDetailActivity));
+            var saved = NotesOnServer(lead).Single();
+            Assert.Equal(JTokenType.Null, saved["DataRemember"].Type);
+            Assert.Equal(JTokenType.Null, saved["HoursRemember"].Type);
         }
         finally { Drop(lead); }
     }

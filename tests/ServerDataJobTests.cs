@@ -150,6 +150,7 @@ public class ServerDataJobTests
             TestServer.Store.MinAppVersion = "99.0";
             LogIn();
             Assert.True(Device.WaitFor(() => Phone.Screen().Contains("Aggiornamento obbligatorio")), Phone.Screen());
+            Assert.Contains("È necessario aggiornare l’app.", Phone.Screen());
             Device.AnswerDialog("Aggiorna ora");
             Assert.Contains(Device.ExternalIntents, i => i.Data?.ToString()?.StartsWith("market://details?id=") == true);
             Assert.False(StaticConf.isLogged);

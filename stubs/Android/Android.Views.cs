@@ -124,7 +124,7 @@ namespace Android.Views
         public Context Context => context;
         public virtual int Id { get; set; } = NoId;
         public Java.Lang.Object Tag { get; set; }
-        public virtual ViewStates Visibility { get => visibility; set => visibility = value; }
+        public virtual ViewStates Visibility { get => visibility; set { if (visibility != value) { visibility = value; RequestLayout(); } } }
         public virtual bool Enabled { get; set; } = true;
         public bool Focusable { get; set; }
         public bool FocusableInTouchMode { get; set; }
@@ -251,7 +251,8 @@ namespace Android.Views
         public void SetMinimumWidth(int w) => MinimumWidth = w;
 
         public virtual void Invalidate() { }
-        public virtual void RequestLayout() { }
+        /// <summary>The next time the UI thread is free, a layout pass runs (GlobalLayout is raised), as on Android.</summary>
+        public virtual void RequestLayout() => Device.LayoutRequested = true;
         public virtual void BringToFront() => Parent?.BringChildToFront(this);
         public void ClearAnimation() { }
         public ViewPropertyAnimator Animate() => new ViewPropertyAnimator(this);
@@ -350,11 +351,12 @@ namespace Android.Views
             if (index < 0 || index > children.Count) children.Add(child); else children.Insert(index, child);
             child.Parent = this;
             OnChildAdded(child);
+            RequestLayout();
         }
         public virtual void AddView(View child, LayoutParams @params) { child.LayoutParameters = @params; AddView(child, -1); }
         public virtual void AddView(View child, int index, LayoutParams @params) { child.LayoutParameters = @params; AddView(child, index); }
         public virtual void AddView(View child, int width, int height) { child.LayoutParameters = new LayoutParams(width, height); AddView(child, -1); }
-        public virtual void RemoveView(View view) { if (children.Remove(view)) { view.Parent = null; if (Device.FocusedView != null && view.Descendants().Contains(Device.FocusedView)) Device.SetFocus(null); } }
+        public virtual void RemoveView(View view) { if (children.Remove(view)) { view.Parent = null; RequestLayout(); if (Device.FocusedView != null && view.Descendants().Contains(Device.FocusedView)) Device.SetFocus(null); } }
         public virtual void RemoveViewAt(int index) => RemoveView(children[index]);
         public virtual void RemoveAllViews() { foreach (var c in children.ToArray()) RemoveView(c); }
         protected virtual void OnChildAdded(View child) { }

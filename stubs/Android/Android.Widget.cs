@@ -69,6 +69,7 @@ namespace Android.Widget
                 BeforeTextChanged?.Invoke(this, new TextChangedEventArgs(new Java.Lang.String(old), 0, old.Length, nv.Length));
                 formatted = null;
                 text = nv;
+                if (old != nv) RequestLayout();
                 TextChanged?.Invoke(this, new TextChangedEventArgs(new Java.Lang.String(nv), 0, old.Length, nv.Length));
                 AfterTextChanged?.Invoke(this, new AfterTextChangedEventArgs(null));
             }

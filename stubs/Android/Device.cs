@@ -69,6 +69,7 @@ namespace Android.App
         static long delayed;
         static long lastWork = Stopwatch.GetTimestamp();
         static readonly object startLock = new();
+        internal static volatile bool LayoutRequested;
 
         /// <summary>Errors thrown by app code on the UI thread (the device keeps running; a phone would crash).</summary>
         public static ConcurrentQueue<Exception> Errors { get; } = new();
@@ -95,7 +96,17 @@ namespace Android.App
             System.Globalization.CultureInfo.CurrentCulture = System.Globalization.CultureInfo.CurrentUICulture = System.Globalization.CultureInfo.CreateSpecificCulture(Language);
             foreach (var a in queue.GetConsumingEnumerable())
             {
-                try { a(); }
+                try
+                {
+                    a();
+                    // Once what was posted has run and a view changed, a layout pass raises GlobalLayout on the screen in front.
+                    if (LayoutRequested && queue.Count == 0)
+                    {
+                        LayoutRequested = false;
+                        var top = Top();
+                        if (top != null && top.Activity.IsResumed) DispatchGlobalLayout(top.Activity);
+                    }
+                }
                 catch (Exception ex) { ReportError(ex); }
                 finally { Interlocked.Exchange(ref lastWork, Stopwatch.GetTimestamp()); Interlocked.Decrement(ref pending); }
             }

@@ -98,8 +98,8 @@ namespace EldaTia.App.Core.Utilities
                     var isGuid = Guid.TryParse(elements[2], out g);
                     if (isGuid)
                         itemDetailId = g;
-                    else
-                        itemDetailStringId = Convert.ToString(elements[2]);
+                    // Leads keep their id as text, whether or not it reads as a Guid.
+                    itemDetailStringId = Convert.ToString(elements[2]);
                 }
 
                 switch (elements[1])

@@ -124,7 +124,8 @@ namespace EldaTia.App.Core.Utilities
         /// commands return at once and their callers read the count or the rows right after Execute
         /// (e.g. OrdersViewModel.InizializeOrders). Those callers run off the UI thread. The lead-note writes
         /// complete too: CreateIndiNoteViewModel.SaveChanges waits on the store's .Result on the UI thread, and the
-        /// store's own await would then need that thread.
+        /// store's own await would then need that thread. So does a lead push: NotificationUtils waits on the UI
+        /// thread for DataStoreIndividuazioni.GetItemAsync, which awaits GetIndividuazioni.
         /// </summary>
         private static Task<T> Completa<T>(Task<T> chiamata)
         {
@@ -673,7 +674,7 @@ namespace EldaTia.App.Core.Utilities
 
         public Task<List<Individuazioni>> GetIndividuazioni(string indiID, int? take, int? skip)
         {
-            return Chiama<List<Individuazioni>>(nameof(GetIndividuazioni), new { indiID, take, skip }, new List<Individuazioni>());
+            return Completa(Chiama<List<Individuazioni>>(nameof(GetIndividuazioni), new { indiID, take, skip }, new List<Individuazioni>()));
         }
 
         public Task<List<IndividuazioniAssign>> GetIndividuazioniAG(string individuazioneID)

@@ -124,7 +124,7 @@ namespace EldaTia.App.Core.ViewModels
         /// <summary>
         /// One-shot handler: it unsubscribes when the detail screen itself closes (screens the
         /// detail opens close first). When the detail screen reports a changed lead (isRefresh), the list
-        /// is loaded again from the first page, since the lead's state and place may have changed.
+        /// is loaded again from the first page, and its total counted again, since the lead's state and place may have changed.
         /// </summary>
         private void OnCloseDettaglio(object sender, IMvxNavigateEventArgs e)
         {
@@ -135,6 +135,7 @@ namespace EldaTia.App.Core.ViewModels
                 {
                     Individuazioni.Clear();
                     FetchIndividuazioni.Execute();
+                    CountMaxIndividuazioniToLoad.Execute();
                 }
             }
             if (e.ViewModel is IndiDetailViewModel)

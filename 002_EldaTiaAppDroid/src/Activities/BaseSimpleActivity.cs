@@ -154,7 +154,7 @@ namespace EldaTia.App.Droid.Activities
         {
             // Logs out first when asked to, then opens this package's store page through a market:
             // URI.
-            RunOnUiThread(() => ShowDroidDefaultNotification(GetString(Resource.String.manutenzione_obbligatoria_title), GetString(Resource.String.yes), GetString(Resource.String.update_question), null, () =>
+            RunOnUiThread(() => ShowDroidDefaultNotification(GetString(Resource.String.manutenzione_obbligatoria_title), GetString(Resource.String.message_app_upgrade_required), GetString(Resource.String.update_question), null, () =>
             {
                 if (needToLogout)
                     ViewModel.Logout(true);

@@ -117,7 +117,7 @@ namespace EldaTia.App.Droid.Activities
         }
 
         /// <summary>
-        /// Hiding the panel also clears both fields, so a closed memo leaves no stale text behind.
+        /// Hiding the panel also clears both fields and the reminder they set, so a closed memo saves none.
         /// </summary>
         void Memo_Text_Click(object sender, EventArgs e)
         {
@@ -137,6 +137,8 @@ namespace EldaTia.App.Droid.Activities
         {
             memo_date_start.Text = "";
             memo_hour_start.Text = "";
+            ViewModel.DateRemember = null;
+            ViewModel.HoursRemember = null;
         }
 
         /// <summary>

@@ -352,13 +352,17 @@ public class LeadJobTests
         var lead = NewLead(name);
         var note = new JObject { ["ID"] = Guid.NewGuid().ToString(), ["CreatedDate"] = DateTime.Now, ["Note"] = "Sentire " + name, ["DataRemember"] = null, ["HoursRemember"] = null, ["IndividuazioneID"] = lead["ID"], ["Type"] = null };
         lock (TestServer.Store.Gate) TestServer.Store.NoteIndividuazioni.Add(note);
-        OpenLead(name);
-        Device.WaitFor(() => Phone.Screen().Contains("Sentire " + name));
-        Device.TapItem("list_notes", "Sentire " + name);
-        Assert.IsType<CreateEditIndiNoteActivity>(Device.CurrentActivity);
-        Device.Tap("btn_memo");
-        Device.Tap("et_indi_note_start"); Device.AnswerDialog(when.ToString("yyyy-MM-dd"));
-        Device.Tap("et_indi_note_start_time"); Device.AnswerDialog("09:15");
+        try
+        {
+            OpenLead(name);
+            Device.WaitFor(() => Phone.Screen().Contains("Sentire " + name));
+            Device.TapItem("list_notes", "Sentire " + name);
+            Assert.IsType<CreateEditIndiNoteActivity>(Device.CurrentActivity);
+            Device.Tap("btn_memo");
+            Device.Tap("et_indi_note_start"); Device.AnswerDialog(when.ToString("yyyy-MM-dd"));
+            Device.Tap("et_indi_note_start_time"); Device.AnswerDialog("09:15");
+        }
+        catch { Drop(lead); throw; }
         return lead;
     }
 

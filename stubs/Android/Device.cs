@@ -100,12 +100,7 @@ namespace Android.App
                 {
                     a();
                     // Once what was posted has run and a view changed, a layout pass raises GlobalLayout on the screen in front.
-                    if (LayoutRequested && queue.Count == 0)
-                    {
-                        LayoutRequested = false;
-                        var top = Top();
-                        if (top != null && top.Activity.IsResumed) DispatchGlobalLayout(top.Activity);
-                    }
+                    if (LayoutRequested && queue.Count == 0 && Top() is { Activity.IsResumed: true } top) DispatchGlobalLayout(top.Activity);
                 }
                 catch (Exception ex) { ReportError(ex); }
                 finally { Interlocked.Exchange(ref lastWork, Stopwatch.GetTimestamp()); Interlocked.Decrement(ref pending); }
@@ -573,8 +568,10 @@ namespace Android.App
             else a.SetOptionsMenu(null);
         }
 
+        /// <summary>A layout pass: it answers every layout request made so far (a start or resume makes one of its own).</summary>
         static void DispatchGlobalLayout(Activity a)
         {
+            LayoutRequested = false;
             foreach (var v in a.DecorView.Descendants().ToList())
             {
                 if (v.Width == 0 && v.Height == 0) v.Layout(0, 0, ScreenWidth, 0);

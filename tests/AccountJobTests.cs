@@ -362,7 +362,7 @@ public class AccountJobTests
 
     // ---------------------------------------------------------------- 17–21 web pages
 
-    private static WebView Page()
+    internal static WebView Page()
     {
         WebView web = null;
         Device.WaitFor(() => (web = (Device.FindView("webViewPuro") ?? Device.FindView("webview")) as WebView) is { Url: not null });

@@ -423,7 +423,8 @@ public class CustomerJobTests
         ClearErrors();
         Device.Tap("calendario_card");
         Assert.IsType<CalendarActivity>(Device.CurrentActivity);
-        var web = (Android.Webkit.WebView)Device.FindView("webViewPuro");
+        // The page loads once the screen's connection check (a thread-pool task) has answered.
+        var web = AccountJobTests.Page();
         Assert.StartsWith(TestServer.BaseUrl.TrimEnd('/') + "/web/calendar", web.Url);
         Device.Run(() => Device.CurrentActivity.Finish());
     }

@@ -183,9 +183,16 @@ namespace EldaTia.App.Core.DBEngine
         private void UpdateDatabaseIfNeeded()
         {
             InitSQLiteConnection();
-            // LastOrDefault returns null on an empty MigrationModel table, which makes the Version
-            // read below throw.
+            // LastOrDefault returns null on an empty MigrationModel table; the database is then
+            // built as a new one.
+            this.dbContext.CreateTable<MigrationModel>();
             var tmpVersionModel = this.dbContext.Table<MigrationModel>().LastOrDefault();
+            if (tmpVersionModel == null)
+            {
+                CreateAllTables();
+                InsertMigration(DB_VERSION, JsonConvert.SerializeObject(GetJSchemaTablesByAssembly()));
+                return;
+            }
             // Example: stored version 3 with DB_VERSION 4 runs the comparison; 4 or higher skips
             // it entirely.
             if (tmpVersionModel.Version < DB_VERSION)
@@ -302,7 +309,8 @@ namespace EldaTia.App.Core.DBEngine
             dbContext = null;
             InitSQLiteConnection();
             CreateAllTables();
-            InsertMigration(DB_VERSION, JsonConvert.SerializeObject(GetJSchemaTablesByAssembly()));
+            if (!this.dbContext.Table<MigrationModel>().Any(m => m.Version == DB_VERSION))
+                InsertMigration(DB_VERSION, JsonConvert.SerializeObject(GetJSchemaTablesByAssembly()));
         }
 
         private JSchema GetJSchemaFromTypeInfo(Type type)

@@ -58,11 +58,12 @@ namespace EldaTia.App.Core.Repositories
         {
             lock (locker)
             {
-                // A record with both key values set is updated, and if no such row exists nothing
-                // is written; only a record missing a key is inserted.
+                // A record with both key values set is updated, or inserted if no such row exists;
+                // a record missing a key is inserted.
                 if (!string.IsNullOrEmpty(item.COD_AZI) && item.COD_EVENTO != null && item.COD_EVENTO != Guid.Empty)
                 {
-                    return database.Update(item);
+                    int rows = database.Update(item);
+                    return rows > 0 ? rows : database.Insert(item);
                 }
                 else
                 {

@@ -100,16 +100,16 @@ namespace EldaTia.App.Core.Repositories
         {
             lock (locker)
             {
-                // Each row becomes an empty EventItem; no field of the event is copied.
-                return (from i in database.Table<Evento>() select new EventItem());
+                // Each row becomes an EventItem built from the event fields, without hotel data.
+                return (from i in database.Table<Evento>() select ComposeEventItem(i, null));
             }
         }
 
         public int GetFutureEventsCount()
         {
-            // Runs without the lock. Only events whose ELIMINATO is null count, so an event with
-            // ELIMINATO false is left out here, unlike in GetActiveItemsList.
-            return database.Table<Evento>().Where(arg => arg.DATA > DateTime.Now && arg.ELIMINATO == null).Count();
+            // Runs without the lock. Events whose ELIMINATO is null or false count, as in
+            // GetActiveItemsList.
+            return database.Table<Evento>().Where(arg => arg.DATA > DateTime.Now && (arg.ELIMINATO == null || arg.ELIMINATO == false)).Count();
         }
 
         public bool IsNotItemSynced(string cod_Azi, Guid? cod_Evento, Guid? cod_Evento_Server)

@@ -45,14 +45,14 @@ namespace EldaTia.App.Core.Repositories
         {
             lock (locker)
             {
-                // The left join yields a null hotelAtt for hotels without an activation row, and
-                // the where clause then reads its fields, so each listed hotel needs a matching
-                // HotelsAttivazioni row.
+                // The left join yields a null hotelAtt for hotels without an activation row; such
+                // hotels are skipped before the where clause reads its fields, so each listed hotel
+                // has a matching HotelsAttivazioni row.
                 return ((from hotel in database.Table<Hotels>()
                          join hotelAtt in database.Table<HotelsAttivazioni>()
                          on new { hotel.COD_AZI, hotel.COD_HOTEL } equals new { hotelAtt.COD_AZI, hotelAtt.COD_HOTEL } into JoinedTable
                          from hotelAtt in JoinedTable.DefaultIfEmpty()
-                         where (CompareDateTimeInterval(eventDate, hotelAtt.DATA_ATTIVAZIONE, hotelAtt.DATA_DISATTIVAZIONE) && hotel.VISIBILE)
+                         where (hotelAtt != null && CompareDateTimeInterval(eventDate, hotelAtt.DATA_ATTIVAZIONE, hotelAtt.DATA_DISATTIVAZIONE) && hotel.VISIBILE)
                          orderby hotel.NOME
                          select hotel));
             }

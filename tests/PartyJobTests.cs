@@ -203,6 +203,7 @@ public class PartyJobTests
 
         Assert.IsType<PartiesActivity>(Device.CurrentActivity);
         Assert.Null(Db.PartyRepo.GetItemsBySettimana("CURRENT").FirstOrDefault(p => p.Id == party.Id));
+        Assert.DoesNotContain(Db.PartyRepo.GetPartyPartecipati(host), p => p.Id == party.Id); // the host's Party tab
         Assert.Empty(Device.Errors);
     }
 

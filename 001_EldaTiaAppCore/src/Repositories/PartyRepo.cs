@@ -55,10 +55,10 @@ public class PartyRepo : SyncRepo<Party>
 
     public IEnumerable<PartyItem> GetPartyPartecipati(Cliente cliente)
     {
-        // The participant's Deleted filter sits in WHERE, so only parties where this client has an
-        // undeleted participation are returned.
+        // The subquery in WHERE keeps only undeleted parties where this client has an undeleted
+        // participation; counts and totals cover all undeleted participants of those parties.
         var sql =
-            @"select Parties.*, Clienti.Nome || ' ' ||Clienti.Cognome as PadronaDiCasa, count(PartyPartecipanti.Id) as Partecipanti, sum(PartyPartecipanti.TotalOrder) as TotaleOrdine from Parties left outer join Clienti on Parties.ClienteId = Clienti.Id left outer join PartyPartecipanti on Parties.Id = PartyPartecipanti.PartyId where PartyPartecipanti.Deleted is null and PartyPartecipanti.ClienteId = ? group by Parties.Id,Clienti.Nome,Clienti.Cognome ORDER BY Parties.DataOraInizio desc";
+            @"select Parties.*, Clienti.Nome || ' ' ||Clienti.Cognome as PadronaDiCasa, count(PartyPartecipanti.Id) as Partecipanti, sum(PartyPartecipanti.TotalOrder) as TotaleOrdine from Parties left outer join Clienti on Parties.ClienteId = Clienti.Id left outer join PartyPartecipanti on Parties.Id = PartyPartecipanti.PartyId and PartyPartecipanti.Deleted is null where Parties.Deleted is null and Parties.Id in (select P2.PartyId from PartyPartecipanti as P2 where P2.Deleted is null and P2.ClienteId = ?) group by Parties.Id,Clienti.Nome,Clienti.Cognome ORDER BY Parties.DataOraInizio desc";
         return Db.Query<PartyItem>(sql, cliente.Id);
     }
 
@@ -108,14 +108,14 @@ public class PartyRepo : SyncRepo<Party>
 
     /// <summary>
     /// Builds a participant item from the row and its client; the appointment count reads
-    /// cliente.Id, so a participant with no matching client needs a non-null cliente here.
+    /// cliente.Id, so a participant with no matching client gets a count of zero.
     /// </summary>
     private PartyPartecipanteItem composePartyPartecipanteItem(PartyPartecipante partyPartecipante, Cliente cliente)
     {
         var item = new PartyPartecipanteItem();
         item.ItemClone(ref item, partyPartecipante);
         item.Cliente = cliente;
-        item.NumAppuntamenti = Db.Table<Appuntamento>()
+        item.NumAppuntamenti = cliente == null ? 0 : Db.Table<Appuntamento>()
             .Where(arg => arg.ClienteId == cliente.Id && arg.PartyId == partyPartecipante.PartyId && arg.Deleted == null)
             .Count();
 

@@ -100,7 +100,7 @@ namespace EldaTia.App.Core.Services
 
         /// <summary>
         /// Returns the first element of the server result for the id, or null when the helper
-        /// returns null.
+        /// returns null or an empty result.
         /// </summary>
         public async Task<Meeting?> GetItemAsync(string id)
         {
@@ -109,10 +109,9 @@ namespace EldaTia.App.Core.Services
 
             var data = await WebApiHelper.GetMeeting(id);
 
-            if (data != null)
+            if (data != null && data.Any())
             {
-                // An empty but non-null result throws here, since index 0 is read without a length
-                // check.
+                // Index 0 is read only when the result holds at least one element.
                 return data[0];
             }
             else

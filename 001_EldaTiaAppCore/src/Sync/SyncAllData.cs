@@ -287,6 +287,9 @@ namespace EldaTia.App.Core.Sync
         public async Task<bool> PushV2Tables()
         {
             bool syncOk = false;
+            _errorMessage = string.Empty;
+            _messageAppendedCount = 0;
+            _isSyncAborted = false;
             await Task.Run(async () =>
             {
                 if (await NetworkManager.IsInternetAvailableAsync())
@@ -331,6 +334,9 @@ namespace EldaTia.App.Core.Sync
         public async Task<bool> FastPushForWebview()
         {
             bool syncOk = false;
+            _errorMessage = string.Empty;
+            _messageAppendedCount = 0;
+            _isSyncAborted = false;
             await Task.Run(async () =>
             {
                 if (await NetworkManager.IsInternetAvailableAsync())
@@ -386,6 +392,9 @@ namespace EldaTia.App.Core.Sync
         public async Task<bool> FastPullOnlyClientsAndParties()
         {
             bool syncOk = false;
+            _errorMessage = string.Empty;
+            _messageAppendedCount = 0;
+            _isSyncAborted = false;
             await Task.Run(async () =>
             {
                 if (await NetworkManager.IsInternetAvailableAsync())
@@ -886,6 +895,7 @@ namespace EldaTia.App.Core.Sync
                     }
                     catch (Exception ex)
                     {
+                        message = Localization.AppResources.SyncAllData_synchronizationFailed;
                         Analytics.Track(ex.Message, ex.Source, ex.StackTrace, AnalyticsTrack.SDK.Enums.AnalyticsLevels.Error);
                     }
                 }
@@ -919,7 +929,11 @@ namespace EldaTia.App.Core.Sync
                             {
                                 if (res.Success)
                                 {
-                                    await UplaodEvent(ev);
+                                    string uploadMessage = await UplaodEvent(ev);
+                                    if (!string.IsNullOrEmpty(uploadMessage))
+                                    {
+                                        message = uploadMessage;
+                                    }
                                 }
                                 else
                                 {
@@ -943,6 +957,7 @@ namespace EldaTia.App.Core.Sync
                 }
                 catch (Exception ex)
                 {
+                    message = Localization.AppResources.SyncAllData_synchronizationFailed;
                     Analytics.Track(ex.Message, ex.Source, ex.StackTrace, AnalyticsTrack.SDK.Enums.AnalyticsLevels.Error);
                 }
             }
@@ -1957,6 +1972,7 @@ namespace EldaTia.App.Core.Sync
                     }
                     catch (Exception ex)
                     {
+                        resp = false;
                         Analytics.Track(ex.Message, ex.Source, ex.StackTrace, AnalyticsTrack.SDK.Enums.AnalyticsLevels.Error);
                     }
 
@@ -2485,9 +2501,9 @@ namespace EldaTia.App.Core.Sync
 
         void SetWhenFunctionStartsAgain(string functionName, DateTime data)
         {
-            // The check ignores functionName. Any queued entry dated on or before the target day,
-            // whatever its function, stops the new reminder from being added.
-            var res = ((WebApiHelper)WebApiHelper).ListQueue.Exists(p => p.DateForNotification.Date <= data.Date);
+            // Any queued entry for the same function dated on or before the target day stops the
+            // new reminder from being added.
+            var res = ((WebApiHelper)WebApiHelper).ListQueue.Exists(p => p.FunctionToCall.Equals(functionName) && p.DateForNotification.Date <= data.Date);
             if (!res)
             {
                 try

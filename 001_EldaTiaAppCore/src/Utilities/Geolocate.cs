@@ -45,10 +45,10 @@ namespace EldaTia.App.Core.Utilities
                     try
                     {
                         var address_components = result.results.FirstOrDefault().address_components;
-                        var route = address_components.Where(arg => arg.types.Contains("route")).FirstOrDefault().long_name;
-                        var locality = address_components.Where(arg => arg.types.Contains("locality")).FirstOrDefault().long_name;
-                        var district = address_components.Where(arg => arg.types.Contains("administrative_area_level_2")).FirstOrDefault().short_name;
-                        var postal_code = address_components.Where(arg => arg.types.Contains("postal_code")).FirstOrDefault().long_name;
+                        var route = address_components.Where(arg => arg.types.Contains("route")).FirstOrDefault()?.long_name;
+                        var locality = address_components.Where(arg => arg.types.Contains("locality")).FirstOrDefault()?.long_name;
+                        var district = address_components.Where(arg => arg.types.Contains("administrative_area_level_2")).FirstOrDefault()?.short_name;
+                        var postal_code = address_components.Where(arg => arg.types.Contains("postal_code")).FirstOrDefault()?.long_name;
 
                         if (cliente != null)
                         {
@@ -91,8 +91,16 @@ namespace EldaTia.App.Core.Utilities
         {
             var isSuccess = false;
             var address = formatAddress(cliente);
-            var result = checkMapResult(address);
-            if (result.status.ToUpper() == "OK")
+            GoogleGeoCodeResponse result = null;
+            try
+            {
+                result = checkMapResult(address);
+            }
+            catch (Exception e)
+            {
+                Analytics.Track(e.Message, e.Source, e.StackTrace);
+            }
+            if (result?.status?.ToUpper() == "OK")
             {
                 try
                 {

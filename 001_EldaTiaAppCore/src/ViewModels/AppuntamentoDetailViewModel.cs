@@ -66,6 +66,8 @@ namespace EldaTia.App.Core.ViewModels
 				TipologiaAppuntamento = db.TipologiaAppuntamentiRepo.Get(AppuntamentoItem.Tipologia.Value);
 			}
 
+			ReminderNotifica = null;
+
 			if (AppuntamentoItem.DataReminder != null)
 			{
 				// Example: start 10:00, reminder 09:45 gives 00:15. DataOraInizio is read with

@@ -101,6 +101,8 @@ namespace EldaTia.App.Core.ViewModels
         {
             // This is a one-shot subscription: the handler unsubscribes itself after the first
             // selection, so each call handles exactly one chosen client.
+            if (chooseClienteMessageToken != null)
+                MessengerInstance.Unsubscribe<ChooseClienteMessage>(chooseClienteMessageToken);
             chooseClienteMessageToken = MessengerInstance.Subscribe<ChooseClienteMessage>((p) =>
             {
                 this.handleChooseCliente(p);

@@ -348,8 +348,10 @@ namespace EldaTia.App.Core.ViewModels
         public void GoToChoosePadronaPage(bool closeOnSelect = false)
         {
             // One-shot subscription: it unsubscribes itself after the first selection. It shares
-            // chooseClienteMessageToken with the other choosers, so a new subscription overwrites
-            // the previous token.
+            // chooseClienteMessageToken with the other choosers, so the previous subscription is
+            // removed before a new one is made.
+            if (chooseClienteMessageToken != null)
+                MessengerInstance.Unsubscribe<ChooseClienteMessage>(chooseClienteMessageToken);
             chooseClienteMessageToken = MessengerInstance.Subscribe<ChooseClienteMessage>((ChooseClienteMessage p) =>
             {
                 handleChooseCliente(p);
@@ -405,6 +407,8 @@ namespace EldaTia.App.Core.ViewModels
         
         public void GoToChooseClientePageForAppuntamento(bool closeOnSelect = false)
         {
+            if (chooseClienteMessageToken != null)
+                MessengerInstance.Unsubscribe<ChooseClienteMessage>(chooseClienteMessageToken);
             chooseClienteMessageToken = MessengerInstance.Subscribe<ChooseClienteMessage>((ChooseClienteMessage p) =>
             {
                 GoToNewAppuntamentoPage(p.Cliente);
@@ -430,6 +434,8 @@ namespace EldaTia.App.Core.ViewModels
 
         private void SubscribeChooseClientClicked(PartyRapido partyParams)
         {
+            if (chooseClienteMessageToken != null)
+                MessengerInstance.Unsubscribe<ChooseClienteMessage>(chooseClienteMessageToken);
             chooseClienteMessageToken = MessengerInstance.Subscribe<ChooseClienteMessage>((ChooseClienteMessage c) =>
             {
                 partyParams.Pdc = c.Cliente;

@@ -309,6 +309,8 @@ namespace EldaTia.App.Core.ViewModels
         public void GoToChoosePadronaPage(bool closeOnSelect = false)
         {
             // Listen for notification of cliente selection or change  
+            if (chooseClienteMessageToken != null)
+                MessengerInstance.Unsubscribe<ChooseClienteMessage>(chooseClienteMessageToken);
             chooseClienteMessageToken = MessengerInstance.Subscribe<ChooseClienteMessage>((p) =>
             {
                 handleChooseCliente(p);

@@ -203,6 +203,8 @@ namespace EldaTia.App.Core.ViewModels
         public void GoToChoosePartecipantPage(bool closeOnSelect = false)
         {
             // Listen for notification of cliente selection or change  
+            if (chooseClienteMessageToken != null)
+                MessengerInstance.Unsubscribe<ChooseClienteMessage>(chooseClienteMessageToken);
             chooseClienteMessageToken = MessengerInstance.Subscribe<ChooseClienteMessage>((parameters) =>
             {
                 handleChooseCliente(parameters);

@@ -341,7 +341,7 @@ namespace EldaTia.App.Core.ViewModels
             {
                 // A null position publishes a null customer, which stands for choosing no
                 // customer.
-                Cliente cliente = positionClicked != null ? ClientiList[positionClicked.Value] : null;
+                Cliente cliente = positionClicked != null ? (AdvancedSearchActive ? GetClienteFromAdvancedSearchCliente(_advancedSearchList[positionClicked.Value]) : ClientiList[positionClicked.Value]) : null;
                 if (cliente != null)
                 {
                     AssignGeolocalizedAddressIfSpeedParty(cliente);

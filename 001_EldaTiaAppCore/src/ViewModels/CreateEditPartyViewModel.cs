@@ -61,11 +61,12 @@ namespace EldaTia.App.Core.ViewModels
         public override void Activate()
         {
             base.Activate();
+            AppManager.Instance.WebApiHelper.OnTokenValidityMessage -= HandleTokenValidityMessage;
             AppManager.Instance.WebApiHelper.OnTokenValidityMessage += HandleTokenValidityMessage;
 
-            // The party is loaded in Activate and not in Init, so it is read again each time the
-            // screen is activated.
-            if (Parameters.EditMode == StaticConf.EntityEditPageMode.EDIT)
+            // The party is loaded in Activate and not in Init, on the first activation only, so
+            // edits are kept when the screen is activated again.
+            if (PartyItem == null && Parameters.EditMode == StaticConf.EntityEditPageMode.EDIT)
             {
                 PartyItem = db.PartyRepo.Get(Parameters.PartyId);
                 // A party with no ClienteId leaves PadronaDiCasa null, and GetPadronaInitials
@@ -79,7 +80,7 @@ namespace EldaTia.App.Core.ViewModels
                 // set to "CURRENT".
                 SettimaneList = db.PartyRepo.GetLastSettimane(0);
             }
-            else
+            else if (PartyItem == null)
             {
                 PartyItem = new DataModels.Party();
                 PartyItem.Id = Guid.NewGuid();

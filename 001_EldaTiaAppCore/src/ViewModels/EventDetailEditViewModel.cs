@@ -72,7 +72,7 @@ namespace EldaTia.App.Core.ViewModels
                 // When the event uses the default hotel, a placeholder hotel is built instead of
                 // looking it up among stored hotels.
                 HotelItem = IsNoteVisible ?
-                                DBHotelsRepo.CreateDefaultHotel(Parameters.codAzi, EventiDefaultHotel.CodHotel, AppResources.EventDetailEditViewModel_DefaultHotelDescription) :
+                                DBHotelsRepo.CreateDefaultHotel(Parameters.codAzi, EventItem.COD_HOTEL, AppResources.EventDetailEditViewModel_DefaultHotelDescription) :
                                 DBHotelsRepo.GetItem(Parameters.codAzi, EventItem.COD_HOTEL);
             }
             else

@@ -416,6 +416,7 @@ namespace EldaTia.App.Core.ViewModels
                TextSource.GetText("Annulla"),
                () => {
                    var cliente = SaveClienteFromIndi(obj);
+                   if (cliente == null) return;
                    obj.SetEsito(IndividuazioniEsito.FissatoAppuntamento);
                    Task.Run(async () =>
                    {
@@ -446,6 +447,7 @@ namespace EldaTia.App.Core.ViewModels
                TextSource.GetText("Annulla"),
                () => {
                    var cliente = SaveClienteFromIndi(obj); // crea cliente dall individuazione
+                   if (cliente == null) return;
                    obj.SetEsito(IndividuazioniEsito.FissatoParty);
                    Task.Run(async () =>
                    {
@@ -582,11 +584,11 @@ namespace EldaTia.App.Core.ViewModels
         /// Removes the note from the store, reloads the lists and shows a confirmation that stays
         /// for three seconds.
         /// </summary>
-        private void ExecuteDeleteNota(IndividuazioniNotes item)
+        private async void ExecuteDeleteNota(IndividuazioniNotes item)
         {
             try
             {
-                DataStoreNotes.DeleteItemAsync(item.ID);
+                await DataStoreNotes.DeleteItemAsync(item.ID);
                 Refresh();
                 OnAlertMessage?.Invoke(AppResources.GenericMultiFile_Info,
                               AppResources.IndiDetailViewModel_NotaEliminata,

@@ -204,7 +204,7 @@ namespace EldaTia.App.Core.ViewModels
         #region Navigation methods
 
         /// <summary>
-        /// Show View Model sincrono
+        /// Show View Model senza attendere il completamento della navigazione
         /// </summary>
         /// <typeparam name="TViewModel"></typeparam>
         /// <typeparam name="TParams"></typeparam>
@@ -214,7 +214,7 @@ namespace EldaTia.App.Core.ViewModels
             where TViewModel : IMvxViewModel<TParams>
             where TParams : VQMvxParams
         {
-            ShowViewModelAsync<TViewModel, TParams>(parameter).Wait();
+            _ = ShowViewModelAsync<TViewModel, TParams>(parameter);
             return true;
         }
 

@@ -289,9 +289,8 @@ namespace EldaTia.App.Core.ViewModels
 
         private void SetIndividuazioniData(HomeDataModel countsHome)
         {
-            // Unlike its siblings, this has no null-conditional after Individuazioni, so a Home
-            // payload whose Individuazioni is null throws here.
-            CurrentCardData.IndividuazioniDaGestire = countsHome?.Individuazioni.Count ?? 0;
+            // A missing payload or Individuazioni list counts as zero.
+            CurrentCardData.IndividuazioniDaGestire = countsHome?.Individuazioni?.Count ?? 0;
         }
 
         private void SetOrdersData(HomeDataModel countsHome)

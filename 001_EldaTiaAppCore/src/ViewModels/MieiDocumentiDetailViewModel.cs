@@ -137,9 +137,14 @@ namespace EldaTia.App.Core.ViewModels
                 // main thread
                 InvokeOnMainThread(() =>
                 {
+                    if (t.IsFaulted)
+                    {
+                        OnLoadingEnd?.Invoke();
+                        return;
+                    }
                     AddHistory(folder);
                     Documenti.Clear();
-                    // If the load failed, t.Result rethrows the exception on the main thread.
+                    // A failed load has already returned above, so t.Result holds the loaded items.
                     Documenti.AddRange(t.Result);
                     CurrentFolder = folder;
                     OnLoadingEnd?.Invoke();

@@ -71,9 +71,11 @@ namespace EldaTia.App.Core.ViewModels
             {
                 if (await AppManager.Instance.WebApiHelper.SetUserNotificationState(notificationId, true))
                 {
-                    // FindIndex returns -1 if the list was reloaded without this id, and the
-                    // indexer then throws inside the background task.
+                    // FindIndex returns -1 if the list was reloaded without this id, in which
+                    // case there is no local entry to update.
                     int notificationIndex = notificationsList.FindIndex(notification => notification.Id == notificationId);
+                    if (notificationIndex < 0)
+                        return;
 
                     // The local entry is marked read only after the server confirms, so the UI
                     // never shows a read state the server rejected.

@@ -285,6 +285,8 @@ public class RecruitmentDocumentsViewModel : JustViewModelBase<RecruitmentDocume
         copy.GUID_RECLUTAMENTO = existing.GUID_RECLUTAMENTO;
         copy.DESCRIZIONE_DOCUMENTO = existing.DESCRIZIONE_DOCUMENTO;
         copy.DISPONIBILE_APP = existing.DISPONIBILE_APP;
+        copy.DIRECTORY_NAME = existing.DIRECTORY_NAME;
+        copy.TIPO_USO = existing.TIPO_USO;
         copy.OPZIONALE = existing.OPZIONALE;
         copy.ORDINAMENTO = existing.ORDINAMENTO;
         copy.PATH_IMAGE = existing.PATH_IMAGE;

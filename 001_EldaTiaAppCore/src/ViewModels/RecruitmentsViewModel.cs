@@ -68,6 +68,7 @@ namespace EldaTia.App.Core.ViewModels
             // Cleared on every activation so that coming back from a detail page allows the server
             // status sync to run again.
             _isNavigationActive = false;
+            AppManager.Instance.WebApiHelper.OnTokenValidityMessage -= HandleTokenValidityMessage;
             AppManager.Instance.WebApiHelper.OnTokenValidityMessage += HandleTokenValidityMessage;
             // Starts empty so that the Clear call in LoadRecruitments never runs against a null
             // list.

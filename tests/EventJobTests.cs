@@ -256,6 +256,9 @@ public class EventJobTests
         Device.WaitIdle();
         Scan("00250 GIALLI SARA");
         Assert.True(Device.WaitFor(() => Partecipanti(ev.COD_EVENTO.Value).Any(p => p.COD_INC == "00250")));
+        Thread.Sleep(3100); // the scanner takes one code every 3 seconds
+        Scan("00250 GIALLI SARA");
+        Assert.Single(Partecipanti(ev.COD_EVENTO.Value), p => p.COD_INC == "00250");
         Device.Back();
         Assert.True(Device.WaitFor(() => Device.CurrentActivity is EventDetailActivity));
         Device.Tap("event_detail_partecipants_count_container");

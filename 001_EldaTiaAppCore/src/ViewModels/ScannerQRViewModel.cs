@@ -285,13 +285,13 @@ namespace EldaTia.App.Core.ViewModels
 
         bool CheckPartecipantSaved(string codAzi, Guid guidEvento, string codInc)
         {
-            // The query already filters by company, code and event; the loop additionally requires
-            // the code to match the signed-in user's code.
+            // The query already filters by company, code and event; the loop checks the same
+            // fields against the code being registered.
             var participants = DBRepository.DBEventoPartecipantiRepo.GetItems().Where(p => (p.COD_AZI == codAzi && p.COD_INC == codInc && p.COD_EVENTO == guidEvento));
             var esito = false;
             foreach (var item in participants)
             {
-                if (item.COD_INC == AppManager.Instance.SyncPropertiesJust.CodIncaricata.ToUpper() && item.COD_AZI == codAzi && item.COD_EVENTO == guidEvento)
+                if (item.COD_INC == codInc && item.COD_AZI == codAzi && item.COD_EVENTO == guidEvento)
                 {
                     esito = true;
                     break;

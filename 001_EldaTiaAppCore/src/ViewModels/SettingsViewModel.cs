@@ -56,8 +56,9 @@ namespace EldaTia.App.Core.ViewModels
         public override void Activate()
         {
             base.Activate();
-            // Subscribed on every Activate but removed only in Dispose, so repeated activation can
-            // attach the handler more than once.
+            // Subscribed on every Activate and removed in Dispose; detaching first keeps a single
+            // subscription across repeated activation.
+            AppManager.Instance.WebApiHelper.OnTokenValidityMessage -= HandleTokenValidityMessage;
             AppManager.Instance.WebApiHelper.OnTokenValidityMessage += HandleTokenValidityMessage;
         }
 

@@ -49,6 +49,7 @@ namespace EldaTia.App.Core.ViewModels
             base.Activate();
             NoItemText = string.Empty;
 
+            AppManager.Instance.WebApiHelper.OnTokenValidityMessage -= HandleTokenValidityMessage;
             AppManager.Instance.WebApiHelper.OnTokenValidityMessage += HandleTokenValidityMessage;
             _isNavigationActive = false;
         }

@@ -142,12 +142,12 @@ namespace EldaTia.App.Core.ViewModels
         });
 
         /// <summary>
-        /// The guard allows the index to reach Count, one past the last question; for example, with
-        /// 3 questions it can become 3, and CurrentQuestion then throws.
+        /// The guard stops the index at Count - 1, the last question; for example, with
+        /// 3 questions it can become at most 2.
         /// </summary>
         void ExecuteNextQuestion()
         {
-            if (currentIndexQuestion + 1 <= Parameters.SurveyItem.Questions.Count)
+            if (currentIndexQuestion + 1 < Parameters.SurveyItem.Questions.Count)
             {
                 ++currentIndexQuestion;
                 OnChangedQuestion?.Invoke();

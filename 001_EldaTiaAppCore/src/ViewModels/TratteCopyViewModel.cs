@@ -109,7 +109,14 @@ namespace EldaTia.App.Core.ViewModels
                     CopyTratteResponse = await AppManager.Instance.WebApiHelper.CopiaTratte(weekToCopy);
 
                     // A failed request leaves the week uncached, so selecting it again retries the
-                    // download.
+                    // download; meanwhile the list is emptied and the error shown.
+                    if (TratteCopiaIncaricata == null)
+                    {
+                        TratteCopiaRows = new List<TrattaCopiaIncaricataCell>();
+                        OnRefreshListTratteCopia?.Invoke();
+                        OnAlertMessage?.Invoke(AppResources.GenericMultiFile_Error, AppResources.GenericMultiFile_Error, LanguageKeys.MessageType.Error, null, null, null);
+                        return;
+                    }
                     LoadTratteCopiaRows(weekToCopy);
                     OnRefreshListTratteCopia?.Invoke();
                 }

@@ -122,6 +122,11 @@ namespace EldaTia.App.Core.ViewModels
                         OnRefreshListTratte?.Invoke();
                     }
                 }
+                catch (Exception ex)
+                {
+                    calltratteLoadedApi = false;
+                    OnAlertMessage?.Invoke(AppResources.GenericMultiFile_Error, ex.Message, LanguageKeys.MessageType.Error, null, null, null);
+                }
                 finally
                 {
                     OnLoadingEnd();

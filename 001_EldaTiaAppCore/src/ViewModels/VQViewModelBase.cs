@@ -68,7 +68,8 @@ namespace EldaTia.App.Core.ViewModels
 
         public bool ShowViewModel<T>() where T : MvxViewModel
         {
-            return Mvx.IoCProvider.Resolve<IMvxNavigationService>().Navigate<T>().Result;
+            var navigation = Mvx.IoCProvider.Resolve<IMvxNavigationService>().Navigate<T>();
+            return !navigation.IsCompleted || navigation.Result;
         }
 
         protected override void InitFromBundle(IMvxBundle parameters)

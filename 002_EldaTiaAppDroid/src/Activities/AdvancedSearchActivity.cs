@@ -470,10 +470,15 @@ namespace EldaTia.App.Droid.Activities
 			chip.Focusable = true;
 			chip.ChipIconVisible = false;
 			chip.CheckedIconVisible = false;
-			// Only Selected is set from the saved tag list, not Checked, so a previously saved tag
-			// does not start in the blue checked style and its CheckedChange handler does not run
-			// until the user taps it.
+			// Selected and Checked are set from the saved tag list before the handlers are attached,
+			// so a previously saved tag starts in the blue checked style without being added again.
 			chip.Selected = ViewModel.Parameters.Configuration.TagList.Contains(text);
+			chip.Checked = chip.Selected;
+			if (chip.Checked)
+			{
+				chip.ChipBackgroundColor = Android.Content.Res.ColorStateList.ValueOf(Color.DodgerBlue);
+				chip.SetTextColor(Color.White);
+			}
 		}
 	}
 }

@@ -57,7 +57,7 @@ namespace EldaTia.App.Droid.Activities
         {
             // Falls back to the system context when no localized one is available, so the activity
             // still attaches.
-            var localizedContext = GetLocalizationService().GetLocalizedContext() ?? @base;
+            var localizedContext = GetLocalizationService()?.GetLocalizedContext() ?? @base;
             base.AttachBaseContext(localizedContext);
         }
 

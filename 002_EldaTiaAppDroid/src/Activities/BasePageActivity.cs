@@ -240,6 +240,9 @@ namespace EldaTia.App.Droid.Activities
 
             // A new adapter is created on every call, so changes made to an earlier adapter are
             // lost.
+            if (_listActionFabButton == null)
+                _listActionFabButton = new List<Tuple<int, string>>();
+
             adapterFab = new SpeedDialAdapter();
             adapterFab.listActionButton = _listActionFabButton;
             fab.setMenuAdapter(adapterFab);
@@ -268,7 +271,7 @@ namespace EldaTia.App.Droid.Activities
             {
                 // Fills the view list with one placeholder per action, so getViews can assign by
                 // index.
-                if (listMenuItemView == null || listMenuItemView.Count == 0)
+                if (listMenuItemView == null || listMenuItemView.Count != listActionButton.Count)
                 {
                     listMenuItemView = new List<MenuItem>(listActionButton.Count);
                     for(int i=0;i<listActionButton.Count;i++)

@@ -134,6 +134,12 @@ namespace EldaTia.App.Droid.Activities
             ReloadTable();
         }
 
+        protected override void OnPause()
+        {
+            ViewModel.OnSendInvitationEnd -= ReloadTable;
+            base.OnPause();
+        }
+
         private void HandleItemSelected(RecoverAgenteModel item)
         {
             var result = ViewModel.CheckInvitationAlreadySent(item);

@@ -152,14 +152,14 @@ namespace EldaTia.App.Droid.Activities
         /// </summary>
         void whatsappClick(object sender, EventArgs e)
         {
-            // The mobile number is used first and the landline only when the mobile is null.
-            Utilities.tryStartWhatsAppChat(this, ViewModel.ClienteItem.Cellulare ?? ViewModel.ClienteItem.Telefono);
+            // The mobile number is used first and the landline only when the mobile is null or empty.
+            Utilities.tryStartWhatsAppChat(this, String.IsNullOrEmpty(ViewModel.ClienteItem.Cellulare) ? ViewModel.ClienteItem.Telefono : ViewModel.ClienteItem.Cellulare);
             ViewModel.AddNote(GetString(Resource.String.action_finish_whatsapp), false);
         }
 
         void phoneClick(object sender, EventArgs e)
         {
-            Utilities.startPhoneCall(this, ViewModel.ClienteItem.Cellulare ?? ViewModel.ClienteItem.Telefono);
+            Utilities.startPhoneCall(this, String.IsNullOrEmpty(ViewModel.ClienteItem.Cellulare) ? ViewModel.ClienteItem.Telefono : ViewModel.ClienteItem.Cellulare);
             ViewModel.AddNote(GetString(Resource.String.action_finish_telefonata), false);
         }
 

@@ -81,12 +81,12 @@ namespace EldaTia.App.Droid.Activities
             {
                 clientePhoneIcon.Click += (sender, e) =>
                 {
-                    Utilities.startPhoneCall(this, ViewModel.PadronaDiCasa.Cellulare ?? ViewModel.PadronaDiCasa.Telefono);
+                    Utilities.startPhoneCall(this, String.IsNullOrEmpty(ViewModel.PadronaDiCasa.Cellulare) ? ViewModel.PadronaDiCasa.Telefono : ViewModel.PadronaDiCasa.Cellulare);
                 };
 
                 clienteWhatsappIcon.Click += (sender, e) =>
                 {
-                    Utilities.tryStartWhatsAppChat(this, ViewModel.PadronaDiCasa.Cellulare ?? ViewModel.PadronaDiCasa.Telefono);
+                    Utilities.tryStartWhatsAppChat(this, String.IsNullOrEmpty(ViewModel.PadronaDiCasa.Cellulare) ? ViewModel.PadronaDiCasa.Telefono : ViewModel.PadronaDiCasa.Cellulare);
                 };
             }
             else

@@ -79,8 +79,7 @@ namespace EldaTia.App.Droid.Activities
 
 			initFab(bundle);
 			_needToShowAlert = false;
-			// These three handlers are added once per creation; OnNeedShowEventiVicinanze is not
-			// removed in OnDestroy.
+			// These three handlers are added once per creation and removed in OnDestroy.
 			ViewModel.OnSingleScanClosed += HandleSingleScanClosedAlert;
 			ViewModel.OnNeedShowEventiVicinanze += ShowEventiVicinanze;
 			ViewModel.OnGpsServiceDisabled += DoGpsServiceDisabled;
@@ -130,6 +129,7 @@ namespace EldaTia.App.Droid.Activities
 		{
 			base.OnDestroy();
 			ViewModel.OnSingleScanClosed -= HandleSingleScanClosedAlert;
+			ViewModel.OnNeedShowEventiVicinanze -= ShowEventiVicinanze;
 			ViewModel.OnGpsServiceDisabled -= DoGpsServiceDisabled;
 		}
 

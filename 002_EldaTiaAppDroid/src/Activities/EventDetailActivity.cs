@@ -255,6 +255,7 @@ namespace EldaTia.App.Droid.Activities
             partecipantsCountContainer.Click -= HandlePartecipantsUpdateButtonPressed;
             ViewModel.OnTimerTimeout -= HandleTimerTimeout;
             ViewModel.OnTimerTimeout -= HandleTimerTimeoutAlert;
+            StopTimer();
         }
 
         public override void OnBackPressed()

@@ -535,9 +535,8 @@ namespace EldaTia.App.Droid.Activities
         /// </summary>
         private void WhatsappClick(object sender, EventArgs e)
         {
-            // The fallback to Phone happens only when Cellular is null. An empty Cellular string
-            // is passed through unchanged.
-            Utilities.tryStartWhatsAppChat(this, indi_selezionata.Cellular ?? indi_selezionata.Phone);
+            // The fallback to Phone happens when Cellular is null or empty.
+            Utilities.tryStartWhatsAppChat(this, String.IsNullOrEmpty(indi_selezionata.Cellular) ? indi_selezionata.Phone : indi_selezionata.Cellular);
             ViewModel.SaveNota.Execute(GetString(Resource.String.IndiSaveNoteWhatsapp));
 
             ConfirmSaveDataContatto();
@@ -545,7 +544,7 @@ namespace EldaTia.App.Droid.Activities
 
         private void PhoneClick(object sender, EventArgs e)
         {
-            Utilities.startPhoneCall(this, indi_selezionata.Cellular ?? indi_selezionata.Phone);
+            Utilities.startPhoneCall(this, String.IsNullOrEmpty(indi_selezionata.Cellular) ? indi_selezionata.Phone : indi_selezionata.Cellular);
             ViewModel.SaveNota.Execute(GetString(Resource.String.IndiSaveNotePhone));
 
             ConfirmSaveDataContatto();

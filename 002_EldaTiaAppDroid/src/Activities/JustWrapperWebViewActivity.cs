@@ -44,8 +44,8 @@ namespace EldaTia.App.Droid.Activities
             prefs = AndroidX.Preference.PreferenceManager.GetDefaultSharedPreferences(this);
 
 
-            javascriptInterface = new JavaScriptInterface(this, webView);
             webView = FindViewById<WebView>(Resource.Id.webViewPuro);
+            javascriptInterface = new JavaScriptInterface(this, webView);
             webView.Settings.JavaScriptEnabled = true;
             webView.Settings.SetAppCacheEnabled(false);
 
@@ -134,20 +134,23 @@ namespace EldaTia.App.Droid.Activities
                 }
                 else
                 {
-                    if (ViewModel.StartLoading)
+                    RunOnUiThread(() =>
                     {
-                        ViewModel.OnLoadingEnd?.Invoke();
-                    }
-                    ViewModel.OnAlertMessage?.Invoke(GetString(EldaTia.App.Droid.Resource.String.maintainance_title),
-                               GetString(EldaTia.App.Droid.Resource.String.maintainance_message),
-                               LanguageKeys.MessageType.INFO,
-                               new TimeSpan(0, 0, 5), null, null);
+                        if (ViewModel.StartLoading)
+                        {
+                            ViewModel.OnLoadingEnd?.Invoke();
+                        }
+                        ViewModel.OnAlertMessage?.Invoke(GetString(EldaTia.App.Droid.Resource.String.maintainance_title),
+                                   GetString(EldaTia.App.Droid.Resource.String.maintainance_message),
+                                   LanguageKeys.MessageType.INFO,
+                                   new TimeSpan(0, 0, 5), null, null);
 
-                    var timer = new System.Timers.Timer();
-                    timer.Interval = 5000;
-                    timer.AutoReset = false;
-                    timer.Elapsed += (sender, e) => { ViewModel.CloseViewModel(); };
-                    timer.Start();
+                        var timer = new System.Timers.Timer();
+                        timer.Interval = 5000;
+                        timer.AutoReset = false;
+                        timer.Elapsed += (sender, e) => { RunOnUiThread(() => ViewModel.CloseViewModel()); };
+                        timer.Start();
+                    });
 
                 }
             };

@@ -31,7 +31,7 @@ namespace EldaTia.App.Droid.Activities
     [Activity(
         LaunchMode = LaunchMode.SingleTop,
         ScreenOrientation = ScreenOrientation.Portrait,
-        Exported = false,
+        Exported = true,
         Label = "EldaTia"
     )]
     [IntentFilter(

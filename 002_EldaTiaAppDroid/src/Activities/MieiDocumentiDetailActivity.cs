@@ -350,13 +350,30 @@ namespace EldaTia.App.Droid.Activities
             // stays and the loader is still hidden.
             if (doc.UrlCopertinaDettaglio != null)
             {
-                bitmap = ImagesUtils.ToImageFromUrl(doc.UrlCopertinaDettaglio);
+                var url = doc.UrlCopertinaDettaglio;
+                Task.Run(() =>
+                {
+                    var downloaded = ImagesUtils.ToImageFromUrl(url);
+                    RunOnUiThread(() =>
+                    {
+                        if (this.ViewModel.CurrentFolder == doc)
+                        {
+                            this.ApplyCoverBitmap(img_view, downloaded, width, height);
+                        }
+                    });
+                });
+                return;
             }
             else if (doc.ImgCopertinaDettaglio != null)
             {
                 bitmap = ImagesUtils.ToImage(doc.ImgCopertinaDettaglio);
             }
 
+            this.ApplyCoverBitmap(img_view, bitmap, width, height);
+        }
+
+        private void ApplyCoverBitmap(ImageView img_view, Bitmap bitmap, int width, int height)
+        {
             if (bitmap != null)
             {
                 var resizedBitmap = ImagesUtils.ResizeImage(bitmap, width, height);

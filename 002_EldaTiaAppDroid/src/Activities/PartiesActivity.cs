@@ -289,8 +289,7 @@ namespace EldaTia.App.Droid.Activities
             {
                 ViewModel.CloseViewModel();
             }
-            // This handler is added on every resume and never removed in OnPause, so repeated
-            // resumes add it again.
+            // This handler is added on every resume and removed again in OnPause.
             ViewModel.OnAppNeedToSync += ShowSyncButton;
 
             base.OnResume();
@@ -303,6 +302,7 @@ namespace EldaTia.App.Droid.Activities
 
         protected override void OnPause()
         {
+            ViewModel.OnAppNeedToSync -= ShowSyncButton;
             base.OnPause();
         }
 

@@ -231,9 +231,6 @@ namespace EldaTia.App.Droid.Activities
 
         protected override void OnDestroy()
         {
-            // Calls OnPause directly so the pause-time cleanup also runs during destroy.
-            OnPause();
-
             ViewModel.OnGpsServiceDisabled -= DoGpsServiceDisabled;
 
             ViewModel.OnErrorCodeNotValid -= DoErrorCodeNotValid;
@@ -241,6 +238,8 @@ namespace EldaTia.App.Droid.Activities
             ViewModel.OnPartecipatAlreadyExist -= DoPartecipatsAlreadyExist;
             ViewModel.OnRegistrationSuccess -= DoRegistrationSucces;
             ViewModel.OnCheckTimer -= DoCheckTimer;
+
+            base.OnDestroy();
         }
 
         #endregion
@@ -588,10 +587,8 @@ namespace EldaTia.App.Droid.Activities
                 }
 
                 var parameters = currentCamera.GetParameters();
-                var supportedFlashModes = currentCamera.GetParameters().SupportedFlashModes;
-                // Assumes the supported flash-mode list has at least four entries, with "on" at
-                // index 3 and "off" at index 0.
-                parameters.FlashMode = enable ? supportedFlashModes[3] : supportedFlashModes[0];
+                // Uses the named torch and off modes rather than positions in the supported list.
+                parameters.FlashMode = enable ? Android.Hardware.Camera.Parameters.FlashModeTorch : Android.Hardware.Camera.Parameters.FlashModeOff;
                 currentCamera.SetParameters(parameters);
             }
             catch (Exception ex)

@@ -1,5 +1,4 @@
 // Stands in for Android (Android.Hardware camera, Camera2 and its Params): a back camera that holds its settings and takes blank pictures.
-using System.Collections.Generic;
 
 namespace Android.Hardware
 {
@@ -30,8 +29,10 @@ namespace Android.Hardware
 
         public class Parameters : Java.Lang.Object
         {
+            public const string FlashModeOff = "off";
+            public const string FlashModeTorch = "torch";
+
             public string FlashMode { get; set; } = "off";
-            public IList<string> SupportedFlashModes { get; } = new List<string> { "off", "auto", "on", "torch" };
         }
     }
 }

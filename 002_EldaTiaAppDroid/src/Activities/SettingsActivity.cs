@@ -155,7 +155,7 @@ namespace EldaTia.App.Droid.Activities
                         var foto = BitmapFactory.DecodeByteArray(byte_foto, 0, byte_foto.Length);
                         // Images narrower than 100 px fall back to initials. Wider ones are scaled
                         // to 100x133 dp converted to pixels, and the aspect ratio is not kept.
-                        if (foto.Width >= IMG_PROFILE_WIDTH)
+                        if (foto != null && foto.Width >= IMG_PROFILE_WIDTH)
                         {
                             var imgScalata = Bitmap.CreateScaledBitmap(foto, Convert.ToInt32(Math.Ceiling(Src.Images.ImagesUtils.PxFromDp(Resources, IMG_PROFILE_WIDTH))),
                             Convert.ToInt32(Math.Ceiling(Src.Images.ImagesUtils.PxFromDp(Resources, IMG_PROFILE_HEIGHT))), false);

@@ -68,8 +68,8 @@ namespace EldaTia.App.Droid.Activities
             ViewModel.OnLoadingEnd -= HideUILoadingIndicator;
             ViewModel.OnLoadingEnd += HideUILoadingIndicator;
 
-            // This handler is also added in OnResume while OnPause removes only one, so after
-            // creation it stays attached twice until the first pause.
+            // This handler is also added in OnResume, which removes it first, so it stays attached
+            // once until OnPause removes it.
             ViewModel.OnQuantityPropertyChanged += QuantityPropertyChanged;
             
             // The quantity is requested before the week check, so the count shown first matches
@@ -135,6 +135,7 @@ namespace EldaTia.App.Droid.Activities
         {
             // Subscribing before base.OnResume lets quantity updates raised during the base resume
             // reach the label.
+            ViewModel.OnQuantityPropertyChanged -= QuantityPropertyChanged;
             ViewModel.OnQuantityPropertyChanged += QuantityPropertyChanged;
             base.OnResume();
 

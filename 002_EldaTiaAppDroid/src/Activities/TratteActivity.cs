@@ -126,10 +126,11 @@ namespace EldaTia.App.Droid.Activities
 
 						ViewModel.OnAlertMessage?.Invoke(GetString(Resource.String.warning), GetString(Resource.String.internet_not_available), LanguageKeys.MessageType.Warning, new TimeSpan(0, 0, 5), null, null);
 						// With no connection the screen closes itself 5000 ms after the 5-second
-						// warning; the timer is never stopped and fires from a pool thread.
+						// warning; the timer fires once and is then disposed.
 						var aTimer = new System.Timers.Timer();
 						aTimer.Interval = 5000;
-						aTimer.Elapsed += (sender, e) => { ViewModel.CloseViewModel(); };
+						aTimer.AutoReset = false;
+						aTimer.Elapsed += (sender, e) => { aTimer.Dispose(); RunOnUiThread(() => ViewModel.CloseViewModel()); };
 						aTimer.Start();
 					}
 				});

@@ -189,7 +189,7 @@ namespace EldaTia.App.Droid.Activities
             });
 
             // Each of these helpers posts its own work to the UI thread, so it is safe to call
-            // them from the event thread; the label update is the only one that does not.
+            // them from the event thread.
             SetBackgruoundButtonCopyTratte();
             SetCurrentWeekLabel();
             RefreshNavigationIcon();
@@ -299,7 +299,10 @@ namespace EldaTia.App.Droid.Activities
         }
         void SetCurrentWeekLabel()
         {
-            txtCurrentWeek.Text = ViewModel.CurrentWeek?.Current;
+            RunOnUiThread(() =>
+            {
+                txtCurrentWeek.Text = ViewModel.CurrentWeek?.Current;
+            });
         }
 
         void SetToolbar()

@@ -159,6 +159,7 @@ namespace EldaTia.App.Droid.Adapter
             {
 
                 var item = advancedList[position];
+                rowstateIcon_1.Visibility = ViewStates.Gone;
                 string initials = StringHelper.GetClienteInitials(item.Nome, item.Cognome);
 
                 clienteIconText.Text = initials;

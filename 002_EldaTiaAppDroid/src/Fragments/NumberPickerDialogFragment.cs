@@ -27,6 +27,17 @@ namespace EldaTia.App.Droid.Src.Fragments
             
         }
 
+        public override void OnCreate(Bundle savedInstanceState)
+        {
+            base.OnCreate(savedInstanceState);
+            // When recreated by the system the setup values and callback are gone, so close it.
+            if (_context == null || _clickPositive == null)
+            {
+                ShowsDialog = false;
+                DismissAllowingStateLoss();
+            }
+        }
+
         /// <summary>
         /// The picker is set up from these values in OnCreateDialog, so they must be supplied here;
         /// min should not exceed max, and current should lie between them.

@@ -39,6 +39,19 @@ namespace EldaTia.App.Droid.Src.Fragments
             _clickPositive = clickPositive;
         }
 
+        public override void OnCreate(Bundle savedInstanceState)
+        {
+            base.OnCreate(savedInstanceState);
+
+            // Recreated by the system through the empty constructor: the labels and the callback
+            // cannot be restored, so the dialog is closed instead of being built.
+            if (_labelsArray == null)
+            {
+                ShowsDialog = false;
+                DismissAllowingStateLoss();
+            }
+        }
+
         public override Dialog OnCreateDialog(Bundle savedState)
         {
             var layoutInflater = (LayoutInflater)_context.GetSystemService(Android.Content.Context.LayoutInflaterService);

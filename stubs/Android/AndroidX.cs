@@ -653,7 +653,7 @@ namespace AndroidX.CardView.Widget
         public CardView(Context context, IAttributeSet attrs) : base(context, attrs) { }
         public CardView(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
         protected CardView(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) : base(javaReference, transfer) { }
-        public ColorStateList CardBackgroundColor { get; set; }
+        public ColorStateList CardBackgroundColor { get; set; } = ColorStateList.ValueOf(Color.White);
         public void SetCardBackgroundColor(int color) => CardBackgroundColor = ColorStateList.ValueOf(new Color(color));
         public void SetCardBackgroundColor(Color color) => CardBackgroundColor = ColorStateList.ValueOf(color);
         public float Radius { get; set; }

@@ -82,6 +82,7 @@ namespace EldaTia.App.Droid.Src.Views
             iconContainer = FindViewById<ViewGroup>(Resource.Id.icon_container);
             coverView = FindViewById(Resource.Id.cover_view);
             coverView.Alpha = 0f;
+            savedBgColour = cardView.CardBackgroundColor.DefaultColor;
 
             cardView.Clickable = true;
             cardView.Focusable = true;

@@ -33,7 +33,7 @@ namespace EldaTia.App.Droid.Src.Views
         /// </summary>
         private void Initialize()
         {
-            TextSize = TextSize + constantSizeFont;
+            SetTextSize(ComplexUnitType.Px, TextSize + constantSizeFont);
         }
 
         public override float TextSize
@@ -43,12 +43,12 @@ namespace EldaTia.App.Droid.Src.Views
         }
 
         /// <summary>
-        /// The size is scaled and always applied in pixels, whatever unit is passed: 14 with a
-        /// factor of 1.2 becomes 16.8 px.
+        /// The size is scaled and applied in the unit that is passed: 14 sp with a
+        /// factor of 1.2 becomes 16.8 sp.
         /// </summary>
         public override void SetTextSize([GeneratedEnum] ComplexUnitType unit, float size)
         {
-            base.SetTextSize(ComplexUnitType.Px, size * constantSizeFont);
+            base.SetTextSize(unit, size * constantSizeFont);
         }
     }
 }

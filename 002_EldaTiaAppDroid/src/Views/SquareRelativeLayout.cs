@@ -1,5 +1,6 @@
 using Android.Content;
 using Android.Util;
+using Android.Views;
 using Android.Widget;
 
 namespace EldaTia.App.Droid.Src.Views
@@ -29,12 +30,14 @@ namespace EldaTia.App.Droid.Src.Views
         }
 
         /// <summary>
-        /// Height is forced to the measured width. Children were measured against the original
-        /// height spec, so they may not match the square.
+        /// Height is forced to the measured width. Children are then measured again against
+        /// the square size.
         /// </summary>
         protected override void OnMeasure(int widthMeasureSpec, int heightMeasureSpec)
         {
             base.OnMeasure(widthMeasureSpec, heightMeasureSpec);
+            int squareSpec = View.MeasureSpec.MakeMeasureSpec(MeasuredWidth, MeasureSpecMode.Exactly);
+            base.OnMeasure(squareSpec, squareSpec);
             SetMeasuredDimension(MeasuredWidth, MeasuredWidth);
         }
     }

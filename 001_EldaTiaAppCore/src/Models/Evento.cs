@@ -87,20 +87,19 @@ namespace EldaTia.App.Core.Models
         public bool IS_SYNCED { get; set; }
 
         /// <summary>
-        /// Returns true when the event itself or any of its participants still needs syncing,
-        /// despite the variable's name.
+        /// Returns true when the event itself or any of its participants still needs syncing.
         /// </summary>
-        public bool CheckItemSynced()
+        public bool CheckItemNotSynced()
         {
-            var isSynced = false;
+            var isNotSynced = false;
 
             if (DBEventoRepo.IsNotItemSynced(COD_AZI, COD_EVENTO, COD_EVENTO_SERVER) ||
                 DBEventoPartecipantiRepo.CheckPartecipantsToSync(COD_AZI, COD_EVENTO) > 0)
             {
-                isSynced = true;
+                isNotSynced = true;
             }
 
-            return isSynced;
+            return isNotSynced;
         }
     }
 }

@@ -1296,9 +1296,8 @@ namespace EldaTia.App.Core.Sync
                     ev = DBRepository.DBEventoRepo.GetItem(codAzi, codEvento.Value);
                     if (ev != null && !ev.IS_SYNCED)
                     {
-                        // IS_SYNCED is set to the opposite of CheckItemSynced, as the code is
-                        // written.
-                        ev.IS_SYNCED = !ev.CheckItemSynced();
+                        // IS_SYNCED is set to the opposite of CheckItemNotSynced.
+                        ev.IS_SYNCED = !ev.CheckItemNotSynced();
                         DBRepository.DBEventoRepo.SaveItem(ev);
                     }
                 }

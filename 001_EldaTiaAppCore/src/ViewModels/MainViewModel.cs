@@ -194,9 +194,8 @@ namespace EldaTia.App.Core.ViewModels
             {
                 foreach (var eventoItem in DBEventoRepo.GetItems())
                 {
-                    // IS_SYNCED is stored as the negation of CheckItemSynced, so the saved value
-                    // is the inverse of what that method returns.
-                    eventoItem.IS_SYNCED = !eventoItem.CheckItemSynced();
+                    // IS_SYNCED is stored as the negation of CheckItemNotSynced.
+                    eventoItem.IS_SYNCED = !eventoItem.CheckItemNotSynced();
                     DBEventoRepo.SaveItem(eventoItem);
                 }
             });

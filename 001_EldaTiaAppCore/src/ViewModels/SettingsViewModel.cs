@@ -137,8 +137,8 @@ namespace EldaTia.App.Core.ViewModels
                 List<Evento> events = DBRepository.DBEventoRepo.GetItems().ToList();
                 foreach (var item in events)
                 {
-                    // Stores the negation of CheckItemSynced as the sync flag for every event.
-                    item.IS_SYNCED = !item.CheckItemSynced();
+                    // Stores the negation of CheckItemNotSynced as the sync flag for every event.
+                    item.IS_SYNCED = !item.CheckItemNotSynced();
                     DBRepository.DBEventoRepo.SaveItem(item);
                 }
                 OnLoadingEnd?.Invoke();

@@ -14,7 +14,7 @@ using Xunit.Abstractions;
 
 namespace EldaTia.Tests;
 
-/// <summary>Account, session, home, sync, notifications and web-page jobs (jobs.md §2, #3–21), driven on the phone as the user does.</summary>
+/// <summary>Account, session, home, sync, notifications and web-page jobs, driven on the phone as the user does.</summary>
 public class AccountJobTests
 {
     private readonly ITestOutputHelper output;
@@ -75,7 +75,7 @@ public class AccountJobTests
 
     private static string Unique() => Guid.NewGuid().ToString("N").Substring(0, 6);
 
-    // ---------------------------------------------------------------- 3, 4 sign-up
+    // ---------------------------------------------------------------- sign-up
 
     [Fact]
     public void SignUp_RequestCodeThenRegisterWithSmsCode_CreatesTheAccountOnTheServer()
@@ -137,7 +137,7 @@ public class AccountJobTests
         }
     }
 
-    // ---------------------------------------------------------------- 5, 6 reset password
+    // ---------------------------------------------------------------- reset password
 
     [Fact]
     public void ResetPassword_RequestCodeThenSetNewPassword_ChangesThePasswordOnTheServer()
@@ -179,7 +179,7 @@ public class AccountJobTests
         }
     }
 
-    // ---------------------------------------------------------------- 7 change password
+    // ---------------------------------------------------------------- change password
 
     [Fact]
     public void ChangePassword_FromSettings_ChangesThePasswordAndLogsInAgain()
@@ -228,7 +228,7 @@ public class AccountJobTests
         Assert.IsType<ChangePasswordActivity>(Device.CurrentActivity);
     }
 
-    // ---------------------------------------------------------------- 8 log out
+    // ---------------------------------------------------------------- log out
 
     [Fact]
     public void LogOut_FromDrawer_ShowsTheLoginScreen()
@@ -248,7 +248,7 @@ public class AccountJobTests
         Assert.True(StaticConf.isLogged);
     }
 
-    // ---------------------------------------------------------------- 10 profile
+    // ---------------------------------------------------------------- profile
 
     [Fact]
     public void Profile_FromToolbarName_ShowsNameAndCode()
@@ -261,7 +261,7 @@ public class AccountJobTests
         Assert.Contains("Maria", screen, StringComparison.OrdinalIgnoreCase);
     }
 
-    // ---------------------------------------------------------------- 12 dashboard
+    // ---------------------------------------------------------------- dashboard
 
     [Fact]
     public void Dashboard_CardCountersMatchTheLocalData()
@@ -278,7 +278,7 @@ public class AccountJobTests
         Assert.Equal(eventi.ToString(), ((Android.Widget.TextView)Device.FindView("eventi_card/numberTextView")).Text);
     }
 
-    // ---------------------------------------------------------------- 13 manual sync
+    // ---------------------------------------------------------------- manual sync
 
     [Fact]
     public void ManualSync_ToolbarIcon_BringsACustomerCreatedOnTheServer()
@@ -302,7 +302,7 @@ public class AccountJobTests
         Assert.Equal(nome, db.ClienteRepo.GetValidItems().Single(c => c.Id == id).Nome);
     }
 
-    // ---------------------------------------------------------------- 14 database to support
+    // ---------------------------------------------------------------- database to support
 
     [Fact]
     public void SendDatabaseToSupport_FromSettings_UploadsTheDatabase()
@@ -321,7 +321,7 @@ public class AccountJobTests
         Assert.Equal("SQLite format 3\0", System.Text.Encoding.ASCII.GetString(upload.Bytes, 0, 16));
     }
 
-    // ---------------------------------------------------------------- 15 notifications
+    // ---------------------------------------------------------------- notifications
 
     /// <summary>The row of the notification list that shows this title, or null.</summary>
     private static Android.Views.View NotificationRow(string title) => Device.Run(() =>
@@ -360,7 +360,7 @@ public class AccountJobTests
         Assert.DoesNotContain(title, Screen());
     }
 
-    // ---------------------------------------------------------------- 17–21 web pages
+    // ---------------------------------------------------------------- web pages
 
     internal static WebView Page()
     {
@@ -440,7 +440,7 @@ public class AccountJobTests
         Assert.EndsWith("#/statistics", web.Url);
         LeavePage(web);
     }
-    // ---------------------------------------------------------------- 7 / 11 expired password at log-in (+ stale-data warning)
+    // ---------------------------------------------------------------- expired password at log-in (+ stale-data warning)
 
     [Fact]
     public void ExpiredPassword_ChangedAtLogIn_CompletesTheLoginWithoutStaleDataWarning()

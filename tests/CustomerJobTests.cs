@@ -9,7 +9,7 @@ using Xunit;
 namespace EldaTia.Tests;
 
 /// <summary>
-/// Customer and appointment jobs (jobs.md §2, 22–37) done on the phone as the organiser does them.
+/// Customer and appointment jobs done on the phone as the organiser does them.
 /// </summary>
 public class CustomerJobTests
 {
@@ -23,7 +23,7 @@ public class CustomerJobTests
 
     static void Home() => Phone.Home();
 
-    /// <summary>A screen whose OnCreate threw (numeric resource ids, see report) is closed, as Android closes a crashed screen.</summary>
+    /// <summary>A screen whose OnCreate threw (numeric resource ids) is closed, as Android closes a crashed screen.</summary>
     static void CloseCrashedScreen()
     {
         Device.Run(() => Device.CurrentActivity.Finish());
@@ -56,7 +56,7 @@ public class CustomerJobTests
         WaitPreloadedList();
     }
 
-    // Job 22: the search box narrows the customer list to the matching customer.
+    // The search box narrows the customer list to the matching customer.
     [Fact]
     public void BrowseCustomers_SearchNarrowsTheList()
     {
@@ -72,7 +72,7 @@ public class CustomerJobTests
         Assert.Empty(Device.Errors);
     }
 
-    // Job 23: a new customer is saved on the phone, reaches the server by the sync that follows, and her detail opens.
+    // A new customer is saved on the phone, reaches the server by the sync that follows, and her detail opens.
     [Fact]
     public void CreateCustomer_SavedAndPushedToServer()
     {
@@ -93,7 +93,7 @@ public class CustomerJobTests
         var saved = Assert.Single(ApplicationDataContext.CtxV2Extender.ClienteRepo.Search(surname));
         Assert.Equal("00100", saved.CodInc);
         Assert.Equal(DateTime.Now.Year - 40, saved.AnnoNascitaPresunto);
-        // The detail screen is asked for; it cannot build its page (numeric layout id, see report).
+        // The detail screen is asked for; it cannot build its page (numeric layout id).
         Assert.IsType<ClienteDetailActivity>(Device.CurrentActivity);
         CloseCrashedScreen();
 
@@ -103,7 +103,7 @@ public class CustomerJobTests
         ClearErrors();
     }
 
-    // Job 23, check: without the required fields nothing is saved and the form says so.
+    // Without the required fields nothing is saved and the form says so.
     [Fact]
     public void CreateCustomer_RequiredFieldsMissing_Refused()
     {
@@ -125,7 +125,7 @@ public class CustomerJobTests
         Device.AnswerDialog("positive");
     }
 
-    // Job 25 (entered as job 24 does: a phone contact whose number is already a customer opens her in edit mode).
+    // A phone contact whose number is already a customer opens her in edit mode.
     [Fact]
     public void EditCustomer_FromPhoneContact_UpdatedAndPushed()
     {
@@ -149,7 +149,7 @@ public class CustomerJobTests
         ClearErrors();
     }
 
-    // Job 32: the map shows the organiser's own pin and one pin per customer with a position.
+    // The map shows the organiser's own pin and one pin per customer with a position.
     [Fact]
     public void CustomersMap_ShowsOwnAndCustomerPins()
     {
@@ -181,7 +181,7 @@ public class CustomerJobTests
         Device.Tap("appuntamentoOraFineEdit"); Device.AnswerDialog(end);
     }
 
-    // Job 35: the appointment is stored on the phone and on the server, with its reminder.
+    // The appointment is stored on the phone and on the server, with its reminder.
     [Fact]
     public void PlanAppointment_SavedLocallyAndOnServer()
     {
@@ -196,12 +196,12 @@ public class CustomerJobTests
         Assert.Equal(DateTime.Today.AddDays(3).AddHours(10), saved.DataOraInizio);
         Assert.Equal(saved.DataOraInizio.Value.AddMinutes(-15), saved.DataReminder);
         Assert.True(Device.WaitFor(() => (string)ServerRow("APPUNTAMENTI", saved.Id)?["Titolo"] == title));
-        // Afterwards the calendar is opened (it cannot build its action button, see report).
+        // Afterwards the calendar is opened (it cannot build its action button).
         Assert.IsType<CalendarActivity>(Device.CurrentActivity);
         CloseCrashedScreen();
     }
 
-    // Job 35, check: an end before the start is refused.
+    // An end before the start is refused.
     [Fact]
     public void PlanAppointment_EndBeforeStart_Refused()
     {
@@ -229,7 +229,7 @@ public class CustomerJobTests
         Assert.True(Device.WaitFor(() => Phone.Screen().Contains("clienteNameTextView \"Ada " + surname)));
     }
 
-    // Job 26: the tabs show the customer's local note and appointment, and Articoli her purchases from the server.
+    // The tabs show the customer's local note and appointment, and Articoli her purchases from the server.
     [Fact]
     public void CustomerDetail_TabsFromLocalDataAndPurchasesFromServer()
     {
@@ -250,7 +250,7 @@ public class CustomerJobTests
         Assert.Empty(Device.Errors);
     }
 
-    // Job 27: a note added from the detail's action button is stored for the customer and shown in the Note tab.
+    // A note added from the detail's action button is stored for the customer and shown in the Note tab.
     [Fact]
     public void AddNote_SavedForTheCustomer()
     {
@@ -272,7 +272,7 @@ public class CustomerJobTests
         Assert.Empty(Device.Errors);
     }
 
-    // Job 37: the appointment opened from the customer's Appuntamenti tab is shown, and deleting it is confirmed locally and on the server.
+    // The appointment opened from the customer's Appuntamenti tab is shown, and deleting it is confirmed locally and on the server.
     [Fact]
     public void AppointmentDetail_ShownAndDeleted()
     {
@@ -299,7 +299,7 @@ public class CustomerJobTests
         Assert.Empty(Device.Errors);
     }
 
-    // Job 30: a long press on a relation and the confirmation remove it.
+    // A long press on a relation and the confirmation remove it.
     [Fact]
     public void RemoveRelation_AfterConfirmation()
     {
@@ -320,7 +320,7 @@ public class CustomerJobTests
         Assert.Empty(Device.Errors);
     }
 
-    // Job 28: a note opened from the Note tab is edited, then a long press deletes it.
+    // A note opened from the Note tab is edited, then a long press deletes it.
     [Fact]
     public void EditThenDeleteNote()
     {
@@ -348,7 +348,7 @@ public class CustomerJobTests
         Assert.Empty(Device.Errors);
     }
 
-    // Job 36: an appointment opened from the customer's detail is edited; the phone and the server get the new title.
+    // An appointment opened from the customer's detail is edited; the phone and the server get the new title.
     [Fact]
     public void EditAppointment_UpdatedLocallyAndOnServer()
     {
@@ -373,7 +373,7 @@ public class CustomerJobTests
         Assert.Empty(Device.Errors);
     }
 
-    // Job 31: a customer with no links is deleted after the confirmation.
+    // A customer with no links is deleted after the confirmation.
     [Fact]
     public void DeleteCustomer_WithoutLinks_SoftDeleted()
     {
@@ -390,7 +390,7 @@ public class CustomerJobTests
         Assert.Empty(Device.Errors);
     }
 
-    // Job 29: from the detail's action button another customer is picked and linked; the Relazioni tab lists her.
+    // From the detail's action button another customer is picked and linked; the Relazioni tab lists her.
     [Fact]
     public void LinkRelatedCustomer_RelationSaved()
     {
@@ -415,7 +415,7 @@ public class CustomerJobTests
         Assert.Empty(Device.Errors);
     }
 
-    // Job 34: the calendar card opens the server's calendar page in the web view.
+    // The calendar card opens the server's calendar page in the web view.
     [Fact]
     public void BrowseCalendar_LoadsTheCalendarPage()
     {
@@ -429,7 +429,7 @@ public class CustomerJobTests
         Device.Run(() => Device.CurrentActivity.Finish());
     }
 
-    // Job 33: the advanced search with a 2 km distance filter brings back to the list only the customers near the phone (Milan).
+    // The advanced search with a 2 km distance filter brings back to the list only the customers near the phone (Milan).
     [Fact]
     public void AdvancedSearch_DistanceFilterNarrowsTheList()
     {
@@ -451,7 +451,7 @@ public class CustomerJobTests
         Assert.Empty(Device.Errors);
     }
 
-    // Jobs 23, 32: a new customer's address is geocoded (the map service answers from its town), her position reaches the
+    // A new customer's address is geocoded (the map service answers from its town), her position reaches the
     // server with her, and she has a pin on the map.
     [Fact]
     public void CreateCustomer_GeocodedToHerTown_PushedAndOnTheMap()
@@ -487,7 +487,7 @@ public class CustomerJobTests
         Assert.Empty(Device.Errors);
     }
 
-    // Job 33: the product picked in the advanced search (sent as CodArt) brings back only the customers who bought it.
+    // The product picked in the advanced search (sent as CodArt) brings back only the customers who bought it.
     [Fact]
     public void AdvancedSearch_ProductFilter_OnlyItsBuyers()
     {

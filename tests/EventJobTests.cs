@@ -94,7 +94,6 @@ public class EventJobTests
     static List<EventoPartecipanti> Partecipanti(Guid codEvento) =>
         DBRepository.DBEventoPartecipantiRepo.GetItems().Where(p => p.COD_EVENTO == codEvento).ToList();
 
-    // 51
     [Fact]
     public void BrowseEvents_ListsTheOrganisersEventsAndFiltersToLastMonth()
     {
@@ -108,7 +107,7 @@ public class EventJobTests
         Assert.Contains("Eventi in corso", Phone.Screen());
     }
 
-    // 52, 53: create (view model the navigation builds), view, send to the server
+    // Create (view model the navigation builds), view, send to the server
     [Fact]
     public void CreateEvent_ThenSendIt_ReachesTheServer()
     {
@@ -129,7 +128,7 @@ public class EventJobTests
             Assert.Contains(TestServer.Store.Eventi, e => (string)e["TITOLO"] == title && e["COD_EVENTO_SERVER"] != null);
     }
 
-    // 52: the default hotel requires notes
+    // The default hotel requires notes
     [Fact]
     public void CreateEvent_AtTheDefaultHotelWithoutNotes_IsRefused()
     {
@@ -145,7 +144,7 @@ public class EventJobTests
         Assert.DoesNotContain(DBRepository.DBEventoRepo.GetAllItemsList(), e => e.TITOLO == vm.EventItem.TITOLO);
     }
 
-    // 53: delete an unsynced event without participants
+    // Delete an unsynced event without participants
     [Fact]
     public void DeleteEvent_UnsyncedWithoutParticipants_RemovesIt()
     {
@@ -159,7 +158,6 @@ public class EventJobTests
         Assert.True(Device.WaitFor(() => DBRepository.DBEventoRepo.GetItem(ev.COD_AZI, ev.COD_EVENTO.Value) == null));
     }
 
-    // 54
     [Fact]
     public void RefreshParticipants_ShowsTheServersCount()
     {
@@ -180,7 +178,7 @@ public class EventJobTests
         Assert.Equal(onServer.ToString(), ((Android.Widget.TextView)Device.FindView("n_number_label")).Text);
     }
 
-    // 56: a code of another company is refused
+    // A code of another company is refused
     [Fact]
     public void SelfRegisterByQr_OtherCompanyCode_IsRefused()
     {
@@ -203,7 +201,7 @@ public class EventJobTests
             return TestServer.Store.Partecipanti.Any(partecipante);
     }
 
-    // 52: the event screen, from the events list to the server
+    // The event screen, from the events list to the server
     [Fact]
     public void CreateEventOnItsScreen_AppearsInTheListAndReachesTheServer()
     {
@@ -240,7 +238,7 @@ public class EventJobTests
         }));
     }
 
-    // 55: the organiser scans a badge at her event (already sent); it reaches the server with the counters refresh
+    // The organiser scans a badge at her event (already sent); it reaches the server with the counters refresh
     [Fact]
     public void ScanBadgeAtMyEvent_ReachesTheServerWithTheCountersRefresh()
     {
@@ -265,7 +263,7 @@ public class EventJobTests
         Assert.True(Device.WaitFor(() => OnServer(p => (string)p["COD_EVENTO"] == ev.COD_EVENTO.ToString() && (string)p["COD_INC"] == "00250")));
     }
 
-    // 56: a good code registers the user, and the participation reaches the server as "QRE"
+    // A good code registers the user, and the participation reaches the server as "QRE"
     [Fact]
     public void SelfRegisterByQr_GoodCode_ReachesTheServerAsQre()
     {
@@ -282,7 +280,7 @@ public class EventJobTests
         Assert.True(Device.WaitFor(() => OnServer(p => (string)p["COD_EVENTO"] == Store.EventoFuturo.ToString() && (string)p["COD_INC"] == "00100" && (string)p["REGISTRATION_TYPE"] == "QRE")));
     }
 
-    // 57 / events list: the nearby-events call refused (a stale token) leaves the list open, with no nearby events
+    // Events list: the nearby-events call refused (a stale token) leaves the list open, with no nearby events
     [Fact]
     public void EventsList_NearbyEventsRefused_StaysOpen()
     {
@@ -326,7 +324,6 @@ public class EventJobTests
 
     static string Letters() => new string(Guid.NewGuid().ToString("N").Where(char.IsLetter).Take(6).ToArray()).PadRight(6, 'a');
 
-    // 64
     [Fact]
     public void StartRecruitment_SavesTheRecruitAndOpensTheDocumentGrid()
     {
@@ -341,7 +338,7 @@ public class EventJobTests
         Assert.Equal("00100", rec.COD_AG_LANCIO);
     }
 
-    // 64: the name check
+    // The name check
     [Fact]
     public void StartRecruitment_NameWithDigits_IsRefused()
     {
@@ -352,7 +349,7 @@ public class EventJobTests
         Assert.DoesNotContain(DBRepository.DBReclutamentoRepo.GetItems(), r => r.COGNOME == surname.ToUpper());
     }
 
-    // 65: a document photographed with the phone's camera is kept for the recruit
+    // A document photographed with the phone's camera is kept for the recruit
     [Fact]
     public void PhotographDocument_KeepsThePhotoForTheRecruit()
     {
@@ -369,7 +366,6 @@ public class EventJobTests
         Assert.True(File.Exists(Path.Combine(EldaTia.App.Core.AppManager.Instance.FileHelper.GetRecruitmentsPath(), doc.PATH_IMAGE)));
     }
 
-    // 63
     [Fact]
     public void FollowRecruitments_ShowsTheServerStateOfTheSeededRecruit()
     {
@@ -383,7 +379,6 @@ public class EventJobTests
         HomeClear();
     }
 
-    // 60
     [Fact]
     public void ParticipantList_ShowsTheEventsParticipants()
     {
@@ -397,7 +392,6 @@ public class EventJobTests
         Assert.Contains("(00200)", Phone.Screen());
     }
 
-    // 58
     [Fact]
     public void InviteAgents_SendsTheInvitations()
     {
@@ -420,7 +414,6 @@ public class EventJobTests
             Assert.Contains(TestServer.Store.Inviti, i => i.CodEvento == Store.EventoFuturo && i.CodInc == "00150");
     }
 
-    // 57
     [Fact]
     public void RegisterNearbyEventByGps_SavesAndSendsTheParticipation()
     {
@@ -443,7 +436,6 @@ public class EventJobTests
         finally { Geolocation.CurrentLocation = before; }
     }
 
-    // 66
     [Fact]
     public void DeleteRecruitment_RemovesItLocally()
     {
@@ -459,7 +451,7 @@ public class EventJobTests
         Device.AnswerDialog("OK");
     }
 
-    // 59: as an associate (maria made one on the server for the test), "Rispondi Sì" records Sì (1) on the server
+    // As an associate (maria made one on the server for the test), "Rispondi Sì" records Sì (1) on the server
     [Fact]
     public void AnswerInvitationAsAssociate_RispondiSi_RecordsYes()
     {

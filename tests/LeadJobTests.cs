@@ -8,7 +8,7 @@ using Xunit.Abstractions;
 
 namespace EldaTia.Tests;
 
-/// <summary>Jobs 67–80: leads, my documents, surveys, meetings and settings, driven on the stand-in phone.</summary>
+/// <summary>Leads, my documents, surveys, meetings and settings, driven on the stand-in phone.</summary>
 public class LeadJobTests
 {
     readonly ITestOutputHelper output;
@@ -54,7 +54,7 @@ public class LeadJobTests
 
     void Show() { output.WriteLine(Phone.Screen()); while (Device.Errors.TryDequeue(out var e)) output.WriteLine("!! " + e); }
 
-    // 67 + 68: the paged list from the server, search, and a lead's detail with its notes and agent distances.
+    // The paged list from the server, search, and a lead's detail with its notes and agent distances.
     [Fact]
     public void Browse_leads_and_view_one()
     {
@@ -82,7 +82,7 @@ public class LeadJobTests
         Assert.Contains(detail.ViewModel.IndividuazioniItem.Distances, d => d.CodeAG == "00100");
     }
 
-    // 69 (+ the note the contact leaves, 73): calling the lead stamps the contact date on the server.
+    // Calling the lead stamps the contact date on the server (and leaves a note).
     [Fact]
     public void Calling_a_lead_records_the_contact_date()
     {
@@ -102,7 +102,7 @@ public class LeadJobTests
         finally { Drop(lead); }
     }
 
-    // 70 "nothing done": the note is required (refusal), then the lead is closed with its note on the server.
+    // Outcome "nothing done": the note is required (refusal), then the lead is closed with its note on the server.
     [Fact]
     public void Nothing_done_needs_a_note_then_closes_the_lead()
     {
@@ -128,7 +128,7 @@ public class LeadJobTests
         finally { Drop(lead); }
     }
 
-    // 70 "on hold": the recontact date is required (refusal), then the lead is put on hold until that date.
+    // Outcome "on hold": the recontact date is required (refusal), then the lead is put on hold until that date.
     [Fact]
     public void On_hold_needs_a_recontact_date()
     {
@@ -154,7 +154,7 @@ public class LeadJobTests
         finally { Drop(lead); }
     }
 
-    // 71: converting a lead makes a customer on the phone, closes the lead on the server and opens the appointment editor.
+    // Converting a lead makes a customer on the phone, closes the lead on the server and opens the appointment editor.
     [Fact]
     public void Convert_lead_to_customer_and_appointment()
     {
@@ -175,7 +175,7 @@ public class LeadJobTests
         finally { Drop(lead); }
     }
 
-    // 74: a tap on the lead's map opens the full map, which hands the address to the maps app.
+    // A tap on the lead's map opens the full map, which hands the address to the maps app.
     [Fact]
     public void Lead_on_map()
     {
@@ -187,7 +187,7 @@ public class LeadJobTests
         Assert.Contains(Device.ExternalIntents, i => i.Data?.ToString()?.StartsWith("geo:0,0?q=45.58") == true && i.Data.ToString().Contains("Carla Moretti"));
     }
 
-    // 75: a folder, then a file in it: the file is opened and the access is logged on the server.
+    // A folder, then a file in it: the file is opened and the access is logged on the server.
     [Fact]
     public void Browse_and_open_my_documents()
     {
@@ -204,7 +204,7 @@ public class LeadJobTests
         Assert.True(Device.WaitFor(() => { lock (TestServer.Store.Gate) return TestServer.Store.LogDocumenti.Skip(logs).Any(l => (string)l["idFile"] == "d0c00000-0000-0000-0000-000000000002"); }));
     }
 
-    // 78: tapping an openable meeting opens its join address.
+    // Tapping an openable meeting opens its join address.
     [Fact]
     public void Join_a_meeting()
     {
@@ -217,7 +217,7 @@ public class LeadJobTests
                                         || Device.ExternalIntents.Any(i => i.Data?.ToString() == "https://meet.invalid/j/assemblea")));
     }
 
-    // 80: the settings screen lists its entries; the change-password entry leads to the password screen.
+    // The settings screen lists its entries; the change-password entry leads to the password screen.
     [Fact]
     public void Settings_lists_entries_and_leads_to_change_password()
     {
@@ -235,7 +235,7 @@ public class LeadJobTests
         Device.TapItem("list", (change + 1).ToString());
         Assert.Equal("ChangePasswordActivity", Device.CurrentActivity.GetType().Name);
     }
-    // 79: "Nuovo meeting" from the meetings' speed-dial; saving with no title nor date is refused, then title, date, time and type reach the server.
+    // "Nuovo meeting" from the meetings' speed-dial; saving with no title nor date is refused, then title, date, time and type reach the server.
     [Fact]
     public void Create_a_meeting()
     {
@@ -277,7 +277,7 @@ public class LeadJobTests
         Show();
     }
 
-    // 16 + 76: a "survey" push shows a notification; tapping it opens the survey screen (the survey card and menu are hidden by design).
+    // A "survey" push shows a notification; tapping it opens the survey screen (the survey card and menu are hidden by design).
     [Fact]
     public void Survey_push_notification_opens_the_survey()
     {
@@ -285,7 +285,7 @@ public class LeadJobTests
         Assert.True(Device.WaitFor(() => Device.CurrentActivity is SurveyActivity));
     }
 
-    // 16 + 68: a push for a lead opens that lead's detail (not the newest lead); an unknown lead leaves the app usable.
+    // A push for a lead opens that lead's detail (not the newest lead); an unknown lead leaves the app usable.
     [Fact]
     public void Lead_push_notification_opens_the_lead()
     {
@@ -301,7 +301,7 @@ public class LeadJobTests
         }
         finally { Drop(newest); }
     }
-    // 72 (+ 67: the list reloads): a lead not yet assigned goes to the group leader picked on the distances screen.
+    // A lead not yet assigned goes to the group leader picked on the distances screen; the list reloads.
     [Fact]
     public void Assign_a_lead_to_a_group_leader()
     {
@@ -327,7 +327,7 @@ public class LeadJobTests
         finally { Drop(lead); }
     }
 
-    // 70 (+ 67): after an outcome the list is loaded again from the server, so a lead that arrived meanwhile shows.
+    // After an outcome the list is loaded again from the server, so a lead that arrived meanwhile shows.
     [Fact]
     public void Leads_list_reloads_after_an_outcome()
     {
@@ -366,7 +366,7 @@ public class LeadJobTests
         return lead;
     }
 
-    // 73: a reminder set on a lead's note is saved with the note on the server; one taken off again ("Promemoria") is not.
+    // A reminder set on a lead's note is saved with the note on the server; one taken off again ("Promemoria") is not.
     [Fact]
     public void Reminder_on_a_lead_note()
     {
@@ -398,7 +398,7 @@ public class LeadJobTests
         finally { Drop(lead); }
     }
 
-    // 79: a long press on a meeting opens it for editing; the new title reaches the server.
+    // A long press on a meeting opens it for editing; the new title reaches the server.
     [Fact]
     public void Edit_a_meeting()
     {

@@ -11,7 +11,7 @@ using Xunit;
 namespace EldaTia.Tests;
 
 /// <summary>
-/// Party, order, route and special-sale jobs (jobs.md §2, 38–50, 61–62) done on the phone as the organiser does them.
+/// Party, order, route and special-sale jobs done on the phone as the organiser does them.
 /// </summary>
 public class PartyJobTests
 {
@@ -85,7 +85,7 @@ public class PartyJobTests
             return TestServer.Store.Sync[table].TryGetValue(id, out var r) ? r.Data : null;
     }
 
-    // Job 38: the list shows the current week's parties and summary; the back arrow goes to an older week.
+    // The list shows the current week's parties and summary; the back arrow goes to an older week.
     [Fact]
     public void BrowseParties_ByWeek()
     {
@@ -120,7 +120,7 @@ public class PartyJobTests
         Assert.Empty(Device.Errors);
     }
 
-    // Job 39: a new party for a chosen host, date and time: stored for week CURRENT with the host as participant, its detail opens.
+    // A new party for a chosen host, date and time: stored for week CURRENT with the host as participant, its detail opens.
     [Fact]
     public void CreateParty_StoredWithHostAsParticipant()
     {
@@ -147,7 +147,7 @@ public class PartyJobTests
         Assert.Empty(Device.Errors);
     }
 
-    // Job 39, its check: without a start date the party is not saved.
+    // Without a start date the party is not saved.
     [Fact]
     public void CreateParty_WithoutStartDateRefused()
     {
@@ -164,7 +164,7 @@ public class PartyJobTests
         Assert.DoesNotContain(Db.PartyRepo.GetItemsBySettimana("CURRENT"), p => p.ClienteId == host.Id);
     }
 
-    // Job 41: editing place and notes from the detail updates the stored party and the detail.
+    // Editing place and notes from the detail updates the stored party and the detail.
     [Fact]
     public void EditParty_PlaceAndNotesUpdated()
     {
@@ -187,7 +187,7 @@ public class PartyJobTests
         Assert.Empty(Device.Errors);
     }
 
-    // Job 42: the detail shows the participants with their order totals; deleting the party removes it.
+    // The detail shows the participants with their order totals; deleting the party removes it.
     [Fact]
     public void ViewAndDeleteParty()
     {
@@ -207,7 +207,7 @@ public class PartyJobTests
         Assert.Empty(Device.Errors);
     }
 
-    // Job 43: a chosen customer joins the party; choosing one already there adds no second row.
+    // A chosen customer joins the party; choosing one already there adds no second row.
     [Fact]
     public void AddParticipant_DuplicateNotAdded()
     {
@@ -230,7 +230,7 @@ public class PartyJobTests
         Assert.Empty(Device.Errors);
     }
 
-    // Job 43: a guest swiped open and removed, after the confirmation, leaves the party.
+    // A guest swiped open and removed, after the confirmation, leaves the party.
     [Fact]
     public void RemoveParticipant_BySwipe()
     {
@@ -247,7 +247,7 @@ public class PartyJobTests
         Assert.Empty(Device.Errors);
     }
 
-    // Job 44: the proposal page for a participant gets her data; the total it reports is kept on her; deleting the proposal clears it here and on the server.
+    // The proposal page for a participant gets her data; the total it reports is kept on her; deleting the proposal clears it here and on the server.
     [Fact]
     public void OrderProposal_TotalKeptThenDeleted()
     {
@@ -280,7 +280,7 @@ public class PartyJobTests
         Assert.Empty(Device.Errors);
     }
 
-    // Job 48: the team-orders page is loaded with the group leader's data.
+    // The team-orders page is loaded with the group leader's data.
     [Fact]
     public void ConfirmTeamOrders_PageLoaded()
     {
@@ -299,7 +299,7 @@ public class PartyJobTests
 
     static string Pezzi() => Device.Run(() => ((Android.Widget.TextView)Device.FindView("numero_quantita")).Text);
 
-    // Job 61: the special-sales list shows the open sales the server offers, with their weeks.
+    // The special-sales list shows the open sales the server offers, with their weeks.
     [Fact]
     public void BrowseSpecialSales_ListFromServer()
     {
@@ -317,7 +317,7 @@ public class PartyJobTests
         Assert.Empty(Device.Errors);
     }
 
-    // Job 62: booking 3 pieces for a week, taking 1 away, then cancelling: the server's balance follows, the screen shows it.
+    // Booking 3 pieces for a week, taking 1 away, then cancelling: the server's balance follows, the screen shows it.
     [Fact]
     public void SpecialSale_BookReduceCancel()
     {
@@ -366,7 +366,7 @@ public class PartyJobTests
             TestServer.Store.Tratte.RemoveAll(t => t.CodAg == "00100" && t.Week == TestServer.Store.CurrentWeek);
     }
 
-    // Job 49: a route chosen for an associate and confirmed reaches the server for the current week.
+    // A route chosen for an associate and confirmed reaches the server for the current week.
     [Fact]
     public void AssignRoute_ConfirmedOnServer()
     {
@@ -389,7 +389,7 @@ public class PartyJobTests
         Assert.Empty(Device.Errors);
     }
 
-    // Job 50: copying last week's routes confirms them for the current week.
+    // Copying last week's routes confirms them for the current week.
     [Fact]
     public void CopyRoutes_FromPreviousWeek()
     {
@@ -415,7 +415,7 @@ public class PartyJobTests
         Assert.Empty(Device.Errors);
     }
 
-    // Job 45: a new order from the home closes the week for the selected party: the page gets the parties and counts,
+    // A new order from the home closes the week for the selected party: the page gets the parties and counts,
     // and when the page reports the week name the party takes it, here and on the server.
     [Fact]
     public void CloseWeek_PartyTakesWeekAndIsPushed()
@@ -453,7 +453,7 @@ public class PartyJobTests
         Assert.Empty(Device.Errors);
     }
 
-    // Job 47: my orders list shows the server's orders with week, state and sales.
+    // My orders list shows the server's orders with week, state and sales.
     [Fact]
     public void BrowseMyOrders_ListFromServer()
     {
@@ -472,7 +472,7 @@ public class PartyJobTests
         Assert.Empty(Device.Errors);
     }
 
-    // Job 40: a speed party near here: the nearby search finds the one customer at the phone's position, "Crea party" stores a party now at her city.
+    // A speed party near here: the nearby search finds the one customer at the phone's position, "Crea party" stores a party now at her city.
     [Fact]
     public void SpeedParty_NearbyHostParty()
     {
@@ -498,7 +498,7 @@ public class PartyJobTests
         Assert.Equal(DateTime.Today, party.DataOraInizio?.Date);
         Assert.Empty(Device.Errors);
     }
-    // Job 46: an order opened from my orders: the week-closing page asks to delete it; once confirmed the server drops
+    // An order opened from my orders: the week-closing page asks to delete it; once confirmed the server drops
     // the order and the page closes. Its address is the web view's base with the page's route.
     [Fact]
     public void DeleteOrder_FromWeekClosingPage()
@@ -524,7 +524,7 @@ public class PartyJobTests
         Assert.True(Device.WaitFor(() => Device.CurrentActivity is not ChiusuraSettimanaActivity));
     }
 
-    // Job 41: a week picked for a party is stored as the "yyyy-ww" code every week list uses.
+    // A week picked for a party is stored as the "yyyy-ww" code every week list uses.
     [Fact]
     public void EditParty_WeekPickedStoredAsWeekCode()
     {
@@ -541,7 +541,7 @@ public class PartyJobTests
         Assert.True(Device.WaitFor(() => Db.PartyRepo.Get(party.Id).Settimana == DateTime.Today.Year + "-07"), Db.PartyRepo.Get(party.Id).Settimana);
     }
 
-    // Job 40: picked in the nearby list, a host with a position but no address gets the address of the position (the map
+    // Picked in the nearby list, a host with a position but no address gets the address of the position (the map
     // service's nearest town), and the speed party takes that town as its place.
     [Fact]
     public void SpeedParty_PlaceFromThePosition()

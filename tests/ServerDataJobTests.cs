@@ -27,7 +27,7 @@ public class ServerDataJobTests
         ClearErrors();
     }
 
-    // Jobs 12, 51, 53, 54: the upcoming event from the server counts on the home card; its detail shows its hotel and,
+    // The upcoming event from the server counts on the home card; its detail shows its hotel and,
     // from the first participant, the scanning countdown of the event type's duration (2 hours).
     [Fact]
     public void Events_UpcomingCountedOnHome_DetailShowsHotelAndCountdown()
@@ -58,7 +58,7 @@ public class ServerDataJobTests
         Assert.DoesNotContain("Nessun hotel", screen);
     }
 
-    // Jobs 15, 16: the seeded notification's "Apri" action opens the events.
+    // The seeded notification's "Apri" action opens the events.
     [Fact]
     public void Notification_OpenAction_OpensTheEvents()
     {
@@ -95,7 +95,7 @@ public class ServerDataJobTests
         }
     }
 
-    // Job 75: every item of the documents' root opens as a folder (its name and file count), with no cover to fetch.
+    // Every item of the documents' root opens as a folder (its name and file count), with no cover to fetch.
     [Fact]
     public void MyDocuments_EveryRootItemOpensAsAFolder()
     {
@@ -113,7 +113,7 @@ public class ServerDataJobTests
         Assert.Empty(Device.Errors);
     }
 
-    // Job 78: the seeded meeting is listed with its type as the app writes it (ASS / LIB).
+    // The seeded meeting is listed with its type as the app writes it (ASS / LIB).
     [Fact]
     public void Meetings_ListedWithTheirType()
     {
@@ -136,7 +136,7 @@ public class ServerDataJobTests
         Device.Tap("btnLogin");
     }
 
-    // Job 11: below the server's minimum version the log-in asks to upgrade (the store opens); a password about to expire
+    // Below the server's minimum version the log-in asks to upgrade (the store opens); a password about to expire
     // is announced after log-in.
     [Fact]
     public void Login_UpgradeRequired_ThenPasswordExpiring()

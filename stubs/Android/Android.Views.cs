@@ -598,7 +598,7 @@ namespace Android.Views
     /// <summary>A drawing surface; there is no screen, but its holder tells callbacks it was created once the view is attached.</summary>
     public partial class SurfaceView : View
     {
-        sealed class Holder_ : Java.Lang.Object, ISurfaceHolder
+        sealed class SurfaceHolderImpl : Java.Lang.Object, ISurfaceHolder
         {
             readonly List<ISurfaceHolderCallback> callbacks = new();
             public Surface Surface { get; } = new Surface();
@@ -606,7 +606,7 @@ namespace Android.Views
             public void RemoveCallback(ISurfaceHolderCallback callback) => callbacks.Remove(callback);
             internal IReadOnlyList<ISurfaceHolderCallback> Callbacks => callbacks;
         }
-        readonly Holder_ holder = new();
+        readonly SurfaceHolderImpl holder = new();
         public SurfaceView(Context context) : base(context) { }
         public SurfaceView(Context context, IAttributeSet attrs) : base(context, attrs) { }
         public ISurfaceHolder Holder => holder;

@@ -708,15 +708,15 @@ namespace Android.Widget
         public IListAdapter WrappedAdapter { get; }
         public int HeadersCount => headers.Count;
         public int FootersCount => footers.Count;
-        int Inner => WrappedAdapter?.Count ?? 0;
-        public override int Count => headers.Count + Inner + footers.Count;
+        int WrappedCount => WrappedAdapter?.Count ?? 0;
+        public override int Count => headers.Count + WrappedCount + footers.Count;
         public override Java.Lang.Object GetItem(int position)
-            => position < headers.Count ? headers[position].Data : position < headers.Count + Inner ? WrappedAdapter.GetItem(position - headers.Count) : footers[position - headers.Count - Inner].Data;
-        public override long GetItemId(int position) => position >= headers.Count && position < headers.Count + Inner ? WrappedAdapter.GetItemId(position - headers.Count) : -1;
+            => position < headers.Count ? headers[position].Data : position < headers.Count + WrappedCount ? WrappedAdapter.GetItem(position - headers.Count) : footers[position - headers.Count - WrappedCount].Data;
+        public override long GetItemId(int position) => position >= headers.Count && position < headers.Count + WrappedCount ? WrappedAdapter.GetItemId(position - headers.Count) : -1;
         public override View GetView(int position, View convertView, ViewGroup parent)
-            => position < headers.Count ? headers[position].View : position < headers.Count + Inner ? WrappedAdapter.GetView(position - headers.Count, convertView, parent) : footers[position - headers.Count - Inner].View;
+            => position < headers.Count ? headers[position].View : position < headers.Count + WrappedCount ? WrappedAdapter.GetView(position - headers.Count, convertView, parent) : footers[position - headers.Count - WrappedCount].View;
         public override bool IsEnabled(int position)
-            => position < headers.Count ? headers[position].IsSelectable : position < headers.Count + Inner ? WrappedAdapter.IsEnabled(position - headers.Count) : footers[position - headers.Count - Inner].IsSelectable;
+            => position < headers.Count ? headers[position].IsSelectable : position < headers.Count + WrappedCount ? WrappedAdapter.IsEnabled(position - headers.Count) : footers[position - headers.Count - WrappedCount].IsSelectable;
     }
 
     /// <summary>Base of the views that show an adapter's items.</summary>

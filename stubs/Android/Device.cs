@@ -66,7 +66,7 @@ namespace Android.App
         static readonly BlockingCollection<Action> queue = new();
         static Thread uiThread;
         static int pending, asyncOps;
-        static long delayed;
+        static long lastDelayedKey;
         static long lastWork = Stopwatch.GetTimestamp();
         static readonly object startLock = new();
         internal static volatile bool LayoutRequested;
@@ -136,7 +136,7 @@ namespace Android.App
         public static void PostDelayed(Action action, long delayMillis)
         {
             if (delayMillis <= 0) { Post(action); return; }
-            long key = Interlocked.Increment(ref delayed);
+            long key = Interlocked.Increment(ref lastDelayedKey);
             dueAt[key] = Stopwatch.GetTimestamp() + delayMillis * Stopwatch.Frequency / 1000;
             Task.Delay(TimeSpan.FromMilliseconds(delayMillis)).ContinueWith(_ => { Post(action); dueAt.TryRemove(key, out long _); });
         }

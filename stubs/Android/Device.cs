@@ -301,7 +301,7 @@ namespace Android.App
             intent ??= new Intent(Intent.ActionMain);
             intent.ComponentType = activityType;
             intent.AddCategory(Intent.CategoryLauncher);
-            Post(() => LaunchNow((Context)Application ?? SystemContext, intent, null, -1));
+            Post(() => LaunchNow(Application ?? SystemContext, intent, null, -1));
             WaitIdle();
             return CurrentActivity;
         }
@@ -443,7 +443,7 @@ namespace Android.App
 
             var a = (Activity)Create(type);
             a.Intent = intent;
-            a.AttachBase((Context)Application ?? SystemContext);
+            a.AttachBase(Application ?? SystemContext);
             if (attr?.Label != null) a.Title = attr.Label;
             var rec = new Record { Activity = a, Caller = requestCode >= 0 ? caller : null, RequestCode = requestCode, NoHistory = attr?.NoHistory == true || (intent.Flags & ActivityFlags.NoHistory) != 0 };
             lock (stack) stack.Add(rec);
@@ -617,7 +617,7 @@ namespace Android.App
         internal static void SendBroadcast(Context from, Intent intent)
         {
             if (intent?.ComponentType == null || !typeof(BroadcastReceiver).IsAssignableFrom(intent.ComponentType)) { AddMessage("broadcast", intent?.ToString()); return; }
-            Post(() => ((BroadcastReceiver)Create(intent.ComponentType)).OnReceive((Context)Application ?? from, intent));
+            Post(() => ((BroadcastReceiver)Create(intent.ComponentType)).OnReceive(Application ?? from, intent));
         }
 
         public sealed class Alarm
@@ -639,7 +639,7 @@ namespace Android.App
             {
                 case PendingIntentKind.Activity:
                     var i = new Intent(p.Intent);
-                    Post(() => LaunchNow((Context)Application ?? SystemContext, i, null, -1));
+                    Post(() => LaunchNow(Application ?? SystemContext, i, null, -1));
                     break;
                 case PendingIntentKind.Broadcast: SendBroadcast(p.Context, p.Intent); break;
                 default: AddMessage("service", p.Intent?.ToString()); break;

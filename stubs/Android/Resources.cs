@@ -205,11 +205,7 @@ namespace Android.App
             return ids.GetOrAdd(key, _ => { var id = System.Threading.Interlocked.Increment(ref nextDynamic); names[id] = "id/" + name; return id; });
         }
 
-        string Need(int id, string expectedType = null)
-        {
-            var n = NameOf(id) ?? throw new Android.Content.Res.Resources.NotFoundException("Resource ID #0x" + id.ToString("x"));
-            return n;
-        }
+        string Need(int id) => NameOf(id) ?? throw new Android.Content.Res.Resources.NotFoundException("Resource ID #0x" + id.ToString("x"));
 
         XElement Value(string key, string lang)
         {
@@ -232,7 +228,7 @@ namespace Android.App
         {
             if ((id & unchecked((int)0xFF000000)) == 0x01000000)
                 return typeof(Android.Resource.String).GetFields().FirstOrDefault(f => (int)f.GetValue(null) == id)?.Name switch { "Ok" => "OK", "Cancel" => "Annulla", "Yes" => "Sì", "No" => "No", var n => n ?? throw new Android.Content.Res.Resources.NotFoundException("String resource ID #0x" + id.ToString("x")) };
-            var e = ValueOf(id, lang, out var type) ?? throw new Android.Content.Res.Resources.NotFoundException("String resource " + NameOf(id) + " is not in res/values");
+            var e = ValueOf(id, lang, out _) ?? throw new Android.Content.Res.Resources.NotFoundException("String resource " + NameOf(id) + " is not in res/values");
             return Resolve(Text(e), lang);
         }
 

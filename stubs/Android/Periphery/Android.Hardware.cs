@@ -32,7 +32,7 @@ namespace Android.Hardware
             public const string FlashModeOff = "off";
             public const string FlashModeTorch = "torch";
 
-            public string FlashMode { get; set; } = "off";
+            public string FlashMode { get; set; } = FlashModeOff;
         }
     }
 }

@@ -28,10 +28,10 @@ public sealed class CoreDatabaseFixture
 
     private static string Prepare()
     {
-        var AppFolder = Path.Combine(Path.GetTempPath(), "eldatia-core-" + Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(AppFolder);
+        var appFolder = Path.Combine(Path.GetTempPath(), "eldatia-core-" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(appFolder);
         // FileService roots the database in LocalApplicationData, which is $XDG_DATA_HOME here.
-        Environment.SetEnvironmentVariable("XDG_DATA_HOME", AppFolder);
+        Environment.SetEnvironmentVariable("XDG_DATA_HOME", appFolder);
         Mvx.IoCProvider.RegisterSingleton<IFileService>(new FileService());
 
         string dbPath = Mvx.IoCProvider.Resolve<IFileService>().GetFileDBPath();
@@ -55,7 +55,7 @@ public sealed class CoreDatabaseFixture
         }
 
         ApplicationDataContext.Init(true);
-        return AppFolder;
+        return appFolder;
     }
 }
 

@@ -58,7 +58,7 @@ public class EventJobTests
     /// <summary>A new event, created through the view model the app's navigation builds for "Nuovo evento".</summary>
     static (EventDetailEditViewModel vm, List<string> alerts) NewEventViewModel()
     {
-        var vm = (EventDetailEditViewModel)Mvx.IoCProvider.IoCConstruct(typeof(EventDetailEditViewModel));
+        var vm = Mvx.IoCProvider.IoCConstruct<EventDetailEditViewModel>();
         vm.Prepare();
         vm.Prepare(new EventDetailEditViewModel.Params(null, Guid.Empty, StaticConf.EntityEditPageMode.NEW));
         vm.Initialize().Wait();

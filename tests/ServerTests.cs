@@ -48,7 +48,7 @@ public class ServerTests
         push.Entities.Add(new PushRequestModel.Entity { Key = cliente.ServerKeyName, Entities = new[] { cliente } });
         var pushed = new LanterexSyncApi(token, "device-A", StaticConf.SyncServiceNames.ServerAppAPI).PushSync(push);
         Assert.True(pushed.ApiServiceResponse.Success);
-        Assert.Contains(pushed.ApiServiceResponse.Entities, e => e.Id == cliente.Id.ToString() && e.RowState == 0);
+        Assert.Contains(pushed.ApiServiceResponse.Entities, e => e.Id == cliente.Id.ToString() && e.RowState == (int)RowStateEnum.Ok);
 
         var pulled = new LanterexSyncApi(token, "device-B", StaticConf.SyncServiceNames.ServerAppAPI)
             .PullSync(new Cliente(), "CLIENTI", "CLIENTI");

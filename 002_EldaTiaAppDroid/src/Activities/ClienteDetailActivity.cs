@@ -41,16 +41,16 @@ namespace EldaTia.App.Droid.Activities
             base.OnCreate(bundle);
             // Adds the card layout into the base page's frame; the FindViewById calls below
             // resolve views from that layout, so this must run first.
-            LayoutInflater.Inflate(2131492951, frameLayout);
+            LayoutInflater.Inflate(Resource.Layout.cliente_detail_page, frameLayout);
 
-            clienteTextInitials = FindViewById<TextView>(2131297429);
-            clienteNameTextView = FindViewById<TextView>(2131296530);
-            clienteTabLayout = FindViewById<TabLayout>(2131296520);
-            clienteViewPager = FindViewById<ViewPager>(2131296521);
-            smsIcon = FindViewById<IconTextView>(2131297354);
-            phoneIcon = FindViewById<IconTextView>(2131297206);
-            whatsappIcon = FindViewById<IconTextView>(2131297595);
-            emailIcon = FindViewById<IconTextView>(2131296666);
+            clienteTextInitials = FindViewById<TextView>(Resource.Id.clienteInitialsTextView);
+            clienteNameTextView = FindViewById<TextView>(Resource.Id.clienteNameTextView);
+            clienteTabLayout = FindViewById<TabLayout>(Resource.Id.clienteTabLayout);
+            clienteViewPager = FindViewById<ViewPager>(Resource.Id.clienteViewPager);
+            smsIcon = FindViewById<IconTextView>(Resource.Id.smsIcon);
+            phoneIcon = FindViewById<IconTextView>(Resource.Id.phoneIcon);
+            whatsappIcon = FindViewById<IconTextView>(Resource.Id.whatsappIcon);
+            emailIcon = FindViewById<IconTextView>(Resource.Id.emailIcon);
 
             // The adapter must be set on the pager before SetupWithViewPager, because the tab
             // layout builds its tabs from the pager's adapter.

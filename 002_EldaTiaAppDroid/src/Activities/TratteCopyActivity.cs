@@ -21,8 +21,7 @@ namespace EldaTia.App.Droid.Activities
 
         protected override void OnCreate(Bundle bundle)
         {
-            // The theme is passed as a raw resource ID, not a Resource.Style name.
-            SetTheme(2131952779);
+            SetTheme(Resource.Style.TratteCopyTheme);
             base.OnCreate(bundle);
 
             LayoutInflater.Inflate(Resource.Layout.tratte_activity_copy, frameLayout);

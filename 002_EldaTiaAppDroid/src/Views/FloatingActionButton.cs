@@ -303,7 +303,7 @@ namespace EldaTia.App.Droid.Src.Views
                 else if (item.labelString != null)
                 {
                     TextView tv = new TextView(Context);
-                    tv.SetBackgroundResource(2131165707);
+                    tv.SetBackgroundResource(Resource.Drawable.fab_label_background);
                     tv.Text = item.labelString;
                     cardLabelContainer.AddView(tv, 0);
                     item.labelView = tv;
@@ -311,7 +311,7 @@ namespace EldaTia.App.Droid.Src.Views
                 else if (item.labelStringId > 0)
                 {
                     TextView tv = new TextView(Context);
-                    tv.SetBackgroundResource(2131165707);
+                    tv.SetBackgroundResource(Resource.Drawable.fab_label_background);
                     tv.SetText(item.labelStringId);
                     cardLabelContainer.AddView(tv, 0);
                     item.labelView = tv;

@@ -589,7 +589,7 @@ namespace EldaTia.App.Droid.Activities
             CameraUpdate update = CameraUpdateFactory.NewLatLngZoom(syd, 10f);
             GMap.MoveCamera(update);
 
-            var color_selectedMarker = (float)120;
+            var color_selectedMarker = BitmapDescriptorFactory.HueGreen;
             var MarkerOptionsSelected = new MarkerOptions().SetPosition(syd)
             .SetIcon(BitmapDescriptorFactory.DefaultMarker(color_selectedMarker));
             GMap.AddMarker(MarkerOptionsSelected);

@@ -66,12 +66,12 @@ namespace EldaTia.App.Droid.Activities
            
             LatLng coordinates = new LatLng(IndiLatitude, IndiLongitudine);
 
-            var iconRed = 120.0f;
+            var selectedMarkerHue = BitmapDescriptorFactory.HueGreen;
            
 
             var camera = CameraUpdateFactory.NewLatLngZoom(coordinates, 10);
             GMap.MoveCamera(camera);
-            var marker = new MarkerOptions().SetPosition(coordinates).SetTitle(IndiDisplayName).SetIcon(BitmapDescriptorFactory.DefaultMarker(iconRed));
+            var marker = new MarkerOptions().SetPosition(coordinates).SetTitle(IndiDisplayName).SetIcon(BitmapDescriptorFactory.DefaultMarker(selectedMarkerHue));
 
             GMap.AddMarker(marker);
 
@@ -79,9 +79,9 @@ namespace EldaTia.App.Droid.Activities
             foreach (IndividuazioniAssign individuazioniAssign in ViewModel.Parameters.Individuazione.Distances)
             {
                 LatLng coord = new LatLng((double)individuazioniAssign.Latitude, (double)individuazioniAssign.Longitude);
-                var iconWhite = 0.0f;
+                var agentMarkerHue = 0.0f;
 
-                var mark = new MarkerOptions().SetPosition(coord).SetTitle(individuazioniAssign.NameAG).SetIcon(BitmapDescriptorFactory.DefaultMarker(iconWhite));
+                var mark = new MarkerOptions().SetPosition(coord).SetTitle(individuazioniAssign.NameAG).SetIcon(BitmapDescriptorFactory.DefaultMarker(agentMarkerHue));
                 
                 GMap.AddMarker(mark);
             }

@@ -51,7 +51,7 @@ namespace EldaTia.App.Droid.Activities
 
             textInitialsTextView.Text = StringHelper.GetClienteInitials(ViewModel.ClientePadreItem.Nome, ViewModel.ClientePadreItem.Cognome);
 
-            if ((int)Android.OS.Build.VERSION.SdkInt >= 21)
+            if (Android.OS.Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop)
             {
                 // The tint is computed from the initials text set just above, so the same name
                 // always gets the same colour; this must run after the initials are assigned.

@@ -151,7 +151,7 @@ namespace EldaTia.App.Droid.Activities
                 Intent intent = new Intent(this, typeof(IndividuazioniReminderReceiver));
                 // From API 31 a PendingIntent must declare mutability; older versions reject
                 // nothing and get UpdateCurrent alone.
-                PendingIntentFlags flags = (int)Build.VERSION.SdkInt >= 31
+                PendingIntentFlags flags = Build.VERSION.SdkInt >= BuildVersionCodes.S
                     ? PendingIntentFlags.UpdateCurrent | PendingIntentFlags.Immutable
                     : PendingIntentFlags.UpdateCurrent;
                 PendingIntent pendingDeleteIntent = PendingIntent.GetBroadcast(this, indiID.GetHashCode(), intent, flags);

@@ -120,7 +120,7 @@ namespace EldaTia.App.Droid.Activities
             padronaNameTextView.Text = $"{ViewModel.PadronaDiCasa.Nome} {ViewModel.PadronaDiCasa.Cognome}";
             padronaInitialsTextView.Text = ViewModel.GetPadronaInitials();
 
-            if ((int)Build.VERSION.SdkInt >= 21)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop)
             {
                 // The badge colour comes from the initials text, so the same hostess shows the
                 // same colour each time, if GetRandomColor depends only on its input.

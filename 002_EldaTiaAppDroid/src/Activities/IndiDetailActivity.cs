@@ -149,7 +149,7 @@ namespace EldaTia.App.Droid.Activities
 
             // Tinting the initials background needs API 21 or higher. On older devices the
             // layout's default background is kept.
-            if ((int)Android.OS.Build.VERSION.SdkInt >= 21)
+            if (Android.OS.Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop)
             {
                 // The colour comes from the initials, so the same initials produce the same colour
                 // each time they are shown.

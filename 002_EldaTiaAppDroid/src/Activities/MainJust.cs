@@ -388,7 +388,7 @@ namespace EldaTia.App.Droid.Activities
             // Party, clients and appointments share one switch that also needs API level 21;
             // orders and order confirmations additionally depend on it, so they never appear
             // without it.
-            bool functionVal = (int)Build.VERSION.SdkInt >= 21 && ViewModel.SyncPropertiesJust.IsPartyClientiAppuntamentiAvailable();
+            bool functionVal = Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop && ViewModel.SyncPropertiesJust.IsPartyClientiAppuntamentiAvailable();
             // party
             SetCardAndMenuVisibility(functionVal, menu_party, partyCard, true, GetString(Resource.String.party), Resource.Drawable.menu_party);
 

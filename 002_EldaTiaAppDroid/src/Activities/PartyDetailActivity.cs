@@ -326,7 +326,7 @@ namespace EldaTia.App.Droid.Activities
 				partecipantName.Text = StringHelper.GetClienteInitials(partecipante.NomePartecipante, partecipante.CognomePartecipante);
 				var partecipanteColor = ColorHelper.GetRandomColor(partecipantName.Text);
                 partecipantColor = "rgb(" + partecipanteColor.R.ToString() + ", " + partecipanteColor.G.ToString() + ", " + partecipanteColor.B.ToString() + ")";
-                if ((int)Android.OS.Build.VERSION.SdkInt >= 21)
+                if (Android.OS.Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop)
                 {
 					ViewCompat.SetBackgroundTintList(partecipantName, ColorStateList.ValueOf(partecipanteColor));
                 }

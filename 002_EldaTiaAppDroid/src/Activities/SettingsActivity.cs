@@ -124,7 +124,7 @@ namespace EldaTia.App.Droid.Activities
         {
             var initials = ViewModel.GetInitialsInc();
             txtInitials.Text = initials;
-            if ((int)Android.OS.Build.VERSION.SdkInt >= 21) // lollipop
+            if (Android.OS.Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop)
             {
                 // The tint colour comes from the initials, so the same user gets the same colour
                 // each time.

@@ -117,7 +117,7 @@ namespace EldaTia.App.Droid.Src.Messaging
 
                     // From API 31 a PendingIntent must declare mutability explicitly or creation
                     // throws.
-                    if ((int)Build.VERSION.SdkInt < 31)
+                    if (Build.VERSION.SdkInt < BuildVersionCodes.S)
                         notPendingIntent = PendingIntent.GetActivity(this, 123, intent, PendingIntentFlags.CancelCurrent);
                     else
                         notPendingIntent = PendingIntent.GetActivity(this, 123, intent, PendingIntentFlags.CancelCurrent | PendingIntentFlags.Mutable);
@@ -129,7 +129,7 @@ namespace EldaTia.App.Droid.Src.Messaging
                     notIntent.AddFlags(ActivityFlags.ClearTop);
 
                     // Request code 0 and OneShot: the list intent can be fired only once.
-                    if ((int)Build.VERSION.SdkInt < 31)
+                    if (Build.VERSION.SdkInt < BuildVersionCodes.S)
                         notPendingIntent = PendingIntent.GetActivity(this, 0, notIntent, PendingIntentFlags.OneShot);
                     else
                         notPendingIntent = PendingIntent.GetActivity(this, 0, notIntent, PendingIntentFlags.OneShot | PendingIntentFlags.Mutable);

@@ -26,7 +26,7 @@ namespace EldaTia.App.Droid.Src.Notifications
             // The id keys both the pending intent and the notification, so a second reminder for the
             // same appointment or lead replaces the first one.
             var requestCode = (id ?? "").GetHashCode();
-            var flags = (int)Build.VERSION.SdkInt >= 31 ? PendingIntentFlags.UpdateCurrent | PendingIntentFlags.Immutable : PendingIntentFlags.UpdateCurrent;
+            var flags = Build.VERSION.SdkInt >= BuildVersionCodes.S ? PendingIntentFlags.UpdateCurrent | PendingIntentFlags.Immutable : PendingIntentFlags.UpdateCurrent;
             var pendingIntent = PendingIntent.GetActivity(context, requestCode, openIntent, flags);
 
             var notification = new NotificationCompat.Builder(context, JustFcmListenerService.CHANNEL)

@@ -193,7 +193,7 @@ namespace EldaTia.App.Droid.Src.Views
 
             // The three theme colours are applied only on API 21 and above. Older versions get
             // only a transparent tint on the card.
-            if ((int) Build.VERSION.SdkInt >= 21)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop)
             {
                 actionButton.BackgroundTintList = ColorStateList.ValueOf(buttonColor);
                 secondActionButton.BackgroundTintList = ColorStateList.ValueOf(secondButtonColor);

@@ -37,12 +37,12 @@ namespace EldaTia.App.Droid.Adapter
         }
 
         /// <summary>
-        /// -2 is PagerAdapter.POSITION_NONE. Every page is treated as stale, so
-        /// NotifyDataSetChanged rebuilds all tabs from the view model instead of reusing old views.
+        /// Every page is treated as stale (PositionNone), so NotifyDataSetChanged rebuilds all
+        /// tabs from the view model instead of reusing old views.
         /// </summary>
         public override int GetItemPosition(Java.Lang.Object @object)
         {
-            return -2;
+            return PositionNone;
         }
 
         public override int Count

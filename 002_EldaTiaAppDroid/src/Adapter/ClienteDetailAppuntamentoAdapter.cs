@@ -30,7 +30,7 @@ namespace EldaTia.App.Droid.Adapter
             var appDate = view.FindViewById<TextView>(Resource.Id.partyDateText);
             var appTitle = view.FindViewById<TextView>(Resource.Id.partyAddressText);
             var appIcon = view.FindViewById<ImageView>(Resource.Id.partyIconImage);
-            var axRowRowStateIcon = view.FindViewById<ImageView>(Resource.Id.rowstate_icon_1);
+            var rowstateIcon = view.FindViewById<ImageView>(Resource.Id.rowstate_icon_1);
             appIcon.SetImageDrawable(contextActivity.Resources.GetDrawable(Resource.Drawable.ic_calendario, contextActivity.Theme));
             var partyTitleText = view.FindViewById<TextView>(Resource.Id.partyTitleText);
 
@@ -43,11 +43,11 @@ namespace EldaTia.App.Droid.Adapter
 
             // The icon is hidden first so a recycled row does not keep the marker; it is shown
             // again only for Created rows.
-            axRowRowStateIcon.Visibility = ViewStates.Gone;
+            rowstateIcon.Visibility = ViewStates.Gone;
 
             if (item.RowState == RowStateEnum.Created)
             {
-                axRowRowStateIcon.Visibility = ViewStates.Visible;
+                rowstateIcon.Visibility = ViewStates.Visible;
             }
 
             return view;

@@ -75,7 +75,7 @@ namespace EldaTia.App.Droid.Adapter
             }
 
 
-            var editText = view.FindViewById<CheckBox>(Resource.Id.clienteSelectedCheckbox);
+            var selectedCheckbox = view.FindViewById<CheckBox>(Resource.Id.clienteSelectedCheckbox);
             var clienteIconText = view.FindViewById<TextView>(Resource.Id.clienteIconText);
             var clienteName = view.FindViewById<TextView>(Resource.Id.clienteNameText);
             var clienteCitta = view.FindViewById<TextView>(Resource.Id.clienteCitta);
@@ -96,7 +96,7 @@ namespace EldaTia.App.Droid.Adapter
             }
 
             rowstateIcon.Visibility = ViewStates.Gone;
-            editText.Visibility = ViewStates.Gone;
+            selectedCheckbox.Visibility = ViewStates.Gone;
 
             if (!advancedEnabled)
             {

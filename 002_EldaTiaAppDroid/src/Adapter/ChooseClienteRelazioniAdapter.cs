@@ -42,7 +42,7 @@ namespace EldaTia.App.Droid.Adapter
             }
 
 
-            var editText = view.FindViewById<CheckBox>(Resource.Id.clienteSelectedCheckbox);
+            var selectedCheckbox = view.FindViewById<CheckBox>(Resource.Id.clienteSelectedCheckbox);
             var clienteIconText = view.FindViewById<TextView>(Resource.Id.clienteIconText);
             var clienteName = view.FindViewById<TextView>(Resource.Id.clienteNameText);
             var clienteCitta = view.FindViewById<TextView>(Resource.Id.clienteCitta);
@@ -55,7 +55,7 @@ namespace EldaTia.App.Droid.Adapter
             // checkbox.
             clienteActionText.Visibility = ViewStates.Gone;
             rowstateIcon.Visibility = ViewStates.Gone;
-            editText.Visibility = ViewStates.Visible;
+            selectedCheckbox.Visibility = ViewStates.Visible;
 
             var item = items[position];
             string initials = StringHelper.GetClienteInitials(item.Nome, item.Cognome);
@@ -83,11 +83,11 @@ namespace EldaTia.App.Droid.Adapter
                 // previous row's tick.
                 if (RelazioniEnabledList.Contains(item.Id))
                 {
-                    editText.Checked = true;
+                    selectedCheckbox.Checked = true;
                 }
                 else
                 {
-                    editText.Checked = false;
+                    selectedCheckbox.Checked = false;
                 }
      
 

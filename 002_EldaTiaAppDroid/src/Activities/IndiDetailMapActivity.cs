@@ -93,10 +93,10 @@ namespace EldaTia.App.Droid.Activities
 
         private void Btn_Open_Map_Click(object sender, EventArgs e)
         {
-            string latlng = string.Format("{0:0.000000}", IndiLatitude).ToString().Replace(",",".");
+            string lat = string.Format("{0:0.000000}", IndiLatitude).ToString().Replace(",",".");
             string lon = string.Format("{0:0.000000}", IndiLongitudine).ToString().Replace(",", ".");
 
-            var uri = string.Format("geo:0,0?q={0},{1}({2})", latlng, lon, IndiDisplayName);
+            var uri = string.Format("geo:0,0?q={0},{1}({2})", lat, lon, IndiDisplayName);
 
 
             var geoUri = Android.Net.Uri.Parse(uri);

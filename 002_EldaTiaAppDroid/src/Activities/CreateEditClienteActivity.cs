@@ -395,13 +395,13 @@ namespace EldaTia.App.Droid.Activities
             // When a birth date is set, the age field is first refreshed from it, so a date
             // overrides any typed age.
             SetEtaFromBirthDate();
-            int birthYear = 0;
-            // Despite its name, birthYear holds the parsed age. For example, age 45 in 2025 stores
+            int presumedAge = 0;
+            // The typed age gives the presumed birth year. For example, age 45 in 2025 stores
             // 1980. An empty or non-numeric value or 0 keeps the previous year.
-            int.TryParse(clienteEtaPresunta.Text, out birthYear);
-            if(birthYear != 0)
+            int.TryParse(clienteEtaPresunta.Text, out presumedAge);
+            if(presumedAge != 0)
             {
-                ViewModel.ClienteItem.AnnoNascitaPresunto = DateTime.Now.Year - birthYear;
+                ViewModel.ClienteItem.AnnoNascitaPresunto = DateTime.Now.Year - presumedAge;
             }
 
             // -1 means no type button is checked, so TipoCliente is left unchanged.

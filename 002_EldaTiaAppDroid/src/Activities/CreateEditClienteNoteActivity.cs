@@ -36,10 +36,9 @@ namespace EldaTia.App.Droid.Activities
         EditText dateEditText;
 
         /// <summary>
-        /// Starts at now, so a new note is dated today unless a date is picked. DateBirth holds the
-        /// note date, not a birth date.
+        /// Starts at now, so a new note is dated today unless a date is picked.
         /// </summary>
-        DateTime? DateBirth = DateTime.Now;
+        DateTime? noteDate = DateTime.Now;
 
         protected override void OnCreate(Bundle bundle)
         {
@@ -70,7 +69,7 @@ namespace EldaTia.App.Droid.Activities
                 switch (e.Item.ItemId)
                 {
                     case Resource.Id.action_save:
-                        populateCliente();
+                        populateNote();
                         ViewModel.SaveChanges();
                         break;
                 }
@@ -88,14 +87,14 @@ namespace EldaTia.App.Droid.Activities
             // the date cannot be changed.
             if (ViewModel.Parameters.editMode == EntityEditPageMode.EDIT)
             {
-                DateBirth = ViewModel.ClienteNote.DateCreated;
+                noteDate = ViewModel.ClienteNote.DateCreated;
                 noteEditText.Text = ViewModel.ClienteNote.Note;
             }
             else
             {
                 dateEditText.Click += (a, c) =>
                 {
-                    DateTime date = this.DateBirth ?? DateTime.Now;
+                    DateTime date = this.noteDate ?? DateTime.Now;
 
                     DatePickerFragment f = DatePickerFragment.NewInstance(delegate (DateTime time)
                     {
@@ -107,21 +106,21 @@ namespace EldaTia.App.Droid.Activities
             }
 
             // Value assumes a non-null date. In edit mode a null DateCreated would throw here.
-            setDate(this.DateBirth.Value);
+            setDate(this.noteDate.Value);
         }
 
         void setDate(DateTime date)
         {
             dateEditText.Text = date.ToString("dd.MM.yyyy");
-            this.DateBirth = date;
+            this.noteDate = date;
         }
 
-        void populateCliente()
+        void populateNote()
         {
             // The note text is stored as typed, so an empty note is saved as an empty string, not
             // null.
             ViewModel.ClienteNote.Note = noteEditText.Text;
-            ViewModel.ClienteNote.DateCreated = DateBirth;
+            ViewModel.ClienteNote.DateCreated = noteDate;
         }
     }
 }

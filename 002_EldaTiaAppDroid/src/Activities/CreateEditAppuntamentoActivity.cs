@@ -287,7 +287,7 @@ namespace EldaTia.App.Droid.Activities
             // The DateTime is read through DateTimeOffset, so a Local or Unspecified kind is taken
             // in the device's local offset. SetExact with RtcWakeup expects wall-clock
             // milliseconds since the Unix epoch and wakes the device when it fires.
-            var ticks = new DateTimeOffset((DateTime)time).ToUnixTimeMilliseconds();
+            var triggerAtMillis = new DateTimeOffset((DateTime)time).ToUnixTimeMilliseconds();
 
             alarmIntent.PutExtra(AppuntamentoReminderModel.APPUNTAMENTO_ID_KEY, id.ToString());
             alarmIntent.PutExtra(AppuntamentoReminderModel.TITLE_KEY, ViewModel.AppuntamentoItem.Titolo);
@@ -297,7 +297,7 @@ namespace EldaTia.App.Droid.Activities
             // ones.
             var pintent = PendingIntent.GetBroadcast(this, id.GetHashCode(), alarmIntent, flag);
 
-            alarmManager.SetExact(AlarmType.RtcWakeup, ticks, pintent);
+            alarmManager.SetExact(AlarmType.RtcWakeup, triggerAtMillis, pintent);
         }
 
     }

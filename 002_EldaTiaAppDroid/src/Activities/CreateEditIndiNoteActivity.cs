@@ -163,7 +163,7 @@ namespace EldaTia.App.Droid.Activities
 
                 // DateTimeOffset takes the offset from the DateTime kind, so a local time of 10:00
                 // at UTC+1 becomes 09:00 UTC in milliseconds.
-                long timeLong = new DateTimeOffset(time.Value).ToUnixTimeMilliseconds();
+                long triggerAtMillis = new DateTimeOffset(time.Value).ToUnixTimeMilliseconds();
             String titolo = ViewModel.Parameters.Individuazione.DisplayName + " " + time.Value.ToString("dd MMMM yyyy - HH:mm");
 
                 intent.PutExtra(IndividuazioniReminderModel.INDIVIDUAZIONE_ID_KEY, indiID);
@@ -173,7 +173,7 @@ namespace EldaTia.App.Droid.Activities
                 // UpdateCurrent replaces the extras of a matching pending intent with the title
                 // and note set above.
                 PendingIntent pendingIntent = PendingIntent.GetBroadcast(this, indiID.GetHashCode(), intent, flags);
-                alarmManager.SetExact(AlarmType.RtcWakeup, timeLong, pendingIntent);
+                alarmManager.SetExact(AlarmType.RtcWakeup, triggerAtMillis, pendingIntent);
 
 
         }

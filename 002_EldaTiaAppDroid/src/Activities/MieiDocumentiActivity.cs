@@ -17,7 +17,7 @@ namespace EldaTia.App.Droid.Activities
         /// This flag is true while documents are loading. OnResume reads it to decide whether to
         /// keep the loading indicator visible.
         /// </summary>
-        private bool pageLoaded = false;
+        private bool isLoading = false;
 
         protected override void OnCreate(Bundle savedInstanceState)
         {
@@ -31,7 +31,7 @@ namespace EldaTia.App.Droid.Activities
             grid.Adapter = adapterList;
             
             SetEvent();
-            pageLoaded = true;
+            isLoading = true;
             // Loading runs off the UI thread. The grid refresh is posted back to the UI thread,
             // and the finally block hides the indicator and clears the flag even when loading
             // throws.
@@ -48,7 +48,7 @@ namespace EldaTia.App.Droid.Activities
                 finally
                 {
                     HideUILoadingIndicator();
-                    pageLoaded = false;
+                    isLoading = false;
                 }
             });
         }
@@ -87,7 +87,7 @@ namespace EldaTia.App.Droid.Activities
                 // finishes.
                 ShowUILoadingIndicator();
 
-                if (!pageLoaded)
+                if (!isLoading)
                 {
                     HideUILoadingIndicator();
                 }

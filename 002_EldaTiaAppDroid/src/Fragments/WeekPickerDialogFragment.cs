@@ -96,12 +96,12 @@ namespace EldaTia.App.Droid.Src.Fragments
 
             // The year wheel starts at index 0, the current year, so weeks after the current one
             // are hidden at once.
-            disableFutureMonths();
+            disableFutureWeeks();
             // This preselects the last entry, which is the "all weeks" label.
             weekPicker.Value = weeks.Count - 1;
         }
 
-        private void enableAllMonths()
+        private void enableAllWeeks()
         {
             if (weeks.Count != allWeeks.Count)
             {
@@ -111,7 +111,7 @@ namespace EldaTia.App.Droid.Src.Fragments
             }
         }
 
-        private void disableFutureMonths()
+        private void disableFutureWeeks()
         {
             var culture = CultureInfo.CurrentCulture;
             var weekNumber = culture.Calendar.GetWeekOfYear(DateTime.Now, CalendarWeekRule.FirstFullWeek, DayOfWeek.Monday);
@@ -140,9 +140,9 @@ namespace EldaTia.App.Droid.Src.Fragments
                     // Index 0 is the current year and only shows weeks up to now; an earlier year
                     // shows all 52.
                     if (newVal == 0)
-                        disableFutureMonths();
+                        disableFutureWeeks();
                     else
-                        enableAllMonths();
+                        enableAllWeeks();
                     break;
             }
         }

@@ -70,13 +70,12 @@ namespace EldaTia.App.Droid.Activities
         /// </summary>
         void OnListItemClick(object sender, AdapterView.ItemClickEventArgs e)
         {
-            var selectedItem = (sender as ListView).Adapter as IndiDetailDistancesAdapter;
+            var adapter = (sender as ListView).Adapter as IndiDetailDistancesAdapter;
 
-            var distance = selectedItem[e.Position];
+            var distance = adapter[e.Position];
 
             distance.isSelected = !distance.isSelected;
 
-            IndiDetailDistancesAdapter adapter = (sender as ListView).Adapter as IndiDetailDistancesAdapter;
             // Redraws the rows so the new selection state is visible.
             adapter.NotifyDataSetChanged();
         }

@@ -413,9 +413,9 @@ namespace EldaTia.App.Droid.Activities
         
             // This throws an InvalidCastException unless Documenti really is a List; only files go
             // to the list, because folders appear in the horizontal strip.
-            var numDocs                 = ((List<Core.Models.MieiDocumenti>)this.ViewModel.Documenti)?.Where(x => x.Directory == false).ToList();        
+            var files                   = ((List<Core.Models.MieiDocumenti>)this.ViewModel.Documenti)?.Where(x => x.Directory == false).ToList();        
 
-            var adapter                 = new MieiDocumentiDetailAdapter(this, numDocs);
+            var adapter                 = new MieiDocumentiDetailAdapter(this, files);
             listMieiDoc.Adapter         = adapter;
 
             adapter.OnRefreshList      += RefreshListDocs;
@@ -423,7 +423,7 @@ namespace EldaTia.App.Droid.Activities
             // The ListView sits inside a ScrollView, so its height is fixed to 61dp per file to
             // show every row without scrolling inside it. For example, 3 files give 183dp
             // converted to pixels.
-            this.listMieiDoc.LayoutParameters.Height = (int)ImagesUtils.PxFromDp(this.Resources, MieiDocumentiDetailActivity.RowFileHeight) * numDocs.Count();
+            this.listMieiDoc.LayoutParameters.Height = (int)ImagesUtils.PxFromDp(this.Resources, MieiDocumentiDetailActivity.RowFileHeight) * files.Count();
         }
 
         private void DeleteSearch_Click(object sender, EventArgs e)

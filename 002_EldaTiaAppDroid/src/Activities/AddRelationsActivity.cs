@@ -55,7 +55,7 @@ namespace EldaTia.App.Droid.Activities
             {
                 // The tint is computed from the initials text set just above, so the same name
                 // always gets the same colour; this must run after the initials are assigned.
-                ViewCompat.SetBackgroundTintList(textInitialsTextView, ColorStateList.ValueOf(ColorHelper.GetRandomColor(textInitialsTextView.Text)));
+                ViewCompat.SetBackgroundTintList(textInitialsTextView, ColorStateList.ValueOf(ColorHelper.GetColorForText(textInitialsTextView.Text)));
             }
 
             padreNameTextView.Text = $"{ViewModel.ClientePadreItem.Nome} {ViewModel.ClientePadreItem.Cognome}";

@@ -98,7 +98,7 @@ namespace EldaTia.App.Droid.Activities
                 // The tint is derived from the initials text, so a given client keeps the same
                 // color across refreshes; with no client it is derived from whatever text was left
                 // in the view.
-                ViewCompat.SetBackgroundTintList(clienteInitialsTextView, ColorStateList.ValueOf(ColorHelper.GetRandomColor(clienteInitialsTextView.Text)));
+                ViewCompat.SetBackgroundTintList(clienteInitialsTextView, ColorStateList.ValueOf(ColorHelper.GetColorForText(clienteInitialsTextView.Text)));
             }
             // Info
             dateAppuntamentoEditText.Text = this.ViewModel.AppuntamentoItem.DataOraInizio.HasValue ? this.ViewModel.AppuntamentoItem.DataOraInizio.Value.ToString("d/MM/yyyy") : null;

@@ -104,7 +104,7 @@ namespace EldaTia.App.Droid.Activities
                 clienteTextInitials.Text = StringHelper.GetClienteInitials(ViewModel.ClienteItem.Nome, ViewModel.ClienteItem.Cognome);
                 // The tint is computed from the initials set on the line above, so this line must
                 // stay after it.
-                ViewCompat.SetBackgroundTintList(clienteTextInitials, ColorStateList.ValueOf(ColorHelper.GetRandomColor(clienteTextInitials.Text)));
+                ViewCompat.SetBackgroundTintList(clienteTextInitials, ColorStateList.ValueOf(ColorHelper.GetColorForText(clienteTextInitials.Text)));
                 clienteNameTextView.Text = ViewModel.ClienteItem.Nome + " " + ViewModel.ClienteItem.Cognome;
                 // Asks the pager to rebuild its pages so the tabs show the updated customer.
                 viewPagerAdapter.NotifyDataSetChanged();

@@ -179,7 +179,7 @@ namespace EldaTia.App.Droid.Activities
 
             if ((int)Build.VERSION.SdkInt >= (int)BuildVersionCodes.Lollipop)
             {
-                ViewCompat.SetBackgroundTintList(clienteInitialsTextView, Android.Content.Res.ColorStateList.ValueOf(ColorHelper.GetRandomColor(clienteInitialsTextView.Text)));
+                ViewCompat.SetBackgroundTintList(clienteInitialsTextView, Android.Content.Res.ColorStateList.ValueOf(ColorHelper.GetColorForText(clienteInitialsTextView.Text)));
             }
 
             // The view model calls this back after saving, passing the reminder time (or null to

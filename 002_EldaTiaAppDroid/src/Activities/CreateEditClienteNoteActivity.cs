@@ -81,7 +81,7 @@ namespace EldaTia.App.Droid.Activities
             // so the same initials give the same color.
             if (Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop)
             {
-                ViewCompat.SetBackgroundTintList(textInitials, ColorStateList.ValueOf(ColorHelper.GetRandomColor(initials)));
+                ViewCompat.SetBackgroundTintList(textInitials, ColorStateList.ValueOf(ColorHelper.GetColorForText(initials)));
             }
             // In edit mode the date keeps the note's DateCreated, and no picker is attached, so
             // the date cannot be changed.

@@ -123,8 +123,8 @@ namespace EldaTia.App.Droid.Activities
             if (Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop)
             {
                 // The badge colour comes from the initials text, so the same hostess shows the
-                // same colour each time, if GetRandomColor depends only on its input.
-                ViewCompat.SetBackgroundTintList(padronaInitialsTextView, Android.Content.Res.ColorStateList.ValueOf(ColorHelper.GetRandomColor(padronaInitialsTextView.Text)));
+                // same colour each time.
+                ViewCompat.SetBackgroundTintList(padronaInitialsTextView, Android.Content.Res.ColorStateList.ValueOf(ColorHelper.GetColorForText(padronaInitialsTextView.Text)));
             }
 
             screen = new JustScreen(this);

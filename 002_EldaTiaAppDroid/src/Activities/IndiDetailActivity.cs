@@ -153,7 +153,7 @@ namespace EldaTia.App.Droid.Activities
             {
                 // The colour comes from the initials, so the same initials produce the same colour
                 // each time they are shown.
-                ViewCompat.SetBackgroundTintList(indi_initials_text, ColorStateList.ValueOf(ColorHelper.GetRandomColor(ViewModel.IndividuazioniItem.Initials)));
+                ViewCompat.SetBackgroundTintList(indi_initials_text, ColorStateList.ValueOf(ColorHelper.GetColorForText(ViewModel.IndividuazioniItem.Initials)));
             }
 
             scroll_view = FindViewById<ScrollView>(Resource.Id.myScrollView);

@@ -118,7 +118,7 @@ namespace EldaTia.App.Droid.Activities
 				var partecipante = adapterPartecipantsList[e.Position];
                 // The color comes from the participant's initials, so the same participant always
                 // gets the same color here and in the list.
-                var partecipanteColor = ColorHelper.GetRandomColor(partecipante.ClienteInitials);
+                var partecipanteColor = ColorHelper.GetColorForText(partecipante.ClienteInitials);
                 var partecipantRgb = "rgb(" + partecipanteColor.R.ToString() + ", " + partecipanteColor.G.ToString() + ", " + partecipanteColor.B.ToString() + ")";
 
                 ViewModel.GoToNewPropostaOrdinePage(partecipante, partecipantRgb);
@@ -324,7 +324,7 @@ namespace EldaTia.App.Droid.Activities
                 totalOrderTextView.Text = $"{partecipantOrder.TotalOrder.ToString() ?? "0"} {StaticConf.CompanyCurrencyDictionary[EldaTia.App.Core.AppManager.Instance.SyncPropertiesJust.CodAzienda]}";
                     
 				partecipantName.Text = StringHelper.GetClienteInitials(partecipante.NomePartecipante, partecipante.CognomePartecipante);
-				var partecipanteColor = ColorHelper.GetRandomColor(partecipantName.Text);
+				var partecipanteColor = ColorHelper.GetColorForText(partecipantName.Text);
                 partecipantColor = "rgb(" + partecipanteColor.R.ToString() + ", " + partecipanteColor.G.ToString() + ", " + partecipanteColor.B.ToString() + ")";
                 if (Android.OS.Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop)
                 {

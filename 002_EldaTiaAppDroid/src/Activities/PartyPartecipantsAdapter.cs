@@ -96,7 +96,7 @@ namespace EldaTia.App.Droid.Activities
             initialsText.Text = item.ClienteInitials;
             if (global::Android.OS.Build.VERSION.SdkInt >= global::Android.OS.BuildVersionCodes.Lollipop)
             {
-                ViewCompat.SetBackgroundTintList(initialsText, global::Android.Content.Res.ColorStateList.ValueOf(ColorHelper.GetRandomColor(item.ClienteInitials)));
+                ViewCompat.SetBackgroundTintList(initialsText, global::Android.Content.Res.ColorStateList.ValueOf(ColorHelper.GetColorForText(item.ClienteInitials)));
             }
             nameText.Text = $"{item.NomePartecipante} {item.CognomePartecipante}";
             var citta = item.Citta;

@@ -128,7 +128,7 @@ namespace EldaTia.App.Droid.Activities
             {
                 // The tint colour comes from the initials, so the same user gets the same colour
                 // each time.
-                ViewCompat.SetBackgroundTintList(txtInitials, ColorStateList.ValueOf(ColorHelper.GetRandomColor(initials)));
+                ViewCompat.SetBackgroundTintList(txtInitials, ColorStateList.ValueOf(ColorHelper.GetColorForText(initials)));
             }
 
         }

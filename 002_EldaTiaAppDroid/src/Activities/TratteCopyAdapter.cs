@@ -36,7 +36,7 @@ namespace EldaTia.App.Droid.Activities
             initialsText.Text = item.Initials;
             if (global::Android.OS.Build.VERSION.SdkInt >= global::Android.OS.BuildVersionCodes.Lollipop)
             {
-                ViewCompat.SetBackgroundTintList(initialsText, global::Android.Content.Res.ColorStateList.ValueOf(ColorHelper.GetRandomColor(item.Initials)));
+                ViewCompat.SetBackgroundTintList(initialsText, global::Android.Content.Res.ColorStateList.ValueOf(ColorHelper.GetColorForText(item.Initials)));
             }
             nameText.Text = item.NameToShow;
             addressText.Text = item.AddressDesc;

@@ -123,7 +123,7 @@ namespace EldaTia.App.Droid.Adapter
                 // every bind.
                 if (global::Android.OS.Build.VERSION.SdkInt >= global::Android.OS.BuildVersionCodes.Lollipop)
                 {
-                    ViewCompat.SetBackgroundTintList(clienteIconText, global::Android.Content.Res.ColorStateList.ValueOf(ColorHelper.GetRandomColor(initials)));
+                    ViewCompat.SetBackgroundTintList(clienteIconText, global::Android.Content.Res.ColorStateList.ValueOf(ColorHelper.GetColorForText(initials)));
                 }
 
                 clienteName.Text = $"{item.Nome} {item.Cognome}";
@@ -165,7 +165,7 @@ namespace EldaTia.App.Droid.Adapter
                 clienteIconText.Text = initials;
                 if (global::Android.OS.Build.VERSION.SdkInt >= global::Android.OS.BuildVersionCodes.Lollipop)
                 {
-                    ViewCompat.SetBackgroundTintList(clienteIconText, global::Android.Content.Res.ColorStateList.ValueOf(ColorHelper.GetRandomColor(initials)));
+                    ViewCompat.SetBackgroundTintList(clienteIconText, global::Android.Content.Res.ColorStateList.ValueOf(ColorHelper.GetColorForText(initials)));
                 }
 
                 clienteName.Text = $"{item.Nome} {item.Cognome}";

@@ -64,7 +64,7 @@ namespace EldaTia.App.Droid.Adapter
 
             if (global::Android.OS.Build.VERSION.SdkInt >= global::Android.OS.BuildVersionCodes.Lollipop)
             {
-                ViewCompat.SetBackgroundTintList(clienteIconText, global::Android.Content.Res.ColorStateList.ValueOf(ColorHelper.GetRandomColor(initials)));
+                ViewCompat.SetBackgroundTintList(clienteIconText, global::Android.Content.Res.ColorStateList.ValueOf(ColorHelper.GetColorForText(initials)));
             }
 
                 clienteName.Text = $"{item.Nome} {item.Cognome}";

@@ -50,7 +50,7 @@ namespace EldaTia.App.Droid.Adapter
             clienteIconText.Text = item.ClienteInitials;
             if (global::Android.OS.Build.VERSION.SdkInt >= global::Android.OS.BuildVersionCodes.Lollipop)
             {
-                ViewCompat.SetBackgroundTintList(clienteIconText, global::Android.Content.Res.ColorStateList.ValueOf(ColorHelper.GetRandomColor(item.ClienteInitials)));
+                ViewCompat.SetBackgroundTintList(clienteIconText, global::Android.Content.Res.ColorStateList.ValueOf(ColorHelper.GetColorForText(item.ClienteInitials)));
             }
 
             clienteName.Text = $"{item.ClienteRelazioneNome} {item.ClienteRelazioneCognome}";

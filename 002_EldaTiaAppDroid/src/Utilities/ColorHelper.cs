@@ -30,11 +30,10 @@ namespace EldaTia.App.Droid.Src.Utilities
         };
 
         /// <summary>
-        /// Not random despite the name: the colour is picked from the characters of the text, so
-        /// "MR" gets the same colour on every screen and every run. Null or empty text gets the
-        /// first colour.
+        /// The colour is picked from the characters of the text, so "MR" gets the same colour on
+        /// every screen and every run. Null or empty text gets the first colour.
         /// </summary>
-        public static Color GetRandomColor(string text)
+        public static Color GetColorForText(string text)
         {
             int sum = 0;
             foreach (var c in text ?? "")

@@ -93,7 +93,7 @@ namespace EldaTia.App.Droid.Activities
 
             _backButtonPressedCount = 0;
             // The 2500 value sets the window for the second back press.
-            _timer = new VQTimer(presentTime: 2500, countDownInterval: 1000);
+            _timer = new VQTimer(durationMs: 2500, countDownInterval: 1000);
             _timer.OnTimerFinish += HandleTimerFinish;
         }
 

@@ -4,7 +4,7 @@ using Android.OS;
 namespace EldaTia.App.Droid.Src.Utilities
 {
     /// <summary>
-    /// One-shot countdown: Start runs it for presentTime milliseconds and OnTimerFinish is raised on
+    /// One-shot countdown: Start runs it for durationMs milliseconds and OnTimerFinish is raised on
     /// the UI thread when it ends. IsFinish is false only while it is running.
     /// </summary>
     public class VQTimer
@@ -13,7 +13,7 @@ namespace EldaTia.App.Droid.Src.Utilities
 
         public bool IsFinish { get; private set; } = true;
 
-        private readonly int presentTime;
+        private readonly int durationMs;
         private readonly Handler handler = new Handler(Looper.MainLooper);
         /// <summary>
         /// Bumped on every Start, so the end of an earlier run that was restarted is ignored.
@@ -24,9 +24,9 @@ namespace EldaTia.App.Droid.Src.Utilities
         /// countDownInterval is the tick spacing of the countdown; no caller listens to ticks, so
         /// only the total time matters.
         /// </summary>
-        public VQTimer(int presentTime, int countDownInterval)
+        public VQTimer(int durationMs, int countDownInterval)
         {
-            this.presentTime = presentTime;
+            this.durationMs = durationMs;
         }
 
         /// <summary>
@@ -42,7 +42,7 @@ namespace EldaTia.App.Droid.Src.Utilities
                     return;
                 IsFinish = true;
                 OnTimerFinish?.Invoke();
-            }, presentTime);
+            }, durationMs);
         }
     }
 }

@@ -388,21 +388,21 @@ namespace EldaTia.App.Droid.Activities
             // Party, clients and appointments share one switch that also needs API level 21;
             // orders and order confirmations additionally depend on it, so they never appear
             // without it.
-            bool functionVal = Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop && ViewModel.SyncPropertiesJust.IsPartyClientiAppuntamentiAvailable();
+            bool partyClientiAppuntamentiEnabled = Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop && ViewModel.SyncPropertiesJust.IsPartyClientiAppuntamentiAvailable();
             // party
-            SetCardAndMenuVisibility(functionVal, menu_party, partyCard, true, GetString(Resource.String.party), Resource.Drawable.menu_party);
+            SetCardAndMenuVisibility(partyClientiAppuntamentiEnabled, menu_party, partyCard, true, GetString(Resource.String.party), Resource.Drawable.menu_party);
 
             // clienti
-            SetCardAndMenuVisibility(functionVal, menu_clienti, clientiCard, true, GetString(Resource.String.clienti), Resource.Drawable.Menu_Clienti);
+            SetCardAndMenuVisibility(partyClientiAppuntamentiEnabled, menu_clienti, clientiCard, true, GetString(Resource.String.clienti), Resource.Drawable.Menu_Clienti);
 
             // appuntamenti
-            SetCardAndMenuVisibility(functionVal, menu_appti, calendarioCard, true, GetString(Resource.String.appointment), Resource.Drawable.appointment_icon);
+            SetCardAndMenuVisibility(partyClientiAppuntamentiEnabled, menu_appti, calendarioCard, true, GetString(Resource.String.appointment), Resource.Drawable.appointment_icon);
 
             // ordini
-            SetCardAndMenuVisibility(ViewModel.SyncPropertiesJust.IsOrdersAvailable() && functionVal, menu_order, orderCard, true, GetString(Resource.String.order), Resource.Drawable.menu_orders);
+            SetCardAndMenuVisibility(ViewModel.SyncPropertiesJust.IsOrdersAvailable() && partyClientiAppuntamentiEnabled, menu_order, orderCard, true, GetString(Resource.String.order), Resource.Drawable.menu_orders);
 
             // tratti
-            SetCardAndMenuVisibility(ViewModel.SyncPropertiesJust.IsTratteAvailable() && functionVal, menu_orderConfirm, orderConfirmTracksCard, true, GetString(Resource.String.OrderConfirmTracks), Resource.Drawable.menu_orderConfirm);
+            SetCardAndMenuVisibility(ViewModel.SyncPropertiesJust.IsTratteAvailable() && partyClientiAppuntamentiEnabled, menu_orderConfirm, orderConfirmTracksCard, true, GetString(Resource.String.OrderConfirmTracks), Resource.Drawable.menu_orderConfirm);
 
             // Stats 
             SetCardAndMenuVisibility(ViewModel.SyncPropertiesJust.IsStatisticheAvailable(), menu_statistiche, statisticheCard, true, GetString(Resource.String.statistics), Resource.Drawable.menu_statistiche);

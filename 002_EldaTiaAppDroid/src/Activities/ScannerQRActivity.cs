@@ -34,7 +34,7 @@ namespace EldaTia.App.Droid.Activities
         private Button flashButton;
         private Button annullaButton;
         private TextView timerTextView;
-        private Android.Views.SurfaceView surfaceActived;
+        private Android.Views.SurfaceView previewSurfaceView;
         private bool isTorchOn;
         private System.Timers.Timer _timer;
 
@@ -175,7 +175,7 @@ namespace EldaTia.App.Droid.Activities
             //Inclusione della pagina
             LayoutInflater.Inflate(Resource.Layout.ScannerQRLayout, frameLayout);
 
-            surfaceActived = FindViewById<Android.Views.SurfaceView>(Resource.Id.surfaceView);
+            previewSurfaceView = FindViewById<Android.Views.SurfaceView>(Resource.Id.surfaceView);
             flashButton = FindViewById<Button>(Resource.Id.flash_button);
             annullaButton = FindViewById<Button>(Resource.Id.annulla_button);
             annullaButton.Text = GetText(Resource.String.close);
@@ -262,7 +262,7 @@ namespace EldaTia.App.Droid.Activities
                 // Reset the timer
                 _timer = new System.Timers.Timer();
                 _timer.Interval = 1000;
-                _timer.Elapsed += HandleStartTimer;
+                _timer.Elapsed += HandleTimerTick;
                 _timer.Start();
 
             }
@@ -271,7 +271,7 @@ namespace EldaTia.App.Droid.Activities
         /// <summary>
         /// System.Timers.Timer raises Elapsed on a thread-pool thread, not the UI thread.
         /// </summary>
-        private void HandleStartTimer(object sender, ElapsedEventArgs e)
+        private void HandleTimerTick(object sender, ElapsedEventArgs e)
         {
             ViewModel.UpdateTimer();
         }
@@ -280,7 +280,7 @@ namespace EldaTia.App.Droid.Activities
         {
             if (_timer != null)
             {
-                _timer.Elapsed -= HandleStartTimer;
+                _timer.Elapsed -= HandleTimerTick;
                 _timer.Stop();
                 _timer = null;
             }
@@ -355,7 +355,7 @@ namespace EldaTia.App.Droid.Activities
 
         public override void ShowAlertMessageNotification(string title, string message, object messageType, TimeSpan? duration = null, Action? onTapped = null, Action? onDismiss = null)
         {
-            var snackbar = Google.Android.Material.Snackbar.Snackbar.Make(surfaceActived, message, 0);
+            var snackbar = Google.Android.Material.Snackbar.Snackbar.Make(previewSurfaceView, message, 0);
             var view = snackbar.View;
 
             // The cast assumes the snackbar view sits in a FrameLayout. The gravity is changed so
@@ -411,7 +411,7 @@ namespace EldaTia.App.Droid.Activities
 
                 // The SurfaceHolder callback owns starting and stopping the camera source when the
                 // surface changes.
-                surfaceActived.Holder.AddCallback(new SurfaceHolder(this, cameraSource));
+                previewSurfaceView.Holder.AddCallback(new SurfaceHolder(this, cameraSource));
 
                 detector = new DetectorProcessor(this);
                 detector.OnDetectQrCode += Detector_OnDetectQrCode;

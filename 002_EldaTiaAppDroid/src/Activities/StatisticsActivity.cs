@@ -84,7 +84,7 @@ namespace EldaTia.App.Droid.Activities
 
 				// The network check runs in the background; the sync and the page load go back to
 				// the UI thread because the WebView must be used there.
-				var TCheckSync = new System.Threading.Tasks.Task(async () =>
+				var loadPageTask = new System.Threading.Tasks.Task(async () =>
 				{
 					bool isInternetAvaible = await ViewModel.NetworkManager.IsInternetAvailableAsync();
 					if (isInternetAvaible)
@@ -115,19 +115,19 @@ namespace EldaTia.App.Droid.Activities
 						ViewModel.OnAlertMessage?.Invoke(GetString(Resource.String.myprofile_giftcard_statistic), GetString(Resource.String.myprofile_giftcard_statistic_no_internet), LanguageKeys.MessageType.Ko, new TimeSpan(0, 0, 5));
 						// Without internet, a failure message is shown and the screen closes after
 						// 5 seconds, matching the message's display time.
-						var TCheckMessage = new System.Timers.Timer();
-						TCheckMessage.Interval = 5000;
-						TCheckMessage.AutoReset = false;
-						TCheckMessage.Elapsed += (sender, e) =>
+						var closeTimer = new System.Timers.Timer();
+						closeTimer.Interval = 5000;
+						closeTimer.AutoReset = false;
+						closeTimer.Elapsed += (sender, e) =>
 						{
-							TCheckMessage.Dispose();
+							closeTimer.Dispose();
 							ViewModel.CloseViewModel();
 						};
-						TCheckMessage.Start();
+						closeTimer.Start();
 					}
 				});
 
-				TCheckSync.Start();
+				loadPageTask.Start();
 			}
 		}
 

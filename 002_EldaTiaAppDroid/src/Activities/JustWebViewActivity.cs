@@ -125,10 +125,10 @@ namespace EldaTia.App.Droid.Activities
                 byte[]? result = e.Result;
                 if (result != null && result.Length > 0)
                 {
-                    string filename = new HttpHeadersUtils().GetResponseHeader(_webClient, "Content-Disposition");
-                    if (!string.IsNullOrEmpty(filename))
+                    string contentDispositionHeader = new HttpHeadersUtils().GetResponseHeader(_webClient, "Content-Disposition");
+                    if (!string.IsNullOrEmpty(contentDispositionHeader))
                     {
-                        ContentDisposition contentDisposition = new ContentDisposition(filename);
+                        ContentDisposition contentDisposition = new ContentDisposition(contentDispositionHeader);
                         string temp_filename = System.IO.Path.GetFileName(contentDisposition.FileName ?? string.Empty);
                         string tempDir = System.IO.Path.GetFullPath(System.IO.Path.GetTempPath()).TrimEnd(System.IO.Path.DirectorySeparatorChar);
                         var filePath = System.IO.Path.GetFullPath(System.IO.Path.Combine(tempDir, temp_filename));

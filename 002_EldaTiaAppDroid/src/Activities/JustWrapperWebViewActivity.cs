@@ -123,9 +123,9 @@ namespace EldaTia.App.Droid.Activities
 
             async void TaskForInternet()
             {
-                bool can = await ViewModel.NetworkManager.IsInternetAvailableAsync();
+                bool connected = await ViewModel.NetworkManager.IsInternetAvailableAsync();
 
-                if (can == true)
+                if (connected == true)
                 {
                     RunOnUiThread(() =>
                     {

@@ -82,9 +82,9 @@ namespace EldaTia.App.Droid.Activities
                 }
             };
 
-            javascriptInterface.OnShowMessage += (arg1, arg2) =>
+            javascriptInterface.OnShowMessage += (message, messageType) =>
             {
-                ViewModel.OnAlertMessage?.Invoke(GetString(EldaTia.App.Droid.Resource.String.app_name), arg1, arg2, new TimeSpan(0, 0, 5), null, null);
+                ViewModel.OnAlertMessage?.Invoke(GetString(EldaTia.App.Droid.Resource.String.app_name), message, messageType, new TimeSpan(0, 0, 5), null, null);
             };
 
         }

@@ -47,11 +47,11 @@ namespace EldaTia.App.Droid.Activities
 
             this.ViewModel.OpenWebView += TryOpenWebView;
 
-            // The second argument is the adapter position of the notification that was read, so
-            // only that row is redrawn.
-            this.ViewModel.OnNotificationRead += (Guid arg1, int arg2) =>
+            // position is the adapter position of the notification that was read, so only that
+            // row is redrawn.
+            this.ViewModel.OnNotificationRead += (Guid notificationId, int position) =>
             {
-                adapter.NotifyItemChanged(arg2);
+                adapter.NotifyItemChanged(position);
             };
         }
     }

@@ -68,9 +68,9 @@ namespace EldaTia.App.Droid.Activities
 				ViewModel.OnLoadingStart?.Invoke();
 			};
 
-			javascriptInterface.OnShowMessage += (arg1, arg2) =>
+			javascriptInterface.OnShowMessage += (message, messageType) =>
 			{
-				ViewModel.OnAlertMessage?.Invoke(GetString(Resource.String.myprofile_giftcard_statistic), arg1, arg2, new TimeSpan(0, 0, 5));
+				ViewModel.OnAlertMessage?.Invoke(GetString(Resource.String.myprofile_giftcard_statistic), message, messageType, new TimeSpan(0, 0, 5));
 			};
 		}
 

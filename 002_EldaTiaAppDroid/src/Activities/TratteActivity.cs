@@ -104,8 +104,8 @@ namespace EldaTia.App.Droid.Activities
 						{
 							// Pending local data is pushed before the page opens so the page sees
 							// current data; otherwise the token is only checked.
-							int isThereSomethingToSync = await AppManager.Instance.SyncAllData.IsThereSomeToSyncForFastPush();
-							if (isThereSomethingToSync > 0)
+							int itemsToSync = await AppManager.Instance.SyncAllData.IsThereSomeToSyncForFastPush();
+							if (itemsToSync > 0)
 							{
 								await AppManager.Instance.SyncAllData.FastPushForWebview();
                             }

@@ -167,7 +167,7 @@ namespace EldaTia.App.Droid.Src.Views
             // effect at once, which the restore path relies on.
             if (!shown && !fast) return;
 
-            listerAnimator listener = new listerAnimator();
+            AnimationEndListener listener = new AnimationEndListener();
             listener.actionAnimationEnd += (a) =>
             {
                 cardView.Visibility = ViewStates.Gone;
@@ -186,7 +186,7 @@ namespace EldaTia.App.Droid.Src.Views
         {
             if (shown) return;
 
-            listerAnimator listener = new listerAnimator();
+            AnimationEndListener listener = new AnimationEndListener();
             listener.actionAnimationEnd += (a) => { shown = true; };
 
             // The card must be Visible before scaling back to 1, or the scale-up would not be
@@ -401,7 +401,7 @@ namespace EldaTia.App.Droid.Src.Views
             if (busyAnimatingFabIcon) return;
 
             busyAnimatingFabIcon = true;
-            listerAnimator listener = new listerAnimator();
+            AnimationEndListener listener = new AnimationEndListener();
             listener.actionAnimationEnd += (obj) => { busyAnimatingFabIcon = false; };
             iconContainer.Animate().Rotation(visible ? 90f : 0f).SetDuration(SPEED_DIAL_ANIMATION_DURATION)
                 .SetListener(listener);
@@ -412,7 +412,7 @@ namespace EldaTia.App.Droid.Src.Views
             if (busyAnimatingSpeedDialCover) return;
 
             busyAnimatingSpeedDialCover = true;
-            listerAnimator listener = new listerAnimator();
+            AnimationEndListener listener = new AnimationEndListener();
             listener.actionAnimationEnd += (obj) => { busyAnimatingSpeedDialCover = false; };
             // The cover grows from 0 to 50 times its size while fading in.
             coverView.Animate().ScaleX(visible ? 50f : 0f).ScaleY(visible ? 50f : 0f).Alpha(visible ? 1f : 0f)
@@ -434,7 +434,7 @@ namespace EldaTia.App.Droid.Src.Views
             {
                 View v = speedDialMenuItems[i];
 
-                listerAnimator listener = new listerAnimator();
+                AnimationEndListener listener = new AnimationEndListener();
                 // All items share one busy flag, and whichever item animation ends first clears
                 // it.
                 listener.actionAnimationEnd += (obj) =>
@@ -530,7 +530,7 @@ namespace EldaTia.App.Droid.Src.Views
         /// Forwards only the animation-end callback. The other AnimatorListenerAdapter callbacks do
         /// nothing.
         /// </summary>
-        public class listerAnimator : AnimatorListenerAdapter
+        public class AnimationEndListener : AnimatorListenerAdapter
         {
             public Action<Animator?>? actionAnimationEnd;
 

@@ -304,10 +304,10 @@ namespace EldaTia.App.Droid.Activities
         {
             // Only chips register this listener, through SetOnCloseIconClickListener, so the cast
             // holds.
-            Google.Android.Material.Chip.Chip sendr = (Google.Android.Material.Chip.Chip)sender;
-            tagContainer.RemoveView(sendr);
+            Google.Android.Material.Chip.Chip chip = (Google.Android.Material.Chip.Chip)sender;
+            tagContainer.RemoveView(chip);
             // Removal is by text, so how duplicate tags are handled depends on RemoveTag.
-            ViewModel.RemoveTag(sendr.ChipText);
+            ViewModel.RemoveTag(chip.ChipText);
         }
 
         Google.Android.Material.Chip.Chip addChip(string text)

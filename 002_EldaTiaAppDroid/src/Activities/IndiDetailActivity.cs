@@ -585,12 +585,12 @@ namespace EldaTia.App.Droid.Activities
 
             // The item's own position is shown at zoom 10 with a green marker. Hue 120 is green in
             // the default marker palette.
-            LatLng syd = new LatLng((double)indi_selezionata.Latitude, (double)indi_selezionata.Longitude);
-            CameraUpdate update = CameraUpdateFactory.NewLatLngZoom(syd, 10f);
+            LatLng indiPosition = new LatLng((double)indi_selezionata.Latitude, (double)indi_selezionata.Longitude);
+            CameraUpdate update = CameraUpdateFactory.NewLatLngZoom(indiPosition, 10f);
             GMap.MoveCamera(update);
 
             var color_selectedMarker = BitmapDescriptorFactory.HueGreen;
-            var MarkerOptionsSelected = new MarkerOptions().SetPosition(syd)
+            var MarkerOptionsSelected = new MarkerOptions().SetPosition(indiPosition)
             .SetIcon(BitmapDescriptorFactory.DefaultMarker(color_selectedMarker));
             GMap.AddMarker(MarkerOptionsSelected);
 

@@ -21,7 +21,7 @@ namespace EldaTia.App.Droid.Activities
         /// Used only to recognise the result coming back from step 2 in OnActivityResult.
         /// </summary>
         private readonly int REQUEST_CODE = 17;
-        private DateTime? dayTime;
+        private DateTime? birthDate;
         private EditText codIncaricataEdit;
         private Button dayButton;
         private Button monthButton;
@@ -132,9 +132,9 @@ namespace EldaTia.App.Droid.Activities
             // DateTime throws on a date such as 31 April or 29 February in a non-leap year.
             if ((_year != null ) && (_month != null ) && (_day != null ) && _day.Value <= DateTime.DaysInMonth(_year.Value, _month.Value))
             {
-                dayTime = new DateTime(_year.Value, _month.Value, _day.Value);
+                birthDate = new DateTime(_year.Value, _month.Value, _day.Value);
                 // Step 2 opens only when the view model calls HandleResetSuccess.
-                ViewModel.HandleResetPasswordButtonPressed(codIncaricataEdit.Text, dayTime, HandleResetSuccess);
+                ViewModel.HandleResetPasswordButtonPressed(codIncaricataEdit.Text, birthDate, HandleResetSuccess);
             }
             else
             { 

@@ -212,7 +212,7 @@ namespace EldaTia.App.Droid.Activities
                 dayTime = ViewModel.PartyItem.DataOraInizio;
             }
 
-            DatePickerFragment dialog = DatePickerFragment.NewInstance(setDateTime, dayTime ?? DateTime.Now);
+            DatePickerFragment dialog = DatePickerFragment.NewInstance(setDate, dayTime ?? DateTime.Now);
             dialog.Show(SupportFragmentManager, "datedialog");
         }
 
@@ -233,7 +233,7 @@ namespace EldaTia.App.Droid.Activities
             partyHourEditText.Text = time.ToString("HH:mm");
             hourTime = time;
         }
-        void setDateTime(DateTime date)
+        void setDate(DateTime date)
         {
             partyDateEditText.Text = date.ToString("dd/MM/yyyy");
             dayTime = date;

@@ -14,7 +14,7 @@ using EldaTia.App.Core.ViewModels;
 using EldaTia.App.Core;
 using SortType = EldaTia.App.Core.Config.LanguageKeys.SortType;
 using EldaTia.App.Droid.Src.Fragments;
-using NotificationType = EldaTia.App.Core.Config.LanguageKeys.MessageType;
+using MessageType = EldaTia.App.Core.Config.LanguageKeys.MessageType;
 using EldaTia.App.Droid.Src.Utilities;
 using Microsoft.Maui.Devices;
 
@@ -158,7 +158,7 @@ namespace EldaTia.App.Droid.Activities
 
             if (_backButtonPressedCount <= 1)
             {
-                ShowAlertMessageNotification(string.Empty, GetString(Resource.String.notification_backbutton_message), NotificationType.Warning);
+                ShowAlertMessageNotification(string.Empty, GetString(Resource.String.notification_backbutton_message), MessageType.Warning);
                 _timer.Start();
             }
             else

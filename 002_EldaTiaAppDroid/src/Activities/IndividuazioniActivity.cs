@@ -57,13 +57,13 @@ namespace EldaTia.App.Droid.Activities
 
                 if (ViewModel.Individuazioni.Count == 0)
                 {
-                    var confermaDialogLayout = FindViewById<RelativeLayout>(Resource.Id.noIndividuazioniDialogLay);
-                    confermaDialogLayout.Visibility = Android.Views.ViewStates.Visible;
+                    var emptyListLayout = FindViewById<RelativeLayout>(Resource.Id.noIndividuazioniDialogLay);
+                    emptyListLayout.Visibility = Android.Views.ViewStates.Visible;
                 }
                 else
                 {
-                    var confermaDialogLayout = FindViewById<RelativeLayout>(Resource.Id.noIndividuazioniDialogLay);
-                    confermaDialogLayout.Visibility = Android.Views.ViewStates.Gone;
+                    var emptyListLayout = FindViewById<RelativeLayout>(Resource.Id.noIndividuazioniDialogLay);
+                    emptyListLayout.Visibility = Android.Views.ViewStates.Gone;
 
                 }
             });

@@ -409,9 +409,9 @@ namespace EldaTia.App.Droid.Activities
                     .SetAutoFocusEnabled(true)
                     .Build();
 
-                // The SurfaceHolder callback owns starting and stopping the camera source when the
+                // The CameraPreviewCallback owns starting and stopping the camera source when the
                 // surface changes.
-                previewSurfaceView.Holder.AddCallback(new SurfaceHolder(this, cameraSource));
+                previewSurfaceView.Holder.AddCallback(new CameraPreviewCallback(this, cameraSource));
 
                 detector = new DetectorProcessor(this);
                 detector.OnDetectQrCode += Detector_OnDetectQrCode;

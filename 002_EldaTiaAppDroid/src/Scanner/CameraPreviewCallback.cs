@@ -12,12 +12,12 @@ namespace EldaTia.App.Droid.Src.Scanner
     /// Starts the camera preview on the scanner's surface once it exists and stops it when the
     /// surface goes away.
     /// </summary>
-    public class SurfaceHolder : Java.Lang.Object, ISurfaceHolderCallback
+    public class CameraPreviewCallback : Java.Lang.Object, ISurfaceHolderCallback
     {
         private Activity activity;
         private CameraSource cameraSource;
 
-        public SurfaceHolder(Activity activity, CameraSource cameraSource)
+        public CameraPreviewCallback(Activity activity, CameraSource cameraSource)
         {
             this.activity = activity;
             this.cameraSource = cameraSource;

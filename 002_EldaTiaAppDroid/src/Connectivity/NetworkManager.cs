@@ -43,15 +43,15 @@ namespace EldaTia.App.Droid.Src.Connectivity
                         if (!tcs.Task.IsCompleted) { tcs.TrySetResult(null); }
                     });
 
-                    InetSocketAddress jsa = await tcs.Task;
-                    if (jsa == null)
+                    InetSocketAddress address = await tcs.Task;
+                    if (address == null)
                         return false;
 
                     using (var sock = new Java.Net.Socket())
                     {
                         // The connect has its own msTimeout, so the whole check can take up to
                         // about twice msTimeout.
-                        await sock.ConnectAsync(jsa, msTimeout);
+                        await sock.ConnectAsync(address, msTimeout);
                         return true;
                     }
                 }

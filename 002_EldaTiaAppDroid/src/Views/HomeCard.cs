@@ -180,9 +180,9 @@ namespace EldaTia.App.Droid.Src.Views
             secondActionButton = FindViewById<Button>(Resource.Id.secondActionButton);
 
             // The asset path must match the font file's name exactly.
-            Typeface roboticSlab =
+            Typeface robotoSlabLight =
                 Typeface.CreateFromAsset(context.Assets, "Fonts/RobotoSlab_Light.ttf");
-            titleTextView.Typeface = roboticSlab;
+            titleTextView.Typeface = robotoSlabLight;
             titleTextView.Text = title;
             numberTextView.Text = number;
             descriptionTextView.Text = description;

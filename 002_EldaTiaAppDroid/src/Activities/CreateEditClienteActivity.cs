@@ -320,7 +320,7 @@ namespace EldaTia.App.Droid.Activities
             chip.CloseIconVisible = true;
             chip.CloseIconTint = ColorStateList.ValueOf(Color.DarkGray);
             chip.SetOnCloseIconClickListener(this);
-            LinearLayout.LayoutParams lp = new LinearLayout.LayoutParams((int)ViewGroup.LayoutParams.WrapContent,(int)ViewGroup.LayoutParams.WrapContent);
+            LinearLayout.LayoutParams lp = new LinearLayout.LayoutParams(ViewGroup.LayoutParams.WrapContent,ViewGroup.LayoutParams.WrapContent);
             lp.SetMargins(0, 0, 20, 0);
             chip.LayoutParameters = lp;
 

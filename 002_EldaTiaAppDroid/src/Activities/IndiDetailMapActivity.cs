@@ -93,8 +93,8 @@ namespace EldaTia.App.Droid.Activities
 
         private void Btn_Open_Map_Click(object sender, EventArgs e)
         {
-            string lat = string.Format("{0:0.000000}", IndiLatitude).ToString().Replace(",",".");
-            string lon = string.Format("{0:0.000000}", IndiLongitudine).ToString().Replace(",", ".");
+            string lat = string.Format("{0:0.000000}", IndiLatitude).Replace(",",".");
+            string lon = string.Format("{0:0.000000}", IndiLongitudine).Replace(",", ".");
 
             var uri = string.Format("geo:0,0?q={0},{1}({2})", lat, lon, IndiDisplayName);
 

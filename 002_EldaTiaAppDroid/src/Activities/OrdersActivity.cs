@@ -137,7 +137,7 @@ namespace EldaTia.App.Droid.Activities
         {
             int selectIndex = e.Position;
             var adapter = listOrder.Adapter as OrdersAdapter;
-            var order = ((Order)(adapter[selectIndex]));
+            var order = adapter[selectIndex];
 
             // The last row acts as a load-more trigger while more orders remain, so it fetches the
             // next page instead of opening an order.

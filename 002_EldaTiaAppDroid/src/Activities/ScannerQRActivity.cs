@@ -379,7 +379,7 @@ namespace EldaTia.App.Droid.Activities
             // Only the Seconds component is used, not TotalSeconds. For example, 1 min 5 s gives
             // 5000 ms, and 0.5 s gives 0.
             if (duration != null)
-                snackbar.SetDuration((int)duration.Value.Seconds * 1000);
+                snackbar.SetDuration(duration.Value.Seconds * 1000);
             else
                 snackbar.SetDuration(3000);
 

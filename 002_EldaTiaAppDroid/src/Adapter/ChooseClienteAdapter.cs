@@ -140,14 +140,14 @@ namespace EldaTia.App.Droid.Adapter
                 clienteLable.Text = "";
                 clienteLable.Visibility = ViewStates.Gone;
                 if (item.IsNearlest){
-                    clienteLable.SetTextColor(global::Android.Content.Res.ColorStateList.ValueOf((global::Android.Graphics.Color)new global::Android.Graphics.Color(ContextCompat.GetColor(context, Resource.Color.lightblue))));
+                    clienteLable.SetTextColor(global::Android.Content.Res.ColorStateList.ValueOf(new global::Android.Graphics.Color(ContextCompat.GetColor(context, Resource.Color.lightblue))));
                     clienteLable.Text = context.GetString(Resource.String.clienti_list_nearlyType);
                     clienteLable.Visibility = ViewStates.Visible;
                
                 }
 
                 if (item.IsFarthest){
-                    clienteLable.SetTextColor(global::Android.Content.Res.ColorStateList.ValueOf((global::Android.Graphics.Color)new global::Android.Graphics.Color(ContextCompat.GetColor(context, Resource.Color.redColor))));
+                    clienteLable.SetTextColor(global::Android.Content.Res.ColorStateList.ValueOf(new global::Android.Graphics.Color(ContextCompat.GetColor(context, Resource.Color.redColor))));
                     clienteLable.Text = context.GetString(Resource.String.clienti_list_farthestType);
                     clienteLable.Visibility = ViewStates.Visible;
                 }

@@ -56,27 +56,27 @@ namespace EldaTia.App.Droid.Src.Views
             // buttons whose titles are null.
             if (typedArray.HasValue(Resource.Styleable.HomeCard_cardTitle))
             {
-                title = typedArray.GetString((int) Resource.Styleable.HomeCard_cardTitle);
+                title = typedArray.GetString(Resource.Styleable.HomeCard_cardTitle);
             }
 
             if (typedArray.HasValue(Resource.Styleable.HomeCard_cardActionTitle))
             {
-                actionTitle = typedArray.GetString((int) Resource.Styleable.HomeCard_cardActionTitle);
+                actionTitle = typedArray.GetString(Resource.Styleable.HomeCard_cardActionTitle);
             }
 
             if (typedArray.HasValue(Resource.Styleable.HomeCard_cardSecondActionTitle))
             {
-                secondActionTitle = typedArray.GetString((int) Resource.Styleable.HomeCard_cardSecondActionTitle);
+                secondActionTitle = typedArray.GetString(Resource.Styleable.HomeCard_cardSecondActionTitle);
             }
 
             if (typedArray.HasValue(Resource.Styleable.HomeCard_cardNumber))
             {
-                number = typedArray.GetString((int) Resource.Styleable.HomeCard_cardNumber);
+                number = typedArray.GetString(Resource.Styleable.HomeCard_cardNumber);
             }
 
             if (typedArray.HasValue(Resource.Styleable.HomeCard_cardDescription))
             {
-                description = typedArray.GetString((int) Resource.Styleable.HomeCard_cardDescription);
+                description = typedArray.GetString(Resource.Styleable.HomeCard_cardDescription);
             }
 
             // cardTypeColor selects the button, second-button and background colours. Cases 0, 2
@@ -84,7 +84,7 @@ namespace EldaTia.App.Droid.Src.Views
             // three colours stay at their defaults.
             if (typedArray.HasValue(Resource.Styleable.HomeCard_cardTypeColor))
             {
-                mainColorEnum = typedArray.GetInt((int) Resource.Styleable.HomeCard_cardTypeColor, -1);
+                mainColorEnum = typedArray.GetInt(Resource.Styleable.HomeCard_cardTypeColor, -1);
                 switch (mainColorEnum)
                 {
                     case 0:

@@ -135,10 +135,7 @@ namespace EldaTia.App.Droid.Activities
 
         private async Task<byte[]> GetProfilePicture()
         {
-            byte[] result = null;
-            var bytesImgProfile = await ViewModel.LoadImageProfile();
-            result = bytesImgProfile;
-            return result;
+            return await ViewModel.LoadImageProfile();
         }
 
         private async Task SetProfilePicture()

@@ -45,8 +45,7 @@ namespace EldaTia.App.Droid.Activities
             webView.Settings.AllowFileAccessFromFileURLs = true;
             webView.Settings.AllowUniversalAccessFromFileURLs = true;
 
-            var _chromeClient = new WebChromeClient();
-            webView.SetWebChromeClient(_chromeClient);
+            webView.SetWebChromeClient(new WebChromeClient());
 
             webView.Settings.CacheMode = CacheModes.NoCache;
             webView.Settings.MixedContentMode = MixedContentHandling.AlwaysAllow;

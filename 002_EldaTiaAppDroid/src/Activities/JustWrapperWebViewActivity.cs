@@ -181,8 +181,7 @@ namespace EldaTia.App.Droid.Activities
         {
             if (ViewModel.OpenExternalLinkInWebView == false)
             {
-                var _chromeClient = new WebChromeClient();
-                webView.SetWebChromeClient(_chromeClient);;
+                webView.SetWebChromeClient(new WebChromeClient());
 
                 return;
             }

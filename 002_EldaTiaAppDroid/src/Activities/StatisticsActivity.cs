@@ -44,8 +44,7 @@ namespace EldaTia.App.Droid.Activities
 			webView = FindViewById<WebView>(Resource.Id.webview);
 			webView.Settings.JavaScriptEnabled = true;
 			webView.Settings.SetAppCacheEnabled(false);
-			var wvc = new WebChromeClient();
-			webView.SetWebChromeClient(wvc);
+			webView.SetWebChromeClient(new WebChromeClient());
 			// Caching is disabled so every load fetches fresh statistics.
 			webView.Settings.CacheMode = Android.Webkit.CacheModes.NoCache;
 			webView.AddJavascriptInterface(javascriptInterface, "AppHandler");

@@ -52,8 +52,7 @@ namespace EldaTia.App.Droid.Activities
 			webView = FindViewById<WebView>(Resource.Id.webView);
 			webView.Settings.JavaScriptEnabled = true;
 			webView.Settings.SetAppCacheEnabled(false);
-			WebChromeClient client = new WebChromeClient();
-			webView.SetWebChromeClient(client);
+			webView.SetWebChromeClient(new WebChromeClient());
 			webView.Settings.CacheMode = CacheModes.NoCache;
 			webView.AddJavascriptInterface(javascriptInterface, "AppHandler");
 			webView.Settings.BuiltInZoomControls = true;

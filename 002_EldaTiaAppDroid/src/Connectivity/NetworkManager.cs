@@ -22,7 +22,7 @@ namespace EldaTia.App.Droid.Src.Connectivity
         /// </summary>
         protected async override Task<bool> SendRemoteConnectionAsync(string host, int port, int msTimeout)
         {
-            var resultPing = await Task.Run(async () =>
+            return await Task.Run(async () =>
             {
                 try
                 {
@@ -60,7 +60,6 @@ namespace EldaTia.App.Droid.Src.Connectivity
                     return false;
                 }
             });
-            return resultPing;
         }
     }
 }

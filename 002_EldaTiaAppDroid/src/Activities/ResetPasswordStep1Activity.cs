@@ -138,8 +138,7 @@ namespace EldaTia.App.Droid.Activities
             }
             else
             { 
-                var test = this.GetString(Resource.String.error_resetPassword_missingField);
-                this.ShowAlertMessageNotification(GetString(Resource.String.common_warning), test, LanguageKeys.MessageType.Info);
+                this.ShowAlertMessageNotification(GetString(Resource.String.common_warning), this.GetString(Resource.String.error_resetPassword_missingField), LanguageKeys.MessageType.Info);
             }
         }
 

@@ -87,10 +87,9 @@ namespace EldaTia.App.Core.ViewModels
         {
             if (!string.IsNullOrEmpty(password) && !string.IsNullOrEmpty(username))
             {
-                // Despite the names, these flags are true when the text contains no space.
-                var passwordHasSpace = !password.Contains(" ");
-                var userNameHasSpace = !username.Contains(" ");
-                var userNameNotValid = ModelsUtilities.CheckUsername(username);
+                var passwordHasNoSpace = !password.Contains(" ");
+                var userNameHasNoSpace = !username.Contains(" ");
+                var userNameValid = ModelsUtilities.CheckUsername(username);
                 // Username length must be between 8 and 30 inclusive.
                 var userNameLength = username.Length >= 8 && !(username.Length > 30);
                 var passwordCorrect = ModelsUtilities.CheckPassword(password);
@@ -99,7 +98,7 @@ namespace EldaTia.App.Core.ViewModels
                 var codeLenghtOk = !string.IsNullOrEmpty(codRegistrazione) && codRegistrazione.Length == 8;
                 // All checks must pass; otherwise only the first failing one is reported, in the
                 // order below, which differs from the order they were computed.
-                if (passwordHasSpace && userNameHasSpace && codeLenghtOk && userNameLength && passEqual && userNameNotValid && passwordCorrect)
+                if (passwordHasNoSpace && userNameHasNoSpace && codeLenghtOk && userNameLength && passEqual && userNameValid && passwordCorrect)
                 {
                     // A non-empty reply is a server message saying the username cannot be used.
                     var check = await AttachLoading(() => AppManager.Instance.WebApiHelper.CheckNomeUtente(username));
@@ -145,11 +144,11 @@ namespace EldaTia.App.Core.ViewModels
                 {
                     OnAlertMessage?.Invoke(msgTitleAttention, msgCodeLenght, MessageType.Error);
                 }
-                else if (!passwordHasSpace)
+                else if (!passwordHasNoSpace)
                 {
                     OnAlertMessage?.Invoke(msgTitleAttention, msgFieldsPasswordWithSpace, MessageType.Error);
                 }
-                else if (!userNameHasSpace)
+                else if (!userNameHasNoSpace)
                 {
                     OnAlertMessage?.Invoke(msgTitleAttention, msgFieldsUsernameWithSpace, MessageType.Error);
                 }
@@ -157,7 +156,7 @@ namespace EldaTia.App.Core.ViewModels
                 {
                     OnAlertMessage?.Invoke(msgTitleAttention, msgUsernameLenght, MessageType.Error);
                 }
-                else if (!userNameNotValid)
+                else if (!userNameValid)
                 {
                     OnAlertMessage?.Invoke(msgTitleAttention, msgUsernameNotValid, MessageType.Error);
                 }

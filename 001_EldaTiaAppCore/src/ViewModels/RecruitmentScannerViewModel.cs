@@ -45,5 +45,5 @@ public class RecruitmentScannerViewModel : JustViewModelBase
   /// <summary>
   /// True only with two or more templates, since a single template cannot be cycled.
   /// </summary>
-  public bool IsThereAnyDima() => this.ReclutamentiTipoDocumentoDime.Count > 1;
+  public bool HasMoreThanOneDima() => this.ReclutamentiTipoDocumentoDime.Count > 1;
 }

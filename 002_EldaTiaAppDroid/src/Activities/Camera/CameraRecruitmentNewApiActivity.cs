@@ -45,7 +45,7 @@ namespace EldaTia.App.Droid.Src.Activities.Camera
             // Replaces the icon set a few lines above; only this one is shown.
             toolbar.SetNavigationIcon(Resource.Drawable.icon_back);
             toolbar.NavigationClick += (sender, e) => Finish();
-            // Init must run before IsThereAnyDima below, which reads the document state it sets
+            // Init must run before HasMoreThanOneDima below, which reads the document state it sets
             // up.
             ViewModel.Init(Intent.GetStringExtra(PARAM_DOCUMENTO));
             titleToolbar.Text = Intent.GetStringExtra(RECLUTAMENTI_TITLE);
@@ -59,7 +59,7 @@ namespace EldaTia.App.Droid.Src.Activities.Camera
             _cameraFragment.isEditable = isEditable;
             _cameraFragment.pathImage = pathImage;
             _cameraFragment.imageSize = imageSize;
-            _cameraFragment.isVisibleChangeDima = ViewModel.IsThereAnyDima();
+            _cameraFragment.isVisibleChangeDima = ViewModel.HasMoreThanOneDima();
 
             // SubscribeEvents
             _cameraFragment.OnFragmentLoaded += HandleFragmentCreated;

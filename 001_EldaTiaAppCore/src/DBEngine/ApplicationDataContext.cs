@@ -52,11 +52,11 @@ namespace EldaTia.App.Core.DBEngine
         /// Only the first call builds the instance; later calls are ignored whatever flag they
         /// pass.
         /// </summary>
-        public static void Init(bool isFirstInstallation)
+        public static void Init(bool isNotFirstInstallation)
         {
             if (_instance == null)
             {
-                _instance = new ApplicationDataContext(isFirstInstallation);
+                _instance = new ApplicationDataContext(isNotFirstInstallation);
             }
         }
 

@@ -41,9 +41,9 @@ namespace EldaTia.App.Core.ViewModels
         #region Private
         private async void SendRequestPasswordReset(string codInc, string dataNascita, Action SuccessCallback)
         {
-            var requestOk = await AttachLoading(() => AppManager.Instance.WebApiHelper.ResetPasswordUsername(codInc, dataNascita));
+            var errorMessage = await AttachLoading(() => AppManager.Instance.WebApiHelper.ResetPasswordUsername(codInc, dataNascita));
             // An empty or null reply means success; any other text is the error shown to the user.
-            if (string.IsNullOrEmpty(requestOk))
+            if (string.IsNullOrEmpty(errorMessage))
             {
                 // Saved so that the reset-code step can send the same code and date without asking
                 // again.
@@ -56,7 +56,7 @@ namespace EldaTia.App.Core.ViewModels
             else
             {
                 var titolo = TextSource.GetText("Msg_Title_Attention");
-                OnAlertMessage?.Invoke(titolo, requestOk, Config.LanguageKeys.MessageType.Error);
+                OnAlertMessage?.Invoke(titolo, errorMessage, Config.LanguageKeys.MessageType.Error);
             }
         }
         #endregion

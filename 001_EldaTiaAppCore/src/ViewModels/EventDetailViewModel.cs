@@ -244,11 +244,11 @@ namespace EldaTia.App.Core.ViewModels
                 //Controllo se il Evento non è stato ancora sincronizzato (appena creato) non deve entrare
                 if (this.EventItem.COD_EVENTO != null && this.EventItem.COD_EVENTO != Guid.Empty) // Controllo nullable prima di .Value
                 {
-                    string upload = await this.AttachLoading(async () => await AppManager.Instance.SyncAllData.UplaodEvent(this.EventItem));
+                    string errorMessage = await this.AttachLoading(async () => await AppManager.Instance.SyncAllData.UplaodEvent(this.EventItem));
 
-                    if (!string.IsNullOrEmpty(upload))
+                    if (!string.IsNullOrEmpty(errorMessage))
                     {
-                        OnAlertMessage?.Invoke(TextSource.GetText("Info"), upload, MessageType.Info);
+                        OnAlertMessage?.Invoke(TextSource.GetText("Info"), errorMessage, MessageType.Info);
                     }
                     else
                     {
@@ -268,11 +268,11 @@ namespace EldaTia.App.Core.ViewModels
 
         public async void HandleResponseButtonClicked(int response)
         {
-            (string noConnection, InvitiAdEventoModel.ColorStates color_state) = await this.AttachLoading(async () => await AppManager.Instance.SyncAllData.SendInvitationResponse(this.Parameters.InvitiAdEventoItem.COD_EVENTO, response));
+            (string message, InvitiAdEventoModel.ColorStates color_state) = await this.AttachLoading(async () => await AppManager.Instance.SyncAllData.SendInvitationResponse(this.Parameters.InvitiAdEventoItem.COD_EVENTO, response));
 
-            if (!string.IsNullOrEmpty(noConnection))
+            if (!string.IsNullOrEmpty(message))
             {
-                OnAlertMessage?.Invoke(TextSource.GetText("Info"), noConnection, MessageType.Info);
+                OnAlertMessage?.Invoke(TextSource.GetText("Info"), message, MessageType.Info);
             }
             else
             {

@@ -551,9 +551,9 @@ namespace EldaTia.App.Core.ViewModels
             {
                 var item = IndividuazioniItem;              
 
-                var distances = await DataStoreNotes.GetItemsAsyncFromReferenceID(referenceID, false);
+                var notes = await DataStoreNotes.GetItemsAsyncFromReferenceID(referenceID, false);
                
-                item.Notes = new List<IndividuazioniNotes>(distances);
+                item.Notes = new List<IndividuazioniNotes>(notes);
             }
             catch (Exception ex)
             {

@@ -526,9 +526,9 @@ namespace EldaTia.App.Core.ViewModels
             if (partyRapidoParams.Pdc.Citta == null)
             {
                 Utilities.Geolocate geo = new(partyRapidoParams.Pdc);
-                geo.OnReverseGeocodingClienteFinished += (success, position) =>
+                geo.OnReverseGeocodingClienteFinished += (success, cliente) =>
                 {
-                    party.Parameters.SpeedPartyPosition = position.Citta;
+                    party.Parameters.SpeedPartyPosition = cliente.Citta;
                     party.SaveChanges();
                 };
                 Task.Run(async () => await geo.startReverseGeocoding(partyRapidoParams.Location));

@@ -365,8 +365,8 @@ namespace EldaTia.App.Core.ViewModels
                 {
                     // The position indexes the list currently shown, so it must match the flag:
                     // advanced results give IdCliente, the normal list gives Id.
-                    var cliente = AdvancedSearchActive ? _advancedSearchList[positionClicked.Value].IdCliente : ClientiList[positionClicked.Value].Id;
-                    ClienteDetailViewModel.Param param = new ClienteDetailViewModel.Param(cliente);
+                    var clienteId = AdvancedSearchActive ? _advancedSearchList[positionClicked.Value].IdCliente : ClientiList[positionClicked.Value].Id;
+                    ClienteDetailViewModel.Param param = new ClienteDetailViewModel.Param(clienteId);
                     this.ShowViewModel<ClienteDetailViewModel, ClienteDetailViewModel.Param>(param);
                 }
             }

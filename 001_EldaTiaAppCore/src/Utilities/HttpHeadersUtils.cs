@@ -67,8 +67,8 @@ namespace EldaTia.App.Core.Utilities
 
 			// Comparison ignores case, so "it-it" matches an available "it-IT" and the caller's
 			// own spelling is returned.
-			var culture = LocalizationCultureService.LocalizationAvailables.GetAvailableLanguages().Any(x => x.CultureCode.Equals(cultureName, StringComparison.OrdinalIgnoreCase));
-			if (!culture)
+			var isAvailable = LocalizationCultureService.LocalizationAvailables.GetAvailableLanguages().Any(x => x.CultureCode.Equals(cultureName, StringComparison.OrdinalIgnoreCase));
+			if (!isAvailable)
 			{
 				return defaultCulture;
 			}

@@ -143,18 +143,18 @@ namespace EldaTia.App.Core.Models
 
                 // Builds "CAP Country (Province)", dropping CAP when it is empty; for example
                 // "20100 IT (MI)".
-                string space = CAP;
-                if (string.IsNullOrEmpty(space))
-                    space = Country;
+                string secondLine = CAP;
+                if (string.IsNullOrEmpty(secondLine))
+                    secondLine = Country;
                 else
-                    space += " " + Country;
+                    secondLine += " " + Country;
                 if (!string.IsNullOrEmpty(Province))
-                    space += $" ({Province})";
+                    secondLine += $" ({Province})";
                 // An address shorter than 4 characters is treated as missing and only the second
                 // line is returned.
                 if (string.IsNullOrEmpty(Address) || Address.Length < 4)
-                    return space;
-                return Address + Environment.NewLine + space;
+                    return secondLine;
+                return Address + Environment.NewLine + secondLine;
             }
         }
         /// <summary>

@@ -2231,11 +2231,11 @@ namespace EldaTia.App.Core.Sync
             reclutamento.GUID_RECLUTAMENTO = DBRepository.DBReclutamentoRepo.SaveItem(reclutamento);
         }
 
-        void UpdateProgressBar(string text, int total)
+        void UpdateProgressBar(string text, int progress)
         {
             if (_isProgressBarEnabled)
             {
-                OnUploadProgressUpdate?.Invoke(text, total);
+                OnUploadProgressUpdate?.Invoke(text, progress);
             }
         }
 

@@ -937,9 +937,9 @@ namespace EldaTia.App.Core.ViewModels
             OnUploadProgressStart?.Invoke(message, maxValue);
         }
 
-        private void HandleProgressBarUpdate(string message, int? maxValue)
+        private void HandleProgressBarUpdate(string message, int? progress)
         {
-            OnUploadProgressUpdate?.Invoke(message, maxValue);
+            OnUploadProgressUpdate?.Invoke(message, progress);
         }
 
         private void HandleProgressBarEnd()

@@ -23,10 +23,9 @@ namespace EldaTia.App.Core.ViewModels
         public Cliente ClienteItem { get; set; }
 
         /// <summary>
-        /// Despite the name this holds only the tag count taken at load time, so swapping one tag
-        /// for another leaves it unchanged.
+        /// The tag count taken at load time, so swapping one tag for another leaves it unchanged.
         /// </summary>
-        public int tagsHash = 0;
+        public int tagsCount = 0;
         public int clienteHash = 0;
         /// <summary>
         /// Snapshot of the address fields taken in Init for EDIT only; SaveSuccess compares it to
@@ -85,7 +84,7 @@ namespace EldaTia.App.Core.ViewModels
                 // while this one must keep the starting state.
                 StartTagsListEdit = new List<ClienteTag>(TagsList);
 
-                tagsHash = getTagsHash();
+                tagsCount = getTagsCount();
                 clienteHash = getClienteHash();
                 addressHash = getAddressHash();
             }
@@ -171,7 +170,7 @@ namespace EldaTia.App.Core.ViewModels
             return ClienteItem.GetHashCode();
         }
 
-        public int getTagsHash()
+        public int getTagsCount()
         {
             return TagsList.Count();
         }

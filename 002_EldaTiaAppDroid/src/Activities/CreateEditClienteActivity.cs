@@ -350,7 +350,7 @@ namespace EldaTia.App.Droid.Activities
             // Unsaved changes are detected by comparing the hashes taken when the screen opened
             // with hashes of the refreshed item and tags. populateCliente must run first, or edits
             // would go unnoticed.
-            if (ViewModel.clienteHash != ViewModel.getClienteHash() || ViewModel.tagsHash != ViewModel.getTagsHash())
+            if (ViewModel.clienteHash != ViewModel.getClienteHash() || ViewModel.tagsCount != ViewModel.getTagsCount())
             {
                 // Confirming the dialog closes without saving, and cancelling stays on the page.
                 ViewModel.OnDefaultMessage.Invoke(GetString(Resource.String.Settings_Tag_Title), GetString(Resource.String.Settings_ClienteClosingNotSavedChanges), GetString(Resource.String.Settings_CancelChangesQuestion), GetText(Resource.String.close), () =>
@@ -367,7 +367,7 @@ namespace EldaTia.App.Droid.Activities
         {
             populateCliente();
 
-            if (ViewModel.clienteHash != ViewModel.getClienteHash() || ViewModel.tagsHash != ViewModel.getTagsHash())
+            if (ViewModel.clienteHash != ViewModel.getClienteHash() || ViewModel.tagsCount != ViewModel.getTagsCount())
             {
                 ViewModel.OnDefaultMessage.Invoke(GetString(Resource.String.Settings_Tag_Title), GetString(Resource.String.Settings_ClienteClosingNotSavedChanges), GetString(Resource.String.Settings_CancelChangesQuestion), GetText(Resource.String.close), () =>
                 {

@@ -264,11 +264,11 @@ namespace EldaTia.App.Core.ViewModels
             ShowViewModel<PropostaOrdineViewModel, PropostaOrdineViewModel.Param>(myParams);
         }
 
-        public bool EliminaPropostaOrdine(PartyPartecipanteItem cliente)
+        public bool EliminaPropostaOrdine(PartyPartecipanteItem partecipante)
         {
             OnLoadingStart?.Invoke();
             // .Result blocks the calling thread until the web call finishes.
-            var result = AppManager.Instance.WebApiHelper.EliminaPropostaOrdine(cliente.ClienteId, PartyItem.Id).Result;
+            var result = AppManager.Instance.WebApiHelper.EliminaPropostaOrdine(partecipante.ClienteId, PartyItem.Id).Result;
             OnAlertMessage?.Invoke(result ? AppResources.PartyDetailViewModel_Successo : AppResources.GenericMultiFile_Error,
                        result ? AppResources.PartyDetailViewModel_PropostaEliminataSuccess : AppResources.PartyDetailViewModel_PropostaEliminataErrore,
                        result ? LanguageKeys.MessageType.Success : LanguageKeys.MessageType.Error, TimeSpan.FromSeconds(3));
@@ -277,10 +277,10 @@ namespace EldaTia.App.Core.ViewModels
             {
                 // The local item and the stored total are cleared only after the server has
                 // confirmed the deletion.
-                cliente.TotalOrder = 0;
+                partecipante.TotalOrder = 0;
                 calculateTotalOrder();
 
-                db.PartyPartecipanteRepo.DeleteTotalOrder(cliente.Id);
+                db.PartyPartecipanteRepo.DeleteTotalOrder(partecipante.Id);
                 OnUIUpdate?.Invoke();
             }
 

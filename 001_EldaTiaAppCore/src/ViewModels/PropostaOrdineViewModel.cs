@@ -93,10 +93,10 @@ namespace EldaTia.App.Core.ViewModels
         public bool EliminaPropostaOrdine()
         {
             OnLoadingStart?.Invoke();
-            var cliente = Parameters.PartyPartecipanteItem;
+            var partecipante = Parameters.PartyPartecipanteItem;
 
             // .Result blocks until the server answers.
-            var result =  AppManager.Instance.WebApiHelper.EliminaPropostaOrdine(cliente.ClienteId, Parameters.Party.Id).Result;
+            var result =  AppManager.Instance.WebApiHelper.EliminaPropostaOrdine(partecipante.ClienteId, Parameters.Party.Id).Result;
 
             if (result)
             {
@@ -104,7 +104,7 @@ namespace EldaTia.App.Core.ViewModels
 
                 try
                 {
-                    db.PartyPartecipanteRepo.DeleteTotalOrder(cliente.Id);
+                    db.PartyPartecipanteRepo.DeleteTotalOrder(partecipante.Id);
                 }
                 catch (Exception ex)
                 {

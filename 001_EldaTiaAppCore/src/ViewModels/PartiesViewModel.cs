@@ -344,9 +344,9 @@ namespace EldaTia.App.Core.ViewModels
         public void GoToNewPartyPage(Cliente padronaDiCasa)
         {
             // Guid.Empty together with NEW means no existing party is being edited.
-            var api = new CreateEditPartyViewModel.Params(padronaDiCasa, System.Guid.Empty, StaticConf.EntityEditPageMode.NEW);
+            var parameters = new CreateEditPartyViewModel.Params(padronaDiCasa, System.Guid.Empty, StaticConf.EntityEditPageMode.NEW);
 
-            ShowViewModel<CreateEditPartyViewModel, CreateEditPartyViewModel.Params>(api);
+            ShowViewModel<CreateEditPartyViewModel, CreateEditPartyViewModel.Params>(parameters);
         }
 
         public class Param : VQMvxParams

@@ -195,9 +195,9 @@ namespace EldaTia.App.Core.ViewModels
         public void GoToPartyEditPage()
         {
             //go to edit page
-            var api = new CreateEditPartyViewModel.Params(null, PartyItem.Id, StaticConf.EntityEditPageMode.EDIT);
+            var parameters = new CreateEditPartyViewModel.Params(null, PartyItem.Id, StaticConf.EntityEditPageMode.EDIT);
 
-            ShowViewModel<CreateEditPartyViewModel, CreateEditPartyViewModel.Params>(api);
+            ShowViewModel<CreateEditPartyViewModel, CreateEditPartyViewModel.Params>(parameters);
         }
 
         public void GoToChoosePartecipantPage(bool closeOnSelect = false)

@@ -58,29 +58,28 @@ namespace EldaTia.App.Core.ViewModels
         {
             base.Refresh();
 
-            // item1 is the list of agents, item2 the agents already invited, and item3 an extra
-            // notice, which is shown only when it is not empty.
-            var (item1, item2, item3) = await AttachLoading(() => AppManager.Instance.SyncAllData.LoadListAnsweredAgent(Parameters._codEvento));
+            // message is an extra notice, which is shown only when it is not empty.
+            var (agents, invitedAgents, message) = await AttachLoading(() => AppManager.Instance.SyncAllData.LoadListAnsweredAgent(Parameters._codEvento));
 
             // On an empty result the previous lists are kept and only an info alert is shown.
-            if ((item1 == null) || (item1.Count == 0))
+            if ((agents == null) || (agents.Count == 0))
             {
                 OnAlertMessage?.Invoke(TextSource.GetText("Info"), TextSource.GetText("NessunPartecipante"),
                     LanguageKeys.MessageType.Info);
             }
             else
             {
-                AgentsItems       = item1;
-                InvitedAgentsList = item2;
+                AgentsItems       = agents;
+                InvitedAgentsList = invitedAgents;
             }
 
             OnSyncEnd?.Invoke();
 
-            // A null item3 also counts as different from empty, so a null notice would still
+            // A null message also counts as different from empty, so a null notice would still
             // trigger an alert.
-            if (item3 != string.Empty)
+            if (message != string.Empty)
             {
-                OnAlertMessage?.Invoke(TextSource.GetText("Info"), item3, LanguageKeys.MessageType.Info);
+                OnAlertMessage?.Invoke(TextSource.GetText("Info"), message, LanguageKeys.MessageType.Info);
             }
         }
 
@@ -125,21 +124,21 @@ namespace EldaTia.App.Core.ViewModels
             // Nothing is sent when no agent is selected; an info alert is shown instead.
             if (InvitationToSend.Count > 0)
             {
-                var (item1, item2) =
+                var (requestStatus, message) =
                     await AttachLoading(() => AppManager.Instance.SyncAllData.BtnInviaPartecipazioni_Clicked(InvitationToSend,
                         InvitedAgentsList, Parameters._codEvento));
 
                 // A null result means no send was attempted, so the list is not refreshed.
-                if (item1 != null)
+                if (requestStatus != null)
                 {
-                    if ((bool)item1)
+                    if ((bool)requestStatus)
                     {
-                        OnAlertMessage?.Invoke(TextSource.GetText("Info"), item2, LanguageKeys.MessageType.Success,
+                        OnAlertMessage?.Invoke(TextSource.GetText("Info"), message, LanguageKeys.MessageType.Success,
                             TimeSpan.FromSeconds(7));
                     }
                     else
                     {
-                        OnAlertMessage?.Invoke(TextSource.GetText("Info"), item2, LanguageKeys.MessageType.Error,
+                        OnAlertMessage?.Invoke(TextSource.GetText("Info"), message, LanguageKeys.MessageType.Error,
                             TimeSpan.FromSeconds(7));
                     }
 
@@ -150,7 +149,7 @@ namespace EldaTia.App.Core.ViewModels
                 }
                 else
                 {
-                    OnAlertMessage?.Invoke(TextSource.GetText("Info"), item2, LanguageKeys.MessageType.Info);
+                    OnAlertMessage?.Invoke(TextSource.GetText("Info"), message, LanguageKeys.MessageType.Info);
                 }
             }
             else

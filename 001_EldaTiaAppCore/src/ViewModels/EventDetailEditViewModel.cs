@@ -246,12 +246,12 @@ namespace EldaTia.App.Core.ViewModels
 
         private void CheckContextTableSynced()
         {
-            IEnumerable<HotelsAttivazioni> db1 = DBHotelsAttivazioniRepo.GetItems();
-            IEnumerable<object> db2 = DBTipoEventoRepo.GetItems();
+            IEnumerable<HotelsAttivazioni> hotelActivations = DBHotelsAttivazioniRepo.GetItems();
+            IEnumerable<TipoEvento> eventTypes = DBTipoEventoRepo.GetItems();
 
             // Events cannot be edited until hotel activations and event types have been synced at
             // least once.
-            if (db1.Count() == 0 || db2.Count() == 0)
+            if (hotelActivations.Count() == 0 || eventTypes.Count() == 0)
             {
                 _errorTitle = TextSource.GetText("Info");
                 _errorMessage = TextSource.GetText("CannotEditContextTables");

@@ -125,9 +125,9 @@ namespace EldaTia.App.Core.ViewModels
             OnLoadingStart?.Invoke();
             // Blocks on the async call with .Result. FirstOrDefault on an empty result gives a
             // default pair, whose Key is false, so it is treated as a failure.
-            var success = AppManager.Instance.WebApiHelper.EliminaOrdine(this.SyncPropertiesJust.CodAzienda, this.SyncPropertiesJust.CodIncaricata,  Parameters.codWeek, !Parameters.isInProgram).Result.FirstOrDefault();
-            var isOK = success.Key;
-            var message = success.Value ?? "";
+            var result = AppManager.Instance.WebApiHelper.EliminaOrdine(this.SyncPropertiesJust.CodAzienda, this.SyncPropertiesJust.CodIncaricata,  Parameters.codWeek, !Parameters.isInProgram).Result.FirstOrDefault();
+            var isOK = result.Key;
+            var message = result.Value ?? "";
             OnAlertMessage?.Invoke(isOK ? AppResources.ChiusuraSettimanaViewModel_Successo : AppResources.GenericMultiFile_Error,
                 isOK ? AppResources.ChiusuraSettimanaViewModel_OrderDeleteSuccess : AppResources.ChiusuraSettimanaViewModel_OrderDeleteError + " " + message, 
                 (LanguageKeys.MessageType)(isOK? 1 : 0),TimeSpan.FromSeconds( 3));

@@ -1182,8 +1182,8 @@ namespace EldaTia.App.Core.ViewModels
         {
             if (manageBackHome)
                 AttachCloseWeekBackHome();
-            List<Guid> nosort = new List<Guid>();
-            var parameter = new ChiusuraSettimanaViewModel.Param(0, 0, 0, nosort, null, true);
+            List<Guid> partiesToClose = new List<Guid>();
+            var parameter = new ChiusuraSettimanaViewModel.Param(0, 0, 0, partiesToClose, null, true);
             ShowViewModel<ChiusuraSettimanaViewModel, ChiusuraSettimanaViewModel.Param>(parameter);
         }
 

@@ -130,7 +130,7 @@ namespace EldaTia.App.Core.ViewModels
             var message = result.Value ?? "";
             OnAlertMessage?.Invoke(isOK ? AppResources.ChiusuraSettimanaViewModel_Successo : AppResources.GenericMultiFile_Error,
                 isOK ? AppResources.ChiusuraSettimanaViewModel_OrderDeleteSuccess : AppResources.ChiusuraSettimanaViewModel_OrderDeleteError + " " + message, 
-                (LanguageKeys.MessageType)(isOK? 1 : 0),TimeSpan.FromSeconds( 3));
+                isOK ? LanguageKeys.MessageType.Success : LanguageKeys.MessageType.Error,TimeSpan.FromSeconds( 3));
             OnLoadingEnd?.Invoke();
             if (isOK) {
                 // The screen closes only after a successful deletion, so the user can retry after

@@ -209,13 +209,13 @@ namespace EldaTia.App.Core.Repositories
         /// </summary>
         public int SaveItem(EventoPartecipanti item)
         {
-            int strEx = -1;
+            int rows = -1;
 
             lock (locker)
             {
                 try
                 {
-                    strEx = this.database.Insert(item);
+                    rows = this.database.Insert(item);
                 }
 
                 catch (Exception ex)
@@ -225,7 +225,7 @@ namespace EldaTia.App.Core.Repositories
                 }
             }
 
-            return strEx;
+            return rows;
         }
 
         /// <summary>
@@ -233,13 +233,13 @@ namespace EldaTia.App.Core.Repositories
         /// </summary>
         public int UpdateItem(ref EventoPartecipanti item)
         {
-            int strEx = -1;
+            int rows = -1;
 
             lock (locker)
             {
                 try
                 {
-                    strEx = this.database.Update(item);
+                    rows = this.database.Update(item);
                 }
 
                 catch (Exception ex)
@@ -249,7 +249,7 @@ namespace EldaTia.App.Core.Repositories
                 }
             }
 
-            return strEx;
+            return rows;
         }
 
         /// <summary>
@@ -257,13 +257,13 @@ namespace EldaTia.App.Core.Repositories
         /// </summary>
         public int UpdateItems(IEnumerable<EventoPartecipanti> items)
         {
-            int strEx = -1;
+            int rows = -1;
 
             lock (locker)
             {
                 try
                 {
-                    strEx = this.database.UpdateAll(items);
+                    rows = this.database.UpdateAll(items);
                 }
 
                 catch (Exception ex)
@@ -273,12 +273,12 @@ namespace EldaTia.App.Core.Repositories
                 }
             }
 
-            return strEx;
+            return rows;
         }
 
         public int UpdateSyncDateTimeItem(EventoPartecipanti item)
         {
-            int strEx = -1;
+            int rows = -1;
 
             lock (locker)
             {
@@ -293,7 +293,7 @@ namespace EldaTia.App.Core.Repositories
                     {
                         // Uses local device time, not UTC.
                         itemUpd.SINCRONIZZATO_IL = DateTime.Now;
-                        strEx = this.database.Update(itemUpd);
+                        rows = this.database.Update(itemUpd);
                     }
                 }
 
@@ -306,7 +306,7 @@ namespace EldaTia.App.Core.Repositories
 
             // Returns -1 when the row is not found or the update fails. Otherwise it returns the
             // number of rows updated.
-            return strEx;
+            return rows;
         }
 
         /// <summary>

@@ -11,8 +11,7 @@ namespace EldaTia.App.Core.Repositories
 		{
 			// GroupJoin with DefaultIfEmpty acts as a left join, so an appointment whose customer
 			// is missing still appears, with a null customer.
-			var appuntamenti =
-				GetValidItems().GroupJoin(Db.Table<Cliente>(),
+			return GetValidItems().GroupJoin(Db.Table<Cliente>(),
 					appuntamento => appuntamento.ClienteId,
 					cliente => cliente.Id,
 					(appuntamento, JoinedTable) => new { appuntamento, JoinedTable })
@@ -21,7 +20,6 @@ namespace EldaTia.App.Core.Repositories
 					.OrderBy(a => a.a.appuntamento.DataOraInizio)
 					.Select(a => composeAppuntamentoItem(a.a.appuntamento, a.cliente))
 					.FirstOrDefault();
-			return appuntamenti;
 		}
 
 		public List<AppuntamentoItem> GetAppuntamentoItems()
@@ -86,16 +84,14 @@ namespace EldaTia.App.Core.Repositories
 
 		public int GetFutureAppuntamentiCount()
 		{
-			var appuntamenti = GetValidItems().Where(arg => arg.DataOraInizio > DateTime.Now).Count();
-			return appuntamenti;
+			return GetValidItems().Where(arg => arg.DataOraInizio > DateTime.Now).Count();
 		}
 
 		public int GetPartyAppuntamentiCount(Party party)
 		{
 			// A null PartyId never equals a party's Id, so appointments without a party are not
 			// counted.
-			var appuntamenti = GetValidItems().Where(arg => arg.PartyId == party.Id).Count();
-			return appuntamenti;
+			return GetValidItems().Where(arg => arg.PartyId == party.Id).Count();
 		}
 
 		private AppuntamentoItem composeAppuntamentoItem(Appuntamento appuntamento, Cliente cliente)

@@ -195,8 +195,8 @@ namespace EldaTia.App.Core.ViewModels
         {
             // Only start time, place and notes count towards this hash, so changing other fields
             // does not change it.
-            var dataOra = $"{PartyItem.DataOraInizio}{PartyItem.Luogo}{PartyItem.Note}";
-            return dataOra.GetHashCode();
+            var hashSource = $"{PartyItem.DataOraInizio}{PartyItem.Luogo}{PartyItem.Note}";
+            return hashSource.GetHashCode();
         }
 
         #region privatemethods

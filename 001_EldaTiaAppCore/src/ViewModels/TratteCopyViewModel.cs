@@ -198,9 +198,9 @@ namespace EldaTia.App.Core.ViewModels
             public List<string> WeekCopy;
             public List<Tratte> TratteCapogruppo;
             public string CurrentWeek;
-            public Param(List<string> tratteCopy, List<Tratte> tratteCapogruppo, string currentWeek)
+            public Param(List<string> weeksToCopy, List<Tratte> tratteCapogruppo, string currentWeek)
             {
-                WeekCopy = tratteCopy;
+                WeekCopy = weeksToCopy;
                 TratteCapogruppo = tratteCapogruppo;
                 CurrentWeek = currentWeek;
             }

@@ -62,7 +62,7 @@ namespace EldaTia.App.Core.ViewModels
         }
 
         //Subscribe
-        public MvxSubscriptionToken FiltersAppliedMessageToken { get; private set; }
+        public MvxSubscriptionToken CopyTratteMessageToken { get; private set; }
 
         /// <summary>
         /// Throws if called before the data has loaded.
@@ -187,8 +187,8 @@ namespace EldaTia.App.Core.ViewModels
             SubscribeCopyTratteResults();
             // Sorted ascending so the copy screen can default to the last, latest entry; throws if
             // Week_Copy is null.
-            var tratteCopy = ConfermaTratteResponse?.Week_Copy.OrderBy(x => x.ToString()).ToList();
-            var param = new TratteCopyViewModel.Param(tratteCopy, Tratte, CurrentWeek.Current);
+            var weeksToCopy = ConfermaTratteResponse?.Week_Copy.OrderBy(x => x.ToString()).ToList();
+            var param = new TratteCopyViewModel.Param(weeksToCopy, Tratte, CurrentWeek.Current);
             this.ShowViewModel<TratteCopyViewModel, TratteSaveViewModel.ParamSave>(param);
         }
 
@@ -196,7 +196,7 @@ namespace EldaTia.App.Core.ViewModels
         {
             // A new subscription is made on every call and the token is overwritten, so only the
             // most recent one can be unsubscribed.
-            FiltersAppliedMessageToken = MessengerInstance.Subscribe<TratteCopyMessage>((tratteCopied) =>
+            CopyTratteMessageToken = MessengerInstance.Subscribe<TratteCopyMessage>((tratteCopied) =>
             {
                 foreach (var item in tratteCopied.TratteCopy)
                 {
@@ -240,9 +240,9 @@ namespace EldaTia.App.Core.ViewModels
 
         private void UnsubscribeCopyTratte()
         {
-            if (FiltersAppliedMessageToken != null)
+            if (CopyTratteMessageToken != null)
             {
-                MessengerInstance.Unsubscribe<TratteCopyMessage>(FiltersAppliedMessageToken);
+                MessengerInstance.Unsubscribe<TratteCopyMessage>(CopyTratteMessageToken);
             }
         }
 

@@ -1537,9 +1537,9 @@ namespace EldaTia.App.Core.Sync
                     message = await UpdateHotels();
                 }
 
-                message = await UploadTipoEventi();
+                message = await UpdateTipoEventi();
 
-                message = await UploadTipoDocumentoReclutamenti();
+                message = await UpdateTipoDocumentoReclutamenti();
             }
             else
             {
@@ -1552,7 +1552,7 @@ namespace EldaTia.App.Core.Sync
             return message;
         }
 
-        async Task<string> UploadTipoDocumentoReclutamenti()
+        async Task<string> UpdateTipoDocumentoReclutamenti()
         {
             string message = string.Empty;
             if (SyncPorpertiesJust.IsRecruitmentsAviable())
@@ -1611,7 +1611,7 @@ namespace EldaTia.App.Core.Sync
             return message;
         }
 
-        async Task<string> UploadTipoEventi()
+        async Task<string> UpdateTipoEventi()
         {
             string message = string.Empty;
             List<TipoEvento> listTypeEvent = await WebApiHelper.GetTipologie();

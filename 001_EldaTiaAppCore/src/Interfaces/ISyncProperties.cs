@@ -14,8 +14,8 @@ namespace EldaTia.App.Core.Interfaces
         string UserCredential { get; set; }
         string CreatedBy { get; set; }
         /// <summary>
-        /// Session length in seconds after login.
+        /// Session length in milliseconds after login (the server's expires_in seconds times 1000).
         /// </summary>
-        int LoginTimeExpiredInSecond { get; set; }
+        int LoginTimeExpiredInMilliseconds { get; set; }
     }
 }

@@ -53,7 +53,7 @@ namespace EldaTia.App.Core.Sync
         public string HTTPPassword { get => _httpPassword; set => _httpPassword = value; }
         public string HTTPPath { get => _httpPath; set => _httpPath = value; }
         public string HTTPUser { get => _httpUser; set => _httpUser = value; }
-        public int LoginTimeExpiredInSecond { get => _loginExpired; set => _loginExpired = value; }
+        public int LoginTimeExpiredInMilliseconds { get => _loginExpired; set => _loginExpired = value; }
         public string UserCredential { get => _userCredential; set => _userCredential = value; }
 
         public string UserPhotoImage
@@ -310,7 +310,7 @@ namespace EldaTia.App.Core.Sync
             this.HTTPUser = userPrefsJust.Username;
             this.HTTPPassword = userPrefsJust.Password;
             // The cast keeps only the integer part of ExpiresIn.
-            this.LoginTimeExpiredInSecond = (int)userPrefsJust.ExpiresIn;
+            this.LoginTimeExpiredInMilliseconds = (int)userPrefsJust.ExpiresIn;
             this.AsClientId = userPrefsJust.AsClientId;
             this.CodIncaricata = userPrefsJust.CodIncaricata;
             this.CodAzienda = userPrefsJust.CodAzienda;

@@ -47,7 +47,7 @@ namespace EldaTia.App.Core.Utilities
                 // salvo i dati di sincronizzazione
                 SyncPropertiesJust.AccessToken = jsonResponse.GetValue("access_token").ToString();
                 SyncPropertiesJust.TokenType = jsonResponse.GetValue("token_type").ToString();
-                SyncPropertiesJust.LoginTimeExpiredInSecond = (int)jsonResponse.GetValue("expires_in") * 1000;
+                SyncPropertiesJust.LoginTimeExpiredInMilliseconds = (int)jsonResponse.GetValue("expires_in") * 1000;
                 SyncPropertiesJust.AsClientId = jsonResponse.GetValue("as:client_id").ToString();
                 SyncPropertiesJust.Issued = jsonResponse.GetValue(".issued").ToString();
                 SyncPropertiesJust.Expires = jsonResponse.GetValue(".expires").ToString();
@@ -111,7 +111,7 @@ namespace EldaTia.App.Core.Utilities
         {
             SyncPropertiesJust.AccessToken = null;
             SyncPropertiesJust.TokenType = null;
-            SyncPropertiesJust.LoginTimeExpiredInSecond = -1;
+            SyncPropertiesJust.LoginTimeExpiredInMilliseconds = -1;
             SyncPropertiesJust.AsClientId = null;
             SyncPropertiesJust.Issued = null;
             SyncPropertiesJust.Expires = null;
@@ -166,7 +166,7 @@ namespace EldaTia.App.Core.Utilities
             UserPrefsJust.AccessToken = SyncPropertiesJust.AccessToken;
             UserPrefsJust.Username = SyncPropertiesJust.HTTPUser;
             UserPrefsJust.Password = SyncPropertiesJust.HTTPPassword;
-            UserPrefsJust.ExpiresIn = SyncPropertiesJust.LoginTimeExpiredInSecond;
+            UserPrefsJust.ExpiresIn = SyncPropertiesJust.LoginTimeExpiredInMilliseconds;
             UserPrefsJust.LastLoginTime = (DateTime.Now - DateTime.MinValue).TotalMilliseconds - 300000;  
             UserPrefsJust.AsClientId = SyncPropertiesJust.AsClientId;
             UserPrefsJust.CodAzienda = SyncPropertiesJust.CodAzienda;

@@ -684,8 +684,8 @@ namespace EldaTia.App.Core.ViewModels
         {
             if (StaticConf.isLogged)
             {
-                double minutsfromlastexpiredMessage = (DateTime.Now - DateTime.MinValue).TotalMilliseconds - AppManager.Instance.JustUserPreferences.PasswordExpiredMessageTimer;
-                if (minutsfromlastexpiredMessage > AppManager.Instance.JustUserPreferences.ExpiresIn)
+                double millisFromLastExpiredMessage = (DateTime.Now - DateTime.MinValue).TotalMilliseconds - AppManager.Instance.JustUserPreferences.PasswordExpiredMessageTimer;
+                if (millisFromLastExpiredMessage > AppManager.Instance.JustUserPreferences.ExpiresIn)
                 {
                     StaticConf.isPasswordExpiredMessageShowed = false;
                 }
@@ -798,14 +798,14 @@ namespace EldaTia.App.Core.ViewModels
         {
             if (GetType() != typeof(LoginViewModel) && GetType() != typeof(MenuViewModel) && StaticConf.isLogged)
             {
-                double minutsfromtlastsyncMessage = (DateTime.Now - DateTime.MinValue).TotalMilliseconds - AppManager.Instance.JustUserPreferences.DateLastSyncTimer;
-                double minutsfromtlastsyncV2Message = (DateTime.Now - DateTime.MinValue).TotalMilliseconds - AppManager.Instance.JustUserPreferences.DateLastV2SyncTimer;
-                double minutsfromtlastsyncPortServer = (DateTime.Now - DateTime.MinValue).TotalMilliseconds - AppManager.Instance.JustUserPreferences.DateLastSyncShowWarning;
-                if (minutsfromtlastsyncMessage > (1000 * 60 * 60 * 24)) // 24 ore
+                double millisFromLastSyncMessage = (DateTime.Now - DateTime.MinValue).TotalMilliseconds - AppManager.Instance.JustUserPreferences.DateLastSyncTimer;
+                double millisFromLastSyncV2Message = (DateTime.Now - DateTime.MinValue).TotalMilliseconds - AppManager.Instance.JustUserPreferences.DateLastV2SyncTimer;
+                double millisFromLastSyncPortServer = (DateTime.Now - DateTime.MinValue).TotalMilliseconds - AppManager.Instance.JustUserPreferences.DateLastSyncShowWarning;
+                if (millisFromLastSyncMessage > (1000 * 60 * 60 * 24)) // 24 ore
                 {
-                    if (minutsfromtlastsyncV2Message > (1000 * 60 * 60 * 24)) // 24 ore
+                    if (millisFromLastSyncV2Message > (1000 * 60 * 60 * 24)) // 24 ore
                     {
-                        if (minutsfromtlastsyncPortServer > (1000 * 60 * 60 * 24)) // 24 ore
+                        if (millisFromLastSyncPortServer > (1000 * 60 * 60 * 24)) // 24 ore
                         {
                             StaticConf.isDateLastSyncMessageShowed = false;
                         }

@@ -233,13 +233,13 @@ namespace EldaTia.App.Core.ViewModels
 
         private async Task GetStatoReclutamento(Reclutamento item)
         {
-            var resultList = await AppManager.Instance.WebApiHelper.GetStatoReclutamento(item.GUID_RECLUTAMENTO);
+            var stato = await AppManager.Instance.WebApiHelper.GetStatoReclutamento(item.GUID_RECLUTAMENTO);
             // The stored record is only changed when the returned status passes
             // IsValid_RECLUTAMENTO_STATO; otherwise the documents page opens with the old state.
-            if(resultList != null && Reclutamento.IsValid_RECLUTAMENTO_STATO(resultList.Item1))
+            if(stato != null && Reclutamento.IsValid_RECLUTAMENTO_STATO(stato.Item1))
             {
-                item.RECLUTAMENTO_STATO = resultList.Item1;
-                item.RECLUTAMENTO_DESCRIZIONE = resultList.Item2;
+                item.RECLUTAMENTO_STATO = stato.Item1;
+                item.RECLUTAMENTO_DESCRIZIONE = stato.Item2;
                 DBReclutamentoRepo.SaveItem(item);
             }
         }

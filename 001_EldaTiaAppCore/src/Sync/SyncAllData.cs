@@ -1964,8 +1964,8 @@ namespace EldaTia.App.Core.Sync
                                 // Agents already invited and empty codes are skipped. One failed
                                 // invitation makes the overall result false, but the loop carries
                                 // on.
-                                bool temp = await WebApiHelper.PostConvocaPartecipanti(codEvento, ag);
-                                resp = resp && temp;
+                                bool invitationSent = await WebApiHelper.PostConvocaPartecipanti(codEvento, ag);
+                                resp = resp && invitationSent;
                             }
                         }
                     }
@@ -2032,8 +2032,8 @@ namespace EldaTia.App.Core.Sync
                     {
                         foreach (var ag in listAgent)
                         {
-                            var temp = listInvitedAgent.Exists(p => p.COD_AG == ag.COD_AG);
-                            if (temp)
+                            var isInvited = listInvitedAgent.Exists(p => p.COD_AG == ag.COD_AG);
+                            if (isInvited)
                             {
                                 ag.yesResponse = Localization.AppResources.SyncAllData_Yes + ":" + listInvitedAgent.Count(p => p.STATO == 1 && p.COD_AG == ag.COD_AG).ToString();
                                 ag.noResponse = Localization.AppResources.SyncAllData_No + ":" + listInvitedAgent.Count(p => p.STATO == 0 && p.COD_AG == ag.COD_AG).ToString();
@@ -2042,7 +2042,7 @@ namespace EldaTia.App.Core.Sync
                                 ag.pendingResponse = Localization.AppResources.SyncAllData_WaitingForAnswer + ":" + listInvitedAgent.Count(p => !p.STATO.HasValue && p.COD_AG == ag.COD_AG).ToString();
                             }
 
-                            ag.INVITATA = temp;
+                            ag.INVITATA = isInvited;
                             ag.NOT_INVITATA = !ag.INVITATA;
                             ag.isChecked = ag.INVITATA;
                         }

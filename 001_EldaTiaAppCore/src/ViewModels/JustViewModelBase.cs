@@ -467,7 +467,7 @@ namespace EldaTia.App.Core.ViewModels
             }
             else if (requestResponse.Item1 == HttpStatusCode.BadRequest)
             {
-                if (ChangePasswordIfExpired(requestResponse.Item3))
+                if (IsPasswordExpired(requestResponse.Item3))
                 {
                     OnDefaultMessage?.Invoke(
                         AppResources.JustViewModelBase_Attenzione,
@@ -588,7 +588,7 @@ namespace EldaTia.App.Core.ViewModels
             return isValidIncaricata;
         }
 
-        private bool ChangePasswordIfExpired(JObject jsonResponse)
+        private bool IsPasswordExpired(JObject jsonResponse)
         {
             try
             {
@@ -608,7 +608,7 @@ namespace EldaTia.App.Core.ViewModels
             }
             catch (Exception exp)
             {
-                Analytics.Track(exp.Message, GetType().Name + " Funzione ChangePasswordIfExpired", exp.StackTrace, AnalyticsLevels.Errore);
+                Analytics.Track(exp.Message, GetType().Name + " Funzione IsPasswordExpired", exp.StackTrace, AnalyticsLevels.Errore);
             }
             return false;
         }

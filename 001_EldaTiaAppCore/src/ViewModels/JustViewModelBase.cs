@@ -316,7 +316,7 @@ namespace EldaTia.App.Core.ViewModels
             if (StaticConf.isLogged && !StaticConf.hasCheckCloudApiURL)
             {
                 StaticConf.isCheckCloudApiLoading = true;
-                var url = OpenUrlFromApiAsync();
+                var url = GetCloudApiUrl();
                 if (!string.IsNullOrEmpty(url))
                 {
                     OnCloudApiChecked?.Invoke(url);
@@ -1214,7 +1214,7 @@ namespace EldaTia.App.Core.ViewModels
             });
         }
 
-        private string OpenUrlFromApiAsync()
+        private string GetCloudApiUrl()
         {
             var url = AppManager.Instance.WebApiHelper.CloudApiUrl(AppManager.Instance?.JustUserPreferences?.CodAzienda, AppManager.Instance?.JustUserPreferences?.CodIncaricata, AppManager.Instance?.JustUserPreferences?.Livello);
             return url;

@@ -220,7 +220,7 @@ namespace EldaTia.App.Core.ViewModels
 
         void SavePartecipant(string codAzi, Guid guidEvento, string qrCodeScanned, string codInc)
         {
-            var Partecipant = SetPartecipant(codAzi, guidEvento, qrCodeScanned, codInc);
+            var Partecipant = CreatePartecipant(codAzi, guidEvento, qrCodeScanned, codInc);
             var res = 0;
             try
             {
@@ -256,7 +256,7 @@ namespace EldaTia.App.Core.ViewModels
             }
         }
 
-        EventoPartecipanti SetPartecipant(string codAzi, Guid guidEvento, string qrCodeScanned, string codInc)
+        EventoPartecipanti CreatePartecipant(string codAzi, Guid guidEvento, string qrCodeScanned, string codInc)
         {
             var Partecipant = new EventoPartecipanti();
             Partecipant.COD_AZI = codAzi;

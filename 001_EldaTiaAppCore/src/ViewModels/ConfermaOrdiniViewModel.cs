@@ -17,7 +17,7 @@ namespace EldaTia.App.Core.ViewModels
         /// <summary>
         /// Fixed at construction from the configured web view server plus the confirm-orders route.
         /// </summary>
-        public readonly string CONFIRM_TRATTE_URL = StaticConf.SyncServiceNames.ServerWebView + "/#/confirm-orders";
+        public readonly string CONFIRM_ORDERS_URL = StaticConf.SyncServiceNames.ServerWebView + "/#/confirm-orders";
         
         /// <summary>
         /// {0} is filled by CallAppFilterString with the enum name, e.g. NO_CONF gives
@@ -43,7 +43,7 @@ namespace EldaTia.App.Core.ViewModels
 
         public override string GetWebViewUrl()
         {
-            return CONFIRM_TRATTE_URL;
+            return CONFIRM_ORDERS_URL;
         }
 
         public string CallAppFilterString(ConfermaOrdiniFilterState stateFilter)

@@ -127,7 +127,7 @@ namespace EldaTia.App.Core.ViewModels
         {
             base.Activate();
 
-            // Null when no customer id is passed, so GetPadronaInitials must not be called in that
+            // Null when no customer id is passed, so GetClienteInitials must not be called in that
             // case.
             AppuntamentoCliente = Parameters.AppuntamentoClienteId != null ? db.ClienteRepo.Get(Parameters.AppuntamentoClienteId.Value) : null;
 
@@ -164,7 +164,7 @@ namespace EldaTia.App.Core.ViewModels
             }
         }
 
-        public string GetPadronaInitials()
+        public string GetClienteInitials()
         {
             return StringHelper.GetClienteInitials(AppuntamentoCliente.Nome, AppuntamentoCliente.Cognome);
         }

@@ -170,7 +170,7 @@ namespace EldaTia.App.Droid.Activities
             {
                 this.showView(clienteView);
                 this.clienteNameTextView.Text = this.ViewModel.AppuntamentoCliente.Nome + " " + this.ViewModel.AppuntamentoCliente.Cognome;
-                this.clienteInitialsTextView.Text = this.ViewModel.GetPadronaInitials();
+                this.clienteInitialsTextView.Text = this.ViewModel.GetClienteInitials();
             }
             else
             {

@@ -308,7 +308,7 @@ namespace EldaTia.App.Core.Utilities
         /// <param name="objectParameter"></param>
         /// <returns></returns>
 
-        private RestResponse<T> DoRequestTT<T>(string request, object objectParameter,
+        private RestResponse<T> DoRequestJsonBody<T>(string request, object objectParameter,
                     string accessToken, RestSharp.Method modalita = RestSharp.Method.Post) where T : new()
         {
             var client = GetRestClient(_webApiUrl, accessToken);
@@ -589,8 +589,8 @@ namespace EldaTia.App.Core.Utilities
             object objectParameter,
             RestSharp.Method modalita) where T : new()
         {
-            // The response can be null when the call threw inside DoRequestTT.
-            var risposta = DoRequestTT<T>(request, objectParameter, token, modalita);
+            // The response can be null when the call threw inside DoRequestJsonBody.
+            var risposta = DoRequestJsonBody<T>(request, objectParameter, token, modalita);
             if (risposta.StatusCode != System.Net.HttpStatusCode.OK)
             {
                 throw new Exception(risposta.StatusCode.ToString());

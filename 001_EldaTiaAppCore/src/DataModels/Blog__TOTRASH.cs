@@ -36,7 +36,8 @@ namespace EldaTia.App.Core.DataModels
 
 	/// <summary>
 	/// sqlite-net sample DDO entity class.
-    /// Rinominato come [[Blog2]] per ContinuoUpload su DB sqlite creato in precedenza [[Blog]] se PresidioOptional 
+	/// Maps the old "Blog" table of databases created earlier; Blog itself is stored in "Blog2"
+	/// because that table has a different shape.
 	/// </summary>
 	[Table("Blog")]
     public class Blog__TOTRASH

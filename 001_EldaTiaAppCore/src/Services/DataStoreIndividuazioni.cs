@@ -69,7 +69,7 @@ namespace EldaTia.App.Core.Services
 
         public async Task<bool> UpdateItemAsync(Individuazioni item)
         {
-            ((IWebApiRequest)WebApiHelper).Init(StaticConf.SyncServiceNames.ServerAppAPI, null);
+            WebApiHelper.Init(StaticConf.SyncServiceNames.ServerAppAPI, null);
             // The helper is set to the app API service before the write.
             return await WebApiHelper.PutIndividuazioni(item.ID, item);
         }

@@ -23,7 +23,7 @@ namespace EldaTia.App.Core.Services
 
         public async Task<bool> AddItemAsync(IndividuazioniNotes item)
         {
-            ((IWebApiRequest)WebApiHelper).Init(StaticConf.SyncServiceNames.ServerAppAPI, null);
+            WebApiHelper.Init(StaticConf.SyncServiceNames.ServerAppAPI, null);
             // Every write reconfigures the shared helper for the app API first, so these calls do
             // not depend on what another store set up before.
             return await WebApiHelper.PostIndividuazioniNota(item);
@@ -41,7 +41,7 @@ namespace EldaTia.App.Core.Services
 
         public async Task<bool> DeleteItemAsync(string id)
         {
-            ((IWebApiRequest)WebApiHelper).Init(StaticConf.SyncServiceNames.ServerAppAPI, null);
+            WebApiHelper.Init(StaticConf.SyncServiceNames.ServerAppAPI, null);
             return await WebApiHelper.DeleteIndividuazioniNota(id);
         }
 
@@ -68,7 +68,7 @@ namespace EldaTia.App.Core.Services
 
         public async Task<bool> UpdateItemAsync(IndividuazioniNotes item)
         {
-            ((IWebApiRequest)WebApiHelper).Init(StaticConf.SyncServiceNames.ServerAppAPI, null);
+            WebApiHelper.Init(StaticConf.SyncServiceNames.ServerAppAPI, null);
             // The note's own ID selects the record on the server.
             return await WebApiHelper.PutIndividuazioniNota(item.ID, item);
         }

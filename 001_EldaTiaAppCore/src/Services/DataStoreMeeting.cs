@@ -42,7 +42,7 @@ namespace EldaTia.App.Core.Services
         /// </summary>
         public void InitWebApiHelper()
         {
-            ((IWebApiRequest)WebApiHelper).Init(StaticConf.SyncServiceNames.ServerAppAPI);
+            WebApiHelper.Init(StaticConf.SyncServiceNames.ServerAppAPI);
         }
 
         public async Task<bool> AddItemAsync(Meeting item)

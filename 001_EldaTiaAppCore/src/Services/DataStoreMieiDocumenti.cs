@@ -62,7 +62,7 @@ namespace EldaTia.App.Core.Services
 
         public async Task<IEnumerable<MieiDocumenti>> GetItemsAsync(int? take = null, int? skip = null, bool forceRefresh = false)
         {
-            ((IWebApiRequest)WebApiHelper).Init(StaticConf.SyncServiceNames.ServerAppAPI);
+            WebApiHelper.Init(StaticConf.SyncServiceNames.ServerAppAPI);
             // A null parent lists the root level of files and directories.
             return await WebApiHelper.GetFilesDirectoriesMieiDocumenti(null);
         }
@@ -71,7 +71,7 @@ namespace EldaTia.App.Core.Services
         public async Task<IEnumerable<MieiDocumenti>> GetItemsAsyncFromReferenceID(string parentID, bool forceRefresh = false)
         {
 
-            ((IWebApiRequest)WebApiHelper).Init(StaticConf.SyncServiceNames.ServerAppAPI);
+            WebApiHelper.Init(StaticConf.SyncServiceNames.ServerAppAPI);
             // parentID selects the directory whose contents are listed.
             return await WebApiHelper.GetFilesDirectoriesMieiDocumenti(parentID);
 
@@ -95,7 +95,7 @@ namespace EldaTia.App.Core.Services
         /// </summary>
         public async Task<bool> Log(Guid? idFile,string pathFile, string tipoOperazione, string testoRicerca)
         {
-            ((IWebApiRequest)WebApiHelper).Init(StaticConf.SyncServiceNames.ServerAppAPI);
+            WebApiHelper.Init(StaticConf.SyncServiceNames.ServerAppAPI);
             return await WebApiHelper.PostDocumentiLog(idFile, pathFile, tipoOperazione, testoRicerca);
         }
 

@@ -56,14 +56,14 @@ namespace EldaTia.App.Core.Services
 
         public async Task<IEnumerable<Survey>> GetAdminItemsAsync()
         {
-            ((IWebApiRequest)WebApiHelper).Init(StaticConf.SyncServiceNames.ServerAppAPI);
+            WebApiHelper.Init(StaticConf.SyncServiceNames.ServerAppAPI);
             // true requests the administrative survey set; GetItemsAsync passes false.
             return await WebApiHelper.GetSurveys(true);
         }
 
         public async Task<IEnumerable<Survey>> GetItemsAsync(int? take = null, int? skip = null, bool forceRefresh = false)
         {
-            ((IWebApiRequest)WebApiHelper).Init(StaticConf.SyncServiceNames.ServerAppAPI);
+            WebApiHelper.Init(StaticConf.SyncServiceNames.ServerAppAPI);
             // take, skip and forceRefresh are ignored.
             return await WebApiHelper.GetSurveys(false);
         }
@@ -74,7 +74,7 @@ namespace EldaTia.App.Core.Services
         /// </summary>
         public async Task<IEnumerable<Survey>> GetItemsAsyncFromReferenceID(string parentID, bool forceRefresh = false)
         {
-            ((IWebApiRequest)WebApiHelper).Init(StaticConf.SyncServiceNames.ServerAppAPI);
+            WebApiHelper.Init(StaticConf.SyncServiceNames.ServerAppAPI);
 
             return await Task.FromResult<IEnumerable<Survey>>(null);
         }
@@ -83,7 +83,7 @@ namespace EldaTia.App.Core.Services
 
         public async Task<bool> UpdateItemAsync(Survey item)
         {
-            ((IWebApiRequest)WebApiHelper).Init(StaticConf.SyncServiceNames.ServerAppAPI);
+            WebApiHelper.Init(StaticConf.SyncServiceNames.ServerAppAPI);
 
             // The survey is addressed by its ID, and the whole item is sent as the body.
             var result = await WebApiHelper.PutSurvey(item.ID, item);
@@ -103,7 +103,7 @@ namespace EldaTia.App.Core.Services
         /// </summary>
         public async Task<SurveyQuestionStateResponseModel> StartStopSurveyAsync(SurveyStartRequestModel start_request, bool is_start)
         {
-            ((IWebApiRequest)WebApiHelper).Init(StaticConf.SyncServiceNames.ServerAppAPI);
+            WebApiHelper.Init(StaticConf.SyncServiceNames.ServerAppAPI);
             return await WebApiHelper.StartStopSurvey(start_request, is_start);
         }
 

@@ -36,7 +36,7 @@ namespace EldaTia.App.Core.Services
             if (files.ContainsKey(id))
                 return files[id];
 
-            ((IWebApiRequest)WebApiHelper).Init(StaticConf.SyncServiceNames.ServerAppAPI);
+            WebApiHelper.Init(StaticConf.SyncServiceNames.ServerAppAPI);
 
             var remotePicture = await WebApiHelper.DownloadFile(id);
 
@@ -48,7 +48,7 @@ namespace EldaTia.App.Core.Services
 
         public async Task<byte[]> GetImageProfile(string codAzi = null, string codInc = null)
         {
-            ((IWebApiRequest)WebApiHelper).Init(StaticConf.SyncServiceNames.ServerAppAPI);
+            WebApiHelper.Init(StaticConf.SyncServiceNames.ServerAppAPI);
 
             // Falls back to the current sync properties when codes are not given. Both may end up
             // null.

@@ -187,7 +187,7 @@ namespace EldaTia.App.Core.ViewModels
             // caller. The UI callback runs only when at least one event is near.
             new Task(async () =>
             {
-                ((IWebApiRequest)AppManager.Instance.WebApiHelper).Init(StaticConf.SyncServiceNames.ServerAPI);
+                AppManager.Instance.WebApiHelper.Init(StaticConf.SyncServiceNames.ServerAPI);
                 var eventiVicinanze = await AppManager.Instance.WebApiHelper.GetEventiVicinanze(Convert.ToDecimal(position.Latitude), Convert.ToDecimal(position.Longitude));
                 if (eventiVicinanze.Count > 0)
                 {

@@ -171,7 +171,7 @@ namespace EldaTia.App.Core.ViewModels
         {
             // Assumes the registered IDataStore<Survey> is a DataStoreSurvey; any other
             // implementation throws InvalidCastException.
-            var ds = (DataStoreSurvey)(object)DataStore;
+            var ds = (DataStoreSurvey)DataStore;
             Guid surveyId = Guid.Empty;
             Guid.TryParse(Parameters.SurveyItem.ID, out surveyId);
             var model = new SurveyStartRequestModel()

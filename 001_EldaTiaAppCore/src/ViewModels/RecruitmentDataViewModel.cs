@@ -50,7 +50,7 @@ public class RecruitmentDataViewModel : JustViewModelBase
       {
         // The duplicate check compares the untrimmed input without case, but names are stored
         // trimmed and upper-cased, so an input with extra spaces does not match the stored record.
-        if (DBRepository.DBReclutamentoRepo.GetItems().Where<Reclutamento>(rec => rec.COGNOME.ToLower() == surname.ToLower() && rec.NOME.ToLower() == name.ToLower() && rec.CELLULARE.ToLower() == telephone.ToLower()).Count<Reclutamento>() == 0)
+        if (DBRepository.DBReclutamentoRepo.GetItems().Where(rec => rec.COGNOME.ToLower() == surname.ToLower() && rec.NOME.ToLower() == name.ToLower() && rec.CELLULARE.ToLower() == telephone.ToLower()).Count() == 0)
         {
           name = name.Trim();
           surname = surname.Trim();
@@ -138,9 +138,6 @@ public class RecruitmentDataViewModel : JustViewModelBase
   private void GoBack()
   {
     this.Close(this);
-    Action onCloseActivityInvoke = this.OnCloseActivityInvoke;
-    if (onCloseActivityInvoke == null)
-      return;
-    onCloseActivityInvoke();
+    this.OnCloseActivityInvoke?.Invoke();
   }
 }

@@ -44,8 +44,8 @@ public class RecruitmentDocumentsViewModel : JustViewModelBase<RecruitmentDocume
     this.AvoidRefresh = false;
     // Unsubscribed in Dispose; without that pairing the helper keeps this view model alive and
     // calls it after close.
-    AppManager.Instance.WebApiHelper.OnTokenValidityMessage += new Action<bool, string>(this.HandleTokenValidityMessage);
-    this._listaTipiDocumenti = DBRepository.DBReclutamentiTipoDocumentoRepo.GetItems().OrderBy<ReclutamentiTipoDocumento, int>(p => p.ORDINAMENTO).ToList<ReclutamentiTipoDocumento>();
+    AppManager.Instance.WebApiHelper.OnTokenValidityMessage += HandleTokenValidityMessage;
+    this._listaTipiDocumenti = DBRepository.DBReclutamentiTipoDocumentoRepo.GetItems().OrderBy(p => p.ORDINAMENTO).ToList();
     this.DocumentsItems = new List<ReclutamentiDocumento>();
     AppManager.Instance.FileHelper.CreateIfNotExistDirectory("recruitments");
   }
@@ -53,7 +53,7 @@ public class RecruitmentDocumentsViewModel : JustViewModelBase<RecruitmentDocume
   public override void Dispose()
   {
     base.Dispose();
-    AppManager.Instance.WebApiHelper.OnTokenValidityMessage -= new Action<bool, string>(this.HandleTokenValidityMessage);
+    AppManager.Instance.WebApiHelper.OnTokenValidityMessage -= HandleTokenValidityMessage;
   }
 
   public override void Refresh()
@@ -90,7 +90,7 @@ public class RecruitmentDocumentsViewModel : JustViewModelBase<RecruitmentDocume
   {
     // Expects the item's type to be in the cached list; if it is missing, the lookup returns null
     // and reading its sizes throws.
-    ReclutamentiTipoDocumento reclutamentiTipoDocumento = this._listaTipiDocumenti.Where<ReclutamentiTipoDocumento>(p => p.COD_DOCUMENTO == item.COD_TIPO_DOCUMENTO).FirstOrDefault<ReclutamentiTipoDocumento>();
+    ReclutamentiTipoDocumento reclutamentiTipoDocumento = this._listaTipiDocumenti.Where(p => p.COD_DOCUMENTO == item.COD_TIPO_DOCUMENTO).FirstOrDefault();
     int width;
     int height;
     if (!reclutamentiTipoDocumento.WIDTH_DOC.HasValue || !reclutamentiTipoDocumento.HEIGHT_DOC.HasValue)
@@ -112,11 +112,11 @@ public class RecruitmentDocumentsViewModel : JustViewModelBase<RecruitmentDocume
   /// </summary>
   public void SaveRecruitmentDocumentsSingle(ReclutamentiDocumento item)
   {
-    ReclutamentiDocumento reclutamentiDocumento = DBRepository.DBReclutamentiDocumentoRepo.GetItem(item.COD_AZI, new Guid?(item.GUID_RECLUTAMENTO), item.COD_TIPO_DOCUMENTO);
+    ReclutamentiDocumento reclutamentiDocumento = DBRepository.DBReclutamentiDocumentoRepo.GetItem(item.COD_AZI, item.GUID_RECLUTAMENTO, item.COD_TIPO_DOCUMENTO);
     if (reclutamentiDocumento != null)
     {
       reclutamentiDocumento.PATH_IMAGE = item.PATH_IMAGE;
-      reclutamentiDocumento.IsScartato = new bool?();
+      reclutamentiDocumento.IsScartato = null;
       reclutamentiDocumento.IsSync = false;
       DBRepository.DBReclutamentiDocumentoRepo.SaveItem(reclutamentiDocumento);
     }
@@ -134,7 +134,7 @@ public class RecruitmentDocumentsViewModel : JustViewModelBase<RecruitmentDocume
         OPZIONALE = item.OPZIONALE,
         PATH_IMAGE = item.PATH_IMAGE,
         TIPO_USO = item.TIPO_USO,
-        IsScartato = new bool?(),
+        IsScartato = null,
         IsSync = false
       };
       DBRepository.DBReclutamentiDocumentoRepo.SaveItem(entity);
@@ -178,15 +178,11 @@ public class RecruitmentDocumentsViewModel : JustViewModelBase<RecruitmentDocume
         AppManager.Instance.FileHelper.Delete(this.GetSavedImagePath(reclutamentiDocumento.PATH_IMAGE));
       if (DBRepository.DBReclutamentoRepo.DeleteItem(this.Parameters._reclutamento) > 0)
       {
-        DefaultMessageHandler onDefaultMessage = OnDefaultMessage;
-        if (onDefaultMessage != null)
-          onDefaultMessage(AppResources.RecruitmentDocumentsViewModel_Successo, AppResources.RecruitmentDocumentsViewModel_DeleteRecruitmentPhotoSuccess, AppResources.GenericMultiFile_Ok, null, new Action(this.GoBack), null);
+        OnDefaultMessage?.Invoke(AppResources.RecruitmentDocumentsViewModel_Successo, AppResources.RecruitmentDocumentsViewModel_DeleteRecruitmentPhotoSuccess, AppResources.GenericMultiFile_Ok, null, new Action(this.GoBack), null);
       }
       else
       {
-        AlertMessageHandler onAlertMessage = OnAlertMessage;
-        if (onAlertMessage != null)
-          onAlertMessage(AppResources.GenericMultiFile_Error, AppResources.RecruitmentDocumentsViewModel_DeleteRecruitmentPhotoError, LanguageKeys.MessageType.Error, null, null, null);
+        OnAlertMessage?.Invoke(AppResources.GenericMultiFile_Error, AppResources.RecruitmentDocumentsViewModel_DeleteRecruitmentPhotoError, LanguageKeys.MessageType.Error, null, null, null);
       }
     }
     catch (Exception ex)
@@ -249,7 +245,7 @@ public class RecruitmentDocumentsViewModel : JustViewModelBase<RecruitmentDocume
           ReclutamentoDocumentoConStatoReclutamentoModel i = enumerator.Current;
           // Server rows are matched by recruitment and document type; rows with no visible
           // document are skipped.
-          ReclutamentiDocumento DocumentsItem = this.DocumentsItems.Where<ReclutamentiDocumento>(p => p.GUID_RECLUTAMENTO == i.GUID_RECLUTAMENTO && p.COD_TIPO_DOCUMENTO == i.COD_TIPO_DOC).FirstOrDefault<ReclutamentiDocumento>();
+          ReclutamentiDocumento DocumentsItem = this.DocumentsItems.Where(p => p.GUID_RECLUTAMENTO == i.GUID_RECLUTAMENTO && p.COD_TIPO_DOCUMENTO == i.COD_TIPO_DOC).FirstOrDefault();
           if (DocumentsItem != null)
           {
             DocumentsItem.IsScartato = new bool?(i.SCARTATO);
@@ -268,8 +264,8 @@ public class RecruitmentDocumentsViewModel : JustViewModelBase<RecruitmentDocume
   /// </summary>
   private void ReloadDocuments()
   {
-    List<ReclutamentiTipoDocumento> tipiDocumento = DBRepository.DBReclutamentiTipoDocumentoRepo.GetItems().OrderBy<ReclutamentiTipoDocumento, int>(p => p.ORDINAMENTO).ToList<ReclutamentiTipoDocumento>();
-    List<ReclutamentiDocumento> documentiSalvati = DBRepository.DBReclutamentiDocumentoRepo.GetItems(this.Parameters._reclutamento.COD_AZI, new Guid?(this.Parameters._reclutamento.GUID_RECLUTAMENTO)).ToList<ReclutamentiDocumento>();
+    List<ReclutamentiTipoDocumento> tipiDocumento = DBRepository.DBReclutamentiTipoDocumentoRepo.GetItems().OrderBy(p => p.ORDINAMENTO).ToList();
+    List<ReclutamentiDocumento> documentiSalvati = DBRepository.DBReclutamentiDocumentoRepo.GetItems(this.Parameters._reclutamento.COD_AZI, this.Parameters._reclutamento.GUID_RECLUTAMENTO).ToList();
     List<ReclutamentiDocumento> DocumentsItems = new List<ReclutamentiDocumento>();
     foreach (ReclutamentiTipoDocumento tipo in tipiDocumento)
     {
@@ -309,7 +305,7 @@ public class RecruitmentDocumentsViewModel : JustViewModelBase<RecruitmentDocume
       }
     }
     // An empty result keeps the previous list instead of replacing it.
-    if (DocumentsItems.Count<ReclutamentiDocumento>() > 0)
+    if (DocumentsItems.Count() > 0)
       this.DocumentsItems = DocumentsItems;
     // The recruitment counts as not synced only when none of its documents has been synced.
     this.IsRecruitmentNotSynced = true;

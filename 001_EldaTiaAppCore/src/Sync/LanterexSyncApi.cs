@@ -34,10 +34,7 @@ namespace EldaTia.App.Core.Sync
             {
                 var rets = new List<PullResponseModel>();
 
-                var options = new RestClientOptions();
-                {
-                    options = new RestClientOptions(apiBaseUrl);
-                }
+                var options = new RestClientOptions(apiBaseUrl);
 
                 // This builds its own client instead of going through WebApiRequest. Only the
                 // device id and authorization headers are added here.
@@ -80,10 +77,7 @@ namespace EldaTia.App.Core.Sync
             
             try 
             {
-                var options = new RestClientOptions();
-                {
-                    options = new RestClientOptions(apiBaseUrl);
-                }
+                var options = new RestClientOptions(apiBaseUrl);
 
                 var client = new RestClient(options, null, (config) => config.UseSerializer(() => new QuavoNorRestSerializer()));
                 var req = new RestRequest("sync/push", RestSharp.Method.Post);

@@ -97,19 +97,16 @@ namespace EldaTia.App.Core.Utilities
         /// </summary>
         private RestClient GetRestClient(string baseUrl, string accessToken)
         {
-            var options = new RestClientOptions();
+            var options = new RestClientOptions(baseUrl);
+            if (accessToken != null)
             {
-                options = new RestClientOptions(baseUrl);
-                if (accessToken != null)
-                {
-                    options.Authenticator = new OAuth2AuthorizationRequestHeaderAuthenticator(accessToken, TOKEN_TYPE);
-                }
-                // The user agent is replaced only when Init received a user. Otherwise the library
-                // default is kept.
-                if (_webApiUser != null)
-                {
-                    options.UserAgent = _webApiUser;
-                }
+                options.Authenticator = new OAuth2AuthorizationRequestHeaderAuthenticator(accessToken, TOKEN_TYPE);
+            }
+            // The user agent is replaced only when Init received a user. Otherwise the library
+            // default is kept.
+            if (_webApiUser != null)
+            {
+                options.UserAgent = _webApiUser;
             }
 
             // Every client uses QuavoNorRestSerializer, so request bodies and typed responses
@@ -293,9 +290,8 @@ namespace EldaTia.App.Core.Utilities
             {
                 restResponse = client.Execute(restRequest);
             }
-            catch(Exception ex)
+            catch(Exception)
             {
-                var msg = ex.Message;
             }
             return restResponse; 
         }
@@ -450,7 +446,6 @@ namespace EldaTia.App.Core.Utilities
             // The status is not checked here. Content is parsed as a JSON object whatever the
             // status, so an empty body or a non-object body makes Parse throw.
             var risposta = DoRequest( request, listaParametri, token, modalita);
-            var t = risposta.StatusCode;
 
             return Newtonsoft.Json.Linq.JObject.Parse(risposta.Content);
 
@@ -469,7 +464,6 @@ namespace EldaTia.App.Core.Utilities
         {
             // With an empty url the 400 response carries null content, and Parse fails on it.
             var risposta = DoRequest(url, request, listaParametri, token, modalita);
-            var t = risposta.StatusCode;
 
             return Newtonsoft.Json.Linq.JObject.Parse(risposta.Content);
 
@@ -504,7 +498,6 @@ namespace EldaTia.App.Core.Utilities
             RestSharp.Method modalita)
         {
             var risposta = DoRequest(request, listaParametri, token, modalita);
-            var t = risposta.StatusCode;
             return risposta.Content;
         }
 
@@ -522,8 +515,7 @@ namespace EldaTia.App.Core.Utilities
         {
             // The full response is handed back, so the caller is responsible for checking the
             // status.
-            var risposta = DoRequest(url, request, listaParametri, token, modalita);
-            return risposta;
+            return DoRequest(url, request, listaParametri, token, modalita);
         }
         /// <summary>
         /// Esegui una richiesta di tipo generico senza elaborare il risultato e mostra tutta la Response
@@ -537,8 +529,7 @@ namespace EldaTia.App.Core.Utilities
             List<KeyValuePair<string, object>> listaParametri,
             RestSharp.Method modalita)
         {
-            var risposta = DoRequest(request, listaParametri, token, modalita);
-            return risposta;
+            return DoRequest(request, listaParametri, token, modalita);
         }
         /// <summary>
         /// Esegui una richiesta di tipo generico
@@ -571,7 +562,8 @@ namespace EldaTia.App.Core.Utilities
             object objectParameter,
             RestSharp.Method modalita)
         {
-            // The response can be null when the call threw inside DoRequest.
+            // The response is null when the call threw inside DoRequest; reading StatusCode then
+            // throws NullReferenceException, so this method never returns null.
             var risposta = DoRequest(request, objectParameter, token, modalita);
             var t = risposta.StatusCode;
             return risposta;

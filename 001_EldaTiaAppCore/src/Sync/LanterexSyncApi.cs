@@ -32,8 +32,6 @@ namespace EldaTia.App.Core.Sync
             var ret = new PullResponseModel(table, tableName);
             try
             {
-                var rets = new List<PullResponseModel>();
-
                 var options = new RestClientOptions(apiBaseUrl);
 
                 // This builds its own client instead of going through WebApiRequest. Only the

@@ -95,7 +95,6 @@ namespace EldaTia.App.Core.Sync
                             //l'update è mandatorio (per cap del db mobile volutamente incompleta...)
                             if (row != null)
                             {
-                                var rowChanged = row.Id;
                                 if (row.Id != Guid.Empty)
                                 {
                                     if (ent.RowStateValue != RowStateEnum.Ok)

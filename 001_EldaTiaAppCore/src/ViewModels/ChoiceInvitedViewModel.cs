@@ -35,8 +35,7 @@ namespace EldaTia.App.Core.ViewModels
 
         protected override void Init(Params parameter)
         {
-            // The value is read but not stored; the event code is always taken from Parameters.
-            var codEvento = parameter._codEvento;
+            // Nothing is stored here; the event code is always taken from Parameters.
         }
 
         public override void Activate()

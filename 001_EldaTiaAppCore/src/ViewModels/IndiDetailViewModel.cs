@@ -612,7 +612,7 @@ namespace EldaTia.App.Core.ViewModels
                 IndividuazioneID = IndividuazioniItem.ID,
                 Note = noteText
             };
-            var all = await DataStoreNotes.AddItemAsync(noteInd);
+            await DataStoreNotes.AddItemAsync(noteInd);
             IndividuazioniItem.Notes.Add(noteInd);
         }
 

@@ -98,7 +98,7 @@ namespace EldaTia.App.Core.ViewModels
 
             // The access log is written in the background and not awaited, so a failed log never
             // blocks or stops the download.
-            var task = Task.Run(async () =>
+            Task.Run(async () =>
             {
                 await ExecuteLogDocumenti(iD, null, Localization.AppResources.MieiDocumentiDetailViewModel_TipoOperazione, null);
             });

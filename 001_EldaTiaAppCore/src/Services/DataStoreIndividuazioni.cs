@@ -27,7 +27,7 @@ namespace EldaTia.App.Core.Services
 
         public async Task<int> Count()
         {
-            return await Task.FromResult(await WebApiHelper.GetCountIndividuazioniToManage());
+            return await WebApiHelper.GetCountIndividuazioniToManage();
         }
 
         public Task<int> Count(string parentID)

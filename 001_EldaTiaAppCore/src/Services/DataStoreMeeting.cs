@@ -86,9 +86,7 @@ namespace EldaTia.App.Core.Services
 
             InitWebApiHelper();
 
-            var result = await WebApiHelper.PutMeeting(item.ID, item);
-
-            return result;
+            return await WebApiHelper.PutMeeting(item.ID, item);
 
         }
 

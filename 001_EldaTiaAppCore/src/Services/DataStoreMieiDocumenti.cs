@@ -44,7 +44,7 @@ namespace EldaTia.App.Core.Services
             // The value comes from the count of individuazioni to manage, not from the number of
             // documents. This call does not re-initialise the helper, so it relies on an earlier
             // Init.
-            return await Task.FromResult(await WebApiHelper.GetCountIndividuazioniToManage());
+            return await WebApiHelper.GetCountIndividuazioniToManage();
         }
 
         public Task<bool> DeleteItemAsync(string id)

@@ -86,9 +86,7 @@ namespace EldaTia.App.Core.Services
             WebApiHelper.Init(StaticConf.SyncServiceNames.ServerAppAPI);
 
             // The survey is addressed by its ID, and the whole item is sent as the body.
-            var result = await WebApiHelper.PutSurvey(item.ID, item);
-
-            return result;
+            return await WebApiHelper.PutSurvey(item.ID, item);
         }
         public Task<bool> UpdateItemsAsync(IEnumerable<Survey> items)
         {

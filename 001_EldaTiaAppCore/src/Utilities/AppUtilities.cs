@@ -238,8 +238,7 @@ namespace EldaTia.App.Core.Utilities
         {
             DateTime apiDt = Convert.ToDateTime(apiDtRefreshToken);
             DateTime userDt = Convert.ToDateTime(userDtRefreshToken);
-            var result = DateTime.Compare(apiDt, userDt);
-            return result > 0 ? true : false;
+            return DateTime.Compare(apiDt, userDt) > 0;
         }
 
     }

@@ -49,16 +49,14 @@ namespace EldaTia.App.Core.Utilities
 			string cultura = GetLocalCulture();
 			// The configured help page must hold a {0} placeholder, which receives the raw thread
 			// culture even when the app does not offer it.
-			string helpPage = string.Format(Config.StaticConf.SyncServiceNames.ServerHelpPage, cultura);
-			return helpPage;
+			return string.Format(Config.StaticConf.SyncServiceNames.ServerHelpPage, cultura);
 		}
 
 		public string GetLocalCulture()
 		{
 			// Falls back to it-IT only when CurrentCulture is null; an invariant culture gives an
 			// empty name, which is returned as is.
-			var cultureCode = Thread.CurrentThread.CurrentCulture?.Name ?? defaultCulture;						
-			return cultureCode;
+			return Thread.CurrentThread.CurrentCulture?.Name ?? defaultCulture;
 		}
 
 		public string GetAvailableLocalCulture()

@@ -99,7 +99,7 @@ namespace EldaTia.App.Core.Utilities
                     if (isGuid)
                         itemDetailId = g;
                     // Leads keep their id as text, whether or not it reads as a Guid.
-                    itemDetailStringId = Convert.ToString(elements[2]);
+                    itemDetailStringId = elements[2];
                 }
 
                 switch (elements[1])

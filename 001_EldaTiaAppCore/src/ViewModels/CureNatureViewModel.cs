@@ -30,8 +30,7 @@ namespace EldaTia.App.Core.ViewModels
         public override string GetAppDataString()
         {
             // AccessToken, codico struttura e codice incaricata
-            string data = "{\"token\": \"" + SyncPropertiesJust.AccessToken + "\", \"codAzi\": \"" + SyncPropertiesJust.CodAzienda + "\" , \"codInc\": \"" + SyncPropertiesJust.CodIncaricata + "\" }";
-            return data;
+            return "{\"token\": \"" + SyncPropertiesJust.AccessToken + "\", \"codAzi\": \"" + SyncPropertiesJust.CodAzienda + "\" , \"codInc\": \"" + SyncPropertiesJust.CodIncaricata + "\" }";
         }
     }
 }

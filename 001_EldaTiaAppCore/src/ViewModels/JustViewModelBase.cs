@@ -1216,8 +1216,7 @@ namespace EldaTia.App.Core.ViewModels
 
         private string GetCloudApiUrl()
         {
-            var url = AppManager.Instance.WebApiHelper.CloudApiUrl(AppManager.Instance?.JustUserPreferences?.CodAzienda, AppManager.Instance?.JustUserPreferences?.CodIncaricata, AppManager.Instance?.JustUserPreferences?.Livello);
-            return url;
+            return AppManager.Instance.WebApiHelper.CloudApiUrl(AppManager.Instance?.JustUserPreferences?.CodAzienda, AppManager.Instance?.JustUserPreferences?.CodIncaricata, AppManager.Instance?.JustUserPreferences?.Livello);
         }
 
         #endregion

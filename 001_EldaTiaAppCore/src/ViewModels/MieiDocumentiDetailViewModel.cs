@@ -117,8 +117,7 @@ namespace EldaTia.App.Core.ViewModels
 
         private async Task<IEnumerable<MieiDocumenti>> LoadFolder(MieiDocumenti item)
         {
-            var result = await DataStore.GetItemsAsyncFromReferenceID(item.ID, false);
-            return result;
+            return await DataStore.GetItemsAsyncFromReferenceID(item.ID, false);
         }
 
 

@@ -52,12 +52,9 @@ namespace EldaTia.App.Core.ViewModels
         /// </summary>
         public string getAppDataString()
         {
-            var appData =
-            "{\"token\": \"" + SyncPropertiesJust.AccessToken + "\", " +
+            return "{\"token\": \"" + SyncPropertiesJust.AccessToken + "\", " +
             "\"codAzi\": \"" + SyncPropertiesJust.CodAzienda + "\" , " +
             "\"codInc\": \"" + SyncPropertiesJust.CodIncaricata + "\" }";
-
-            return appData;
         }
     }
 }

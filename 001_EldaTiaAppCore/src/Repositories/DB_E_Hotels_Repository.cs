@@ -68,11 +68,11 @@ namespace EldaTia.App.Core.Repositories
             bool toRet = false;
             if (dataDisattivazione.HasValue)
             {
-                toRet = (DateTime.Compare(eventDate, dataAttivazione) >= 00000 && DateTime.Compare(eventDate, dataDisattivazione.Value) < 00000);
+                toRet = (DateTime.Compare(eventDate, dataAttivazione) >= 0 && DateTime.Compare(eventDate, dataDisattivazione.Value) < 0);
             }
             else
             {
-                toRet = (DateTime.Compare(eventDate, dataAttivazione) >= 00000);
+                toRet = (DateTime.Compare(eventDate, dataAttivazione) >= 0);
             }
             return toRet;
         }

@@ -111,7 +111,7 @@ namespace EldaTia.App.Core.ViewModels
 
                     // Fires only when Opened is false; a missing week or flag matches neither
                     // branch and leaves the list empty.
-                    if (IsWeekOpened == !true)
+                    if (IsWeekOpened == false)
                     {
                         // A closed week offers only a close button, which leaves this screen.
                         OnDefaultMessage?.Invoke(string.Format(AppResources.TratteListViewModel_WeekCloseAlertTitle, CurrentWeek?.Current), AppResources.TratteListViewModel_WeekCloseAlertMessage, AppResources.TratteListViewModel_AlertCloseButton, null, () => { GoBack(); }, null);

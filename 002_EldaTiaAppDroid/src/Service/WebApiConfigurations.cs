@@ -21,7 +21,7 @@ namespace EldaTia.App.Droid.Src.Service
 
         public async Task LoadConfigurations()
         {
-            ((IWebApiRequest)_webApiHelper).Init(StaticConf.SyncServiceNames.ServerAppAPI);
+            _webApiHelper.Init(StaticConf.SyncServiceNames.ServerAppAPI);
             var home = await _webApiHelper.GetHomeData().ConfigureAwait(false);
             lock (_values)
                 _values["Home"] = home;

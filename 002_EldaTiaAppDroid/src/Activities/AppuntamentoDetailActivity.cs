@@ -145,12 +145,12 @@ namespace EldaTia.App.Droid.Activities
         private void ClienteWhatsappIcon_Click(object sender, EventArgs e)
         {
             // The mobile number is preferred; the landline is used only when there is no mobile.
-            Src.Utilities.Utilities.tryStartWhatsAppChat(this, String.IsNullOrEmpty(ViewModel.AppuntamentoItem.ClienteAppuntamento?.Cellulare) ? ViewModel.AppuntamentoItem.ClienteAppuntamento?.Telefono : ViewModel.AppuntamentoItem.ClienteAppuntamento.Cellulare);
+            Src.Utilities.Utilities.tryStartWhatsAppChat(this, Src.Utilities.Utilities.preferredNumber(ViewModel.AppuntamentoItem.ClienteAppuntamento?.Cellulare, ViewModel.AppuntamentoItem.ClienteAppuntamento?.Telefono));
         }
 
         private void ClientePhoneIcon_Click(object sender, EventArgs e)
         {
-            Src.Utilities.Utilities.startPhoneCall(this, String.IsNullOrEmpty(ViewModel.AppuntamentoItem.ClienteAppuntamento?.Cellulare) ? ViewModel.AppuntamentoItem.ClienteAppuntamento?.Telefono : ViewModel.AppuntamentoItem.ClienteAppuntamento.Cellulare);
+            Src.Utilities.Utilities.startPhoneCall(this, Src.Utilities.Utilities.preferredNumber(ViewModel.AppuntamentoItem.ClienteAppuntamento?.Cellulare, ViewModel.AppuntamentoItem.ClienteAppuntamento?.Telefono));
         }
 
         private void SetEditableView()

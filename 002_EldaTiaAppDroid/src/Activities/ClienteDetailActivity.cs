@@ -153,13 +153,13 @@ namespace EldaTia.App.Droid.Activities
         void whatsappClick(object sender, EventArgs e)
         {
             // The mobile number is used first and the landline only when the mobile is null or empty.
-            Utilities.tryStartWhatsAppChat(this, String.IsNullOrEmpty(ViewModel.ClienteItem.Cellulare) ? ViewModel.ClienteItem.Telefono : ViewModel.ClienteItem.Cellulare);
+            Utilities.tryStartWhatsAppChat(this, Utilities.preferredNumber(ViewModel.ClienteItem.Cellulare, ViewModel.ClienteItem.Telefono));
             ViewModel.AddNote(GetString(Resource.String.action_finish_whatsapp), false);
         }
 
         void phoneClick(object sender, EventArgs e)
         {
-            Utilities.startPhoneCall(this, String.IsNullOrEmpty(ViewModel.ClienteItem.Cellulare) ? ViewModel.ClienteItem.Telefono : ViewModel.ClienteItem.Cellulare);
+            Utilities.startPhoneCall(this, Utilities.preferredNumber(ViewModel.ClienteItem.Cellulare, ViewModel.ClienteItem.Telefono));
             ViewModel.AddNote(GetString(Resource.String.action_finish_telefonata), false);
         }
 

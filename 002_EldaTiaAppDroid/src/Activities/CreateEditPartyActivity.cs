@@ -81,12 +81,12 @@ namespace EldaTia.App.Droid.Activities
             {
                 clientePhoneIcon.Click += (sender, e) =>
                 {
-                    Utilities.startPhoneCall(this, String.IsNullOrEmpty(ViewModel.PadronaDiCasa.Cellulare) ? ViewModel.PadronaDiCasa.Telefono : ViewModel.PadronaDiCasa.Cellulare);
+                    Utilities.startPhoneCall(this, Utilities.preferredNumber(ViewModel.PadronaDiCasa.Cellulare, ViewModel.PadronaDiCasa.Telefono));
                 };
 
                 clienteWhatsappIcon.Click += (sender, e) =>
                 {
-                    Utilities.tryStartWhatsAppChat(this, String.IsNullOrEmpty(ViewModel.PadronaDiCasa.Cellulare) ? ViewModel.PadronaDiCasa.Telefono : ViewModel.PadronaDiCasa.Cellulare);
+                    Utilities.tryStartWhatsAppChat(this, Utilities.preferredNumber(ViewModel.PadronaDiCasa.Cellulare, ViewModel.PadronaDiCasa.Telefono));
                 };
             }
             else

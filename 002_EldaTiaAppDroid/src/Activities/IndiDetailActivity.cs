@@ -536,7 +536,7 @@ namespace EldaTia.App.Droid.Activities
         private void WhatsappClick(object sender, EventArgs e)
         {
             // The fallback to Phone happens when Cellular is null or empty.
-            Utilities.tryStartWhatsAppChat(this, String.IsNullOrEmpty(indi_selezionata.Cellular) ? indi_selezionata.Phone : indi_selezionata.Cellular);
+            Utilities.tryStartWhatsAppChat(this, Utilities.preferredNumber(indi_selezionata.Cellular, indi_selezionata.Phone));
             ViewModel.SaveNota.Execute(GetString(Resource.String.IndiSaveNoteWhatsapp));
 
             ConfirmSaveDataContatto();
@@ -544,7 +544,7 @@ namespace EldaTia.App.Droid.Activities
 
         private void PhoneClick(object sender, EventArgs e)
         {
-            Utilities.startPhoneCall(this, String.IsNullOrEmpty(indi_selezionata.Cellular) ? indi_selezionata.Phone : indi_selezionata.Cellular);
+            Utilities.startPhoneCall(this, Utilities.preferredNumber(indi_selezionata.Cellular, indi_selezionata.Phone));
             ViewModel.SaveNota.Execute(GetString(Resource.String.IndiSaveNotePhone));
 
             ConfirmSaveDataContatto();

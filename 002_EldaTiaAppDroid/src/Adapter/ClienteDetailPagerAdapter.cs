@@ -209,7 +209,7 @@ namespace EldaTia.App.Droid.Adapter
             // field is hidden. If both are set, mobile goes first and landline second.
             if (string.IsNullOrEmpty(ViewModel.ClienteItem.Cellulare) || string.IsNullOrEmpty(ViewModel.ClienteItem.Telefono))
             {
-                propTelefono.Text = string.IsNullOrEmpty(ViewModel.ClienteItem.Cellulare) ? ViewModel.ClienteItem.Telefono : ViewModel.ClienteItem.Cellulare;
+                propTelefono.Text = Utilities.preferredNumber(ViewModel.ClienteItem.Cellulare, ViewModel.ClienteItem.Telefono);
                 propTelefono2.Visibility= ViewStates.Gone;
             }
             else

@@ -13,6 +13,15 @@ namespace EldaTia.App.Droid.Src.Utilities
     public static class Utilities
     {
         /// <summary>
+        /// The number to call or write to: the mobile, or the landline when the mobile is null or
+        /// empty.
+        /// </summary>
+        public static string preferredNumber(string mobile, string landline)
+        {
+            return string.IsNullOrEmpty(mobile) ? landline : mobile;
+        }
+
+        /// <summary>
         /// Opens the dialer with the number filled in; the call starts only when the user confirms,
         /// so no call permission is needed.
         /// </summary>

@@ -189,8 +189,7 @@ namespace EldaTia.App.Core.DBEngine
             var tmpVersionModel = this.dbContext.Table<MigrationModel>().LastOrDefault();
             if (tmpVersionModel == null)
             {
-                CreateAllTables();
-                InsertMigration(DB_VERSION, JsonConvert.SerializeObject(GetJSchemaTablesByAssembly()));
+                CreateAllTablesAndRecordVersion();
                 return;
             }
             // Example: stored version 3 with DB_VERSION 4 runs the comparison; 4 or higher skips
@@ -308,6 +307,15 @@ namespace EldaTia.App.Core.DBEngine
         {
             dbContext = null;
             InitSQLiteConnection();
+            CreateAllTablesAndRecordVersion();
+        }
+
+        /// <summary>
+        /// Creates every table and records the current version, unless a row for it is already
+        /// there (a legacy file that was migrated before it was moved).
+        /// </summary>
+        private void CreateAllTablesAndRecordVersion()
+        {
             CreateAllTables();
             if (!this.dbContext.Table<MigrationModel>().Any(m => m.Version == DB_VERSION))
                 InsertMigration(DB_VERSION, JsonConvert.SerializeObject(GetJSchemaTablesByAssembly()));

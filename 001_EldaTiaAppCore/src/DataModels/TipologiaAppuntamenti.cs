@@ -20,7 +20,7 @@ namespace EldaTia.App.Core.DataModels
         [JsonProperty("Lingua")]
         public string Lingua { get; set; }
 
-        public Appuntamento Clone()
-            => JsonConvert.DeserializeObject<Appuntamento>(JsonConvert.SerializeObject(this));
+        public TipologiaAppuntamenti Clone()
+            => JsonConvert.DeserializeObject<TipologiaAppuntamenti>(JsonConvert.SerializeObject(this));
     }
 }

@@ -46,8 +46,8 @@ namespace EldaTia.App.Droid.Activities
             // view.
             this.LayoutInflater.Inflate(Resource.Layout.chiusura_settimana_layout, frameLayout);
 
-            javascriptInterface = new JavaScriptInterface(this, webView);
             webView = FindViewById<WebView>(Resource.Id.chiusuraWebview);
+            javascriptInterface = new JavaScriptInterface(this, webView);
             webView.Settings.JavaScriptEnabled = true;
             webView.Settings.SetAppCacheEnabled(false);
             webView.SetWebChromeClient(new WebChromeClient());

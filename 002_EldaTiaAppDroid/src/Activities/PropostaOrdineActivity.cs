@@ -47,10 +47,8 @@ namespace EldaTia.App.Droid.Activities
             LayoutInflater.Inflate(Resource.Layout.PropostaOrdineLayout, frameLayout);
             prefs = PreferenceManager.GetDefaultSharedPreferences(this);
 
-            // The interface is built before webView is assigned, so it receives the field's value
-            // at that moment, which is still null here.
-            javascriptInterface = new JavaScriptInterface(this, webView);
             webView = FindViewById<WebView>(Resource.Id.vistaWeb);
+            javascriptInterface = new JavaScriptInterface(this, webView);
             webView.Settings.JavaScriptEnabled = true;
             webView.SetWebChromeClient(new WebChromeClient());
             webView.Settings.SetAppCacheEnabled(false);

@@ -37,11 +37,11 @@ namespace EldaTia.App.Droid.Activities
 			frameTestataTopLayout.Visibility = ViewStates.Gone;
 			LayoutInflater.Inflate(Resource.Layout.webview_layout, frameLayout);
 			prefs = PreferenceManager.GetDefaultSharedPreferences(this);
+			webView = FindViewById<WebView>(Resource.Id.webview);
 			// The page reaches the app through the "AppHandler" object, which raises the close,
 			// loader and message events below.
 			javascriptInterface = new JavaScriptInterface(this, webView);
 
-			webView = FindViewById<WebView>(Resource.Id.webview);
 			webView.Settings.JavaScriptEnabled = true;
 			webView.Settings.SetAppCacheEnabled(false);
 			webView.SetWebChromeClient(new WebChromeClient());

@@ -43,9 +43,9 @@ namespace EldaTia.App.Droid.Activities
             if (webView == null)
             {
 
+                webView = FindViewById<WebView>(Resource.Id.webview);
                 JavaScriptInterface JSInterface = new JavaScriptInterface(this, webView);
 
-                webView = FindViewById<WebView>(Resource.Id.webview);
                 webView.Settings.JavaScriptEnabled = true;
                 webView.Settings.SetAppCacheEnabled(false);
                 // File URLs may not reach other files or other origins.

@@ -46,10 +46,8 @@ namespace EldaTia.App.Droid.Activities
 
 			prefs = PreferenceManager.GetDefaultSharedPreferences(this);
 
-			// The interface is built before webView is assigned, so it receives the field's value
-			// at that moment rather than the view found on the next line.
-			javascriptInterface = new JavaScriptInterface(this, webView);
 			webView = FindViewById<WebView>(Resource.Id.webView);
+			javascriptInterface = new JavaScriptInterface(this, webView);
 			webView.Settings.JavaScriptEnabled = true;
 			webView.Settings.SetAppCacheEnabled(false);
 			webView.SetWebChromeClient(new WebChromeClient());

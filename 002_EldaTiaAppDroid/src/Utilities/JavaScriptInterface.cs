@@ -16,9 +16,6 @@ namespace EldaTia.App.Droid.Src.Utilities
     public class JavaScriptInterface : Java.Lang.Object
     {
         private Context context;
-        /// <summary>
-        /// Some screens build the bridge before looking the web view up, so this can be null.
-        /// </summary>
         private WebView webView;
 
         public event Action OnWebViewClose;

@@ -155,6 +155,11 @@ public class AccountJobTests
             PickBirthDate("reset_password_birthDay", "reset_password_birthMonth", "reset_password_birthYear", agent.DataNascita);
             Device.Tap("button_conferma");
             Device.WaitFor(() => Device.CurrentActivity is ResetPasswordStep2Activity);
+            // Step 2's button back to step 1 shows step 1 again, to ask for a new code.
+            Device.Tap("reset_password_button_generateCode");
+            Assert.IsType<ResetPasswordStep1Activity>(Device.CurrentActivity);
+            Device.Tap("button_conferma");
+            Device.WaitFor(() => Device.CurrentActivity is ResetPasswordStep2Activity);
             Screen();
             SmsCode sms;
             lock (TestServer.Store.Gate)

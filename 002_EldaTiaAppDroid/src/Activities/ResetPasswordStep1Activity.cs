@@ -153,10 +153,10 @@ namespace EldaTia.App.Droid.Activities
         {
             base.OnActivityResult(requestCode, resultCode, data);
 
-            if (requestCode == REQUEST_CODE)
+            if (requestCode == REQUEST_CODE && resultCode != Result.FirstUser)
             {
-                // Passes step 2's Ok or Canceled result on to this screen's caller and closes, so
-                // the user never lands back on step 1 after step 2 ends.
+                // Passes step 2's Ok or Canceled result on to this screen's caller and closes. Step
+                // 2's button back to step 1 answers FirstUser, which leaves this screen open.
                 SetResult(resultCode);
                 Finish();
             }

@@ -52,6 +52,7 @@ namespace EldaTia.App.Droid.Activities
                 AppManager.Instance.JustUserPreferences.ResetCodeActiveExist = false;
                 StaticConf.CodReset = null;
                 // Torna allo step 1 del reset
+                SetResult(Result.FirstUser);
                 base.OnBackPressed();
             };
 

@@ -71,6 +71,22 @@ public class PartyJobTests
         Device.Tap(action);
     }
 
+    /// <summary>Answers the dialog while the server holds every request for up to 5 s; returns how long answering took.</summary>
+    static long AnswerWhileServerWaits(string answer)
+    {
+        using var held = new ManualResetEventSlim();
+        using var release = new ManualResetEventSlim();
+        var server = new Thread(() => { lock (TestServer.Store.Gate) { held.Set(); release.Wait(5000); } });
+        server.Start();
+        held.Wait();
+        var answering = System.Diagnostics.Stopwatch.StartNew();
+        Device.AnswerDialog(answer);
+        var answered = answering.ElapsedMilliseconds;
+        release.Set();
+        server.Join();
+        return answered;
+    }
+
     /// <summary>The web page on screen: its view and the bridge the page talks to.</summary>
     static (WebView view, JavaScriptInterface page) WebPage(string id)
     {
@@ -272,9 +288,10 @@ public class PartyJobTests
         WebPage("vistaWeb");
         Assert.NotNull(ServerRow("PARTY_PARTECIPANTI", row.Id));
         Device.PickMenu("action_delete_pdo");
-        Device.AnswerDialog("positive");
+        var answered = AnswerWhileServerWaits("positive");
 
-        Assert.IsType<PartyDetailActivity>(Device.CurrentActivity);
+        Assert.True(answered < 4000, answered + " ms");
+        Assert.True(Device.WaitFor(() => Device.CurrentActivity is PartyDetailActivity));
         Assert.Equal(0f, Db.PartyPartecipanteRepo.Get(row.Id).TotalOrder);
         Assert.Equal(0f, (float)ServerRow("PARTY_PARTECIPANTI", row.Id)["TotalOrder"]);
         Assert.Empty(Device.Errors);
@@ -519,7 +536,9 @@ public class PartyJobTests
 
         Device.Page("deleteOrder");
         Assert.True(Device.WaitFor(() => Device.TopDialog != null));
-        Device.AnswerDialog("positive");
+        // The phone is not held up while the server has not answered yet.
+        var answered = AnswerWhileServerWaits("positive");
+        Assert.True(answered < 4000, answered + " ms");
         Assert.True(Device.WaitFor(() => (string)order["OrderState"] == "A" && (decimal)order["Sales"] == 0m), Phone.Screen());
         Assert.True(Device.WaitFor(() => Device.CurrentActivity is not ChiusuraSettimanaActivity));
     }

@@ -120,12 +120,12 @@ namespace EldaTia.App.Core.ViewModels
                 });
         }
 
-        public bool RemoveOrder () {
+        public async Task<bool> RemoveOrder () {
             
             OnLoadingStart?.Invoke();
-            // Blocks on the async call with .Result. FirstOrDefault on an empty result gives a
-            // default pair, whose Key is false, so it is treated as a failure.
-            var result = AppManager.Instance.WebApiHelper.EliminaOrdine(this.SyncPropertiesJust.CodAzienda, this.SyncPropertiesJust.CodIncaricata,  Parameters.codWeek, !Parameters.isInProgram).Result.FirstOrDefault();
+            // FirstOrDefault on an empty result gives a default pair, whose Key is false, so it is
+            // treated as a failure.
+            var result = (await AppManager.Instance.WebApiHelper.EliminaOrdine(this.SyncPropertiesJust.CodAzienda, this.SyncPropertiesJust.CodIncaricata,  Parameters.codWeek, !Parameters.isInProgram)).FirstOrDefault();
             var isOK = result.Key;
             var message = result.Value ?? "";
             OnAlertMessage?.Invoke(isOK ? AppResources.ChiusuraSettimanaViewModel_Successo : AppResources.GenericMultiFile_Error,

@@ -264,11 +264,10 @@ namespace EldaTia.App.Core.ViewModels
             ShowViewModel<PropostaOrdineViewModel, PropostaOrdineViewModel.Param>(myParams);
         }
 
-        public bool EliminaPropostaOrdine(PartyPartecipanteItem partecipante)
+        public async Task<bool> EliminaPropostaOrdine(PartyPartecipanteItem partecipante)
         {
             OnLoadingStart?.Invoke();
-            // .Result blocks the calling thread until the web call finishes.
-            var result = AppManager.Instance.WebApiHelper.EliminaPropostaOrdine(partecipante.ClienteId, PartyItem.Id).Result;
+            var result = await AppManager.Instance.WebApiHelper.EliminaPropostaOrdine(partecipante.ClienteId, PartyItem.Id);
             OnAlertMessage?.Invoke(result ? AppResources.PartyDetailViewModel_Successo : AppResources.GenericMultiFile_Error,
                        result ? AppResources.PartyDetailViewModel_PropostaEliminataSuccess : AppResources.PartyDetailViewModel_PropostaEliminataErrore,
                        result ? LanguageKeys.MessageType.Success : LanguageKeys.MessageType.Error, TimeSpan.FromSeconds(3));

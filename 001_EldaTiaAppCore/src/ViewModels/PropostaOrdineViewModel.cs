@@ -90,13 +90,12 @@ namespace EldaTia.App.Core.ViewModels
                 });
         }
 
-        public bool EliminaPropostaOrdine()
+        public async Task<bool> EliminaPropostaOrdine()
         {
             OnLoadingStart?.Invoke();
             var partecipante = Parameters.PartyPartecipanteItem;
 
-            // .Result blocks until the server answers.
-            var result =  AppManager.Instance.WebApiHelper.EliminaPropostaOrdine(partecipante.ClienteId, Parameters.Party.Id).Result;
+            var result = await AppManager.Instance.WebApiHelper.EliminaPropostaOrdine(partecipante.ClienteId, Parameters.Party.Id);
 
             if (result)
             {

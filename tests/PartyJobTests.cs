@@ -558,6 +558,32 @@ public class PartyJobTests
         Device.PickMenu("action_save");
 
         Assert.True(Device.WaitFor(() => Db.PartyRepo.Get(party.Id).Settimana == DateTime.Today.Year + "-07"), Db.PartyRepo.Get(party.Id).Settimana);
+
+        // The only party of the oldest week on the list moves to a week already there: back on the list, the
+        // oldest week left is shown.
+        var oldHost = SavedCustomer("Old" + Unique());
+        SavedParty(oldHost, "2001-01");
+        Home();
+        ClearErrors();
+        Device.Tap("party_card");
+        string Week() => Device.Run(() => ((Android.Widget.TextView)Device.FindView("currentWeekText")).Text);
+        for (int i = 0; i < 30 && Week() != "Settimana 2001-01"; i++)
+        {
+            var shown = Week();
+            Device.Tap("previous_week_button");
+            Assert.True(Device.WaitFor(() => Week() != shown), shown);
+        }
+        Assert.True(Device.WaitFor(() => Phone.Screen().Contains(oldHost.Cognome)), Phone.Screen());
+        Device.TapItem("listview_partiesList", oldHost.Cognome);
+        Device.PickMenu("editPartyBtn");
+        Device.Tap("et_party_week");
+        Device.Type("material_week_picker_week", "7");
+        Device.AnswerDialog("positive");
+        Device.PickMenu("action_save");
+        Device.Back();
+        Assert.IsType<PartiesActivity>(Device.CurrentActivity);
+        Assert.True(Device.WaitFor(() => Week() == "Settimana " + Db.PartyRepo.GetLastSettimane(0).Last()), Week());
+        Assert.Empty(Device.Errors);
     }
 
     // Picked in the nearby list, a host with a position but no address gets the address of the position (the map

@@ -200,8 +200,12 @@ namespace EldaTia.App.Core.ViewModels
             {
                 // The argument 0 is passed as it stands.
                 SettimaneAttive = db.PartyRepo.GetLastSettimane(0);
-                // This throws when the list is empty, and the catch below logs it. The caller then
-                // keeps its previous CurrentSettimana.
+                // When the list is shorter than before (a week has no party left, e.g. its only
+                // party was moved to another week), the oldest week left is shown.
+                if (currentSettimanaIndex >= SettimaneAttive.Count)
+                {
+                    currentSettimanaIndex = SettimaneAttive.Count - 1;
+                }
                 OnWeekChanged?.Invoke(SettimaneAttive[currentSettimanaIndex]);
                 await Task.FromResult(0);
             }

@@ -584,6 +584,14 @@ public class PartyJobTests
         Assert.IsType<PartiesActivity>(Device.CurrentActivity);
         Assert.True(Device.WaitFor(() => Week() == "Settimana " + Db.PartyRepo.GetLastSettimane(0).Last()), Week());
         Assert.Empty(Device.Errors);
+
+        // A party with no host (ClienteId not set) opens in the editor too, with a blank host.
+        var hostless = new Party { Settimana = "CURRENT", DataOraInizio = DateTime.Today.AddHours(17), Luogo = "Senza padrona " + Unique() };
+        Db.PartyRepo.Insert(hostless);
+        OpenPartyDetail(hostless, hostless.Luogo);
+        Device.PickMenu("editPartyBtn");
+        Assert.IsType<CreateEditPartyActivity>(Device.CurrentActivity);
+        Assert.Empty(Device.Errors);
     }
 
     // Picked in the nearby list, a host with a position but no address gets the address of the position (the map

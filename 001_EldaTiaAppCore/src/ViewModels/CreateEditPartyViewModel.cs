@@ -69,11 +69,15 @@ namespace EldaTia.App.Core.ViewModels
             if (PartyItem == null && Parameters.EditMode == StaticConf.EntityEditPageMode.EDIT)
             {
                 PartyItem = db.PartyRepo.Get(Parameters.PartyId);
-                // A party with no ClienteId leaves PadronaDiCasa null, and GetPadronaInitials
-                // would then throw.
+                // A party with no ClienteId gets a blank host, as in the party list, so the screen
+                // can still show her name and initials.
                 if (PartyItem.ClienteId.HasValue)
                 {
                     PadronaDiCasa = db.ClienteRepo.Get(PartyItem.ClienteId.Value);
+                }
+                else
+                {
+                    PadronaDiCasa = new Cliente();
                 }
                 partyHash = getPartyHash();
                 // The list of weeks is loaded only in EDIT; for NEW it stays empty and the week is

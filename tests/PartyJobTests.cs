@@ -71,8 +71,8 @@ public class PartyJobTests
         Device.Tap(action);
     }
 
-    /// <summary>Answers the dialog while the server holds every request for up to 5 s; returns how long answering took.</summary>
-    static long AnswerWhileServerWaits(string answer)
+    /// <summary>Answers the dialog while the server holds every request for up to 5 s: the answer must not wait for the server.</summary>
+    static void AnswerWhileServerWaits(string answer)
     {
         using var held = new ManualResetEventSlim();
         using var release = new ManualResetEventSlim();
@@ -84,7 +84,20 @@ public class PartyJobTests
         var answered = answering.ElapsedMilliseconds;
         release.Set();
         server.Join();
-        return answered;
+        Assert.True(answered < 4000, answered + " ms");
+    }
+
+    static string Week() => Device.Run(() => ((Android.Widget.TextView)Device.FindView("currentWeekText")).Text);
+
+    /// <summary>On the party list, taps the back arrow, at most taps times, until the given week is shown; each tap waits for the label to change.</summary>
+    static void TapPreviousWeekUntil(string week, int taps)
+    {
+        for (int i = 0; i < taps && Week() != "Settimana " + week; i++)
+        {
+            var shown = Week();
+            Device.Tap("previous_week_button");
+            Assert.True(Device.WaitFor(() => Week() != shown), shown);
+        }
     }
 
     /// <summary>The web page on screen: its view and the bridge the page talks to.</summary>
@@ -121,14 +134,7 @@ public class PartyJobTests
         var current = Db.PartyRepo.GetItemsBySettimana("CURRENT").ToList();
         Assert.Contains($"#numberPartyText \"{current.Count}\"", screen);
 
-        // each tap moves one week back; the next tap waits until the label shows the week reached
-        string Week() => Device.Run(() => ((Android.Widget.TextView)Device.FindView("currentWeekText")).Text);
-        for (int i = 0; i < 10 && Week() != "Settimana " + lastWeek; i++)
-        {
-            var shown = Week();
-            Device.Tap("previous_week_button");
-            Assert.True(Device.WaitFor(() => Week() != shown), shown);
-        }
+        TapPreviousWeekUntil(lastWeek, 10);
         Assert.True(Device.WaitFor(() => Phone.Screen().Contains(old.Cognome)), Phone.Screen());
         screen = Phone.Screen();
         Assert.Contains("Settimana " + lastWeek, screen);
@@ -288,9 +294,8 @@ public class PartyJobTests
         WebPage("vistaWeb");
         Assert.NotNull(ServerRow("PARTY_PARTECIPANTI", row.Id));
         Device.PickMenu("action_delete_pdo");
-        var answered = AnswerWhileServerWaits("positive");
+        AnswerWhileServerWaits("positive");
 
-        Assert.True(answered < 4000, answered + " ms");
         Assert.True(Device.WaitFor(() => Device.CurrentActivity is PartyDetailActivity));
         Assert.Equal(0f, Db.PartyPartecipanteRepo.Get(row.Id).TotalOrder);
         Assert.Equal(0f, (float)ServerRow("PARTY_PARTECIPANTI", row.Id)["TotalOrder"]);
@@ -537,8 +542,7 @@ public class PartyJobTests
         Device.Page("deleteOrder");
         Assert.True(Device.WaitFor(() => Device.TopDialog != null));
         // The phone is not held up while the server has not answered yet.
-        var answered = AnswerWhileServerWaits("positive");
-        Assert.True(answered < 4000, answered + " ms");
+        AnswerWhileServerWaits("positive");
         Assert.True(Device.WaitFor(() => (string)order["OrderState"] == "A" && (decimal)order["Sales"] == 0m), Phone.Screen());
         Assert.True(Device.WaitFor(() => Device.CurrentActivity is not ChiusuraSettimanaActivity));
     }
@@ -566,13 +570,7 @@ public class PartyJobTests
         Home();
         ClearErrors();
         Device.Tap("party_card");
-        string Week() => Device.Run(() => ((Android.Widget.TextView)Device.FindView("currentWeekText")).Text);
-        for (int i = 0; i < 30 && Week() != "Settimana 2001-01"; i++)
-        {
-            var shown = Week();
-            Device.Tap("previous_week_button");
-            Assert.True(Device.WaitFor(() => Week() != shown), shown);
-        }
+        TapPreviousWeekUntil("2001-01", 30);
         Assert.True(Device.WaitFor(() => Phone.Screen().Contains(oldHost.Cognome)), Phone.Screen());
         Device.TapItem("listview_partiesList", oldHost.Cognome);
         Device.PickMenu("editPartyBtn");
